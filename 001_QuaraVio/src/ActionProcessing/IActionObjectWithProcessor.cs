@@ -1,0 +1,7 @@
+namespace QuaraVio.ActionProcessing
+{
+    public interface IActionObjectWithProcessor : IActionObject
+    {
+        ActionProcessingEntityBase ActionProcessor { get; set; }
+    }
+}

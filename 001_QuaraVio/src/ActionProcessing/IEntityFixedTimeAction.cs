@@ -1,0 +1,9 @@
+using System;
+
+namespace QuaraVio.ActionProcessing
+{
+    public interface IEntityFixedTimeAction : IEntityAction, IDisposable
+    {
+        void ExecuteFixedTimeUpdate();
+    }
+}

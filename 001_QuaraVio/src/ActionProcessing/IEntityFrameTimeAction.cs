@@ -1,0 +1,8 @@
+using System;
+namespace QuaraVio.ActionProcessing
+{
+    public interface IEntityFrameTimeAction : IEntityAction, IDisposable
+    {
+        void ExecuteFrameUpdate();
+    }
+}

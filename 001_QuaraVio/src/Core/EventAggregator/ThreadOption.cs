@@ -1,0 +1,9 @@
+namespace QuaraVio.Core.EventAggregator
+{
+    public enum ThreadOption
+    {
+        PublisherThread,
+        UIThread,
+        BackgroundThread,
+    }
+}

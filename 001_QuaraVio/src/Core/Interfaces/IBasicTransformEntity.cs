@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace QuaraVio.Core.Interfaces
+{
+    public interface IBasicTransformEntity: ActionProcessing.IActionObject
+    {
+        Transform MyTransform { get; }
+
+    }
+}

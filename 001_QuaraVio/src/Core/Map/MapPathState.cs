@@ -1,0 +1,8 @@
+namespace QuaraVio.Core.Map
+{
+    public enum MapPathState : int
+    {
+        Disabled = 0,
+        Enabled = 1
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace QuaraVio.Core.NotifyPropertyChanged
+{
+    public interface INotifyPropertyChanged
+    {
+        bool IsNotifyngPropertyChange { get; }
+        void NotifyPropertyChanged();
+        bool IsDisposed { get; }
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
+using QuaraVio.Core;
+using QuaraVio.NitroChimpWTCore.Controllers.ReportAnalytics;
+using Facebook.Unity;
+using Facebook.MiniJSON;
+
+/// <summary>
+/// Reports a like action on the Facebook channel when its reward is claimed; the URL and reward
+/// handling come from Promotion.
+/// </summary>
+public class LikeUsPromotion : Promotion
+{
+    protected override string SocialPlatform {
+        get {
+            return DDNASocialPlatform.FACEBOOK.ToString();
+        }
+    }
+
+    protected override string SocialPlatformAction {
+        get {
+            return DDNASocialActionType.LIKE.ToString();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+using QuaraVio.NitroChimpWTCore.Controllers;
+
+public class PickupAnimationEventsForwarder : MonoBehaviour {
+
+    public TrackObjectBaseTrigger target;
+
+    void Reset() {
+		target = GetComponentInParent<TrackObjectBaseTrigger>();
+	}
+	
+	/// <summary>
+	/// Called by an animation event. With no target it falls back to SendMessageUpwards, which
+	/// calls every SpawnCompleted up the parent chain.
+	/// </summary>
+	public void SpawnCompleted(){
+		if(target != null){
+			target.SpawnCompleted();
+		} else {
+			SendMessageUpwards("SpawnCompleted");
+		}
+	}
+}

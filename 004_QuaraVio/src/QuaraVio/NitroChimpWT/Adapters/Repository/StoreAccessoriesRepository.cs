@@ -1,0 +1,40 @@
+using QuaraVio.Contracts;
+using QuaraVio.Contracts.AssetBundle;
+using QuaraVio.Core;
+using QuaraVio.Core.AssetCollections;
+using QuaraVio.Core.Debug;
+using QuaraVio.Core.Serialization;
+using QuaraVio.Core.Util;
+using QuaraVio.NitroChimpWT.Game.AssetCollections;
+using QuaraVio.NitroChimpWT.Managers;
+using QuaraVio.Store.Repository;
+using QuaraVio.Store.StoreEntities;
+using QuaraVio.NitroChimpWT.Store.StoreEntities;
+using UnityEngine;
+
+using PackRepository = QuaraVio.Store.Repository.Implementations.Deprecated.RepositoryPacksAssetBundledv2;
+
+namespace QuaraVio.NitroChimpWT.Adapters.Repository
+{
+	/// <summary>
+	/// Store items for the "Accessories" partition, loaded and filtered by the base repository.
+	/// </summary>
+	public class StoreAccessoriesRepository : StoreItemAssetRepository
+	{
+		public const string STORE_PARTITION  = "Accessories";
+
+		#region implemented abstract members of StorePartitionRepository
+
+		protected override string RepositoryPartitionName
+		{
+			get
+			{
+				// Must match the collection name in the store bundle and the local
+				// AssetCollections resource path.
+				return STORE_PARTITION;
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,48 @@
+using QuaraVio.Contracts;
+using QuaraVio.Contracts.AssetBundle;
+using QuaraVio.Core;
+using QuaraVio.Core.AssetCollections;
+using QuaraVio.Core.Debug;
+using QuaraVio.Core.Serialization;
+using QuaraVio.Core.Util;
+using QuaraVio.NitroChimpWT.Game.AssetCollections;
+using QuaraVio.NitroChimpWT.Managers;
+using QuaraVio.Store.Repository;
+using QuaraVio.Store.StoreEntities;
+using QuaraVio.NitroChimpWT.Store.StoreEntities;
+using UnityEngine;
+
+using PackRepository = QuaraVio.Store.Repository.Implementations.Deprecated.RepositoryPacksAssetBundledv2;
+
+namespace QuaraVio.NitroChimpWT.Adapters.Repository
+{
+	/// <summary>
+	/// Store items for the "Vehicles" partition; every request reloads the partition.
+	/// </summary>
+	public class StoreVehiclesRepository : StoreItemAssetRepository
+	{
+		public const string STORE_PARTITION  = "Vehicles";
+
+		#region implemented abstract members of StorePartitionRepository
+
+		public override bool UseCache
+		{
+			get
+			{
+				// Caching is turned off, so every Get reloads and refilters the vehicle list, and
+				// the purchase data is reset each time.
+				return false;
+			}
+		}
+
+		protected override string RepositoryPartitionName
+		{
+			get
+			{
+				return STORE_PARTITION;
+			}
+		}
+
+		#endregion
+	}
+}

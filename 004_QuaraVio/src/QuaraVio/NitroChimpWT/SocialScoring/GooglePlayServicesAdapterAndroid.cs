@@ -1,0 +1,263 @@
+using System;
+using System.Collections.Generic;
+using QuaraVio.NitroChimpWT.Adapters.Components.Audio;
+using QuaraVio.NitroChimpWT.ConnectionObserver;
+using QuaraVio.NitroChimpWT.Entities.Financial;
+using QuaraVio.NitroChimpWT.UI.Popup;
+using QuaraVio.NitroChimpWT.UI.Viewmodel.Popup;
+using QuaraVio.NitroChimpWT.Utils.Debugging.UI;
+using QuaraVio.NitroChimpWT.Utils.Notifications;
+using Facebook.Unity;
+using Prime31;
+using QuaraVio.NitroChimpWT.MiniGames.GameModes.Race.UI.Modes.HUD;
+using Entities.Serialized.Core.Cars;
+using QuaraVio.NitroChimpWT.Utils.UI.Radio;
+using QuaraVio.NitroChimpWT.Entities.Cars;
+using QuaraVio.NitroChimpWT.Utils.GameData;
+using QuaraVio.NitroChimpWT.Adapters.Financing;
+using QuaraVio.NitroChimpWT.Factory;
+using QuaraVio.NitroChimpWTCore;
+using UnityEngine.SceneManagement;
+using QuaraVio.NitroChimpWT.Core.Debugging.UI;
+using QuaraVio.NitroChimpWT.MiniGames;
+using QuaraVio.NitroChimpWT;
+using QuaraVio.NitroChimpWT.MiniGames.MainGaragePart;
+using QuaraVio.NitroChimpWT.Utils.UI;
+using Realtime.Entities.Core.Inputs;
+using QuaraVio.NitroChimpWT.Utils.SerializedData;
+using QuaraVio.NitroChimpWT.Utils;
+using ExitGames.Client.Photon;
+using QuaraVio.Core;
+using QuaraVio.Core.SocialScoring;
+using QuaraVio.Contracts.UI;
+using UnityEngine;
+
+namespace QuaraVio.NitroChimpWT.SocialScoring
+{
+	public class GooglePlayServicesAdapterAndroid : LeaderboardsManager {
+
+		bool enableDebug = false;
+
+		public override bool IsPlayerAuthenticated {
+			get {
+				return PlayGameServices.isSignedIn();
+			}
+		}
+
+		Action<string> OnPlayerAuthenticatedSuccess;
+		Action<string> OnPlayerAuthenticatedFailure;
+
+		Action<string, string> OnAchievementReportFail;
+		Action<string, bool> OnAchievementReportSuccess;
+
+		Action<string, Dictionary<string, object>> OnPlayerScoreReportFinished;
+		Action<string, string> OnPlayerScoreReportFailure;
+
+		protected override bool IsInRace
+		{
+			get
+			{
+				return base.IsInRace;
+			}
+
+			set
+			{
+				// The incoming value is ignored; the flag is true only when no MapHUDIntegration
+				// instance exists.
+				base.IsInRace = MapHUDIntegration.Instance == null;
+			}
+		}
+
+		public override string PlayerAlias
+		{
+			get
+			{
+				string username = string.Empty;
+				string gServiceName = PlayGameServices.getLocalPlayerInfo().name;
+
+				// Keeps only the text before the first space, e.g. "Ana Lee" becomes "Ana"; a
+				// leading space or no space keeps the full name.
+				int indexOfFirstChar = gServiceName.IndexOf(' ');
+				username = indexOfFirstChar > 0 ? gServiceName.Substring(0, indexOfFirstChar) : gServiceName;
+
+				return username;
+			}
+		}
+
+		protected override string LoginAnalyticName
+		 
+		{
+			get
+			{
+				return "playgames_logged_in";
+			}
+		}
+
+		IDialogBox dialogBox;
+
+		protected override IDialogBox DialogManager
+		{
+			get
+			{
+				if (dialogBox == null && Quavarel.CanResolve<IDialogBox>())
+				{
+					dialogBox = Quavarel.Resolve<IDialogBox>();
+				}
+
+				return dialogBox;
+			}
+		}
+
+		protected override void AuthenticateUser(bool forceAuthentication, Action<bool, string> result)
+        {
+			bool success = false ;
+			string authenticateResult = "Failure";
+
+			// Each handler unsubscribes both events first, so only one result is delivered per
+			// request; calling again before a reply replaces the stored handlers.
+			OnPlayerAuthenticatedSuccess = (operationResult) =>
+			{
+				GPGManager.authenticationSucceededEvent -= OnPlayerAuthenticatedSuccess;
+				GPGManager.authenticationFailedEvent -= OnPlayerAuthenticatedFailure;
+
+				success = true;
+				authenticateResult = operationResult;
+				Quavarel.Log($"Succeeded at authenticating user to GS Service: [{operationResult}]");
+                
+				// Records whether the last sign-in failed, 1 on failure and 0 on success.
+				PlayerPrefs.SetInt("CancelledLoginToGS", 0);
+				result?.Invoke(success, authenticateResult);
+			};
+
+			OnPlayerAuthenticatedFailure = (operationResult) =>
+			{
+				GPGManager.authenticationSucceededEvent -= OnPlayerAuthenticatedSuccess;
+				GPGManager.authenticationFailedEvent -= OnPlayerAuthenticatedFailure;
+
+				success = false;
+				authenticateResult = operationResult;
+				Quavarel.Log($"Failed at authenticating user to GS Service: [{operationResult}]");
+                
+				PlayerPrefs.SetInt("CancelledLoginToGS", 1);
+				result?.Invoke(success, authenticateResult);
+			};
+
+			GPGManager.authenticationSucceededEvent += OnPlayerAuthenticatedSuccess;
+			GPGManager.authenticationFailedEvent += OnPlayerAuthenticatedFailure;
+
+			// A forced request shows the interactive sign-in; otherwise only a silent attempt is
+			// made.
+			if (forceAuthentication)
+			{
+				PlayGameServices.authenticate();
+			}
+			else
+			{
+				Quavarel.Log("GS Service init");	
+				PlayGameServices.attemptSilentAuthentication();
+			}
+		}
+
+		protected override void ReportScoreToLeaderboard(string leaderboardId, long scoreValue, Action<bool, string> result)
+        {
+			bool success = false;
+			string operationResult = "Failure";
+
+			OnPlayerScoreReportFinished = (succeededLeaderboardID, retrievedScoreSubmitData) =>
+			{
+				GPGManager.submitScoreSucceededEvent -= OnPlayerScoreReportFinished;
+				GPGManager.submitScoreFailedEvent -= OnPlayerScoreReportFailure;
+
+				Quavarel.Log($"Printing retireved data from score submit success");
+
+			if (enableDebug || Debug.isDebugBuild)
+				{
+					Prime31.Utils.logObject(retrievedScoreSubmitData);
+				}
+        
+				success = true;
+				// On success the result carries the requested leaderboard id, not the one from the
+				// event.
+				operationResult = leaderboardId;
+				result?.Invoke(success, operationResult);
+			};
+
+			OnPlayerScoreReportFailure = (failedLeaderboardID, errorMsg) =>
+			{
+				GPGManager.submitScoreSucceededEvent -= OnPlayerScoreReportFinished;
+				GPGManager.submitScoreFailedEvent -= OnPlayerScoreReportFailure;
+
+			success = false;
+			operationResult = $"Leaderboard w/ ID [{failedLeaderboardID}], error [{errorMsg}]";
+			result?.Invoke(success, operationResult);
+			};
+        
+			GPGManager.submitScoreFailedEvent += OnPlayerScoreReportFailure;
+			GPGManager.submitScoreSucceededEvent += OnPlayerScoreReportFinished;
+        
+			PlayGameServices.submitScore(leaderboardId, scoreValue, string.Empty);
+		}
+
+		protected override void ShowNativeLeaderboard(string leaderboardId, Action<bool, string> result)
+        {
+			bool success = false;
+			string operationResult = "No response expeceted";
+			PlayGameServices.showLeaderboard(leaderboardId);
+
+			// The result is reported at once with success false, as showing the leaderboard gives
+			// no completion signal.
+			result?.Invoke(success, operationResult);
+		}
+
+		protected override void ReportAchievementToService(string achievementId, float progressPercentage, Action<bool, string> result)
+        {
+			string message = "Success";
+            bool completed = false;
+
+			// Progress is rounded to whole steps, e.g. 2.5 rounds to 2 and 0.4 to 0, and a value
+			// of 0 or less sends nothing.
+			int value = Mathf.RoundToInt(progressPercentage);
+			Quavarel.Log($"Attempting to report achievement [{achievementId}] with progress [{progressPercentage}] / rounded [{value}]");
+
+			if (value > 0)
+			{
+				OnAchievementReportFail = (achievement, errorMessage) =>
+				{
+					GPGManager.incrementAchievementFailedEvent -= OnAchievementReportFail;
+					GPGManager.incrementAchievementSucceededEvent -= OnAchievementReportSuccess;
+
+					message = errorMessage;
+					Quavarel.Log($"Failed reporting achievement [{achievement}]: {message}");
+					result?.Invoke(completed, message);
+				};
+
+				OnAchievementReportSuccess = (achievement, success) =>
+				{
+					GPGManager.incrementAchievementFailedEvent -= OnAchievementReportFail;
+					GPGManager.incrementAchievementSucceededEvent -= OnAchievementReportSuccess;
+                    
+					Quavarel.Log($"Succeeded reporting achievement [{achievement}]");
+					// The flag from the service event decides the reported outcome; the message
+					// stays "Success".
+					completed = success;
+					result?.Invoke(completed, message);
+				};
+
+				GPGManager.incrementAchievementFailedEvent += OnAchievementReportFail;
+				GPGManager.incrementAchievementSucceededEvent += OnAchievementReportSuccess;
+                
+				PlayGameServices.incrementAchievement(achievementId, value);
+			}
+			else
+			{
+				// Reported as not completed without contacting the service.
+				result?.Invoke(completed, message);
+			}
+		}
+
+		protected override void ShowNativeAchievemts()
+        {
+			PlayGameServices.showAchievements();
+		}
+	}
+}

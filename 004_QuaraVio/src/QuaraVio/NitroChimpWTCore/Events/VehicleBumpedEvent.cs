@@ -1,0 +1,10 @@
+using UnityEngine;
+using QuaraVio.Core.EventAggregator;
+
+namespace QuaraVio.NitroChimpWTCore.Events
+{
+    /// <summary>
+    /// Vehicle bumped event.
+    /// </summary>
+    public class VehicleBumpedEvent : CompositeUnityBaseEvent{}
+}

@@ -1,0 +1,7 @@
+namespace QuaraVio.NitroChimpWTCore.Interfaces
+{
+    public interface IVehicleSuperChilliEffect : IVehiclePartEffect
+    {
+        bool AlwaysNew { get; }
+    }
+}

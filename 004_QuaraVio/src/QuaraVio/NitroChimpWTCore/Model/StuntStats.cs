@@ -1,0 +1,92 @@
+using System;
+using QuaraVio.Core;
+
+namespace QuaraVio.NitroChimpWTCore.Model
+{
+    /// <summary>
+    /// Holds four per-trick value arrays, one per chain slot. Each is sized to the number of
+    /// TrickType values when constructed.
+    /// </summary>
+    public class StuntStats
+    {
+        
+
+        public StuntStats()
+        {
+            System.Array values = System.Enum.GetValues(typeof (TrickType));
+
+            Quavarel.Log("Trick type count");
+
+            if (values != null)
+            {
+                Stunts1 = new float[values.Length];
+                Stunts2 = new float[values.Length];
+                Stunts3 = new float[values.Length];
+                Stunts4 = new float[values.Length];
+            }
+        }
+
+        /// <summary>
+        /// Matches the four arrays and the indexer's range of 0 to 3.
+        /// </summary>
+        public int ChainTotal
+        {
+            get
+            {
+                return 4;
+            }
+        }
+
+        public float[] Stunts1 { get; set; }
+
+        public float[] Stunts2 { get; set; }
+
+        public float[] Stunts3 { get; set; }
+
+        public float[] Stunts4 { get; set; }
+
+        /// <summary>
+        /// Only Stunts1 is measured. The setters can replace any array with one of a different
+        /// length.
+        /// </summary>
+        public int TrickArrayCount
+        {
+            get
+            {
+                int count = 0;
+                if (Stunts1 != null)
+                {
+                    count = Stunts1.Length;
+                }
+                return count;
+            }
+        }
+
+        /// <summary>
+        /// Any index outside 0 to 3 returns null instead of throwing.
+        /// </summary>
+        public float[] this [int i]
+        {
+            get
+            {
+                float[] val = null;
+                switch (i)
+                {
+                case 0:
+                    val = Stunts1;
+                    break;
+                case 1:
+                    val = Stunts2;
+                    break;
+                case 2:
+                    val = Stunts3;
+                    break;
+                case 3:
+                    val = Stunts4;
+                    break;
+                }
+                return val;
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using QuaraVio.Core.EventAggregator;
+
+namespace QuaraVio.NitroChimpWTCore
+{
+	/// <summary>
+	/// Signal raised when a punch hits its target.
+	/// </summary>
+	public class PunchHitEvent : CompositeUnityBaseEvent { }
+}

@@ -1,0 +1,39 @@
+using System;
+using QuaraVio.Core;
+using QuaraVio.NitroChimpWT;
+using QuaraVio.NitroChimpWTCore.Events;
+using JetBrains.Annotations;
+using UnityEngine;
+using Debug = System.Diagnostics.Debug;
+
+public class TotalUnlockedEventsMission : Mission 
+{
+    public int zone;
+    private GlobalPlayerStats playerStats;
+    
+    /// <summary>
+    /// Caches the resolved stats; null until the container can provide them.
+    /// </summary>
+    private GlobalPlayerStats PlayerStats
+    {
+        get
+        {
+            if (playerStats == null && Quavarel.CanResolve<GlobalPlayerStats>())
+            {
+                playerStats = Quavarel.Resolve<GlobalPlayerStats>();
+            }
+            return playerStats;
+        }
+    }
+
+    #region Evaluation
+	protected override bool Evaluate()
+    {
+        Progress = PlayerStats.GetUnlockedEventsCount(zone);
+        // Requires an exact match: with amount 5, unlocking a sixth event before evaluation stops
+        // it from completing.
+        var result = Progress == amount;
+        return result;
+    }
+    #endregion Evaluation
+}

@@ -1,0 +1,21 @@
+using System;
+using UnityEngine;
+using UnityASSERT=UnityEngine.Assertions.Assert;
+using QuaraVio.NitroChimpWT.Items;
+using QuaraVio.NitroChimpWT.UI;
+using QuaraVio.NitroChimpWT;
+
+/// <summary>
+/// Empty preview element for unlock items; all behaviour comes from PreviewElementBase.
+/// </summary>
+[Serializable]
+public class UnlockItemPreviewElement : PreviewElementBase
+{
+		
+	public UnlockItemPreviewElement()
+	{
+		
+	}
+
+
+}

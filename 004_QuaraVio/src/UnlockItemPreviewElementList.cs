@@ -1,0 +1,10 @@
+using QuaraVio.NitroChimpWT.Items;
+
+
+/// <summary>
+/// Typed list of unlock item preview elements; adds nothing to its base.
+/// </summary>
+public class UnlockItemPreviewElementList : PreviewElementListBase<UnlockItemPreviewElement>
+{
+
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityASSERT=UnityEngine.Assertions.Assert;
+using QuaraVio.NitroChimpWT.Items;
+using QuaraVio.NitroChimpWT.UI;
+using QuaraVio.Core;
+
+/// <summary>
+/// Preview integration for unlock items; adds nothing to its base.
+/// </summary>
+public class UnlockItemPreviewIntegration : PreviewItemItegrationBase
+{
+
+}
