@@ -1,0 +1,245 @@
+// Stand-in for the Unity engine's Component: a part of a GameObject, with the lookups and messages
+// that forward to its GameObject, and the lifecycle the player loop drives (Awake, OnEnable, ...).
+using System;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        GameObject owner;
+        internal bool awoken;
+        internal bool started;
+        internal bool enableNotified;
+
+        internal void Attach(GameObject gameObject)
+        {
+            owner = gameObject;
+        }
+
+        internal void ResetLifecycle(GameObject gameObject)
+        {
+            owner = gameObject;
+            awoken = false;
+            started = false;
+            enableNotified = false;
+        }
+
+        public GameObject gameObject
+        {
+            get { return owner; }
+        }
+
+        public Transform transform
+        {
+            get { return owner == null ? null : owner.transform; }
+        }
+
+        public string tag
+        {
+            get { return owner.tag; }
+            set { owner.tag = value; }
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return owner.CompareTag(tag);
+        }
+
+        internal virtual bool IsEnabled
+        {
+            get { return true; }
+        }
+
+        /// <summary>Awake once, then OnEnable when enabled; called when the object turns active.</summary>
+        internal void Activate()
+        {
+            if (isDestroyed)
+            {
+                return;
+            }
+            if (!awoken)
+            {
+                awoken = true;
+                EngineLoop.Send(this, "Awake");
+            }
+            if (IsEnabled && !enableNotified && !isDestroyed && owner.activeInHierarchy)
+            {
+                enableNotified = true;
+                EngineLoop.Send(this, "OnEnable");
+            }
+        }
+
+        /// <summary>OnDisable when OnEnable was sent; coroutines stop with the object.</summary>
+        internal void Deactivate()
+        {
+            if (enableNotified)
+            {
+                enableNotified = false;
+                EngineLoop.Send(this, "OnDisable");
+            }
+            EngineLoop.StopCoroutines(this);
+        }
+
+        internal void Dispose()
+        {
+            EngineLoop.StopCoroutines(this);
+            EngineLoop.CancelInvokes(this, null);
+            if (awoken)
+            {
+                EngineLoop.Send(this, "OnDestroy");
+            }
+            owner.components.Remove(this);
+            isDestroyed = true;
+        }
+
+        internal override void DestroyNow()
+        {
+            if (isDestroyed)
+            {
+                return;
+            }
+            if (this is Transform)
+            {
+                owner.DestroyNow();
+                return;
+            }
+            Deactivate();
+            Dispose();
+        }
+
+        public T GetComponent<T>()
+        {
+            return owner.GetComponent<T>();
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return owner.GetComponent(type);
+        }
+
+        public Component GetComponent(string type)
+        {
+            return owner.GetComponent(type);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return owner.GetComponents<T>();
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            return owner.GetComponents(type);
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return owner.GetComponentInChildren<T>();
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return owner.GetComponentInChildren<T>(includeInactive);
+        }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            return owner.GetComponentInChildren(type);
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return owner.GetComponentsInChildren<T>();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return owner.GetComponentsInChildren<T>(includeInactive);
+        }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            return owner.GetComponentsInChildren(type, includeInactive);
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return owner.GetComponentInParent<T>();
+        }
+
+        public Component GetComponentInParent(Type type)
+        {
+            return owner.GetComponentInParent(type);
+        }
+
+        public T[] GetComponentsInParent<T>()
+        {
+            return owner.GetComponentsInParent<T>();
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            return owner.GetComponentsInParent<T>(includeInactive);
+        }
+
+        public void SendMessage(string methodName)
+        {
+            owner.SendMessage(methodName);
+        }
+
+        public void SendMessage(string methodName, object value)
+        {
+            owner.SendMessage(methodName, value);
+        }
+
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            owner.SendMessage(methodName, options);
+        }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            owner.SendMessage(methodName, value, options);
+        }
+
+        public void SendMessageUpwards(string methodName)
+        {
+            owner.SendMessageUpwards(methodName);
+        }
+
+        public void SendMessageUpwards(string methodName, object value)
+        {
+            owner.SendMessageUpwards(methodName, value);
+        }
+
+        public void SendMessageUpwards(string methodName, SendMessageOptions options)
+        {
+            owner.SendMessageUpwards(methodName, options);
+        }
+
+        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+        {
+            owner.SendMessageUpwards(methodName, value, options);
+        }
+
+        public void BroadcastMessage(string methodName)
+        {
+            owner.BroadcastMessage(methodName);
+        }
+
+        public void BroadcastMessage(string methodName, object parameter)
+        {
+            owner.BroadcastMessage(methodName, parameter);
+        }
+
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
+        {
+            owner.BroadcastMessage(methodName, options);
+        }
+
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+        {
+            owner.BroadcastMessage(methodName, parameter, options);
+        }
+    }
+}

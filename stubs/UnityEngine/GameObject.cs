@@ -1,0 +1,476 @@
+// Stand-in for the Unity engine's GameObject: a named holder of components in a transform
+// hierarchy, with activation, component lookups and SendMessage/BroadcastMessage by method name.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool keptOnLoad;
+        internal bool detached;
+        bool activeSelfValue = true;
+        readonly Transform transformValue;
+
+        public string tag = "Untagged";
+        public int layer;
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name) : this(name, true, false)
+        {
+        }
+
+        public GameObject(string name, params Type[] components) : this(name)
+        {
+            foreach (Type type in components)
+            {
+                AddComponent(type);
+            }
+        }
+
+        GameObject(string name, bool active, bool isDetached)
+        {
+            this.name = name;
+            activeSelfValue = active;
+            detached = isDetached;
+            transformValue = new Transform();
+            transformValue.Attach(this);
+            components.Add(transformValue);
+            if (!detached)
+            {
+                EngineLoop.SceneObjects.Add(this);
+            }
+        }
+
+        internal static GameObject CreateDetached(string name, bool active)
+        {
+            return new GameObject(name, active, true);
+        }
+
+        public Transform transform
+        {
+            get { return transformValue; }
+        }
+
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
+        public bool activeSelf
+        {
+            get { return activeSelfValue; }
+        }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (!activeSelfValue)
+                {
+                    return false;
+                }
+                Transform parent = transformValue.parent;
+                return parent == null || parent.gameObject.activeInHierarchy;
+            }
+        }
+
+        public bool CompareTag(string value)
+        {
+            return tag == value;
+        }
+
+        public void SetActive(bool value)
+        {
+            if (activeSelfValue == value)
+            {
+                return;
+            }
+            bool wasActive = activeInHierarchy;
+            activeSelfValue = value;
+            ApplyActivationChange(wasActive);
+        }
+
+        internal void ApplyActivationChange(bool wasActive)
+        {
+            bool nowActive = activeInHierarchy;
+            if (!wasActive && nowActive)
+            {
+                ActivateHierarchy();
+            }
+            else if (wasActive && !nowActive)
+            {
+                DeactivateHierarchy();
+            }
+        }
+
+        internal void AttachToScene()
+        {
+            if (detached)
+            {
+                detached = false;
+                EngineLoop.SceneObjects.Add(this);
+            }
+            foreach (Transform child in transformValue.children)
+            {
+                child.gameObject.AttachToScene();
+            }
+        }
+
+        internal void ActivateHierarchy()
+        {
+            if (detached || isDestroyed || !activeInHierarchy)
+            {
+                return;
+            }
+            foreach (Component c in components.ToList())
+            {
+                c.Activate();
+            }
+            foreach (Transform child in transformValue.children.ToList())
+            {
+                child.gameObject.ActivateHierarchy();
+            }
+        }
+
+        void DeactivateHierarchy()
+        {
+            foreach (Component c in components.ToList())
+            {
+                c.Deactivate();
+            }
+            foreach (Transform child in transformValue.children.ToList())
+            {
+                if (child.gameObject.activeSelf)
+                {
+                    child.gameObject.DeactivateHierarchy();
+                }
+            }
+        }
+
+        internal override void DestroyNow()
+        {
+            if (isDestroyed)
+            {
+                return;
+            }
+            foreach (Transform child in transformValue.children.ToList())
+            {
+                child.gameObject.DestroyNow();
+            }
+            foreach (Component c in components.ToList())
+            {
+                c.Deactivate();
+            }
+            foreach (Component c in components.ToList())
+            {
+                c.Dispose();
+            }
+            transformValue.SetParent(null, false);
+            EngineLoop.SceneObjects.Remove(this);
+            isDestroyed = true;
+        }
+
+        // ---------------------------------------------------------------- components
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType == typeof(Transform) || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
+            {
+                Debug.LogError("AddComponent: cannot add a component of type " + componentType);
+                return null;
+            }
+            foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                {
+                    if (required != null && GetComponent(required) == null)
+                    {
+                        AddComponent(required);
+                    }
+                }
+            }
+            Component component = (Component)Activator.CreateInstance(componentType, true);
+            component.Attach(this);
+            components.Add(component);
+            if (!detached && activeInHierarchy)
+            {
+                component.Activate();
+            }
+            return component;
+        }
+
+        public T GetComponent<T>()
+        {
+            return (T)(object)GetComponent(typeof(T));
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in components)
+            {
+                if (!c.isDestroyed && type.IsInstanceOfType(c))
+                {
+                    return c;
+                }
+            }
+            return null;
+        }
+
+        public Component GetComponent(string type)
+        {
+            return components.FirstOrDefault(c => !c.isDestroyed && c.GetType().Name == type);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return GetComponents(typeof(T)).Cast<T>().ToArray();
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            return components.Where(c => !c.isDestroyed && type.IsInstanceOfType(c)).ToArray();
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return GetComponentInChildren<T>(false);
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            return GetComponentInChildren(type, false);
+        }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            return ComponentsInChildren(type, includeInactive).FirstOrDefault();
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return GetComponentsInChildren<T>(false);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return ComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+        }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            return ComponentsInChildren(type, includeInactive).ToArray();
+        }
+
+        IEnumerable<Component> ComponentsInChildren(Type type, bool includeInactive)
+        {
+            if (includeInactive || activeInHierarchy)
+            {
+                foreach (Component c in GetComponents(type))
+                {
+                    yield return c;
+                }
+            }
+            foreach (Transform child in transformValue.children.ToList())
+            {
+                foreach (Component c in child.gameObject.ComponentsInChildren(type, includeInactive))
+                {
+                    yield return c;
+                }
+            }
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return (T)(object)GetComponentInParent(typeof(T));
+        }
+
+        public Component GetComponentInParent(Type type)
+        {
+            return ComponentsInParent(type, false).FirstOrDefault();
+        }
+
+        public T[] GetComponentsInParent<T>()
+        {
+            return GetComponentsInParent<T>(false);
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            return ComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
+        }
+
+        IEnumerable<Component> ComponentsInParent(Type type, bool includeInactive)
+        {
+            for (Transform t = transformValue; t != null; t = t.parent)
+            {
+                if (includeInactive || t.gameObject.activeInHierarchy)
+                {
+                    foreach (Component c in t.gameObject.GetComponents(type))
+                    {
+                        yield return c;
+                    }
+                }
+            }
+        }
+
+        // ---------------------------------------------------------------- messages
+
+        public void SendMessage(string methodName)
+        {
+            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, object value)
+        {
+            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            SendMessage(methodName, null, options);
+        }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        public void SendMessageUpwards(string methodName)
+        {
+            SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessageUpwards(string methodName, object value)
+        {
+            SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessageUpwards(string methodName, SendMessageOptions options)
+        {
+            SendMessageUpwards(methodName, null, options);
+        }
+
+        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = false;
+            for (Transform t = transformValue; t != null; t = t.parent)
+            {
+                received |= t.gameObject.Deliver(methodName, value);
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        public void BroadcastMessage(string methodName)
+        {
+            BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        }
+
+        public void BroadcastMessage(string methodName, object parameter)
+        {
+            BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
+        }
+
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
+        {
+            BroadcastMessage(methodName, null, options);
+        }
+
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+        {
+            if (!Broadcast(methodName, parameter) && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        bool Broadcast(string methodName, object parameter)
+        {
+            bool received = Deliver(methodName, parameter);
+            foreach (Transform child in transformValue.children.ToList())
+            {
+                received |= child.gameObject.Broadcast(methodName, parameter);
+            }
+            return received;
+        }
+
+        bool Deliver(string methodName, object value)
+        {
+            if (!activeInHierarchy)
+            {
+                return false;
+            }
+            bool received = false;
+            foreach (Component c in components.ToList())
+            {
+                if (c is MonoBehaviour && !c.isDestroyed)
+                {
+                    received |= EngineLoop.SendWithArgument(c, methodName, value);
+                }
+            }
+            return received;
+        }
+
+        // ---------------------------------------------------------------- lookups
+
+        public static GameObject Find(string name)
+        {
+            string[] path = name.Trim('/').Split('/');
+            foreach (GameObject go in EngineLoop.SceneObjects)
+            {
+                if (!go.activeInHierarchy || go.name != path[path.Length - 1])
+                {
+                    continue;
+                }
+                Transform t = go.transform;
+                bool matches = true;
+                for (int i = path.Length - 2; i >= 0 && matches; i--)
+                {
+                    t = t.parent;
+                    matches = t != null && t.name == path[i];
+                }
+                if (matches && (!name.StartsWith("/") || t.parent == null))
+                {
+                    return go;
+                }
+            }
+            return null;
+        }
+
+        public static GameObject FindWithTag(string tag)
+        {
+            return FindGameObjectWithTag(tag);
+        }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            return FindGameObjectsWithTag(tag).FirstOrDefault();
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            return EngineLoop.SceneObjects.Where(go => go.activeInHierarchy && go.tag == tag).ToArray();
+        }
+    }
+}

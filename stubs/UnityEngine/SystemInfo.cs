@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine's SystemInfo: describes this machine as a generic phone.
+namespace UnityEngine
+{
+    public static class SystemInfo
+    {
+        public static string deviceModel
+        {
+            get { return "Generic Android Phone"; }
+        }
+    }
+}
