@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's player loop, which Unity runs and the project never calls. The
 // host and the tests drive it: Step() runs one frame, Run(n) runs n frames. Each frame advances
 // Time by a fixed step, sends Start to new scripts, then FixedUpdate, Update, Invoke calls,
-// coroutines, LateUpdate, end-of-frame coroutines, and last destroys what Destroy scheduled.
+// coroutines, LateUpdate, end-of-frame coroutines, destroys what Destroy scheduled, and last does
+// the scene loads that were asked for.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,6 +70,7 @@ namespace UnityEngine
             SendToRunning("LateUpdate");
             RunCoroutines(true);
             RunDestroys();
+            SceneManagement.SceneManager.RunPending();
         }
 
         /// <summary>Destroys every object at once and sets the clock back to zero.</summary>
@@ -85,6 +87,7 @@ namespace UnityEngine
             pendingDestroy.Clear();
             coroutines.Clear();
             invokes.Clear();
+            SceneManagement.SceneManager.Reset();
             Application.quitRequested = false;
             Time.Restart();
         }

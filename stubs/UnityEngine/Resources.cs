@@ -1,0 +1,121 @@
+// Stand-in for the Unity engine's Resources and TextAsset. Text assets are read from the folders
+// named "Resources" in the part folders (00*/Resources/<path>.xml|.txt|.json|.bytes) under the
+// repository root. Art (textures, sprites, audio clips, materials) comes back as a blank
+// placeholder named after the path; prefabs and other engine assets are not written and come
+// back null, as Unity answers for a path it does not hold.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        readonly byte[] content;
+
+        public TextAsset(string text)
+        {
+            content = Encoding.UTF8.GetBytes(text ?? string.Empty);
+        }
+
+        internal TextAsset(byte[] bytes)
+        {
+            content = bytes;
+        }
+
+        public string text
+        {
+            get { return Encoding.UTF8.GetString(content); }
+        }
+
+        public byte[] bytes
+        {
+            get { return (byte[])content.Clone(); }
+        }
+
+        public override string ToString()
+        {
+            return text;
+        }
+    }
+
+    public static class Resources
+    {
+        static readonly string[] textExtensions = { ".xml", ".txt", ".json", ".bytes", ".csv" };
+
+        public static Object Load(string path)
+        {
+            return LoadText(path);
+        }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+            {
+                return LoadText(path);
+            }
+            return Placeholder(path, systemTypeInstance);
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return Load(path, typeof(T)) as T;
+        }
+
+        /// <summary>Nothing is held in memory beyond what the code keeps: a finished operation.</summary>
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            return new AsyncOperation { isDone = true };
+        }
+
+        static TextAsset LoadText(string path)
+        {
+            string root = RepositoryRoot.Path;
+            string relative = path.Replace('\\', '/').Trim('/');
+            foreach (string part in Directory.GetDirectories(root, "00*").OrderBy(d => d, StringComparer.Ordinal))
+            {
+                string folder = Path.Combine(part, "Resources");
+                if (!Directory.Exists(folder))
+                {
+                    continue;
+                }
+                foreach (string extension in textExtensions)
+                {
+                    string file = Path.Combine(folder, relative + extension);
+                    if (File.Exists(file))
+                    {
+                        return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(relative) };
+                    }
+                }
+            }
+            return null;
+        }
+
+        static Object Placeholder(string path, Type type)
+        {
+            Object art = null;
+            if (type == typeof(Texture2D) || type == typeof(Texture))
+            {
+                art = new Texture2D(1, 1);
+            }
+            else if (type == typeof(Sprite))
+            {
+                art = new Sprite();
+            }
+            else if (type == typeof(AudioClip))
+            {
+                art = new AudioClip();
+            }
+            else if (type == typeof(Material))
+            {
+                art = new Material((Shader)null);
+            }
+            if (art != null)
+            {
+                art.name = Path.GetFileName(path.TrimEnd('/'));
+            }
+            return art;
+        }
+    }
+}
