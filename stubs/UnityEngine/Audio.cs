@@ -23,10 +23,20 @@ namespace UnityEngine
         public bool mute;
         public bool playOnAwake = true;
         public float time;
+        public float spatialBlend;
+        public float minDistance = 1f;
+        public float maxDistance = 500f;
+        public float spread;
+        public AudioRolloffMode rolloffMode;
 
         public bool isPlaying { get; private set; }
 
         public void Play()
+        {
+            isPlaying = true;
+        }
+
+        public void PlayDelayed(float delay)
         {
             isPlaying = true;
         }

@@ -1,4 +1,3 @@
-using C2;
 using QuaraVio.ActionProcessing;
 using QuaraVio.Core.Interfaces;
 using UnityEngine;

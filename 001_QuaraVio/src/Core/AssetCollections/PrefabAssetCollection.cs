@@ -1,6 +1,4 @@
-using FastJson;
 using UnityEngine;
-using QuaraVio.Core.Json;
 
 namespace QuaraVio.Core.AssetCollections
 {

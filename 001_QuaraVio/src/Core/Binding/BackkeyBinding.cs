@@ -1,5 +1,4 @@
 using System.Reflection;
-using QuaraVio.Core.Logging;
 using UnityEngine;
 
 namespace QuaraVio.Core.Binding

@@ -1,5 +1,4 @@
 using QuaraVio.Core.Interfaces;
-using QuaraVio.Core.Managers;
 using QuaraVio.Core.PreAllocatedObjects;
 using UnityEngine;
 

@@ -1,0 +1,9 @@
+namespace QuaraVio.Contracts.Trace
+{
+    public enum TraceLevel
+    {
+        Info,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,11 @@
+using QuaraVio.Core.EventAggregator;
+
+namespace QuaraVio.Core.Map.Events
+{
+    /// <summary>
+    /// The player arrived at the point.
+    /// </summary>
+    public class MapPointArrivalEvent : CompositeUnityBaseEvent<MapPoint>
+    {
+    }
+}

@@ -1,0 +1,59 @@
+// Stand-in for the Unity engine's JsonUtility: JSON of the fields Unity serializes (public
+// fields and [SerializeField] private ones; no properties), through System.Text.Json.
+using System;
+using System.Reflection;
+using System.Text.Json;
+using System.Text.Json.Serialization.Metadata;
+
+namespace UnityEngine
+{
+    public static class JsonUtility
+    {
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions
+        {
+            TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { SerializedFieldsOnly } }
+        };
+
+        static void SerializedFieldsOnly(JsonTypeInfo info)
+        {
+            if (info.Kind != JsonTypeInfoKind.Object)
+            {
+                return;
+            }
+            info.Properties.Clear();
+            for (Type type = info.Type; type != null && type != typeof(object); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    bool serialized = field.IsPublic ? !field.IsDefined(typeof(NonSerializedAttribute)) : field.IsDefined(typeof(SerializeField));
+                    if (!serialized || field.IsInitOnly)
+                    {
+                        continue;
+                    }
+                    JsonPropertyInfo property = info.CreateJsonPropertyInfo(field.FieldType, field.Name);
+                    property.Get = field.GetValue;
+                    property.Set = field.SetValue;
+                    info.Properties.Add(property);
+                }
+            }
+        }
+
+        public static string ToJson(object obj)
+        {
+            return obj == null ? string.Empty : JsonSerializer.Serialize(obj, obj.GetType(), options);
+        }
+
+        /// <summary>Text that is not JSON of the type throws ArgumentException, as in Unity.</summary>
+        public static T FromJson<T>(string json)
+        {
+            try
+            {
+                return JsonSerializer.Deserialize<T>(json, options);
+            }
+            catch (JsonException e)
+            {
+                throw new ArgumentException("JSON parse error: " + e.Message, e);
+            }
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using QuaraVio.Contracts.Trace;
+using QuaraVio.Core;
+using UnityEngine;
+
+namespace QuaraVio.Tests.Core
+{
+    /// <summary>
+    /// Starts an empty scene whose one object carries a setup component, as the game's first scene
+    /// does, so the core services are composed by SetupBaseBehaviour.
+    /// </summary>
+    internal static class CoreScene
+    {
+        internal class TestSetup : SetupBaseBehaviour
+        {
+            protected override ITrace CreateTraceProvider()
+            {
+                return null;
+            }
+
+            protected override List<SetupStaticPrefab> CreateStaticPrefabList()
+            {
+                return new List<SetupStaticPrefab>();
+            }
+        }
+
+        public static GameObject Start()
+        {
+            EngineLoop.Reset();
+            Quavarel.UnregisterSingleton<ITrace>();
+            var setup = new GameObject("Setup");
+            setup.AddComponent<TestSetup>();
+            return setup;
+        }
+    }
+}
