@@ -15,10 +15,26 @@ namespace UnityEngine
         internal bool isDestroyed;
         string objectName = string.Empty;
 
+        /// <summary>A component's name is its GameObject's name.</summary>
         public string name
         {
-            get { return objectName; }
-            set { objectName = value; }
+            get
+            {
+                Component component = this as Component;
+                return component != null && component.gameObject != null ? component.gameObject.name : objectName;
+            }
+            set
+            {
+                Component component = this as Component;
+                if (component != null && component.gameObject != null)
+                {
+                    component.gameObject.name = value;
+                }
+                else
+                {
+                    objectName = value;
+                }
+            }
         }
 
         public HideFlags hideFlags { get; set; }

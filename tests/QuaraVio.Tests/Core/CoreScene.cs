@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using QuaraVio.Contracts.Trace;
 using QuaraVio.Core;
+using QuaraVio.Core.Trace;
 using UnityEngine;
 
 namespace QuaraVio.Tests.Core
@@ -15,7 +16,7 @@ namespace QuaraVio.Tests.Core
         {
             protected override ITrace CreateTraceProvider()
             {
-                return null;
+                return new C2Trace();
             }
 
             protected override List<SetupStaticPrefab> CreateStaticPrefabList()
@@ -27,7 +28,6 @@ namespace QuaraVio.Tests.Core
         public static GameObject Start()
         {
             EngineLoop.Reset();
-            Quavarel.UnregisterSingleton<ITrace>();
             var setup = new GameObject("Setup");
             setup.AddComponent<TestSetup>();
             return setup;
