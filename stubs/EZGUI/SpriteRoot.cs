@@ -1,0 +1,65 @@
+// Stand-in for EZ GUI / SpriteManager 2: the base of a sprite. Nothing is drawn; the sprite holds
+// its size, colour, hidden state, clipping and the texture area it shows.
+using UnityEngine;
+
+public class SpriteRoot : MonoBehaviour
+{
+    public float width;
+    public float height;
+    public Color color = Color.white;
+
+    bool hidden;
+    bool clippingIgnored;
+    Rect3D clippingRect;
+    Vector2 lowerLeftPixel;
+    Vector2 pixelDimensions;
+    Material material;
+
+    public bool ignoreClipping
+    {
+        get { return clippingIgnored; }
+        set { clippingIgnored = value; }
+    }
+
+    public Rect3D ClippingRect
+    {
+        get { return clippingRect; }
+        set { clippingRect = value; }
+    }
+
+    public virtual void Hide(bool tf)
+    {
+        hidden = tf;
+    }
+
+    public bool IsHidden()
+    {
+        return hidden;
+    }
+
+    public void SetSize(float width, float height)
+    {
+        this.width = width;
+        this.height = height;
+    }
+
+    public virtual void SetColor(Color c)
+    {
+        color = c;
+    }
+
+    public void SetMaterial(Material mat)
+    {
+        material = mat;
+    }
+
+    public void SetLowerLeftPixel(float x, float y)
+    {
+        lowerLeftPixel = new Vector2(x, y);
+    }
+
+    public void SetPixelDimensions(float x, float y)
+    {
+        pixelDimensions = new Vector2(x, y);
+    }
+}

@@ -1,0 +1,32 @@
+// Stand-in for EZ GUI's SpriteText: a text label. Nothing is drawn; it holds its text, colour and
+// hidden state.
+using UnityEngine;
+
+public class SpriteText : MonoBehaviour
+{
+    public string text = string.Empty;
+    public Color color = Color.white;
+
+    bool hidden;
+
+    public string Text
+    {
+        get { return text; }
+        set { text = value; }
+    }
+
+    public void Hide(bool tf)
+    {
+        hidden = tf;
+    }
+
+    public bool IsHidden()
+    {
+        return hidden;
+    }
+
+    public void SetColor(Color c)
+    {
+        color = c;
+    }
+}
