@@ -1,0 +1,4 @@
+// Stand-in for Localization.
+public static class Language
+{
+}
