@@ -53,6 +53,13 @@ public class iTween : MonoBehaviour
         return Hash(args);
     }
 
+    /// <summary>The target named in the arguments, else the tweened object (null once destroyed).</summary>
+    static GameObject Receiver(object named, GameObject tweened)
+    {
+        GameObject receiver = named as GameObject;
+        return ReferenceEquals(receiver, null) ? tweened : receiver;
+    }
+
     static bool Flag(Hashtable args, string key)
     {
         return args.Contains(key) && Convert.ToBoolean(args[key]);
@@ -138,9 +145,9 @@ public class iTween : MonoBehaviour
         {
             finish();
         }
-        if (args.Contains("oncomplete"))
+        GameObject receiver = Receiver(args["oncompletetarget"], gameObject);
+        if (args.Contains("oncomplete") && receiver != null)
         {
-            GameObject receiver = args["oncompletetarget"] as GameObject ?? gameObject;
             string method = (string)args["oncomplete"];
             if (args.Contains("oncompleteparams"))
             {
@@ -345,8 +352,11 @@ public class iTween : MonoBehaviour
             }
             object to = args["to"];
             object value = to is Vector3 || to is Color ? to : Convert.ToSingle(to);
-            GameObject receiver = args["onupdatetarget"] as GameObject ?? target;
-            receiver.SendMessage((string)args["onupdate"], value, SendMessageOptions.DontRequireReceiver);
+            GameObject receiver = Receiver(args["onupdatetarget"], target);
+            if (receiver != null)
+            {
+                receiver.SendMessage((string)args["onupdate"], value, SendMessageOptions.DontRequireReceiver);
+            }
         });
     }
 }
