@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using QuaraVio.Contracts;
 using QuaraVio.Contracts.Trace;
 using QuaraVio.Core;
 using QuaraVio.Core.Trace;
@@ -8,12 +9,19 @@ namespace QuaraVio.Tests.Core
 {
     /// <summary>
     /// Starts an empty scene whose one object carries a setup component, as the game's first scene
-    /// does, so the core services are composed by SetupBaseBehaviour.
+    /// does, so the core services are composed by SetupBaseBehaviour (with the game's localisation
+    /// and a plain trace provider).
     /// </summary>
     internal static class CoreScene
     {
         internal class TestSetup : SetupBaseBehaviour
         {
+            protected override void ConfigureDependencies()
+            {
+                base.ConfigureDependencies();
+                Quavarel.RegisterSingleton<ILocalizationManager>(new LocalizationPackageAdapter());
+            }
+
             protected override ITrace CreateTraceProvider()
             {
                 return new C2Trace();
