@@ -131,9 +131,16 @@ namespace UnityEngine
     {
     }
 
+    public struct AnimatorStateInfo
+    {
+        public int nameHash { get; internal set; }
+    }
+
     public class Animator : Behaviour
     {
         readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
+        int currentState;
+        double playbackTime;
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
@@ -247,6 +254,50 @@ namespace UnityEngine
         public void ResetTrigger(int id)
         {
             parameters[id] = false;
+        }
+
+        // ---------------------------------------------------------------- states
+
+        /// <summary>The state last played; a change of state is immediate, so never in a transition.</summary>
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo { nameHash = currentState };
+        }
+
+        public bool IsInTransition(int layerIndex)
+        {
+            return false;
+        }
+
+        public void Play(string stateName)
+        {
+            Play(StringToHash(stateName));
+        }
+
+        public void Play(int stateNameHash)
+        {
+            currentState = stateNameHash;
+            playbackTime = 0;
+        }
+
+        public void CrossFade(string stateName, float transitionDuration)
+        {
+            Play(stateName);
+        }
+
+        public void CrossFade(int stateNameHash, float transitionDuration)
+        {
+            Play(stateNameHash);
+        }
+
+        public void Stop()
+        {
+            currentState = 0;
+        }
+
+        public void SetTime(double time)
+        {
+            playbackTime = time;
         }
     }
 }

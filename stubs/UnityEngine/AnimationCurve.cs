@@ -44,6 +44,9 @@ namespace UnityEngine
             this.keys = keys;
         }
 
+        /// <summary>How the curve goes on after its last key; Evaluate clamps (WrapMode.Clamp).</summary>
+        public WrapMode postWrapMode { get; set; }
+
         public Keyframe[] keys
         {
             get { return keyList.ToArray(); }

@@ -23,10 +23,21 @@ namespace UnityEngine
         public bool mute;
         public bool playOnAwake = true;
         public float time;
+        public float minDistance = 1f;
+        public float maxDistance = 500f;
+        public float spread;
+        public float spatialBlend;
+        public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
 
         public bool isPlaying { get; private set; }
 
         public void Play()
+        {
+            isPlaying = true;
+        }
+
+        /// <summary>Plays after the delay; the source counts as playing from the call on.</summary>
+        public void PlayDelayed(float delay)
         {
             isPlaying = true;
         }

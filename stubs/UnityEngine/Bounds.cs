@@ -42,5 +42,11 @@ namespace UnityEngine
         {
             get { return centerValue + extentsValue; }
         }
+
+        public bool Contains(Vector3 point)
+        {
+            Vector3 lo = min, hi = max;
+            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+        }
     }
 }

@@ -11,6 +11,28 @@ namespace UnityEngine
             get { return false; }
         }
 
+        /// <summary>Lines are drawn in the editor's scene view only: nothing to draw here.</summary>
+        public static void DrawLine(Vector3 start, Vector3 end)
+        {
+        }
+
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
+        {
+        }
+
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration)
+        {
+        }
+
+        /// <summary>Pauses the editor; a player build goes on.</summary>
+        public static void Break()
+        {
+        }
+
+        public static void DebugBreak()
+        {
+        }
+
         public static void Log(object message)
         {
             Console.WriteLine(message);

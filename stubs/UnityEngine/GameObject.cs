@@ -12,7 +12,7 @@ namespace UnityEngine
         internal bool keptOnLoad;
         internal bool detached;
         bool activeSelfValue = true;
-        readonly Transform transformValue;
+        Transform transformValue;
 
         public string tag = "Untagged";
         public int layer;
@@ -185,6 +185,10 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
+            if (componentType == typeof(RectTransform))
+            {
+                return MakeRectTransform();
+            }
             if (componentType == typeof(Transform) || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
             {
                 Debug.LogError("AddComponent: cannot add a component of type " + componentType);
@@ -208,6 +212,21 @@ namespace UnityEngine
                 component.Activate();
             }
             return component;
+        }
+
+        /// <summary>A UI object's RectTransform replaces its Transform, keeping its place in the hierarchy.</summary>
+        RectTransform MakeRectTransform()
+        {
+            if (transformValue is RectTransform existing)
+            {
+                return existing;
+            }
+            RectTransform rect = new RectTransform();
+            rect.Attach(this);
+            rect.TakePlaceOf(transformValue);
+            components[components.IndexOf(transformValue)] = rect;
+            transformValue = rect;
+            return rect;
         }
 
         public T GetComponent<T>()

@@ -23,11 +23,10 @@ namespace UnityEngine
             get { return Values[row * 4 + column]; }
             set
             {
-                if (m == null)
-                {
-                    this = new Matrix4x4(new float[16]);
-                }
-                m[row * 4 + column] = value;
+                // Copy on write: a Matrix4x4 is a value, so a changed copy must not change the original.
+                float[] values = (float[])Values.Clone();
+                values[row * 4 + column] = value;
+                this = new Matrix4x4(values);
             }
         }
 

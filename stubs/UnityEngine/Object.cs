@@ -180,6 +180,10 @@ namespace UnityEngine
                 Component cc;
                 if (c is Transform t)
                 {
+                    if (t is RectTransform)
+                    {
+                        copy.AddComponent(typeof(RectTransform));
+                    }
                     cc = copy.transform;
                     copy.transform.CopyLocalFrom(t);
                 }

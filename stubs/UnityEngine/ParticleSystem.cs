@@ -30,6 +30,36 @@ namespace UnityEngine
             public float remainingLifetime { get; set; }
         }
 
+        /// <summary>A value that may vary over a particle's life; here a constant.</summary>
+        public struct MinMaxCurve
+        {
+            public MinMaxCurve(float constant)
+            {
+                this.constant = constant;
+            }
+
+            public float constant { get; set; }
+        }
+
+        /// <summary>The emission settings, which read and write the system they belong to.</summary>
+        public struct EmissionModule
+        {
+            internal ParticleSystem system;
+
+            public MinMaxCurve rate
+            {
+                get { return system.emissionRate; }
+                set { system.emissionRate = value; }
+            }
+        }
+
+        MinMaxCurve emissionRate = new MinMaxCurve(10f);
+
+        public EmissionModule emission
+        {
+            get { return new EmissionModule { system = this }; }
+        }
+
         public float startLifetime { get; set; } = 5f;
         public bool loop { get; set; } = true;
         public bool playOnAwake { get; set; } = true;

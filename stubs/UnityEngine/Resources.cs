@@ -109,7 +109,7 @@ namespace UnityEngine
             }
             else if (type == typeof(Material))
             {
-                art = new Material((Shader)null);
+                art = new Material();
             }
             if (art != null)
             {

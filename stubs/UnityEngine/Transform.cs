@@ -15,11 +15,29 @@ namespace UnityEngine
 
         public bool hasChanged { get; set; }
 
-        internal void CopyLocalFrom(Transform other)
+        internal virtual void CopyLocalFrom(Transform other)
         {
             localPositionValue = other.localPositionValue;
             localRotationValue = other.localRotationValue;
             localScaleValue = other.localScaleValue;
+        }
+
+        /// <summary>Takes the place of another transform of the same object (a RectTransform replaces the Transform).</summary>
+        internal void TakePlaceOf(Transform old)
+        {
+            CopyLocalFrom(old);
+            parentValue = old.parentValue;
+            if (parentValue != null)
+            {
+                parentValue.children[parentValue.children.IndexOf(old)] = this;
+            }
+            foreach (Transform child in old.children)
+            {
+                child.parentValue = this;
+                children.Add(child);
+            }
+            old.children.Clear();
+            old.parentValue = null;
         }
 
         // ---------------------------------------------------------------- hierarchy
