@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine
 {
-    [AttributeUsage(AttributeTargets.Field)]
+    /// <summary>Unity does not limit where it stands (the game puts it on properties too).</summary>
     public sealed class SerializeField : Attribute
     {
     }
@@ -50,7 +50,7 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
+    /// <summary>Unity does not limit where it stands (the game puts one on a method).</summary>
     public sealed class AddComponentMenu : Attribute
     {
         public AddComponentMenu(string menuName)
