@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's animation components. Nothing is animated: Animation holds its
-// clip states (AnimationState: name, time, speed) and which one plays; Animator holds the
+// clip states (AnimationState: name, time) and which one plays; Animator holds the
 // parameters the code sets (by name or by StringToHash id) and gives them back.
 using System;
 using System.Collections;
@@ -11,39 +11,21 @@ namespace UnityEngine
     public enum WrapMode
     {
         Default = 0,
-        Once = 1,
-        Clamp = 1,
-        Loop = 2,
-        PingPong = 4,
-        ClampForever = 8
+        Clamp = 1
     }
 
+    /// <summary>A clip is engine data; here it is only a name an Animation can hold a state for.</summary>
     public class AnimationClip : Object
     {
-        public float length { get; set; }
-        public WrapMode wrapMode { get; set; }
     }
 
     public class AnimationState
     {
+        internal AnimationClip clip;
+
         public string name { get; set; }
-        public AnimationClip clip { get; internal set; }
         public bool enabled { get; set; }
         public float time { get; set; }
-        public float speed { get; set; } = 1f;
-        public float weight { get; set; }
-        public WrapMode wrapMode { get; set; }
-
-        public float length
-        {
-            get { return clip == null ? 0f : clip.length; }
-        }
-
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
-        }
     }
 
     public class Animation : Behaviour, IEnumerable
@@ -51,8 +33,6 @@ namespace UnityEngine
         readonly List<AnimationState> states = new List<AnimationState>();
 
         public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
-        public WrapMode wrapMode { get; set; }
 
         public bool isPlaying
         {
@@ -69,15 +49,11 @@ namespace UnityEngine
             return states.ToList().GetEnumerator();
         }
 
+        /// <summary>Gives the Animation a state for the clip (Unity's scenes and prefabs do this; here the host or a test).</summary>
         public void AddClip(AnimationClip clip, string newName)
         {
-            RemoveClip(newName);
-            states.Add(new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode });
-        }
-
-        public void RemoveClip(string clipName)
-        {
-            states.RemoveAll(s => s.name == clipName);
+            states.RemoveAll(s => s.name == newName);
+            states.Add(new AnimationState { name = newName, clip = clip });
         }
 
         /// <summary>Plays the default clip (the first state when no clip is set).</summary>
@@ -100,7 +76,6 @@ namespace UnityEngine
                 other.enabled = false;
             }
             state.enabled = true;
-            state.weight = 1f;
             return true;
         }
 
@@ -143,7 +118,6 @@ namespace UnityEngine
         double playbackTime;
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; } = 1f;
 
         /// <summary>A stable id for a parameter or state name (the same name always gives the same id).</summary>
         public static int StringToHash(string name)
@@ -236,25 +210,6 @@ namespace UnityEngine
             return Get<Vector3>(StringToHash(name));
         }
 
-        public void SetTrigger(string name)
-        {
-            SetTrigger(StringToHash(name));
-        }
-
-        public void SetTrigger(int id)
-        {
-            parameters[id] = true;
-        }
-
-        public void ResetTrigger(string name)
-        {
-            ResetTrigger(StringToHash(name));
-        }
-
-        public void ResetTrigger(int id)
-        {
-            parameters[id] = false;
-        }
 
         // ---------------------------------------------------------------- states
 

@@ -109,11 +109,6 @@ namespace UnityEngine
             SceneManager.Queue(name, -1, false, false);
         }
 
-        public static void LoadLevel(int index)
-        {
-            SceneManager.Queue(null, index, false, false);
-        }
-
         public static AsyncOperation LoadLevelAsync(string levelName)
         {
             return SceneManager.Queue(levelName, -1, false, true);

@@ -73,7 +73,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.RunPending();
         }
 
-        /// <summary>Destroys every object at once and sets the clock back to zero.</summary>
+        /// <summary>Destroys every object at once, drops pending scene loads and input, and sets the clock back to zero.</summary>
         public static void Reset()
         {
             foreach (GameObject go in SceneObjects.ToList())
@@ -88,6 +88,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             SceneManagement.SceneManager.Reset();
+            Input.Reset();
             Application.quitRequested = false;
             Time.Restart();
         }

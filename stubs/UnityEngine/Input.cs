@@ -74,6 +74,13 @@ namespace UnityEngine
         public static bool touchPressureSupported { get; set; }
         public static bool multiTouchEnabled { get; set; } = true;
 
+        /// <summary>Lets every key and finger go (EngineLoop.Reset calls it).</summary>
+        internal static void Reset()
+        {
+            pressedSince.Clear();
+            touchList = new Touch[0];
+        }
+
         /// <summary>For the host and tests: holds a key down, or lets it go.</summary>
         public static void SetKey(KeyCode key, bool down)
         {

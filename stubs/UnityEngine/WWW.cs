@@ -65,18 +65,14 @@ namespace UnityEngine
             return new WWW(url);
         }
 
-        public string url { get; private set; }
+        readonly string url;
+
         public bool isDone { get; private set; }
         public string error { get; private set; }
 
         public float progress
         {
             get { return 1f; }
-        }
-
-        public byte[] bytes
-        {
-            get { return (byte[])content.Clone(); }
         }
 
         public string text
