@@ -8,6 +8,11 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
+    public struct Scene
+    {
+        public string name { get; internal set; }
+    }
+
     public static class SceneManager
     {
         class PendingLoad
@@ -22,6 +27,11 @@ namespace UnityEngine.SceneManagement
         static readonly List<string> sceneNames = new List<string>();
 
         internal static string activeSceneName = string.Empty;
+
+        public static Scene GetActiveScene()
+        {
+            return new Scene { name = activeSceneName };
+        }
 
         public static void LoadScene(string sceneName)
         {
