@@ -3,7 +3,6 @@
 // startLifetime seconds of game time (Simulate adds extra time), so particleCount falls back to 0.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -26,7 +25,6 @@ namespace UnityEngine
 
             public Vector3 position { get; set; }
             public Vector3 velocity { get; set; }
-            public float startLifetime { get; set; }
             public float remainingLifetime { get; set; }
         }
 
@@ -117,7 +115,7 @@ namespace UnityEngine
             Vector3 origin = simulationSpace == ParticleSystemSimulationSpace.World ? transform.position : Vector3.zero;
             for (int i = 0; i < count && particles.Count < maxParticles; i++)
             {
-                particles.Add(new Particle { bornAt = Age, position = origin, startLifetime = startLifetime, remainingLifetime = startLifetime });
+                particles.Add(new Particle { bornAt = Age, position = origin, remainingLifetime = startLifetime });
             }
         }
 
