@@ -42,10 +42,10 @@ namespace UnityEngine
             get { return RuntimePlatform.Android; }
         }
 
-        /// <summary>The game's Android package name (as 004's BundleVersionBinder declares it).</summary>
+        /// <summary>The Android package name of the build.</summary>
         public static string bundleIdentifier
         {
-            get { return "com.ixrizo.nitrochimps"; }
+            get { return "com.quaravio.game"; }
         }
 
         public static int targetFrameRate { get; set; } = -1;
@@ -107,11 +107,6 @@ namespace UnityEngine
         public static void LoadLevel(string name)
         {
             SceneManager.Queue(name, -1, false, false);
-        }
-
-        public static void LoadLevel(int index)
-        {
-            SceneManager.Queue(null, index, false, false);
         }
 
         public static AsyncOperation LoadLevelAsync(string levelName)

@@ -23,11 +23,11 @@ namespace UnityEngine
         public bool mute;
         public bool playOnAwake = true;
         public float time;
-        public float spatialBlend;
         public float minDistance = 1f;
         public float maxDistance = 500f;
         public float spread;
-        public AudioRolloffMode rolloffMode;
+        public float spatialBlend;
+        public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
 
         public bool isPlaying { get; private set; }
 
@@ -36,6 +36,7 @@ namespace UnityEngine
             isPlaying = true;
         }
 
+        /// <summary>Plays after the delay; the source counts as playing from the call on.</summary>
         public void PlayDelayed(float delay)
         {
             isPlaying = true;

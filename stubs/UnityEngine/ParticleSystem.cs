@@ -3,7 +3,6 @@
 // startLifetime seconds of game time (Simulate adds extra time), so particleCount falls back to 0.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -26,8 +25,37 @@ namespace UnityEngine
 
             public Vector3 position { get; set; }
             public Vector3 velocity { get; set; }
-            public float startLifetime { get; set; }
             public float remainingLifetime { get; set; }
+        }
+
+        /// <summary>A value that may vary over a particle's life; here a constant.</summary>
+        public struct MinMaxCurve
+        {
+            public MinMaxCurve(float constant)
+            {
+                this.constant = constant;
+            }
+
+            public float constant { get; set; }
+        }
+
+        /// <summary>The emission settings, which read and write the system they belong to.</summary>
+        public struct EmissionModule
+        {
+            internal ParticleSystem system;
+
+            public MinMaxCurve rate
+            {
+                get { return system.emissionRate; }
+                set { system.emissionRate = value; }
+            }
+        }
+
+        MinMaxCurve emissionRate = new MinMaxCurve(10f);
+
+        public EmissionModule emission
+        {
+            get { return new EmissionModule { system = this }; }
         }
 
         public float startLifetime { get; set; } = 5f;
@@ -87,7 +115,7 @@ namespace UnityEngine
             Vector3 origin = simulationSpace == ParticleSystemSimulationSpace.World ? transform.position : Vector3.zero;
             for (int i = 0; i < count && particles.Count < maxParticles; i++)
             {
-                particles.Add(new Particle { bornAt = Age, position = origin, startLifetime = startLifetime, remainingLifetime = startLifetime });
+                particles.Add(new Particle { bornAt = Age, position = origin, remainingLifetime = startLifetime });
             }
         }
 
