@@ -1,6 +1,7 @@
 // Stand-in for PlayMaker (HutongGames.PlayMaker): the state machine an FSM component runs. No
 // state graph is loaded (those are authored in the editor), so the machine stays in its start
-// state; every event sent to it is recorded in order in ReceivedEvents for the tests to read.
+// state (a test may set ActiveState); every event sent to it is recorded in order in
+// ReceivedEvents for the tests to read.
 using System;
 using System.Collections.Generic;
 

@@ -24,9 +24,6 @@ namespace HutongGames.PlayMaker
     {
         public ActionCategoryAttribute(string category)
         {
-            Category = category;
         }
-
-        public string Category { get; private set; }
     }
 }

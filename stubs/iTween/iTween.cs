@@ -85,7 +85,7 @@ public class iTween : MonoBehaviour
     {
         foreach (iTween tween in FindObjectsOfType<iTween>())
         {
-            tween.Dispose();
+            tween.Cancel();
         }
     }
 
@@ -95,7 +95,7 @@ public class iTween : MonoBehaviour
         {
             if (string.Equals(tween.type, type, StringComparison.OrdinalIgnoreCase))
             {
-                tween.Dispose();
+                tween.Cancel();
             }
         }
     }
@@ -104,7 +104,7 @@ public class iTween : MonoBehaviour
     {
         foreach (iTween tween in target.GetComponents<iTween>())
         {
-            tween.Dispose();
+            tween.Cancel();
         }
     }
 
@@ -124,7 +124,7 @@ public class iTween : MonoBehaviour
         }
     }
 
-    void Dispose()
+    void Cancel()
     {
         stopped = true;
         Destroy(this);
