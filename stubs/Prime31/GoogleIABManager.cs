@@ -1,0 +1,64 @@
+// Stand-in for Prime31's GoogleIABManager: the billing plug-in's answers as static events, raised
+// by the GoogleIAB stand-in.
+using System;
+using System.Collections.Generic;
+
+namespace Prime31
+{
+    public static class GoogleIABManager
+    {
+        public static event Action billingSupportedEvent;
+
+        // The billing service is always there in the stand-in, so this is never raised.
+#pragma warning disable CS0067
+        public static event Action<string> billingNotSupportedEvent;
+#pragma warning restore CS0067
+
+        public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
+
+        public static event Action<string> queryInventoryFailedEvent;
+
+        public static event Action<GooglePurchase> purchaseSucceededEvent;
+
+        public static event Action<string, int> purchaseFailedEvent;
+
+        public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
+
+        public static event Action<string> consumePurchaseFailedEvent;
+
+        internal static void RaiseBillingSupported()
+        {
+            billingSupportedEvent?.Invoke();
+        }
+
+        internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
+        {
+            queryInventorySucceededEvent?.Invoke(purchases, skus);
+        }
+
+        internal static void RaiseQueryInventoryFailed(string error)
+        {
+            queryInventoryFailedEvent?.Invoke(error);
+        }
+
+        internal static void RaisePurchaseSucceeded(GooglePurchase purchase)
+        {
+            purchaseSucceededEvent?.Invoke(purchase);
+        }
+
+        internal static void RaisePurchaseFailed(string error, int response)
+        {
+            purchaseFailedEvent?.Invoke(error, response);
+        }
+
+        internal static void RaiseConsumePurchaseSucceeded(GooglePurchase purchase)
+        {
+            consumePurchaseSucceededEvent?.Invoke(purchase);
+        }
+
+        internal static void RaiseConsumePurchaseFailed(string error)
+        {
+            consumePurchaseFailedEvent?.Invoke(error);
+        }
+    }
+}

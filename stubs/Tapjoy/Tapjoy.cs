@@ -1,0 +1,41 @@
+// Stand-in for the Tapjoy Unity SDK's Tapjoy: Connect connects on the next frame and raises
+// OnConnectSuccess. Connection requests are counted.
+using System;
+using NativeCallbacks;
+
+namespace TapjoyUnity
+{
+    public static class Tapjoy
+    {
+        public static event Action OnConnectSuccess;
+
+        // The stand-in always connects and no offer is ever completed here, so these are never
+        // raised.
+#pragma warning disable CS0067
+        public static event Action OnConnectFailure;
+
+        public static event Action<string, int> OnEarnedCurrency;
+#pragma warning restore CS0067
+
+        public static bool IsConnected { get; private set; }
+
+        public static int ConnectRequests { get; private set; }
+
+        /// <summary>For tests only: disconnects and forgets the count.</summary>
+        public static void ResetForTests()
+        {
+            IsConnected = false;
+            ConnectRequests = 0;
+        }
+
+        public static void Connect()
+        {
+            ConnectRequests++;
+            NativeCallbackQueue.Post(() =>
+            {
+                IsConnected = true;
+                OnConnectSuccess?.Invoke();
+            });
+        }
+    }
+}
