@@ -1,7 +1,6 @@
 using UnityEngine;
 using QuaraVio.NitroChimpWT.SocialScoring;
 using QuaraVio.Core.SocialScoring;
-using GooglePlayGames;
 using QuaraVio.Core;
 
 public class InitGameServices : MonoBehaviour {

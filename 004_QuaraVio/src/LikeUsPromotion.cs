@@ -2,8 +2,6 @@ using UnityEngine;
 using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore.Controllers.ReportAnalytics;
-using Facebook.Unity;
-using Facebook.MiniJSON;
 
 /// <summary>
 /// Reports a like action on the Facebook channel when its reward is claimed; the URL and reward

@@ -1,5 +1,4 @@
 using HutongGames.PlayMaker;
-using P31.GalaxyBikers;
 using System;
 using System.IO;
 using System.Xml;

@@ -1,4 +1,3 @@
-using P31.CC;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Prime31;
 
 /// <summary>
 /// Opens pages in the Android web view supplied by Prime31 Etcetera.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using Prime31;
 using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using QuaraVio.NitroChimpWT;

@@ -4,7 +4,6 @@ using QuaraVio.Core.Map;
 using QuaraVio.Core.Map.Events;
 using QuaraVio.NitroChimpWT.AdsIntegration;
 using UnityEngine;
-using Zenject;
 
 namespace QuaraVio.NitroChimpWT
 {

@@ -10,7 +10,6 @@ using QuaraVio.NitroChimpWTCore.Adapters.Repository;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using NitroChimpWT.Assets.Scripts.FB.Friends.ApiCall;
 using NitroChimpWT.Assets.Scripts.NitroChimpWT;
-using SimpleJSON;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,6 @@ using QuaraVio.NitroChimpWTCore.Adapters.Vehicle;
 using QuaraVio.NitroChimpWTCore.Equipment;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Model;
-using ModestTree;
 using NitroChimpCore.Api.Json;
 using UnityEngine;
 using QuaraVio.NitroChimpWT.Adapters.QuestSystem;

@@ -1,6 +1,5 @@
 using System.Collections;
 
-using P31;
 
 using RestSharp;
 
@@ -19,12 +18,10 @@ using RestClient = QuaraVio.Core.RestClient;
 using UnityEngine;
 using QuaraVio.Core.Store.Model;
 using QuaraVio.Core.Map;
-using FullSerializer;
 using QuaraVio.Core.Serialization;
 using System;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWTCore.Json;
-using Prime31;
 using QuaraVio.Core.EventAggregator;
 using QuaraVio.Contracts.UI;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;

@@ -4,8 +4,6 @@ using System.Collections;
 using RestSharp;
 using UnityEngine;
 using UnityEngine.UI;
-using MysterySquiggle.Utilities;
-using P31RestKit;
 using QuaraVio.Core;
 using QuaraVio.Store.Controllers;
 using QuaraVio.Store.StoreEntities;

@@ -6,7 +6,6 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
     using QuaraVio.Localisation;
     using QuaraVio.NitroChimpWTCore.Interfaces;
     using QuaraVio.NitroChimpWTCore.Model;
-    using RestSharp.Extensions.MonoHttp;
     using System;
     using System.Collections.Generic;
     using System.Text;

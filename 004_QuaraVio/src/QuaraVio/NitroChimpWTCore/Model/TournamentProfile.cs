@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuaraVio.Core;
-using MiniJSON;
 using UnityEngine;
 
 namespace QuaraVio.NitroChimpWTCore.Model

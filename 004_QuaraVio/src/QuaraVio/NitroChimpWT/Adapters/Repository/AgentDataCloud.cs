@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using QuaraVio.Core.Gamification;
 using Bitrave.Azure;
-using fastJSON;
 using System.Collections.Generic;
 using QuaraVio.Contracts.Core.Models.Resources;
 using QuaraVio.NitroChimpWT.TrimProfile;

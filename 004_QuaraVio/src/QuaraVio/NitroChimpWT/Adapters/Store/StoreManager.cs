@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Net;
 
-using fastJSON;
 
 using UnityEngine;
 

@@ -6,7 +6,6 @@ using QuaraVio.Core.Interfaces;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;
-using com.ootii.Actors.AnimationControllers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

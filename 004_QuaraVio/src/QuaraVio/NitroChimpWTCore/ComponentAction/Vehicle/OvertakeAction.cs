@@ -10,7 +10,6 @@ using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
-using VacuumShaders;
 
 namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle {
 	/// <summary>

@@ -1,5 +1,4 @@
 using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
-using Prime31;
 using UnityEngine;
 
 namespace QuaraVio.NitroChimpWT.Adapters.Components.Android

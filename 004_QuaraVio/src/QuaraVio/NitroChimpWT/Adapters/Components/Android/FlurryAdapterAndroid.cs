@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Realtime.Entities.Core.Utils;
 using Prime31;
 using QuaraVio;
 using QuaraVio.NitroChimpWT.Core;

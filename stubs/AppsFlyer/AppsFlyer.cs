@@ -1,0 +1,37 @@
+// Stand-in for the AppsFlyer Unity SDK's AppsFlyer: sends nothing and records what it is given.
+// Conversion data needs the network, so a request for it is answered on the next frame by sending
+// the failure method to the named object, as the SDK's native side does.
+using NativeCallbacks;
+using UnityEngine;
+
+public static class AppsFlyer
+{
+    public static string DevKey { get; private set; }
+
+    public static string GcmProjectNumber { get; private set; }
+
+    public static int ConversionDataRequests { get; private set; }
+
+    public static void setAppsFlyerKey(string key)
+    {
+        DevKey = key;
+    }
+
+    public static void setGCMProjectNumber(string googleGCMNumber)
+    {
+        GcmProjectNumber = googleGCMNumber;
+    }
+
+    public static void loadConversionData(string callbackObject, string callbackMethod, string callbackFailedMethod)
+    {
+        ConversionDataRequests++;
+        NativeCallbackQueue.Post(() =>
+        {
+            GameObject receiver = GameObject.Find(callbackObject);
+            if (receiver != null)
+            {
+                receiver.SendMessage(callbackFailedMethod, "Conversion data can't be loaded: there is no network", SendMessageOptions.DontRequireReceiver);
+            }
+        });
+    }
+}
