@@ -10,18 +10,29 @@ namespace UnityEngine
 {
     public class WWWForm
     {
-        readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+        readonly Dictionary<string, string> fields = new Dictionary<string, string>();
+        readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
 
-        readonly List<KeyValuePair<string, byte[]>> files = new List<KeyValuePair<string, byte[]>>();
+        /// <summary>The text fields added, by name.</summary>
+        public IReadOnlyDictionary<string, string> Fields
+        {
+            get { return fields; }
+        }
+
+        /// <summary>The binary fields added, by name.</summary>
+        public IReadOnlyDictionary<string, byte[]> Files
+        {
+            get { return files; }
+        }
 
         public void AddField(string fieldName, string value)
         {
-            fields.Add(new KeyValuePair<string, string>(fieldName, value));
+            fields[fieldName] = value;
         }
 
         public void AddBinaryData(string fieldName, byte[] contents, string fileName)
         {
-            files.Add(new KeyValuePair<string, byte[]>(fieldName, contents));
+            files[fieldName] = contents;
         }
     }
 
