@@ -1,6 +1,7 @@
 using System;
 using QuaraVio.Core.Util;
 using QuaraVio.Core.Util.Cryptography;
+using QuaraVio.NitroChimpWT.Utils.Cryptography;
 using Xunit;
 
 namespace QuaraVio.Tests.Core
@@ -8,18 +9,10 @@ namespace QuaraVio.Tests.Core
     /// <summary>C11 and C12: encrypted text and race times.</summary>
     public class TextAndTimeTests
     {
-        class KeyedEncrypter : EncrypterBase
-        {
-            public override string DefaultEncryptKey
-            {
-                get { return "0123456789abcdef0123456789abcdef"; }
-            }
-        }
-
         [Fact]
         public void C11_AesTextDecryptsBackAndOtherTypesPassThrough()
         {
-            var encrypter = new KeyedEncrypter();
+            EncrypterBase encrypter = new Encrypter();
 
             string cipher = encrypter.Encrypt(EncryptionType.AES, "best lap 01:02.345");
 
