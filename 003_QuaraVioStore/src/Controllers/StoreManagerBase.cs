@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using QuaraVio.Contracts.Repository;
 using QuaraVio.Contracts.Store;
-using QuaraVio.Core.Quavarel;
+using static QuaraVio.Core.Quavarel;
 using QuaraVio.Core.Interfaces;
 using QuaraVio.Store.StoreEntities;
 using UnityEngine;
