@@ -3,7 +3,6 @@ using UnityEngine;
 using QuaraVio.Core;
 using QuaraVio.Core.Effects;
 using HutongGames.PlayMaker;
-using UnityEngine.SocialPlatforms.Impl;
 
 public class BundleContentItemIntegration : PreviewItemItegrationBase
 {

@@ -13,8 +13,8 @@ public class SpecialTournamentItem: MonoBehaviour
 		// Resolves again on every read rather than caching, so it returns null as soon as the
 		// integration is no longer registered.
 		get{
-			if(QuaraVio.Core.C2gs.CanResolve<SpecialTournamentEventSelectionIntegration>())
-				eventSelection = QuaraVio.Core.C2gs.Resolve<SpecialTournamentEventSelectionIntegration>();
+			if(QuaraVio.Core.Quavarel.CanResolve<SpecialTournamentEventSelectionIntegration>())
+				eventSelection = QuaraVio.Core.Quavarel.Resolve<SpecialTournamentEventSelectionIntegration>();
 			else
 				eventSelection = null;
 			return eventSelection;

@@ -43,8 +43,8 @@ public class SpecialTournamentSelectionIntegration : MonoBehaviour
 
 	public FingerGestureController FingerGestureController {
 		get {
-			if (fingerGestureController == null && QuaraVio.Core.C2gs.CanResolve<FingerGestureController>()) {
-				fingerGestureController = QuaraVio.Core.C2gs.Resolve<FingerGestureController>();
+			if (fingerGestureController == null && QuaraVio.Core.Quavarel.CanResolve<FingerGestureController>()) {
+				fingerGestureController = QuaraVio.Core.Quavarel.Resolve<FingerGestureController>();
 			}
 			return fingerGestureController;
 		}
@@ -52,8 +52,8 @@ public class SpecialTournamentSelectionIntegration : MonoBehaviour
     
     public TournamentServerViewModel ServerViewModel {
 		get {
-			if (serverViewModel == null && QuaraVio.Core.C2gs.CanResolve<TournamentServerViewModel>()) {
-				serverViewModel = QuaraVio.Core.C2gs.Resolve<TournamentServerViewModel>();
+			if (serverViewModel == null && QuaraVio.Core.Quavarel.CanResolve<TournamentServerViewModel>()) {
+				serverViewModel = QuaraVio.Core.Quavarel.Resolve<TournamentServerViewModel>();
 			}
 			return serverViewModel;
 		}
@@ -61,8 +61,8 @@ public class SpecialTournamentSelectionIntegration : MonoBehaviour
 
     public EndgameTournamentManager TournamentManager {
 		get {
-			if (tournamentManager == null && QuaraVio.Core.C2gs.CanResolve<EndgameTournamentManager>()) {
-				tournamentManager = QuaraVio.Core.C2gs.Resolve<EndgameTournamentManager>();
+			if (tournamentManager == null && QuaraVio.Core.Quavarel.CanResolve<EndgameTournamentManager>()) {
+				tournamentManager = QuaraVio.Core.Quavarel.Resolve<EndgameTournamentManager>();
 			}
 			return tournamentManager;
 		}
@@ -70,8 +70,8 @@ public class SpecialTournamentSelectionIntegration : MonoBehaviour
 	
 	public ProfileManager ProfileManager {
 		get {
-			if (profileManager == null && QuaraVio.Core.C2gs.CanResolve<ProfileManager>())
-				profileManager = QuaraVio.Core.C2gs.Resolve<ProfileManager>();
+			if (profileManager == null && QuaraVio.Core.Quavarel.CanResolve<ProfileManager>())
+				profileManager = QuaraVio.Core.Quavarel.Resolve<ProfileManager>();
 			return profileManager;
 		}
 	}
@@ -107,13 +107,13 @@ public class SpecialTournamentSelectionIntegration : MonoBehaviour
 	private void Awake ()
 	{
 		// Registered in Awake, so other components can resolve it from their Start.
-		QuaraVio.Core.C2gs.RegisterSingleton<SpecialTournamentSelectionIntegration> (this);
+		QuaraVio.Core.Quavarel.RegisterSingleton<SpecialTournamentSelectionIntegration> (this);
 	}
 	
 	private void OnDestroy()
 	{
 		AndroidSoftkeyController.onStateChange -= OnBackStateChange;
-		QuaraVio.Core.C2gs.UnregisterSingleton<SpecialTournamentSelectionIntegration> ();
+		QuaraVio.Core.Quavarel.UnregisterSingleton<SpecialTournamentSelectionIntegration> ();
 	}
 
 	public void BringIn ()

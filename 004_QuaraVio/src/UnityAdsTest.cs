@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Advertisements;
 using QuaraVio.NitroChimpWT.Adapters.Components;
 
 /// <summary>

@@ -11,7 +11,6 @@ using NitroChimpWT.Assets.Scripts.FB.Friends.ApiCall;
 using NitroChimpWT.Assets.Scripts.NitroChimpWT;
 using System;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.UI;
 using QuaraVio.NitroChimpWT.Adapters.Repository;
 using QuaraVio.NitroChimpWTCore.Model;

@@ -14,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.UI;
 using QuaraVio.NitroChimpWT.Adapters.Repository;
 using QuaraVio.Contracts.UI;

@@ -66,11 +66,11 @@ namespace QuaraVio.NitroChimpWT.Map
 		public override MapLevelInfo MapLevel {
 			get {
 				if(mapLevel == null) {
-					if(QuaraVio.Core.C2gs.CanResolve<MapLevelInfo>()) {
-						mapLevel = QuaraVio.Core.C2gs.Resolve<MapLevelInfo>();
+					if(QuaraVio.Core.Quavarel.CanResolve<MapLevelInfo>()) {
+						mapLevel = QuaraVio.Core.Quavarel.Resolve<MapLevelInfo>();
 					} else {
 						mapLevel = new NitroMapLevelInfo();
-						QuaraVio.Core.C2gs.RegisterSingleton<MapLevelInfo>(mapLevel);
+						QuaraVio.Core.Quavarel.RegisterSingleton<MapLevelInfo>(mapLevel);
 					}
 				}
 				return mapLevel;
@@ -346,7 +346,7 @@ namespace QuaraVio.NitroChimpWT.Map
 
 			if(mapPath.Spline == mapPath.point.right.Spline && rightPoint != null && rightPoint.LevelToUnlock <= PlayerLevel && mapPath.point.right.state != MapPathState.Unlocked) 
 			{
-				QuaraVio.Core.C2gs.Log("-->> point righ");
+				QuaraVio.Core.Quavarel.Log("-->> point righ");
 				mapPath.point.right.state = MapPathState.Unlocked;
 			}	
 			if(mapPath.Spline == mapPath.point.left.Spline && leftPoint != null && leftPoint.LevelToUnlock <= PlayerLevel && mapPath.point.left.state != MapPathState.Unlocked)

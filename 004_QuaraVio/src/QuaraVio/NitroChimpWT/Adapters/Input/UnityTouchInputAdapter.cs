@@ -5,7 +5,6 @@ namespace QuaraVio.NitroChimpWT.Adapters.Input
 	using System.Runtime;
 
 	using UnityEngine;
-	using UnityEngine.SocialPlatforms;
 
 
 	using QuaraVio.ActionProcessing;
