@@ -6,6 +6,7 @@ using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWT;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 /// <summary>
 /// Decides by chance whether to offer a rewarded video, shows it through Heyzap, and reports the

@@ -14,6 +14,7 @@ using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.Store.StoreEntities;
 using QuaraVio.Contracts.UI;
 using QuaraVio.Core;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 public class CharacterStoreIntegration : MonoBehaviour
 {

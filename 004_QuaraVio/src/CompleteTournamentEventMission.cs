@@ -9,6 +9,7 @@ using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using UnityEngine;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 /// <summary>
 /// Works the same way as the race mission, but keyed to a tournament finish, and has no map point

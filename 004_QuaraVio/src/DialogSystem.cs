@@ -2,7 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using QuaraVio.Core;
 using QuaraVio.ObmeZaWTCore;
-using QuaraVio.ObmeZaWTCore.Events;
+using QuaraVio.NitroChimpWTCore.Events;
+using QuaraVio.NitroChimpWTCore;
 
 /// <summary>
 /// Handles dialog sequence in the game

@@ -2,9 +2,10 @@ using UnityEngine;
 using QuaraVio.Core;
 using QuaraVio.ObmeZaWTCore;
 
-using QuaraVio.ObmeZaWTCore.Events;
+using QuaraVio.NitroChimpWTCore.Events;
 using UnityEngine.UI;
 using QuaraVio.Core.Map.Events;
+using QuaraVio.NitroChimpWTCore;
 /// <summary>
 /// Controller of dialog system UI
 /// </summary>

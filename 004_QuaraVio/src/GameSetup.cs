@@ -30,6 +30,7 @@ using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
 using QuaraVio.Store.Controllers;
 using UnityEngine;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 /// <summary>
 /// This class is to be used as general purpose component and for configuration purposes

@@ -14,6 +14,7 @@ using System.Linq;
 using QuaraVio.NitroChimpWTCore.Vehicles;
 using QuaraVio.Core.Effects;
 using QuaraVio.Core.Audio;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 /// <summary>
 /// Load track.

@@ -7,6 +7,7 @@ using QuaraVio.NitroChimpWTCore.Controllers;
 using DeltaDNA;
 using HutongGames.PlayMaker;
 using UnityEngine;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 /// <summary>
 /// Map HUD. It handles Escape with an exit prompt, decides on the periodic rate-us prompt, and

@@ -2,6 +2,7 @@ using UnityEngine;
 using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using System.Collections.Generic;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 public class MapPointAsset : ScriptableObject
 {

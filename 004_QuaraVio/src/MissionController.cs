@@ -8,6 +8,8 @@ using QuaraVio.ObmeZaWTCore;
 using QuaraVio.ObmeZaWTCore.Controllers;
 using fastJSON;
 using UnityEngine;
+using QuaraVio.NitroChimpWTCore;
+using QuaraVio.NitroChimpWTCore.Controllers;
 
 /// <summary>
 /// Singleton MonoBehaviour that owns the active missions and the achievement instances, and ticks

@@ -1,5 +1,5 @@
 using QuaraVio.Core;
-using QuaraVio.ObmeZaWTCore.Model;
+using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
 
 [System.Serializable]

@@ -13,6 +13,7 @@ using QuaraVio.Contracts.Repository;
 using QuaraVio.Contracts.Store;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWTCore.Events;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 /// <summary>
 /// Integrates storeSectionFSM with StoreViewModel.

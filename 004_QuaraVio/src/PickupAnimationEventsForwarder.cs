@@ -1,5 +1,6 @@
 using UnityEngine;
 using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore;
 
 public class PickupAnimationEventsForwarder : MonoBehaviour {
 

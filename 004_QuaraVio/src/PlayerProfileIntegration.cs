@@ -10,6 +10,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 public class PlayerProfileIntegration : MonoBehaviour
 {

@@ -18,6 +18,7 @@ using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.Contracts.Trace;
 using UnityEngine.UI;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 public class PreRaceConsumableSelectIntegration : MonoBehaviour {
 

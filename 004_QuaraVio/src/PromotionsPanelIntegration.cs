@@ -12,6 +12,7 @@ using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Model;
 using HutongGames.PlayMaker;
 using UnityEngine;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 /// <summary>
 /// Mirrors the promotions held by the resolved PromotionsController into the PlayMaker panel, keeps

@@ -19,6 +19,7 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.UI;
 using TapjoyUnity;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 /// <summary>
 /// Drives the end-of-race rewards screen by copying race and tournament results into PlayMaker FSM

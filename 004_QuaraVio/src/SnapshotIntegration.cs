@@ -15,6 +15,7 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.UI;
 using Facebook.Unity;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 /// <summary>
 /// Drives the pause-and-snapshot flow: pauses and mutes the race, shows the captured picture, and

@@ -2,7 +2,7 @@ using QuaraVio.Core;
 using QuaraVio.Contracts.Trace;
 using QuaraVio.ObmeZaWT.UI.Store.ViewModels;
 using QuaraVio.ObmeZaWT.Controllers;
-using QuaraVio.ObmeZaWT.Adapters.Store;
+using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.ObmeZaWTCore.Model;
 using QuaraVio.Store.StoreEntities;
 using QuaraVio.ObmeZaWTCore.Controllers;
@@ -12,6 +12,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using QuaraVio.NitroChimpWTCore.Controllers;
 
 
 /// <summary>

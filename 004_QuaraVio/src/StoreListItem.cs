@@ -14,6 +14,7 @@ using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
 using QuaraVio.Theme.Scripts;
 using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 //This script is added to the prefab item in the store (the one in the scroll list)
 public class StoreListItem : ListItemUI

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using HutongGames.PlayMaker;
-using QuaraVio.ObmeZaWTCore.Model;
+using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.ObmeZaWT;
 
 /// <summary>

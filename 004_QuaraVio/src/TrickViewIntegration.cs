@@ -7,10 +7,12 @@ using QuaraVio;
 using QuaraVio.Core;
 using QuaraVio.Core.EventAggregator.Events;
 using QuaraVio.ObmeZaWTCore.Controllers;
-using QuaraVio.ObmeZaWTCore.Events;
+using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.ObmeZaWTCore.Model;
-using QuaraVio.ObmeZaWTCore.Interfaces;
+using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.ObmeZaWT;
+using QuaraVio.NitroChimpWT;
+using QuaraVio.NitroChimpWTCore.Controllers;
 
 public class TrickViewIntegration : MonoBehaviour {
 

@@ -1,8 +1,8 @@
 using System;
 using UnityEngine;
 using QuaraVio.Core;
-using QuaraVio.ObmeZaWTCore.Events;
-using QuaraVio.ObmeZaWTCore.Model;
+using QuaraVio.NitroChimpWTCore.Events;
+using QuaraVio.NitroChimpWTCore.Model;
 
 /// <summary>
 /// Sizes the turbo frame and fill bar and toggles the level pins to match the player's turbo level.

@@ -1,6 +1,7 @@
 using UnityEngine;
 using QuaraVio.NitroChimpWTCore.GameInput;
 using QuaraVio.Core;
+using QuaraVio.NitroChimpWT.Adapters.Input;
 
 /// <summary>
 /// Built on top of it's ancestor UnityTouchInputAdapter, with minor customizations

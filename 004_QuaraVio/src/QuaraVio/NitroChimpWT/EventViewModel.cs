@@ -21,6 +21,8 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
+using QuaraVio.ObmeZaWT.UI;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 namespace QuaraVio.NitroChimpWT
 {

@@ -28,6 +28,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 namespace QuaraVio.NitroChimpWT
 {

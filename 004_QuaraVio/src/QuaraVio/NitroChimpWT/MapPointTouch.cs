@@ -1,3 +1,5 @@
+using QuaraVio.ObmeZaWT;
+using QuaraVio.ObmeZaWTCore.Controllers;
 #pragma warning disable 1591
 
 namespace QuaraVio.NitroChimpWT {

@@ -8,6 +8,7 @@ using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.Contracts.UI;
 using QuaraVio.NitroChimpWT.UI;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 namespace QuaraVio.NitroChimpWT
 {    

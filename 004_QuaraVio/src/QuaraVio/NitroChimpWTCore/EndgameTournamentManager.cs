@@ -20,6 +20,7 @@ using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWT.TrimProfile;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserializables;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 namespace QuaraVio.NitroChimpWTCore
 {

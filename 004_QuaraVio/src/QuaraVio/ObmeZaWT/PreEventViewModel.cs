@@ -6,10 +6,13 @@ using QuaraVio.ObmeZaWT;
 using QuaraVio.ObmeZaWT.Cameras;
 using QuaraVio.ObmeZaWTCore;
 using QuaraVio.ObmeZaWTCore.Controllers;
-using QuaraVio.ObmeZaWTCore.Model;
+using QuaraVio.NitroChimpWTCore.Model;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using QuaraVio.NitroChimpWT;
+using QuaraVio.NitroChimpWTCore;
+using QuaraVio.NitroChimpWTCore.Controllers;
 
 namespace QuaraVio.ObmeZaWT
 {

@@ -8,6 +8,8 @@ using QuaraVio.ObmeZaWTCore.Controllers;
 using QuaraVio.ObmeZaWTCore.Leaderboards;
 using QuaraVio.ObmeZaWTCore.UI;
 using UnityEngine;
+using QuaraVio.NitroChimpWTCore;
+using QuaraVio.NitroChimpWTCore.Controllers;
 
 
 

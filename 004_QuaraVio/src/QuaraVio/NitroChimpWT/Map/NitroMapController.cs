@@ -10,6 +10,7 @@ using QuaraVio.NitroChimpWTCore.Definitions;
 using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
 using QuaraVio.NitroChimpWT.Controllers;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 #pragma warning disable 1591
 

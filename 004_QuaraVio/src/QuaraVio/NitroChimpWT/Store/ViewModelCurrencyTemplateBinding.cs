@@ -4,6 +4,7 @@ using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.Store.Currencies;
 using QuaraVio.Store.StoreEntities;
 using UnityEngine;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 namespace QuaraVio.NitroChimpWT.Store
 {

@@ -6,6 +6,7 @@ using QuaraVio.Core.Map;
 using QuaraVio.Core.EventAggregator;
 using QuaraVio.Core.NotifyPropertyChanged;
 using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.ObmeZaWT;
 
 namespace QuaraVio.NitroChimpWT.UI
 {

@@ -2,6 +2,8 @@ using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWT.InputManagement;
 using UnityEngine;
+using QuaraVio.ObmeZaWT;
+using QuaraVio.ObmeZaWT.UI;
 
 namespace QuaraVio.NitroChimpWT.UI
 {

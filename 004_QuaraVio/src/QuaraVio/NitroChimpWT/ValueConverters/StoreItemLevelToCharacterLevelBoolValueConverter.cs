@@ -1,10 +1,11 @@
+using QuaraVio.ObmeZaWTCore.Controllers;
 namespace QuaraVio.NitroChimpWT.ValueConverters
 {
     #region Using Statements
     using Core;
     using UnityEngine;
     using Core.Binding;
-    using Store.StoreEntities;
+    using QuaraVio.Store.StoreEntities;
     using NitroChimpWTCore.Controllers;
     #endregion
     /// <summary>

@@ -3,7 +3,7 @@ namespace QuaraVio.NitroChimpWT.ValueConverters
     #region Using Statements
     using UnityEngine;
     using Core.Binding;
-    using Store.StoreEntities;
+    using QuaraVio.Store.StoreEntities;
     #endregion
     /// <summary>
     /// Returns true only when the contained item's runtime type name is exactly

@@ -5,7 +5,7 @@ namespace QuaraVio.NitroChimpWT.ValueConverters
     using UnityEngine;
     using Core.Binding;
     using Contracts.Store;
-    using Store.StoreEntities;
+    using QuaraVio.Store.StoreEntities;
     #endregion
 
     /// <summary>

@@ -3,9 +3,9 @@ namespace QuaraVio.NitroChimpWT.ValueConverters
     #region Using Statements
     using Core;
     using UnityEngine;
-    using Store.Controllers;
+    using QuaraVio.Store.Controllers;
     using Core.Binding;
-    using Store.StoreEntities;
+    using QuaraVio.Store.StoreEntities;
     #endregion
     /// <summary>
     /// Converts a store item into a string containing its cost for deliver fast

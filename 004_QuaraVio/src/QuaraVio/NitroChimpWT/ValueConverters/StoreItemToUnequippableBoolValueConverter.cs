@@ -3,7 +3,7 @@ namespace QuaraVio.NitroChimpWT.ValueConverters
     #region Using Statements
     using UnityEngine;
     using Core.Binding;
-    using Store.StoreEntities;
+    using QuaraVio.Store.StoreEntities;
     #endregion
 
     [AddComponentMenu("NitroChimpWT/Value Converters/Store Item to Unequipped bool")]

@@ -9,6 +9,7 @@ using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
 using System.Collections.Generic;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 namespace QuaraVio.NitroChimpWTCore.Controllers
 {

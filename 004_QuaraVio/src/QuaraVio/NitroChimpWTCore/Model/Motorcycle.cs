@@ -16,6 +16,7 @@ using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Utilities;
 using UnityEngine;
+using QuaraVio.Core.Interfaces;
 
 namespace QuaraVio.NitroChimpWTCore.Model
 {

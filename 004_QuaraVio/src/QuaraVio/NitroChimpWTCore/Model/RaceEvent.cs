@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 
 using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 
 namespace QuaraVio.NitroChimpWTCore.Model

@@ -11,6 +11,9 @@ using UnityEngine;
 using QuaraVio.ObmeZaWTCore.Controllers;
 using QuaraVio.ObmeZaWT.Maps;
 using QuaraVio.Core.Map;
+using QuaraVio.NitroChimpWT;
+using QuaraVio.NitroChimpWT.UI;
+using QuaraVio.NitroChimpWTCore;
 
 namespace QuaraVio.ObmeZaWT.UI
 {

@@ -2,6 +2,8 @@ using QuaraVio.Core;
 using QuaraVio.Contracts;
 using QuaraVio.ObmeZaWT;
 using UnityEngine;
+using QuaraVio.NitroChimpWT;
+using QuaraVio.NitroChimpWT.UI;
 namespace QuaraVio.ObmeZaWT.UI
 {
     [AddComponentMenu("ObmeZaWT/UI/Map View")]

@@ -8,9 +8,10 @@ using QuaraVio.Contracts.Repository;
 using QuaraVio.Contracts.Manager;
 using QuaraVio.Contracts.Trace;
 
-using QuaraVio.ObmeZaWTCore.Model;
-using QuaraVio.ObmeZaWTCore.Interfaces.Repository;
+using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.Contracts.Repository.Exceptions;
+using QuaraVio.NitroChimpWTCore.Controllers;
 
 namespace QuaraVio.ObmeZaWTCore.Controllers
 {

@@ -1,6 +1,7 @@
 using System;
-using QuaraVio.ObmeZaWTCore.Model;
+using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
+using QuaraVio.NitroChimpWTCore.Controllers;
 
 namespace QuaraVio.ObmeZaWTCore.Controllers
 {

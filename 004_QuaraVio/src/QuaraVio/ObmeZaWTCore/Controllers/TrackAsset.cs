@@ -1,5 +1,5 @@
 using System;
-using QuaraVio.ObmeZaWTCore.Model;
+using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
 
 namespace QuaraVio.ObmeZaWTCore.Controllers

@@ -11,6 +11,7 @@ using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.Core.Map;
 using QuaraVio.Contracts.Store;
 using QuaraVio.Core;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 namespace QuaraVio.NitroChimpWT.Adapters.Repository
 {

@@ -35,6 +35,7 @@ using QuaraVio.Store.Repository;
 
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserializables;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 namespace QuaraVio.NitroChimpWT.Adapters.Store
 {

@@ -14,6 +14,7 @@ using QuaraVio.NitroChimpWTCore.Events.AnalyticsEvent;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
+using QuaraVio.ObmeZaWTCore.Controllers;
 
 namespace QuaraVio.NitroChimpWTCore.ComponentAction.Analytics
 {
