@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore;
-using QuaraVio.NitroChimpWTCore.Azure;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Model;
 using fastJSON;

@@ -1,13 +1,8 @@
 using QuaraVio.Core;
 using HutongGames.PlayMaker;
 using UnityEngine;
-using QuaraVio.NitroChimpWTAdapters;
-using QuaraVio.NitroChimpWT.Race.Misc;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.NitroChimpWT.ObjectInspector;
-using QuaraVio.NitroChimpWT.Gui;
-using QuaraVio.Store.Core.Model;
 
 [ActionCategory("c2/UI")]
 public class AddItemToList : FsmStateAction

@@ -4,10 +4,8 @@ using System.Collections;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
-using QuaraVio.Kart.Events;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.Core.Audio;
-using QuaraVio.Core.Keys;
 
 /// <summary>
 /// This script takes a snapshot of current screen

@@ -6,7 +6,6 @@ using QuaraVio.Core;
 using QuaraVio.Store;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.Store.StoreEntities;
-using QuaraVio.NitroChimpWT.Adapters.UI;
 using QuaraVio.Contracts.UI;
 
 /// <summary>

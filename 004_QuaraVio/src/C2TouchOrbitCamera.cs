@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using QuaraVio.Core.Keys;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.Core;
 

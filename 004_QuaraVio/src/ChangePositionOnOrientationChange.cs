@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 
 using QuaraVio.Core;
-using QuaraVio.Core.Gestures;
 
 /// <summary>
 /// change position according to device rotation,

@@ -4,7 +4,6 @@ using QuaraVio.Core;
 using QuaraVio.Core.Audio;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
 using QuaraVio.Store.StoreEntities;
-using QuaraVio.NitroChimpWT.UI.Store.ViewModels.Adapters;
 
 public class CharacterStoreEffects : MonoBehaviour
 {

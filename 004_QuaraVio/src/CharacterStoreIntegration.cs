@@ -7,7 +7,6 @@ using TMPro;
 using HutongGames.PlayMaker;
 using QuaraVio.NitroChimpWT.Adapters;
 using QuaraVio.NitroChimpWT.Adapters.Store;
-using QuaraVio.NitroChimpWT.ViewControllers.Collections;
 using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
 using QuaraVio.NitroChimpWTCore.Controllers;

@@ -4,7 +4,6 @@ using QuaraVio.Core.Map;
 using QuaraVio.Core.Map.Events;
 using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWTCore.Controllers;
-using QuaraVio.NitroChimpWT.Core;
 
 public class CloudsBehavior : MonoBehaviour 
 {

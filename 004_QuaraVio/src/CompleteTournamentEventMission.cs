@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using QuaraVio.Core;
 using QuaraVio.Core.EventAggregator;
-using QuaraVio.Core.Events;
 using QuaraVio.Core.Map;
 using QuaraVio.Core.Map.Events;
 using QuaraVio.NitroChimpWT;

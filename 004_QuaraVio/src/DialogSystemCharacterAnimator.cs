@@ -1,5 +1,4 @@
 using UnityEngine;
-using QuaraVio.ObmeZaWTCore.Model;
 /// <summary>
 /// Handles animations for characters in dialog UI
 /// </summary>

@@ -9,7 +9,6 @@ using QuaraVio.NitroChimpWT.Adapters.Store;
 using System.Xml;
 using System.Xml.Linq;
 using System.IO;
-using QuaraVio.NitroChimpWT.DTOs.Base;
 
 /// <summary>
 /// Store discount holder. Sources are merged in a fixed order: downloaded config first, then saved

@@ -1,8 +1,6 @@
 using System;
 
 using QuaraVio.Core;
-using QuaraVio.Core.Store;
-using QuaraVio.NitroChimpWT.Model.Store.Definitions;
 
 
 /// <summary>

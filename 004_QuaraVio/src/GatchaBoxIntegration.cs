@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using QuaraVio.NitroChimpWT;
-using QuaraVio.NitroChimpWT.Integrations;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Model;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore.Controllers.ReportAnalytics;
 

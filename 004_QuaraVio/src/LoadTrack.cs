@@ -11,7 +11,6 @@ using QuaraVio.Core.Extensions.Unity;
 using QuaraVio.Core.SubActions;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using System.Linq;
-using QuaraVio.NitroChimpWTCore.Vehicles;
 using QuaraVio.Core.Effects;
 using QuaraVio.Core.Audio;
 using QuaraVio.ObmeZaWTCore.Controllers;

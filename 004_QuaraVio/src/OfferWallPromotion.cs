@@ -3,7 +3,6 @@ using System.Collections;
 using QuaraVio.Core;
 using QuaraVio.Contracts.Trace;
 using DeltaDNA;
-using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
 
 /// <summary>
 /// Always evaluates as complete and reports nothing, so the focus-return claim in Promotion never

@@ -1,5 +1,4 @@
 using UnityEngine;
-using QuaraVio.NitroChimpWT.DataStore;
 using QuaraVio.Core;
 
 public class PlatformIconToggler : MonoBehaviour 

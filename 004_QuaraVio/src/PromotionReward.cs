@@ -1,6 +1,5 @@
 using UnityEngine;
 using QuaraVio.NitroChimpWT.Adapters.Store;
-using QuaraVio.NitroChimpWTCore.Controllers.Store;
 using QuaraVio.NitroChimpWTCore.Controllers;
 
 /// <summary>

@@ -5,14 +5,11 @@ using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWT.UI.Settings.ViewModels;
-using QuaraVio.NitroChimpWT.Adapters.Components.Analytics;
 using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
 using QuaraVio.Core;
 using QuaraVio.Core.Facebook.Events;
 using QuaraVio.Contracts.UI;
-using QuaraVio.Contracts.Adapters.Analytics.Events;
 using QuaraVio.NitroChimpWTCore;
-using QuaraVio.NitroChimpWT.Adapters.Components.GameBilling;
 
 public class SettingsIntegration : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using QuaraVio.Core;
 using QuaraVio.Core.Interfaces;
 using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWTCore.Controllers;
-using QuaraVio.NitroChimpWTCore.Tournaments.Events;
 using HutongGames.PlayMaker;
 using UnityEngine;
 

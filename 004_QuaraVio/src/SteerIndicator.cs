@@ -1,8 +1,6 @@
 using UnityEngine;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.Core;
-using QuaraVio.NitroChimpWTCore.Camera;
-using QuaraVio.Core.Buttons;
 
 #if UNITY_EDITOR
 using UnityEditor;

@@ -12,7 +12,6 @@ using QuaraVio.Core;
 using QuaraVio.Contracts.UI;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
-using QuaraVio.Theme.Scripts;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.ObmeZaWTCore.Controllers;
 

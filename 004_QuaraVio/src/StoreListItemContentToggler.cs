@@ -3,7 +3,6 @@ using UnityEngine;
 using QuaraVio.Store.StoreEntities;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.Theme.Scripts;
 
 /// <summary>
 /// Shows one icon per category found in a bundle's first contained item.

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using QuaraVio.Core.Messaging;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWT;

@@ -3,7 +3,6 @@ using QuaraVio.NitroChimpWTCore;
 using QuaraVio.Core;
 using QuaraVio.Core.Interfaces;
 using QuaraVio.NitroChimpWTCore.Interfaces;
-using QuaraVio.NitroChimpWTCore.Profile;
 
 public class TextureCheck : MonoBehaviour {
 

@@ -2,7 +2,6 @@ using QuaraVio.Core;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityToolbag;
-using QuaraVio.NitroChimpWT.Controllers;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Model;
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityASSERT=UnityEngine.Assertions.Assert;
-using QuaraVio.NitroChimpWT.Items;
 using QuaraVio.NitroChimpWT.UI;
 using QuaraVio.NitroChimpWT;
 

@@ -1,4 +1,3 @@
-using QuaraVio.NitroChimpWT.Items;
 
 
 /// <summary>

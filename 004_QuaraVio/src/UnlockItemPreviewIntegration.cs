@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityASSERT=UnityEngine.Assertions.Assert;
-using QuaraVio.NitroChimpWT.Items;
 using QuaraVio.NitroChimpWT.UI;
 using QuaraVio.Core;
 

@@ -2,7 +2,6 @@ using System;
 using QuaraVio.Core;
 using QuaraVio.Core.Map;
 using QuaraVio.Core.Map.Events;
-using QuaraVio.NitroChimpWT.AdsIntegration;
 using UnityEngine;
 
 namespace QuaraVio.NitroChimpWT

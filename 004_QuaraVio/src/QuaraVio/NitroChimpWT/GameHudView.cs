@@ -2,7 +2,6 @@ using System.Collections;
 using QuaraVio.Core;
 using QuaraVio.Core.Audio;
 using QuaraVio.Core.Effects;
-using QuaraVio.Core.EventHandling;
 using QuaraVio.NitroChimpWT.UI;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
@@ -10,7 +9,6 @@ using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.GameInput;
 using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
-using QuaraVio.NitroChimpWTCore.RaceRewards;
 
 namespace QuaraVio.NitroChimpWT
 {

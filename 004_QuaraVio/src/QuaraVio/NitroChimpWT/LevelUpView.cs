@@ -4,7 +4,6 @@ using QuaraVio.Contracts;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.Store;
 using QuaraVio.NitroChimpWTCore.Events;
-using QuaraVio.NitroChimpWTCore.Tracking;
 
 namespace QuaraVio.NitroChimpWT
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using QuaraVio.Core.FX;
 
 namespace QuaraVio.NitroChimpWT
 {

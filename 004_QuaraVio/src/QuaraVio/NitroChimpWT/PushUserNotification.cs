@@ -7,7 +7,6 @@ using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.NitroChimpWTCore.Networking;
 
 namespace QuaraVio.NitroChimpWT
 {

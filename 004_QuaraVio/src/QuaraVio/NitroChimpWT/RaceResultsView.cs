@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using QuaraVio.Core;
-using QuaraVio.Core.UI;
 using QuaraVio.Core.Effects;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using QuaraVio.NitroChimpWT.Map;
 using QuaraVio.Core;
-using QuaraVio.Core.Localization;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWTCore.Controllers;
 

@@ -1,14 +1,5 @@
 using QuaraVio.Core;
-using QuaraVio.Core.Facebook;
-using QuaraVio.NitroChimpWT.Analytics;
-using QuaraVio.NitroChimpWT.Analytics.Model;
-using QuaraVio.NitroChimpWT.Facebook;
-using QuaraVio.NitroChimpWT.Model.FacebookModel;
-using QuaraVio.NitroChimpWT.TrimProfile;
-using QuaraVio.NitroChimpWTCore.Adapters.Repository;
 using QuaraVio.NitroChimpWTCore.Controllers;
-using NitroChimpWT.Assets.Scripts.FB.Friends.ApiCall;
-using NitroChimpWT.Assets.Scripts.NitroChimpWT;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,15 +1,7 @@
 using QuaraVio.Core;
-using QuaraVio.Core.Facebook;
 using QuaraVio.Core.Interfaces;
-using QuaraVio.NitroChimpWT.Analytics;
-using QuaraVio.NitroChimpWT.Analytics.Model;
-using QuaraVio.NitroChimpWT.Facebook;
-using QuaraVio.NitroChimpWT.Model.FacebookModel;
 using QuaraVio.NitroChimpWT.TrimProfile;
-using QuaraVio.NitroChimpWTCore.Adapters.Repository;
 using QuaraVio.NitroChimpWTCore.Controllers;
-using NitroChimpWT.Assets.Scripts.FB.Friends.ApiCall;
-using NitroChimpWT.Assets.Scripts.NitroChimpWT;
 using System;
 using System.Collections.Generic;
 using System.Linq;

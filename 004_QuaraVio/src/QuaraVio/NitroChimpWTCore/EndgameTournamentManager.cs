@@ -11,7 +11,6 @@ using QuaraVio.NitroChimpWTCore.Utils.Extensions;
 using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
 
 using QuaraVio.NitroChimpWT;
-using QuaraVio.ContractsDefinitions.Core;
 using QuaraVio.Store.StoreEntities;
 using QuaraVio.Store.Controllers;
 using QuaraVio.NitroChimpWT.Map;

@@ -6,10 +6,8 @@ using QuaraVio.Core.EventAggregator;
 using QuaraVio.Core.Map;
 using QuaraVio.Core.Map.Events;
 using QuaraVio.NitroChimpWTCore.Controllers;
-using QuaraVio.NitroChimpWTCore.Definitions;
 using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
-using QuaraVio.NitroChimpWT.Controllers;
 using QuaraVio.ObmeZaWTCore.Controllers;
 
 #pragma warning disable 1591

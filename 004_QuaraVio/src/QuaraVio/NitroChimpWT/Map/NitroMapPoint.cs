@@ -2,7 +2,6 @@ using QuaraVio.Core;
 using QuaraVio.Core.Map;
 using QuaraVio.Core.Map.Events;
 using UnityEngine;
-using QuaraVio.Core.Map.Controllers;
 
 
 namespace QuaraVio.NitroChimpWT.Map

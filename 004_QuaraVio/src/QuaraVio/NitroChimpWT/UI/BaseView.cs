@@ -3,7 +3,6 @@ using System.Reflection;
 using QuaraVio.Core;
 using QuaraVio.Core.Binding;
 using QuaraVio.Core.NotifyPropertyChanged;
-using QuaraVio.Core.Runtime;
 using QuaraVio.UI;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using QuaraVio.Core;
 using UnityEngine;
-using QuaraVio.Core.Serialization;
 using System;
 using QuaraVio.Core.Map;
 using QuaraVio.Core.EventAggregator;

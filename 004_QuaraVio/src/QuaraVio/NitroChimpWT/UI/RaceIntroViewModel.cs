@@ -3,9 +3,7 @@ using UnityEngine;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWT.Adapters;
 using QuaraVio.NitroChimpWTCore.Controllers;
-using QuaraVio.Core.Presenter.Command;
 using QuaraVio.Core.Binding;
-using QuaraVio.NitroChimpWT.Adapters.Statistics;
 
 namespace QuaraVio.NitroChimpWT.UI
 {

@@ -2,19 +2,12 @@ using System;
 using QuaraVio.Core;
 using QuaraVio.Core.Binding;
 using QuaraVio.Core.Extensions;
-using QuaraVio.Core.Presenter.Command;
 using QuaraVio.NitroChimpWT.Adapters.Store;
-using QuaraVio.NitroChimpWT.Adapters.Vehicle;
-using QuaraVio.NitroChimpWTCore.Adapters.Vehicle;
-using QuaraVio.NitroChimpWTCore.Equipment;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Model;
-using NitroChimpCore.Api.Json;
 using UnityEngine;
-using QuaraVio.NitroChimpWT.Adapters.QuestSystem;
 using QuaraVio.Contracts.Trace;
 
-using QuaraVio.NitroChimpWT.Adapters.Empire;
 
 namespace QuaraVio.NitroChimpWT.UI
 {

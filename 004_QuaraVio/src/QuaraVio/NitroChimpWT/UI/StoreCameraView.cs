@@ -1,4 +1,3 @@
-using MyEventAggregator.Event;
 using UnityEngine;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Controllers;

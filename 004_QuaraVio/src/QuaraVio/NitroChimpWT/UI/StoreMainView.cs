@@ -10,7 +10,6 @@ using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.UI;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
-using QuaraVio.NitroChimpWTCore.Store;
 using UnityEngine;
 using QuaraVio.Core.EventAggregator.Events;
 

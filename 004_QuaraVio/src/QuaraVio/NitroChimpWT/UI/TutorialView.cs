@@ -5,11 +5,7 @@ using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.Core.Map;
 using QuaraVio.Core.Map.Events;
 using QuaraVio.NitroChimpWTCore;
-using QuaraVio.NitroChimpWTCore.Json;
-using QuaraVio.Core.Language;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.NitroChimpWTCore.Controllers.Api;
-using QuaraVio.Core.Serialization;
 
 namespace QuaraVio.NitroChimpWT.UI
 {

@@ -1,5 +1,4 @@
 using QuaraVio.Contracts.UI;
-using QuaraVio.Core.MVC;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;

@@ -1,6 +1,5 @@
 using QuaraVio.Core;
 using QuaraVio.Core.Binding;
-using QuaraVio.Core.Language;
 using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
 

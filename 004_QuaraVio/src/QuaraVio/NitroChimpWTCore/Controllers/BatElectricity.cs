@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using QuaraVio.Core.Util;
-using QuaraVio.Core.Pooling;
-using QuaraVio.Core.EventDispatchering;
 
 namespace QuaraVio.NitroChimpWTCore.Controllers {
     public class BatElectricity : MonoBehaviour {

@@ -2,8 +2,6 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 {
 	using System.Collections;
 	using QuaraVio.ActionProcessing;
-	using QuaraVio.ActionProcessing.EventArg;
-	using QuaraVio.ActionProcessing.GlobalEvents;
 	using QuaraVio.Core;
 	using QuaraVio.Core.Effects;
 	using QuaraVio.Core.Extensions;

@@ -1,7 +1,5 @@
 namespace QuaraVio.NitroChimpWTCore.Controllers
 {
-	using QuaraVio.ActionProcessing.GlobalEvents;
-	using QuaraVio.ActionProcessing.EventArg;
 	using QuaraVio.Core;
 	using QuaraVio.Core.Extensions;
 	using QuaraVio.NitroChimpWTCore.Interfaces;

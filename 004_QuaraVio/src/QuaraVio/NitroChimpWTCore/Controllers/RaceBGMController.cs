@@ -1,7 +1,5 @@
 using QuaraVio.Core;
 using QuaraVio.Core.Audio;
-using QuaraVio.Core.Behaviours;
-using QuaraVio.Core.ManagedSingletons;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;

@@ -4,8 +4,6 @@ using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.Core;
 using System;
-using QuaraVio.Core.Contracts;
-using QuaraVio.Core.EventsAggregator.Contracts;
 using QuaraVio.Core.Util;
 
 /// <summary>

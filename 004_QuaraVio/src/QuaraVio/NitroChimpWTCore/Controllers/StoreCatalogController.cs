@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using QuaraVio.Core;
 using QuaraVio.Store.Controllers;
 using QuaraVio.Store.StoreEntities;
-using QuaraVio.NitroChimpWT.Adapters.Store.EventArguments;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers;
 

@@ -6,8 +6,6 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
 	using QuaraVio.Core;
 	using QuaraVio.Core.EventAggregator.Events;
-	using QuaraVio.Core.Pools;
-	using QuaraVio.Core.Pools.Containers;
 	using QuaraVio.Core.Util;
 	using QuaraVio.NitroChimpWTCore.Controllers.Props;
 	using QuaraVio.NitroChimpWTCore.Events;

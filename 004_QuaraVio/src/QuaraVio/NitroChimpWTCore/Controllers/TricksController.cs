@@ -1,9 +1,7 @@
 namespace QuaraVio.NitroChimpWTCore.Controllers
 {
     using QuaraVio.Core;
-    using QuaraVio.Core.Game;
     using QuaraVio.Core.Util;
-    using QuaraVio.Localisation;
     using QuaraVio.NitroChimpWTCore.Interfaces;
     using QuaraVio.NitroChimpWTCore.Model;
     using System;

@@ -3,7 +3,6 @@ using QuaraVio.Core.EventAggregator;
 
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWTCore.Events;
-using QuaraVio.NitroChimpWTCore.UI;
 
 namespace QuaraVio.NitroChimpWTCore.Events
 {

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using QuaraVio.Core.Util;
 using QuaraVio.NitroChimpWTCore.Helpers;
-using QuaraVio.NitroChimpWTCore.Logic;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.Util;
 
 namespace QuaraVio.NitroChimpWTCore.Interfaces
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using QuaraVio.Core.Entities;
 using QuaraVio.Core.Interfaces;
-using QuaraVio.Core.UI;
 using QuaraVio.NitroChimpWTCore.Model;
 
 namespace QuaraVio.NitroChimpWTCore.Interfaces

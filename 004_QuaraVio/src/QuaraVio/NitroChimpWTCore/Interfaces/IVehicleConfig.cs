@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using QuaraVio.Core.SFX;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;

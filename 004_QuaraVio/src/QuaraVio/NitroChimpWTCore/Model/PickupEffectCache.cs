@@ -1,7 +1,6 @@
 using UnityEngine;
 using QuaraVio.Core;
 using QuaraVio.Core.Effects;
-using QuaraVio.Core.GameConfiguration;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 
 namespace QuaraVio.NitroChimpWTCore.Model

@@ -1,5 +1,3 @@
-using QuaraVio.NitroChimpWTCore.Locator;
-using QuaraVio.NitroChimpWTCore.Properties;
 using UnityEngine;
 
 namespace QuaraVio.NitroChimpWTCore.Model

@@ -1,5 +1,4 @@
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.NitroChimpWTCore.Utilities.BehaviourMB;
 using UnityEngine;
 using QuaraVio.Core;
 

@@ -1,15 +1,12 @@
 using QuaraVio.Core;
 using QuaraVio.Core.NotifyPropertyChanged;
 using QuaraVio.ObmeZaWT;
-using QuaraVio.ObmeZaWT.CharacterSelectionManager;
 using QuaraVio.ObmeZaWT.Cameras;
-using QuaraVio.ObmeZaWT.Modes;
 using QuaraVio.ObmeZaWTCore;
 using QuaraVio.ObmeZaWTCore.Model;
 using System;
 using UnityEngine;
 using QuaraVio.ObmeZaWTCore.Controllers;
-using QuaraVio.ObmeZaWT.Maps;
 using QuaraVio.Core.Map;
 using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWT.UI;

@@ -8,12 +8,9 @@ namespace QuaraVio.NitroChimpWT.Adapters.Input
 
 
 	using QuaraVio.ActionProcessing;
-	using QuaraVio.Agents.Events;
 	using QuaraVio.Core;
 	using QuaraVio.Core.SubActions;
-	using QuaraVio.Maths;
 	using QuaraVio.NitroChimpWTCore.Events;
-	using Controllers;
 	using NitroChimpWTCore.Controllers;
 	using NitroChimpWTCore.GameInput;
 	using NitroChimpWTCore.Interfaces;

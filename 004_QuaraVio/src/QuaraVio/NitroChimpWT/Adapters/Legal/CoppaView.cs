@@ -1,14 +1,10 @@
 using System.Collections;
-using QuaraVio.NitroChimpWT.Adapters.Components.Audio;
-using QuaraVio.NitroChimpWT.TweeningModule;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Prime31;
 using QuaraVio.NitroChimpWT.Utils;
-using QuaraVio.NitroChimpWT.Utils.Debugging.UI;
 using UnityEngine.UI;
-using QuaraVio.NitroChimpWT.Utils.UI;
 using QuaraVio.Contracts.UI;
 using QuaraVio.Core;
 

@@ -4,7 +4,6 @@ using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.NitroChimpWTCore.Shared;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuaraVio.Core;
-using QuaraVio.NitroChimpWT.Data.QuickPlay;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;

@@ -1,14 +1,7 @@
 using QuaraVio.Contracts;
-using QuaraVio.Contracts.AssetBundle;
 using QuaraVio.Core;
 using QuaraVio.Core.AssetCollections;
-using QuaraVio.Core.Debug;
-using QuaraVio.Core.Serialization;
 using QuaraVio.Core.Util;
-using QuaraVio.NitroChimpWT.Game.AssetCollections;
-using QuaraVio.NitroChimpWT.Game.Store.StoreEntities.Metadata;
-using QuaraVio.NitroChimpWT.Managers;
-using QuaraVio.NitroChimpWT.Store.StoreEntities;
 using QuaraVio.Store.Repository;
 using QuaraVio.Store.StoreEntities;
 using UnityEngine;

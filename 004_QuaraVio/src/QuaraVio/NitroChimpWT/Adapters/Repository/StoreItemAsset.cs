@@ -2,7 +2,6 @@ using System;
 using QuaraVio.Core;
 using QuaraVio.Core;
 using QuaraVio.Core.AssetCollections;
-using QuaraVio.NitroChimpWT.Store.StoreEntities;
 using QuaraVio.Store.StoreEntities;
 using UnityEngine;
 

@@ -1,15 +1,9 @@
 using QuaraVio.Contracts;
-using QuaraVio.Contracts.AssetBundle;
 using QuaraVio.Core;
 using QuaraVio.Core.AssetCollections;
-using QuaraVio.Core.Debug;
-using QuaraVio.Core.Serialization;
 using QuaraVio.Core.Util;
-using QuaraVio.NitroChimpWT.Game.AssetCollections;
-using QuaraVio.NitroChimpWT.Managers;
 using QuaraVio.Store.Repository;
 using QuaraVio.Store.StoreEntities;
-using QuaraVio.NitroChimpWT.Store.StoreEntities;
 using UnityEngine;
 
 using PackRepository = QuaraVio.Store.Repository.Implementations.Deprecated.RepositoryPacksAssetBundledv2;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using QuaraVio.ActionProcessing;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Movement;
-using QuaraVio.NitroChimpWTCore.Enums;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;

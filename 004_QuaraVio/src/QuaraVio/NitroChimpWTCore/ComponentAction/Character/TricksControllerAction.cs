@@ -7,7 +7,6 @@ using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Events;
-using QuaraVio.NitroChimpWTCore.Controllers.Analytics;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Analytics;
 using QuaraVio.Core.EventAggregator;
 using QuaraVio.Core.EventAggregator.Events;

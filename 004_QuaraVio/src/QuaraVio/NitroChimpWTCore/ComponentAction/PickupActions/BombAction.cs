@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using QuaraVio.ActionProcessing;
 using QuaraVio.Core;
-using QuaraVio.Core.ActionProcessing.InputToComponentActions;
 using QuaraVio.Core.PreAllocatedObjects;
 using QuaraVio.Core.SubActions;
 using QuaraVio.NitroChimpWTCore.Controllers;

@@ -4,7 +4,6 @@ using UnityEngine;
 using QuaraVio.Core;
 using QuaraVio.Core.SubActions;
 using QuaraVio.NitroChimpWTCore.Interfaces;
-using QuaraVio.NitroChimpWTCore.ComponentAction.ObstacleActions;
 using QuaraVio.NitroChimpWTCore;
 
 namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions

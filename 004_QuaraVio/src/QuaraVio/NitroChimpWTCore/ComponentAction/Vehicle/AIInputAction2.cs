@@ -8,14 +8,12 @@ using QuaraVio.Contracts;
 using QuaraVio.Contracts.Trace;
 using QuaraVio.Core;
 using QuaraVio.Core.SubActions;
-using QuaraVio.DynamicAudio.Manager;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Movement;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Controllers.Analytics;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.Store.Signal.Intent;
 using UnityEngine;
 #endregion
 

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using QuaraVio.ActionProcessing;
-using QuaraVio.ActionProcessing.Interfaces;
 using QuaraVio.Core;
 using QuaraVio.Core.SubActions;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Analytics;
-using QuaraVio.NitroChimpWTCore.ComponentAction.FSM;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;

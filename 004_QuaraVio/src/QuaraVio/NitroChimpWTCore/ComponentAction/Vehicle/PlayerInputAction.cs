@@ -4,7 +4,6 @@ using UnityEngine;
 using QuaraVio.Core;
 using QuaraVio.ActionProcessing;
 
-using QuaraVio.NitroChimpWTCore.Communication;
 using QuaraVio.NitroChimpWTCore.GameInput;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;

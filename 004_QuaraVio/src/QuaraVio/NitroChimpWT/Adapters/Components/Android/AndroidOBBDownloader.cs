@@ -1,6 +1,4 @@
 using QuaraVio;
-using QuaraVio.NitroChimpWT.TweeningModule;
-using QuaraVio.NitroChimpWT.Utils.Debugging.UI;
 using Prime31;
 using System.Collections;
 using TMPro;

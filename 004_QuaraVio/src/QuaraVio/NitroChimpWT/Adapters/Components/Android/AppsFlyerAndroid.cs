@@ -1,4 +1,3 @@
-using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
 using UnityEngine;
 
 namespace QuaraVio.NitroChimpWT.Adapters.Components.Android

@@ -6,7 +6,6 @@ using QuaraVio.Core.Interfaces;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.NitroChimpWTCore.Model.Database;
 using UnityEngine;
 using QuaraVio.Core.NotifyPropertyChanged;
 using QuaraVio.Core.EventAggregator;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Xml.Serialization;
-using QuaraVio.Core.Util.XMLSerialization.XMLSerializableContainers;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserializables;
 
 namespace QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers

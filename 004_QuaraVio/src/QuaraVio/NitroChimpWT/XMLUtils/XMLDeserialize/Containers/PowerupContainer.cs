@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Xml.Serialization;
-using QuaraVio.Core.Util.XMLSerialization.XMLSerializableContainers;
-using QuaraVio.Core.Util.XMLSerialization.XMLSerializableDataContainers;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserializables;
 using System;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Xml.Serialization;
 using QuaraVio.Core.Util.XMLSerialization.XMLSerializableContainers;
-using QuaraVio.Core.Util.XMLSerialization.XMLSerializableDataContainers;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserializables;
 using System.Text.RegularExpressions;
 using System;

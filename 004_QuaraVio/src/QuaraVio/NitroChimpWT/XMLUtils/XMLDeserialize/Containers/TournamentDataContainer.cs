@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Xml.Serialization;
-using QuaraVio.Core.Util.XMLSerialization.XMLSerializableContainers;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserializables;
 

@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
 using System.Xml.Serialization;
-using QuaraVio.Core.Util.XMLSerialization.XMLSerializableContainers;
-using QuaraVio.Core.Util.XMLSerialization.XMLSerializableDataContainers;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserializables;
-using QuaraVio.Core.Util.XMLSerialization;
 
 namespace QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers
 {
