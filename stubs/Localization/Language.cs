@@ -1,14 +1,15 @@
 // Stand-in for the localisation package's static Language class (M2H Localization Package): texts
 // by key from sheets, in the current language. A key with no entry comes back as itself.
 //
-// The sheets are data files in a folder named Localization beside the program (or the folder that
-// the QUARAVIO_LOCALIZATION_PATH environment variable names): one sub-folder per language code,
+// The sheets are data files shipped in a part folder's Resources/Languages folder (or the folder
+// that the QUARAVIO_LOCALIZATION_PATH environment variable names): one sub-folder per language code,
 // one file per sheet, <folder>/<langCode>/<SheetTitle>.txt, with one KEY=text entry a line (blank
 // lines and lines starting with # are skipped; \n in a text stands for a line break). The
 // language is "en" until SwitchLanguage picks another that has a folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 public static class Language
 {
@@ -21,7 +22,19 @@ public static class Language
     static string DataFolder()
     {
         string folder = Environment.GetEnvironmentVariable("QUARAVIO_LOCALIZATION_PATH");
-        return string.IsNullOrEmpty(folder) ? Path.Combine(AppContext.BaseDirectory, "Localization") : folder;
+        if (!string.IsNullOrEmpty(folder))
+        {
+            return folder;
+        }
+        foreach (string part in Directory.GetDirectories(UnityEngine.Application.dataPath, "00*").OrderBy(d => d, StringComparer.Ordinal))
+        {
+            string languages = Path.Combine(part, "Resources", "Languages");
+            if (Directory.Exists(languages))
+            {
+                return languages;
+            }
+        }
+        return Path.Combine(UnityEngine.Application.dataPath, "Languages");
     }
 
     /// <summary>The sheets of the current language, by title, read once per language and folder.</summary>
