@@ -9,6 +9,6 @@ namespace QuaraVio.Store.Currencies
     public class Currency
     {
         public int Type { get; set; }
-        public int CurrencyUnits { get; set; }
+        public float CurrencyUnits { get; set; }
     }
 }
