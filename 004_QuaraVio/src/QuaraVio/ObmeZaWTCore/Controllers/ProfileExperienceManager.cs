@@ -5,12 +5,10 @@ using UnityEngine;
 
 using QuaraVio.Core;
 using QuaraVio.Contracts.Repository;
-using QuaraVio.Contracts.Manager;
 using QuaraVio.Contracts.Trace;
 
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
-using QuaraVio.Contracts.Repository.Exceptions;
 using QuaraVio.NitroChimpWTCore.Controllers;
 
 namespace QuaraVio.ObmeZaWTCore.Controllers
