@@ -3,6 +3,7 @@ using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.Core;
 using QuaraVio.Contracts.Trace;
 using DeltaDNA;
+using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
 
 
 /// <summary>

@@ -4,6 +4,7 @@ using QuaraVio.Core;
 using QuaraVio.Contracts.Trace;
 using QuaraVio.Contracts.UI;
 using QuaraVio.NitroChimpWT;
+using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
 using QuaraVio.NitroChimpWT.Adapters.Legal;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;

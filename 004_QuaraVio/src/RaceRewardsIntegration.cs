@@ -6,6 +6,7 @@ using QuaraVio.Contracts.UI;
 using QuaraVio.Core;
 using QuaraVio.Core.Util;
 using QuaraVio.NitroChimpWT;
+using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
 using QuaraVio.NitroChimpWT.UI.Settings.ViewModels;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;

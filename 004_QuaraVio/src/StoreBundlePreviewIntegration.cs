@@ -6,7 +6,7 @@ using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.ObmeZaWTCore.Model;
 using QuaraVio.Store.StoreEntities;
 using QuaraVio.ObmeZaWTCore.Controllers;
-using QuaraVio.ObmeZaWT.Adapters.Components.Commons;
+using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
 using HutongGames.PlayMaker;
 using System;
 using System.Collections;

@@ -8,6 +8,8 @@ public static class AppsFlyer
 {
     public static string DevKey { get; private set; }
 
+    public static string AppId { get; private set; }
+
     public static string GcmProjectNumber { get; private set; }
 
     public static int ConversionDataRequests { get; private set; }
@@ -15,6 +17,11 @@ public static class AppsFlyer
     public static void setAppsFlyerKey(string key)
     {
         DevKey = key;
+    }
+
+    public static void setAppID(string appId)
+    {
+        AppId = appId;
     }
 
     public static void setGCMProjectNumber(string googleGCMNumber)

@@ -1,5 +1,7 @@
 // Stand-in for the DeltaDNA SDK's DDNA: sends nothing; records the start settings and every event
-// with a copy of its parameters in RecordedEvents, for the tests to read.
+// with a copy of its parameters in RecordedEvents, for the tests to read. Starting gives the player
+// a new user id, as the SDK does on a first run.
+using System;
 using System.Collections.Generic;
 
 namespace DeltaDNA
@@ -38,6 +40,8 @@ namespace DeltaDNA
 
         public string EngageURL { get; private set; }
 
+        public string UserID { get; private set; }
+
         public Settings Settings
         {
             get { return settings; }
@@ -58,6 +62,10 @@ namespace DeltaDNA
             EnvironmentKey = envKey;
             CollectURL = collectURL;
             EngageURL = engageURL;
+            if (UserID == null)
+            {
+                UserID = Guid.NewGuid().ToString();
+            }
             HasStarted = true;
         }
 

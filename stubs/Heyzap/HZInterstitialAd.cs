@@ -1,5 +1,7 @@
 // Stand-in for the Heyzap SDK's HZInterstitialAd: Fetch loads an interstitial for a tag,
-// available from the next frame. Fetches are recorded; the game's code shows none itself.
+// available from the next frame; showing an available ad uses it up and, on the next frame,
+// reports it shown and closed: "show", then "hide". Showing a tag that is not loaded reports
+// "failed". Fetches and shows are recorded.
 using System.Collections.Generic;
 using NativeCallbacks;
 
@@ -14,6 +16,9 @@ namespace Heyzap
         /// <summary>Tags the game asked to fetch, in order.</summary>
         public static readonly List<string> FetchRequests = new List<string>();
 
+        /// <summary>Tags of the ads shown, in order.</summary>
+        public static readonly List<string> ShownTags = new List<string>();
+
         /// <summary>The listener the game set last (the SDK holds one).</summary>
         public static AdDisplayListener DisplayListener { get; private set; }
 
@@ -23,6 +28,7 @@ namespace Heyzap
             loaded.Clear();
             DisplayListener = null;
             FetchRequests.Clear();
+            ShownTags.Clear();
         }
 
         public static void Fetch(string tag)
@@ -40,6 +46,22 @@ namespace Heyzap
         public static void SetDisplayListener(AdDisplayListener listener)
         {
             DisplayListener = listener;
+        }
+
+        public static void ShowWithOptions(HZShowOptions options)
+        {
+            string tag = options == null || string.IsNullOrEmpty(options.Tag) ? HZIncentivizedAd.DefaultTag : options.Tag;
+            if (!loaded.Remove(tag))
+            {
+                NativeCallbackQueue.Post(() => DisplayListener?.Invoke("failed", tag));
+                return;
+            }
+            ShownTags.Add(tag);
+            NativeCallbackQueue.Post(() =>
+            {
+                DisplayListener?.Invoke("show", tag);
+                DisplayListener?.Invoke("hide", tag);
+            });
         }
     }
 }

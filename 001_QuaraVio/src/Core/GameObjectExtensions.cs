@@ -125,7 +125,7 @@ namespace QuaraVio.Core
 		/// Despite the name this loads synchronously; the callback runs before the method returns,
 		/// with null if the path is empty or nothing is found.
 		/// </summary>
-		public static void LoadFromResourcePathAsync(string resourcePath, Action<Object> actionResult) {
+		public static void LoadFromResourcePathAsync(this string resourcePath, Action<Object> actionResult) {
 			Object resultObject = null;
 			if (string.IsNullOrEmpty(resourcePath)) {
 				Quavarel.LogError(string.Format("Prefab path empty"));
@@ -142,7 +142,7 @@ namespace QuaraVio.Core
 				actionResult(resultObject);
 		}
 		
-		public static void LoadFromResourcePathAsync(string resourcePath, object data, Action<Object, object> actionResult)
+		public static void LoadFromResourcePathAsync(this string resourcePath, object data, Action<Object, object> actionResult)
 		{
 			Object resultObject = null;
 			if (string.IsNullOrEmpty(resourcePath))

@@ -8,8 +8,6 @@ using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.Core;
 using QuaraVio.Core.Map.Events;
-using RestRequest = QuaraVio.Core.RestRequest;
-using RestClient = QuaraVio.Core.RestClient;
 using UnityEngine;
 using QuaraVio.Core.Map;
 using System;

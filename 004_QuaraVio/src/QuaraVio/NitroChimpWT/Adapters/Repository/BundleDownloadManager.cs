@@ -483,7 +483,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
             StartCoroutine(UpdateBundlesRoutine(previousVersion, newVersion, actionResult));
         }
 
-        public virtual void UseAssetBundleIndexVersionAsync(int newVersion, Action<bool> actionResult)
+        public virtual void UseAssetBundleIndexVersionAsync(int newVersion = -1, Action<bool> actionResult = null)
         {
             StartCoroutine(UseAssetBundleIndexVersionRoutine(newVersion, actionResult));
         }
@@ -1152,7 +1152,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
         {
         }
 
-        protected IEnumerator UseAssetBundleIndexVersionRoutine(int newVersion, Action<bool> actionResult)
+        protected IEnumerator UseAssetBundleIndexVersionRoutine(int newVersion = -1, Action<bool> actionResult = null)
         {
             bool downloadCompleted = false;
             AssetBundleIndex downloadedAssetBundle = null;

@@ -1,3 +1,4 @@
+using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
 using UnityEngine;
 
 namespace QuaraVio.NitroChimpWT.Adapters.Components.Android
