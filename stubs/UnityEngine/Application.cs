@@ -99,6 +99,12 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- levels
 
+        /// <summary>The build index of the scene loaded last.</summary>
+        public static int loadedLevel
+        {
+            get { return SceneManager.ActiveSceneIndex; }
+        }
+
         public static string loadedLevelName
         {
             get { return SceneManager.activeSceneName; }

@@ -14,6 +14,17 @@ namespace UnityEngine
         HideAndDontSave = 61
     }
 
+    /// <summary>The engine's names for the six default quality levels (index 0 to 5).</summary>
+    public enum QualityLevel
+    {
+        Fastest,
+        Fast,
+        Simple,
+        Good,
+        Beautiful,
+        Fantastic
+    }
+
     public enum SendMessageOptions
     {
         RequireReceiver,

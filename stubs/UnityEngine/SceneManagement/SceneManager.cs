@@ -28,6 +28,12 @@ namespace UnityEngine.SceneManagement
 
         internal static string activeSceneName = string.Empty;
 
+        /// <summary>The build index of the scene loaded last.</summary>
+        internal static int ActiveSceneIndex
+        {
+            get { return IndexOf(activeSceneName); }
+        }
+
         public static Scene GetActiveScene()
         {
             return new Scene { name = activeSceneName };
