@@ -50,7 +50,7 @@ public class SpecialTournamentItem: MonoBehaviour
 		public bool isNew;
 		public int pointToUnlockIndex;
 		public Texture tournamentPicture;
-		public QuaraVio.NitroChimpWTCore.Controllers.TournamentEventAsset thisTournament;
+		public QuaraVio.ObmeZaWTCore.Controllers.TournamentEventAsset thisTournament;
 		
 		/// <summary>
 		/// Not serialized; it is set at runtime through SetItemFSM and lost when the list is

@@ -1235,7 +1235,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
             if (IsVictory)
             {
                 //Modificadores de recompensa.
-                var finalHardAdd = TrackInfo.HardCurrencyReward;
+                float finalHardAdd = TrackInfo.HardCurrencyReward;
                 if (SROptions.Current != null)
                 {
                     var multiplier = (float)SROptions.Current.HardCurrencyMultiplier;

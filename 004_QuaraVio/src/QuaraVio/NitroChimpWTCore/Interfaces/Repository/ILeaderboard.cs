@@ -11,7 +11,7 @@ namespace QuaraVio.NitroChimpWTCore.Interfaces.Repository
         /// The score travels as a string and the total time as a DateTime, not as a number or
         /// TimeSpan.
         /// </summary>
-        void SaveLeaderboardAsync(string eventId, string totalScore, DateTime totalTime, Action<bool> actionResult);
+        void SaveLeaderboardAsync(string eventId, string totalScore, DateTime totalTime = default(DateTime), Action<bool> actionResult = null);
 
         void GetLeaderboardsAsync(string eventId, TrackEventType eventType, List<string> friends, int limit, Action<List<LeaderboardItem>> actionResult);
     }
