@@ -1320,7 +1320,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
 			if (noRivals && raceEvent != null && LevelLoaderCache != null)
 			{
-				FillComputerRacers(raceEvent, raceEvent as TournamentEvent ?? CurrentTournamentEvent);
+				FillComputerRacers(raceEvent, null);
 			}
 		}
 
