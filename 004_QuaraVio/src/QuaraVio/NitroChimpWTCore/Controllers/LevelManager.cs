@@ -38,9 +38,9 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 		/// <summary>
 		/// Steps of the start countdown (3, 2, 1), one second apart, before the race starts.
 		/// </summary>
-		public const int COUNTDOWN_STEPS = 3;
+		private const int COUNTDOWN_STEPS = 3;
 
-		public const float COUNTDOWN_STEP_TIME = 1f;
+		private const float COUNTDOWN_STEP_TIME = 1f;
 
 		private const string LEVEL_ROOT_TAG = "LevelRoot";
 

@@ -13,7 +13,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 	[AddComponentMenu("NitroChimpWT/Logic/Scene loading notifier")]
 	public class SceneLoaderNotifier : MonoBehaviour
 	{
-		public const string GAME_ROOT_TAG = "GameRoot";
+		private const string GAME_ROOT_TAG = "GameRoot";
 
 		[SerializeField]
 		private bool isGameRoot;
