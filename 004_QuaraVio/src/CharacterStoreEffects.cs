@@ -4,6 +4,7 @@ using QuaraVio.Core;
 using QuaraVio.Core.Audio;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
 using QuaraVio.Store.StoreEntities;
+using QuaraVio.NitroChimpWT.Adapters.Store;
 
 public class CharacterStoreEffects : MonoBehaviour
 {

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Store;
-using QuaraVio.ObmeZaWT.UI.Store.ViewModels;
+using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers;
 using QuaraVio.ObmeZaWTCore.Controllers;
 using QuaraVio.Store;

@@ -203,7 +203,7 @@ public class NitroStoreSectionIntegration : MonoBehaviour
                             // found, the total is 0 and showBundledCurrency stays false.
                             for (int j = 0; j < vsItem.ContainedCurrencies.Length; ++j)
                             {
-                                Resource resource = vsItem.ContainedCurrencies[j].Resource;
+                                QuaraVio.NitroChimpWTCore.Model.Resource resource = vsItem.ContainedCurrencies[j].Resource;
                                 if(resource != null && resource.ResourceId.Equals("HardCurrency"))
                                 {
                                     bundledCurrency += resource.Quantity;

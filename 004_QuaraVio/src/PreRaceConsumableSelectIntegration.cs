@@ -993,7 +993,7 @@ public class PreRaceConsumableSelectIntegration : MonoBehaviour {
 			return;
 		}
 
-		if(item.ItemCategory == StoreCategory.PowerUps)
+		if(item.ItemCategory == (int)StoreCategory.PowerUps)
 		{
 			// Covers the pack keys and the single-item rewards granted by ad unlocks.
 			switch(item.Key)

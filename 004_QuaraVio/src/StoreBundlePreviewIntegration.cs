@@ -1,12 +1,10 @@
 using QuaraVio.Core;
 using QuaraVio.Contracts.Trace;
-using QuaraVio.ObmeZaWT.UI.Store.ViewModels;
-using QuaraVio.ObmeZaWT.Controllers;
+using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
 using QuaraVio.NitroChimpWT.Adapters.Store;
-using QuaraVio.ObmeZaWTCore.Model;
 using QuaraVio.Store.StoreEntities;
 using QuaraVio.ObmeZaWTCore.Controllers;
-using QuaraVio.ObmeZaWT.Adapters.Components.Commons;
+using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
 using HutongGames.PlayMaker;
 using System;
 using System.Collections;

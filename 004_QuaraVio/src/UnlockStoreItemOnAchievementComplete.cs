@@ -86,7 +86,7 @@ public class UnlockStoreItemOnAchievementComplete : BaseStoreManagementComponent
             // quantity of 1.
             if (itemKey != string.Empty && itemKey == loadedStoreItems[i].Key && !loadedStoreItems[i].IsItemPurchased)
             {
-                StoreManager.BuyStoreItem(StoreItems[i], 1, true);
+                StoreManager.BuyStoreItem(StoreItems[i], 1, true, null);
                 // storeItem is set only when the purchase has completed synchronously; otherwise
                 // the panel gets the previous value, which may be null.
                 if (StoreItems[i].IsItemPurchased)

@@ -5,7 +5,6 @@ using QuaraVio.Store.StoreEntities;
 using System;
 using QuaraVio.Contracts.AssetBundle;
 using QuaraVio.Core;
-using QuaraVio.NitroChimpWT.Store.StoreEntities;
 using QuaraVio.Core.Util;
 using UnityEngine;
 
