@@ -92,40 +92,36 @@ public class UnlockStoreItemPanelIntegration : MonoBehaviour
     #region Public methods
 
     /// <summary>
-    /// Gives the player the catalogue item with this key, free of charge, then shows it. Nothing
-    /// is given or shown when the catalogue holds no such item or the purchase fails.
+    /// Gives the player the catalogue item with this key, free of charge, then shows it. Single
+    /// power-ups (ad and prize chillies), which the catalogue's lists leave out, are looked up in
+    /// the store's full power-up list. Nothing is given or shown when no such item exists or the
+    /// purchase fails.
     /// </summary>
     public void ShowUnlockItemPanel(string itemKey, StoreCategory category)
     {
-        StoreItem item = RetrieveItem(itemKey, category);
-
-        if (item == null)
-        {
-            Quavarel.LogWarning(string.Format("Unlock panel: no catalogue item [{0}] in category {1}", itemKey, category));
-            return;
-        }
-
         if (StoreManager == null)
         {
             Quavarel.LogWarning("Unlock panel: no store manager to give the item");
             return;
         }
 
-        StoreManager.BuyStoreItem(item, 1, true, (givenItem, operationCompleted) =>
+        StoreItem item = RetrieveItem(itemKey, category);
+
+        if (item != null)
         {
-            if (operationCompleted)
+            UnlockItem(item);
+        }
+        else if (category == StoreCategory.PowerUps)
+        {
+            StoreManager.GetPowerUpsAsync(powerUps =>
             {
-                if (ProfileManager != null)
-                {
-                    ProfileManager.SaveCurrentPlayerProfile();
-                }
-                ShowUnlockItemPanel(givenItem);
-            }
-            else
-            {
-                Quavarel.LogWarning(string.Format("Unlock panel: item [{0}] could not be given", itemKey));
-            }
-        });
+                UnlockItem(FindItem(powerUps, itemKey));
+            }, false);
+        }
+        else
+        {
+            Quavarel.LogWarning(string.Format("Unlock panel: no catalogue item [{0}] in category {1}", itemKey, category));
+        }
     }
 
     /// <summary>
@@ -160,6 +156,34 @@ public class UnlockStoreItemPanelIntegration : MonoBehaviour
     #region Private methods
 
     /// <summary>
+    /// Buys the item for the player without charging and shows it.
+    /// </summary>
+    private void UnlockItem(StoreItem item)
+    {
+        if (item == null)
+        {
+            Quavarel.LogWarning("Unlock panel: no item to give");
+            return;
+        }
+
+        StoreManager.BuyStoreItem(item, 1, true, (givenItem, operationCompleted) =>
+        {
+            if (operationCompleted)
+            {
+                if (ProfileManager != null)
+                {
+                    ProfileManager.SaveCurrentPlayerProfile();
+                }
+                ShowUnlockItemPanel(givenItem);
+            }
+            else
+            {
+                Quavarel.LogWarning(string.Format("Unlock panel: item [{0}] could not be given", givenItem.Key));
+            }
+        });
+    }
+
+    /// <summary>
     /// The catalogue's direct lookup first, then the whole category list (locked items included),
     /// which also covers the categories the direct lookup does not.
     /// </summary>
@@ -173,14 +197,25 @@ public class UnlockStoreItemPanelIntegration : MonoBehaviour
 
             if (item == null)
             {
-                List<StoreItem> categoryItems = CatalogController.RetrieveStoreItems(category, false, false);
-                for (int i = 0; i < categoryItems.Count; i++)
+                item = FindItem(CatalogController.RetrieveStoreItems(category, false, false), itemKey);
+            }
+        }
+
+        return item;
+    }
+
+    private static StoreItem FindItem(IList<StoreItem> items, string itemKey)
+    {
+        StoreItem item = null;
+
+        if (items != null && !string.IsNullOrEmpty(itemKey))
+        {
+            for (int i = 0; i < items.Count; i++)
+            {
+                if (items[i] != null && items[i].Key == itemKey)
                 {
-                    if (categoryItems[i].Key == itemKey)
-                    {
-                        item = categoryItems[i];
-                        break;
-                    }
+                    item = items[i];
+                    break;
                 }
             }
         }

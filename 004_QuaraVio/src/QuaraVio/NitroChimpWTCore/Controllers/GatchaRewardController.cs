@@ -203,25 +203,18 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                     case GatchaItemType.Helmet:
                     case GatchaItemType.Accessory:
                     case GatchaItemType.Consumable:
-                        StoreCategory category = ResolveStoreCategory(item.ItemType);
-                        if (RetrieveItemFromCatalog(item.ItemKey, category) != null)
+                        if (!deliverStoreItems)
                         {
-                            if (deliverStoreItems)
-                            {
-                                if (UnlockStoreItemPanel != null)
-                                {
-                                    UnlockStoreItemPanel.ShowUnlockItemPanel(item.ItemKey, category);
-                                    delivered = true;
-                                }
-                                else
-                                {
-                                    Quavarel.LogWarning("Gatcha: no unlock panel to deliver the store item");
-                                }
-                            }
-                            else
-                            {
-                                delivered = true;
-                            }
+                            delivered = true;
+                        }
+                        else if (UnlockStoreItemPanel != null)
+                        {
+                            UnlockStoreItemPanel.ShowUnlockItemPanel(item.ItemKey, ResolveStoreCategory(item.ItemType));
+                            delivered = true;
+                        }
+                        else
+                        {
+                            Quavarel.LogWarning("Gatcha: no unlock panel to deliver the store item");
                         }
                         break;
                 }

@@ -8,6 +8,7 @@ using QuaraVio.Contracts.UI;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
 using QuaraVio.NitroChimpWT.Adapters.Store;
+using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserializables;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
@@ -35,13 +36,13 @@ namespace QuaraVio.NitroChimpWT.UI.Store.ViewModels
         #region Constants
 
         /// <summary>
-        /// The single chilli an ad hands out; its catalogue price is what the player pays in gems
-        /// when no ad is available.
+        /// The single chilli an ad hands out; its price is what the player pays in gems when no ad
+        /// is available.
         /// </summary>
         private const string CHILI_SINGLE_KEY = "ChiliSingle";
 
         /// <summary>
-        /// Gem price of an ad reward while the single chilli is not in the loaded catalogue.
+        /// Gem price of an ad reward while the power-up balance data is not loaded.
         /// </summary>
         private const float DEFAULT_POWERUP_VIDEO_PRICE = 5f;
 
@@ -855,18 +856,25 @@ namespace QuaraVio.NitroChimpWT.UI.Store.ViewModels
 
         /// <summary>
         /// Gem price of a power-up (chilli, shield, boost) taken without watching the ad: the
-        /// catalogue price of the single chilli an ad hands out.
+        /// balance-data price of the single chilli an ad hands out, or 5 while that data is not
+        /// loaded.
         /// </summary>
         public float GetPowerUpVideoPrice()
         {
             float price = DEFAULT_POWERUP_VIDEO_PRICE;
 
-            if (CatalogController != null)
+            if (StoreManager != null && StoreManager.DeserializedPowerupData != null && StoreManager.DeserializedPowerupData.ItemList != null)
             {
-                StoreItem singleChili = CatalogController.RetrieveItem(CHILI_SINGLE_KEY, StoreCategory.PowerUps);
-                if (singleChili != null && singleChili.Price.CurrencyUnits > 0)
+                DeserializablePowerup[] powerUpData = StoreManager.DeserializedPowerupData.ItemList;
+                for (int i = 0; i < powerUpData.Length; i++)
                 {
-                    price = singleChili.Price.CurrencyUnits;
+                    if (powerUpData[i] != null && powerUpData[i].Id == CHILI_SINGLE_KEY)
+                    {
+                        // The same price field the store uses for the item: coins cost the coin
+                        // price, any other currency the cash price.
+                        price = powerUpData[i].CurrencyCode == PriceType.Coin ? powerUpData[i].CoinCost : powerUpData[i].CashCost;
+                        break;
+                    }
                 }
             }
 
