@@ -8,7 +8,7 @@ using QuaraVio.Core;
 using QuaraVio.Core.EventAggregator.Events;
 using QuaraVio.ObmeZaWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
-using QuaraVio.ObmeZaWTCore.Model;
+using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.ObmeZaWT;
 using QuaraVio.NitroChimpWT;

@@ -48,5 +48,14 @@ namespace UnityEngine
             Vector3 lo = min, hi = max;
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
         }
+
+        /// <summary>Grows the box to hold the other box too.</summary>
+        public void Encapsulate(Bounds bounds)
+        {
+            Vector3 lo = Vector3.Min(min, bounds.min);
+            Vector3 hi = Vector3.Max(max, bounds.max);
+            centerValue = (lo + hi) * 0.5f;
+            extentsValue = (hi - lo) * 0.5f;
+        }
     }
 }

@@ -15,6 +15,8 @@ namespace QuaraVio.Core.Util
         public int Index { get; set; }
         public float PercenteOnSpline { get; set; }
         public float DistanceSpline { get; set; }
+        public float DistanceSplineRaw { get; set; }
+        public MonoBehaviour OriginalSpline { get; set; }
         public Vector3 Direction { get; set; }
 
         public static bool operator ==(WayPoint a, WayPoint b)

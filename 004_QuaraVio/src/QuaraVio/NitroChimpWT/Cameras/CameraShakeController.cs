@@ -1,7 +1,6 @@
 using System;
 using QuaraVio.Core.EventAggregator.Events;
 using QuaraVio.Core;
-using QuaraVio.NitroChimpWT.Core.EventAggregator.Events;
 using UnityEngine;
 using QuaraVio.Core.EventAggregator;
 using QuaraVio.NitroChimpWTCore.Controllers;

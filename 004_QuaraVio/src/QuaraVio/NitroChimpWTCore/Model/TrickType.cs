@@ -21,6 +21,14 @@ namespace QuaraVio.NitroChimpWTCore.Model
         /// </summary>
         TrickCount,
 
-        COUNT
+        COUNT,
+
+        /// <summary>
+        /// Names the callers use: NoTrick is None; Invalid is an id that is no trick; Firebreath
+        /// ends the stunt tricks whose animator states are cached (2 up to it), so it is TrickCount.
+        /// </summary>
+        NoTrick = None,
+        Invalid = -1,
+        Firebreath = TrickCount
     }
 }

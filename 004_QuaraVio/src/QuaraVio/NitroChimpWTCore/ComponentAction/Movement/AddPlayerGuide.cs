@@ -4,6 +4,7 @@ using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces;
+using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
 
 namespace QuaraVio.NitroChimpWTCore.ComponentAction.Movement

@@ -3,6 +3,7 @@ using QuaraVio.ActionProcessing;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces;
+using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
 
 namespace QuaraVio.NitroChimpWTCore.ComponentAction.Movement

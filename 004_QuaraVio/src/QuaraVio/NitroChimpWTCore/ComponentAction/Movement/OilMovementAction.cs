@@ -148,7 +148,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Movement
             {
                 for (int i = 0; i < EntityTarget.VehicleConfig.VehicleOilEffects.Count; i++)
                 {
-                    EntityTarget.VehicleConfig.VehicleOilEffects[i].StopEffect();
+                    EntityTarget.VehicleConfig.VehicleOilEffects[i].StopEffect(true);
                 }
             }
         }

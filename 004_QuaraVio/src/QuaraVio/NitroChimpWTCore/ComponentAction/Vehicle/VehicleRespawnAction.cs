@@ -6,6 +6,7 @@ using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;
 using System.Collections.Generic;
 using UnityEngine;
+using Util = QuaraVio.Core.Util;
 
 namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
 {

@@ -1,0 +1,9 @@
+namespace QuaraVio.NitroChimpWTCore.Interfaces
+{
+    /// <summary>
+    /// A part effect played while the vehicle slides on oil.
+    /// </summary>
+    public interface IVehiclePartOilEffect : IVehiclePartEffect
+    {
+    }
+}
