@@ -2156,7 +2156,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
                         {
                             if (MyRigidbody.velocity.y < 0 && DistanceToGround < 10)
                             {
-                                CrashTrigger.SendCrashMessage(this, null, CrashResponsible.Wall);
+                                CrashTrigger.SendCrashMessage(this, null, CrashResponsible.Wall, null);
                             }
                         }
                     }
@@ -3186,7 +3186,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
                                             playerWinBump = true;
                                             StartCoroutine(ResetPlayerWinBump());
 
-                                            ReportRaceAnalyticsAction.ReportCompleteBump();
+                                            ReportRaceAnalyticsAction.ReportCompleteBump(true);
                                         }
 
                                         CrashTrigger.SendBumpMessage(MyTransform, this, vehicleHit,

@@ -82,12 +82,6 @@ namespace QuaraVio.NitroChimpWTCore.Model
             set { subLaneSeparation = value; }
         }
 
-        public AnimationCurve RadiusScaleCurve
-        {
-            get { return radiusScaleCurve; }
-            set { radiusScaleCurve = value; }
-        }
-
         /// <summary>
         /// The spline distance that waypoint distances are counted from.
         /// </summary>
@@ -101,7 +95,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
         /// The processor named by ISplineTypeString, created on first use and again when the name
         /// changes; null when the name does not give an ISpline.
         /// </summary>
-        public ISpline SplineProcessor
+        private ISpline SplineProcessor
         {
             get
             {
@@ -229,7 +223,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
         }
 
         /// <summary>
-        /// The radius at the given distance along the spline, scaled by RadiusScaleCurve.
+        /// The radius at the given distance along the spline, scaled by the radius scale curve.
         /// </summary>
         public float GetScaledRadius(float distance)
         {

@@ -55,7 +55,7 @@ namespace QuaraVio.Core.Vehicles.VehicleEngine
         /// <summary>
         /// True while the clutch is out after a shift.
         /// </summary>
-        public bool ClutchEngaged
+        private bool ClutchEngaged
         {
             get { return Time.time < clutchReleaseTime; }
         }

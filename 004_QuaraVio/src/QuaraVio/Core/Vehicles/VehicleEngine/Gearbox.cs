@@ -18,7 +18,7 @@ namespace QuaraVio.Core.Vehicles.VehicleEngine
         /// <summary>
         /// The engaged gear; null when CurrentGear is outside Gears.
         /// </summary>
-        public EngineGear Gear
+        internal EngineGear Gear
         {
             get
             {
@@ -36,7 +36,7 @@ namespace QuaraVio.Core.Vehicles.VehicleEngine
         /// <summary>
         /// The lowest gear shifting goes down to: 1, or 0 with a single gear.
         /// </summary>
-        public int FirstDrivingGear
+        internal int FirstDrivingGear
         {
             get { return Gears != null && Gears.Length > 1 ? 1 : 0; }
         }

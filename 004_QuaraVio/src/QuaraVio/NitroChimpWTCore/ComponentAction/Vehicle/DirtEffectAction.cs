@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using QuaraVio.ActionProcessing;
+using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;
