@@ -1,4 +1,5 @@
 using UnityEngine;
+using QuaraVio.NitroChimpWTCore.Model;
 /// <summary>
 /// Handles animations for characters in dialog UI
 /// </summary>

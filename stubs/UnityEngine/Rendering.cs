@@ -117,6 +117,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>This renderer's own material copies; a renderer here holds one material.</summary>
+        public Material[] materials
+        {
+            get { return new[] { material }; }
+        }
+
         /// <summary>No camera draws anything here: a renderer counts as seen while it is enabled and active.</summary>
         public bool isVisible
         {

@@ -1,7 +1,6 @@
 using QuaraVio.ActionProcessing;
 using QuaraVio.Core;
 using QuaraVio.Core.SubActions;
-using QuaraVio.Core.Utils;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;

@@ -4,7 +4,6 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 	using QuaraVio.ActionProcessing;
 	using QuaraVio.Core;
 	using QuaraVio.Core.Effects;
-	using QuaraVio.Core.Extensions;
 	using QuaraVio.Core.Interfaces;
 	using QuaraVio.Core.PreAllocatedObjects;
 	using QuaraVio.NitroChimpWTCore.Events;

@@ -416,7 +416,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
             {
                 if (beepSound.GetComponent<AudioSource>() != null)
                 {
-                    beepSound.Stop ();
+                    beepSound.StopAllClips ();
                 }
                 startBeepSound = false;
             }
@@ -477,7 +477,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
             if (beepSound)
             {
-                beepSound.Stop ();
+                beepSound.StopAllClips ();
                 startBeepSound = false;
             }
 
@@ -585,7 +585,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                                         startBeepSound = true;
                                         if (beepSound)
                                         {
-                                            beepSound.Play ();
+                                            beepSound.PlayAllClips ();
                                         }
                                         if (SoundFX != null)
                                         {

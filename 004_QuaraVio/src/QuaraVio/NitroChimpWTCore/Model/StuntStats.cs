@@ -63,6 +63,45 @@ namespace QuaraVio.NitroChimpWTCore.Model
         }
 
         /// <summary>
+        /// Draws a trick for the given chain place, weighted by that place's per-trick values
+        /// (index = TrickType). A missing place or all-zero values give TrickType.None.
+        /// </summary>
+        public TrickType SelectStunt(int chainIndex)
+        {
+            TrickType selected = TrickType.None;
+            float[] weights = this[chainIndex];
+            if (weights != null)
+            {
+                float total = 0f;
+                for (int i = 0; i < weights.Length; i++)
+                {
+                    if (weights[i] > 0f)
+                    {
+                        total += weights[i];
+                    }
+                }
+
+                if (total > 0f)
+                {
+                    float pick = UnityEngine.Random.Range(0f, total);
+                    for (int i = 0; i < weights.Length; i++)
+                    {
+                        if (weights[i] > 0f)
+                        {
+                            selected = (TrickType)i;
+                            pick -= weights[i];
+                            if (pick <= 0f)
+                            {
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+            return selected;
+        }
+
+        /// <summary>
         /// Any index outside 0 to 3 returns null instead of throwing.
         /// </summary>
         public float[] this [int i]

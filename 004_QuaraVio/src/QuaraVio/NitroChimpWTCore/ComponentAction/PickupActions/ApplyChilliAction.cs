@@ -317,7 +317,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
                     }
                     else
                     {
-                        pickupEffects[i].StopEffect();
+                        pickupEffects[i].StopEffect(true);
                     }
                 }
             }
