@@ -1,37 +1,34 @@
 using System;
-using QuaraVio.Contracts.Repository;
+using System.Xml.Serialization;
 using UnityEngine;
+using QuaraVio.Contracts.Repository;
+using QuaraVio.Core;
 
 namespace QuaraVio.NitroChimpWTCore
 {
     /// <summary>
-    /// A part sold in the store and fitted on a vehicle or a character: its id, its name, the
-    /// reference point it is fitted on, and where its prefab is loaded from (the resources path
-    /// or the asset bundle path). Part sets made of several pieces override the single values.
+    /// What every equippable part has: its id, the prefab and bundle it loads from, and the
+    /// reference point it sits on, which is also the slot it takes on its vehicle or character.
     /// </summary>
     [Serializable]
     public class BasePart : IItem
     {
         [SerializeField]
         private string id;
-
         [SerializeField]
         private int itemVersion;
-
         [SerializeField]
         private string partName;
-
+        [SerializeField]
+        private string partPrefabAbsolutePath;
+        [SerializeField]
+        private string partBundleAbsolutePath;
         [SerializeField]
         private string partReferencePointName;
 
-        [SerializeField]
-        private string partPrefabAbsolutePath;
-
-        [SerializeField]
-        private string partBundleAbsolutePath;
-
         /// <summary>
-        /// An empty or null id is replaced with a new Guid on first read, so every part has one.
+        /// An empty or null id is replaced with a fresh Guid on first read, so every part reports a
+        /// non-empty Id.
         /// </summary>
         public string Id
         {
@@ -41,14 +38,13 @@ namespace QuaraVio.NitroChimpWTCore
                 {
                     id = Guid.NewGuid().ToString();
                 }
-
                 return id;
             }
             set { id = value; }
         }
 
         /// <summary>
-        /// A negative version reads back as 1.
+        /// A negative stored version reads back as 1 and is written back to the field.
         /// </summary>
         public int ItemVersion
         {
@@ -58,7 +54,6 @@ namespace QuaraVio.NitroChimpWTCore
                 {
                     itemVersion = 1;
                 }
-
                 return itemVersion;
             }
             set { itemVersion = value; }
@@ -70,8 +65,21 @@ namespace QuaraVio.NitroChimpWTCore
             set { partName = value; }
         }
 
+        public virtual string PartPrefabAbsolutePath
+        {
+            get { return partPrefabAbsolutePath; }
+            set { partPrefabAbsolutePath = value; }
+        }
+
+        public virtual string PartBundleAbsolutePath
+        {
+            get { return partBundleAbsolutePath; }
+            set { partBundleAbsolutePath = value; }
+        }
+
         /// <summary>
-        /// The id of the reference point of the vehicle or character the part is fitted on.
+        /// Name of the reference point the part is attached to. Two parts with the same name take
+        /// the same slot, so equipping one replaces the other.
         /// </summary>
         public virtual string PartReferencePointName
         {
@@ -80,21 +88,17 @@ namespace QuaraVio.NitroChimpWTCore
         }
 
         /// <summary>
-        /// Where the part's prefab is loaded from when it comes with the build.
+        /// The prefab path relative to a Resources folder and without extension; empty when no
+        /// prefab path is set.
         /// </summary>
-        public virtual string PartPrefabAbsolutePath
+        [XmlIgnore]
+        public string PartPrefabRelativePath
         {
-            get { return partPrefabAbsolutePath; }
-            set { partPrefabAbsolutePath = value; }
-        }
-
-        /// <summary>
-        /// Where the part's prefab is loaded from when it comes in an asset bundle.
-        /// </summary>
-        public virtual string PartBundleAbsolutePath
-        {
-            get { return partBundleAbsolutePath; }
-            set { partBundleAbsolutePath = value; }
+            get
+            {
+                string absolutePath = PartPrefabAbsolutePath;
+                return string.IsNullOrEmpty(absolutePath) ? string.Empty : absolutePath.GetResourcesRelativePath();
+            }
         }
     }
 }
