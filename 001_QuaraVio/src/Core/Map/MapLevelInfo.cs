@@ -48,7 +48,14 @@ namespace QuaraVio.Core.Map
 		public enum LoadMapFrom{
 			Start,
 			GamePlayScene,
-			Menu
+			Menu,
+			GoToZone,
+			DailyMapNodes,
+			EventDetail,
+			Main = Start,
+			Race = GamePlayScene,
+			Map = GamePlayScene,
+			MAIN_MAP_SCENE = GamePlayScene
 		}
 		
 		/// <summary>

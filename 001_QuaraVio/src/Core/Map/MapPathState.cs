@@ -3,6 +3,10 @@ namespace QuaraVio.Core.Map
     public enum MapPathState : int
     {
         Disabled = 0,
-        Enabled = 1
+        Enabled = 1,
+        Locked = Disabled,
+        Lock = Disabled,
+        disabled = Disabled,
+        Unlocked = Enabled
     }
 }

@@ -1,7 +1,6 @@
 using QuaraVio.Core;
 using QuaraVio.Core.Map;
 using QuaraVio.Core.Map.Events;
-using QuaraVio.Core.Options;
 using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWT.Map;
 using QuaraVio.NitroChimpWTCore.Interfaces;

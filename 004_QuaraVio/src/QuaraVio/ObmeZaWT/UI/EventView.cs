@@ -1,7 +1,7 @@
 using QuaraVio.Core;
 using QuaraVio.Core.NotifyPropertyChanged;
 using QuaraVio.ObmeZaWT;
-using QuaraVio.ObmeZaWT.Cameras;
+using QuaraVio.NitroChimpWT.Cameras;
 using QuaraVio.ObmeZaWTCore;
 using QuaraVio.ObmeZaWTCore.Model;
 using System;

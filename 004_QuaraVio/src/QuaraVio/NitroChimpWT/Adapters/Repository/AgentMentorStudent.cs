@@ -10,7 +10,6 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
     using UnityEngine;
     using QuaraVio.NitroChimpWTCore.Model.Bitrave.Azure;
     using QuaraVio.NitroChimpWTCore.Model;
-    using QuaraVio.Analytics.Model;
 
     /// <summary>
     /// Mentor and student adapter. Every call needs a logged-in social user, an Azure client and

@@ -1,0 +1,11 @@
+using QuaraVio.Core.EventAggregator;
+
+namespace QuaraVio.Core.Map.Events
+{
+    /// <summary>
+    /// The finger has left the map point.
+    /// </summary>
+    public class FingerExitPointEvent : CompositeUnityBaseEvent<MapPoint>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using QuaraVio.Core.EventAggregator;
+
+namespace QuaraVio.Core.Map.Events
+{
+    /// <summary>
+    /// A finger is over the map point.
+    /// </summary>
+    public class FingerHoverPointEvent : CompositeUnityBaseEvent<MapPoint>
+    {
+    }
+}
