@@ -47,7 +47,9 @@ public class AndroidSoftkeyController : MonoBehaviour
         LevelUp = 29,
         UnlockedItems = 30,
         BundlePreview = 31,
-        DailyReward = 32
+        DailyReward = 32,
+        Frontend = Map,
+        PauseMenu = RacePause
     }
 
     private static UIState state;

@@ -3,6 +3,7 @@ namespace Facebook.Unity
 {
     public enum HttpMethod
     {
+        GET,
         POST
     }
 }

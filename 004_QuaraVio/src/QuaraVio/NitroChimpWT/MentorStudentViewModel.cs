@@ -109,7 +109,7 @@ namespace QuaraVio.NitroChimpWT
 			get { return SOFT_CURRENCY_GIFT; }
 		}
 
-		public MentorStudentItem MyInfo { get { return this.myInfo; } set { this.myInfo = value; } }
+		public Adapters.Repository.MentorStudentItem MyInfo { get { return this.myInfo; } set { this.myInfo = value; } }
 
 		public bool IsLoggedIn
 		{
@@ -166,7 +166,7 @@ namespace QuaraVio.NitroChimpWT
 		{
 			if ( this.AgentMentorStudent != null && this.Social != null )
 			{
-				MentorStudentItem item = new MentorStudentItem();
+				Adapters.Repository.MentorStudentItem item = new Adapters.Repository.MentorStudentItem();
 				this.CloneMyInfo( item );
 				// The new status row always uses partition "0" and the social user id as its row
 				// key, whatever MyInfo held before.
@@ -204,7 +204,7 @@ namespace QuaraVio.NitroChimpWT
 		{
 			if ( this.AgentMentorStudent != null )
 			{
-				MentorStudentItem item = new MentorStudentItem();
+				Adapters.Repository.MentorStudentItem item = new Adapters.Repository.MentorStudentItem();
 				this.CloneMyInfo( item );
 				item.Status = 0;
 
@@ -283,7 +283,7 @@ namespace QuaraVio.NitroChimpWT
 		{
 			if ( this.AgentMentorStudent != null )
 			{
-				this.AgentMentorStudent.GetMyInfoAsync( delegate( List<MentorStudentItem> info )
+				this.AgentMentorStudent.GetMyInfoAsync( delegate( List<Adapters.Repository.MentorStudentItem> info )
 				{
 					if ( !this.IsDisposed )
 					{
@@ -428,7 +428,7 @@ namespace QuaraVio.NitroChimpWT
 
 			if (this.MyInfo.Status == 1 && !String.IsNullOrEmpty(this.MyInfo.FbIdRelated) && mentorXp > 0 && this.AgentMentorStudent != null)
 			{
-				MentorStudentItem item = new MentorStudentItem();
+				Adapters.Repository.MentorStudentItem item = new Adapters.Repository.MentorStudentItem();
 				this.CloneMyInfo(item);
 				item.MentorXp = mentorXp;
 
@@ -464,7 +464,7 @@ namespace QuaraVio.NitroChimpWT
 		{
 			if ( this.AgentMentorStudent != null )
 			{
-				MentorStudentItem item = new MentorStudentItem();
+				Adapters.Repository.MentorStudentItem item = new Adapters.Repository.MentorStudentItem();
 				this.CloneMyInfo( item );
 				item.FbIdRelated = fbIdRelated;
 
@@ -496,7 +496,7 @@ namespace QuaraVio.NitroChimpWT
 		{
 			if ( this.AgentMentorStudent != null )
 			{
-				MentorStudentItem item = new MentorStudentItem();
+				Adapters.Repository.MentorStudentItem item = new Adapters.Repository.MentorStudentItem();
 				this.CloneMyInfo( item );
 				item.FbIdRelated = string.Empty;
 
@@ -530,7 +530,7 @@ namespace QuaraVio.NitroChimpWT
 		{
 			if ( this.AgentMentorStudent != null && this.CanSendGift() )
 			{
-				MentorStudentItem item = new MentorStudentItem();
+				Adapters.Repository.MentorStudentItem item = new Adapters.Repository.MentorStudentItem();
 				this.CloneMyInfo( item );
 				item.GiftType = giftType;
 
@@ -579,7 +579,7 @@ namespace QuaraVio.NitroChimpWT
 
 				if ( this.AgentMentorStudent != null )
 				{
-					MentorStudentItem item = new MentorStudentItem();
+					Adapters.Repository.MentorStudentItem item = new Adapters.Repository.MentorStudentItem();
 					this.CloneMyInfo( item );
 					item.GiftType = 0;
 
@@ -612,7 +612,7 @@ namespace QuaraVio.NitroChimpWT
 		{
 			if ( this.AgentMentorStudent != null )
 			{
-				MentorStudentItem item = new MentorStudentItem();
+				Adapters.Repository.MentorStudentItem item = new Adapters.Repository.MentorStudentItem();
 				this.CloneMyInfo( item );
 
 				this.AgentMentorStudent.GraduateAsync( item, delegate( bool taked )
@@ -650,7 +650,7 @@ namespace QuaraVio.NitroChimpWT
 
 				if ( this.AgentMentorStudent != null )
 				{
-					MentorStudentItem item = new MentorStudentItem();
+					Adapters.Repository.MentorStudentItem item = new Adapters.Repository.MentorStudentItem();
 					this.CloneMyInfo( item );
 					item.RewardMentor = 0;
 
@@ -850,7 +850,7 @@ namespace QuaraVio.NitroChimpWT
 			int limit = 10;
 
 			// AgentMentorStudent is not null-checked here, unlike the public methods.
-			this.AgentMentorStudent.GetMenStuListAsync( friendsId, limit, status, delegate( List<MentorStudentItem> menStu )
+			this.AgentMentorStudent.GetMenStuListAsync( friendsId, limit, status, delegate( List<Adapters.Repository.MentorStudentItem> menStu )
 			{
 				if ( menStu == null || menStu.Count < 1 )
 				{
@@ -1007,7 +1007,7 @@ namespace QuaraVio.NitroChimpWT
 			return this.secondsToSendGift - ( Convert.ToSingle( paseDateToNow ) + ( ( Time.realtimeSinceStartup ) - myInfoSinceStartup ) );
 		}
 
-		private void CloneMyInfo( MentorStudentItem menStuItem )
+		private void CloneMyInfo( Adapters.Repository.MentorStudentItem menStuItem )
 		{
 			// Copies each persisted field into a fresh item, so callers can change the request
 			// without touching MyInfo until the server confirms.
@@ -1028,7 +1028,7 @@ namespace QuaraVio.NitroChimpWT
 		#region Fields
 
 		private List<MentorStudentListItem> listResults = new List<MentorStudentListItem>();
-		private MentorStudentItem myInfo = new MentorStudentItem();
+		private Adapters.Repository.MentorStudentItem myInfo = new Adapters.Repository.MentorStudentItem();
 		private ISocial social;
 		private IMentorStudent mentorStudent;
 		private List<PFacebookId> listFriendsId;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using QuaraVio.Core;
 using QuaraVio.Core.Binding;
+using QuaraVio.Core.EventAggregator;
 using QuaraVio.Core.NotifyPropertyChanged;
 using QuaraVio.UI;
 using UnityEngine;
@@ -36,6 +37,11 @@ namespace QuaraVio.NitroChimpWT.UI
         public bool IsNotifyngPropertyChange { get; private set; }
 
         protected ViewModelPropertyBaseBinding[] Bindings { get; set; }
+
+        protected IEventAggregator EventAggregator
+        {
+            get { return Quavarel.EventAggregator; }
+        }
 
         protected GameObject MyGameObject
         {
