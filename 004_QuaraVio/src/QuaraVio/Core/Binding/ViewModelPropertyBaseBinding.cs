@@ -42,6 +42,7 @@ namespace QuaraVio.Core.Binding
         private bool excludeBindSettingsChange;
 
         private string[] pathSegments;
+        private string parsedPath;
         private Type[] segmentTypes;
         private MemberInfo[] segmentMembers;
 
@@ -191,7 +192,8 @@ namespace QuaraVio.Core.Binding
         /// </summary>
         public void Bind(bool forcePathParse)
         {
-            if (forcePathParse || pathSegments == null)
+            // The path is parsed again when it was changed since the last parse.
+            if (forcePathParse || pathSegments == null || !string.Equals(parsedPath, propertyPath))
             {
                 ParsePropertyPath();
             }
@@ -236,6 +238,8 @@ namespace QuaraVio.Core.Binding
 
         protected virtual void ParsePropertyPath()
         {
+            parsedPath = propertyPath;
+
             if (string.IsNullOrEmpty(propertyPath))
             {
                 pathSegments = new string[0];
