@@ -20,10 +20,18 @@ namespace QuaraVio.NitroChimpWTCore.GameInput
 
         void ChangeLanes(LaneSwitch laneSwitch);
 
+        void ChangeLanesStep(LaneSwitch laneSwitch);
+
         void DoFlip(FlipType flipType);
 
         void DoStunt(StuntDirection stuntDirection);
 
+        void DoStunt(TrickType trick);
+
         void DoWheelie(bool doingWheelie);
+
+        void EnableTurbo();
+
+        void SetManualDrift(float value);
     }
 }
