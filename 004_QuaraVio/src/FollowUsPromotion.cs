@@ -1,5 +1,5 @@
 using UnityEngine;
-using QuaraVio.NitroChimpWTCore.Controllers.ReportAnalytics;
+using static QuaraVio.NitroChimpWTCore.Controllers.ReportAnalytics;
 
 /// <summary>
 /// Reports a follow action on the Twitter channel when its reward is claimed.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using QuaraVio.Core;
-using QuaraVio.NitroChimpWTCore.Controllers.ReportAnalytics;
+using static QuaraVio.NitroChimpWTCore.Controllers.ReportAnalytics;
 
 /// <summary>
 /// Reports a like action on the Facebook channel when its reward is claimed; the URL and reward

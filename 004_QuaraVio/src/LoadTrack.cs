@@ -7,7 +7,6 @@ using QuaraVio.NitroChimpWTCore;
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using QuaraVio.Core.Extensions.Unity;
 using QuaraVio.Core.SubActions;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using System.Linq;

@@ -64,9 +64,9 @@ public class MissionController : BaseBehaviour
     {
         get
         {
-            if (profileManager == null && C2gs.CanResolve<QuaraVio.ObmeZaWTCore.Controllers.ProfileManager>())
+            if (profileManager == null && C2gs.CanResolve<QuaraVio.NitroChimpWTCore.Controllers.ProfileManager>())
             {
-                profileManager = C2gs.Resolve<QuaraVio.ObmeZaWTCore.Controllers.ProfileManager>();
+                profileManager = C2gs.Resolve<QuaraVio.NitroChimpWTCore.Controllers.ProfileManager>();
             }
             return profileManager;
         }

@@ -5,6 +5,7 @@ using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers;
+using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.ObmeZaWTCore.Controllers;
 using QuaraVio.Store;
 using QuaraVio.Store.Controllers;
@@ -194,11 +195,11 @@ public class MissionReward : MonoBehaviour
                 // The cast truncates toward zero, so 999 × 0.4 = 399.6 pays 399.
                 this.rewardAmount = (int)((float)storeItem.Price.CurrencyUnits * this.backupPercentageCost);
 
-                if (storeItem.Price.Type == CurrencyType.SoftCurrency)
+                if (storeItem.Price.Type == (int)CurrencyType.SoftCurrency)
                 {
                     this.rewardType = MissionRewardType.SOFT_CURRENCY;
                 } 
-                else if (storeItem.Price.Type == CurrencyType.HardCurrency)
+                else if (storeItem.Price.Type == (int)CurrencyType.HardCurrency)
                 {
                     this.rewardType = MissionRewardType.HARD_CURRENCY;
                 }
@@ -305,11 +306,11 @@ public class MissionReward : MonoBehaviour
             {
                 this.rewardAmount = (int)((float)loadedStoreItems[k].Price.CurrencyUnits * this.backupPercentageCost);
 
-                if (loadedStoreItems[k].Price.Type == CurrencyType.SoftCurrency)
+                if (loadedStoreItems[k].Price.Type == (int)CurrencyType.SoftCurrency)
                 {
                     this.rewardType = MissionRewardType.SOFT_CURRENCY;
                 } 
-                else if (loadedStoreItems[k].Price.Type == CurrencyType.HardCurrency)
+                else if (loadedStoreItems[k].Price.Type == (int)CurrencyType.HardCurrency)
                 {
                     this.rewardType = MissionRewardType.HARD_CURRENCY;
                 }

@@ -13,7 +13,7 @@ using QuaraVio.NitroChimpWTCore.Interfaces;
 
 public class PersistentVariables : MonoBehaviour
 {
-    public enum LAST_COMPLETED_EVENT {NONE, TUTORIAL, RACE_EVENT, TOURNAMENT_EVENT}
+    public enum LAST_COMPLETED_EVENT {NONE, TUTORIAL, RACE_EVENT, TOURNAMENT_EVENT, REBOOT = NONE}
 
     private static string BIKE_TO_AWARD_AFTER_TUTORIAL = "Circus Bike";
     private static PersistentVariables instance;

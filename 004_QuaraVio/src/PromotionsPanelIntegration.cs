@@ -324,15 +324,15 @@ public class PromotionsPanelIntegration : MonoBehaviour {
 				AdsIntegration.Instance.EnableFSMForceAd ();
 			}else{
 				DialogBox.ShowDialog(
-					title: Quavarel.Language.Get("VIDEO_ON_COOLDOWN_TITLE", "MessageDialogs"), 
-					content: Quavarel.Language.Get("VIDEO_ON_COOLDOWN", "MessageDialogs"),
-					expireable: true, 
-					cancelable: true, 
-					firstButtonText: Quavarel.Language.Get("OK"),
-					checkboxes: false,
-					checkboxText: string.Empty,
-					autoDismiss: true,
-					onButtonPressed: null);
+					Quavarel.Language.Get("VIDEO_ON_COOLDOWN_TITLE", "MessageDialogs"), 
+					Quavarel.Language.Get("VIDEO_ON_COOLDOWN", "MessageDialogs"),
+					true, 
+					true, 
+					Quavarel.Language.Get("OK"),
+					false,
+					string.Empty,
+					true,
+					null);
 			}
 		}		
 	}

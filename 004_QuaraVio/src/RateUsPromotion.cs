@@ -1,6 +1,6 @@
 using UnityEngine;
 using QuaraVio.Core;
-using QuaraVio.NitroChimpWTCore.Controllers.ReportAnalytics;
+using static QuaraVio.NitroChimpWTCore.Controllers.ReportAnalytics;
 
 /// <summary>
 /// Opens the Amazon or Android store page chosen at run time and reports the review action before

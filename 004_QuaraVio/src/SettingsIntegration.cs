@@ -273,7 +273,7 @@ public class SettingsIntegration : MonoBehaviour
 
     private void DialogNetworkError()
     {
-        DialogBox.ShowDialog(Quavarel.Language.Get("NETWORK_ERROR", "MessageDialogs"), true, true);
+        DialogBox.ShowDialog(Quavarel.Language.Get("NETWORK_ERROR", "MessageDialogs"), true, true, null);
     }
 
     public void ShowFeedback()

@@ -249,7 +249,7 @@ public class SnapshotIntegration : MonoBehaviour
 		// Fades to zero over 0.6 s, ignoring time scale so the flash still plays while the game is
 		// paused.
 		flash.CrossFadeAlpha(0f, 0.6f, true);
-		audioFlash.Play();
+		audioFlash.PlayAllClips();
 	}
 	IEnumerator ShowShareCor()
 	{

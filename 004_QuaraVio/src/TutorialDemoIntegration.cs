@@ -4,6 +4,7 @@ using QuaraVio.NitroChimpWTCore.GameInput;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWTCore.Events;
+using QuaraVio.NitroChimpWT.Adapters.Input;
 using System;
 using System.Collections;
 using TMPro;

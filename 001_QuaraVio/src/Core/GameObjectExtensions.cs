@@ -165,7 +165,7 @@ namespace QuaraVio.Core
 		/// <summary>
 		/// This variant skips the empty-path check and the logging.
 		/// </summary>
-		public static void LoadLocalCollectionFromResourcePathAsync(string resourcePath, Action<Object> actionResult) {
+		public static void LoadLocalCollectionFromResourcePathAsync(this string resourcePath, Action<Object> actionResult) {
 			Object resultObject = null;
 			resultObject = Resources.Load(resourcePath);
 			

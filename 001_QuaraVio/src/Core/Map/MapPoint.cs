@@ -1,4 +1,5 @@
 using System;
+using QuaraVio.Core.Interfaces;
 using UnityEngine;
 
 namespace QuaraVio.Core.Map
@@ -50,6 +51,18 @@ namespace QuaraVio.Core.Map
                     myTransform = transform;
                 }
                 return myTransform;
+            }
+        }
+
+        /// <summary>
+        /// Shows the named effect of the effects controller on this point.
+        /// </summary>
+        public void PlayEffect(string effectName)
+        {
+            IEffectController effects = Quavarel.Resolve<IEffectController>();
+            if (effects != null)
+            {
+                effects.ShowEffect(effectName, MyTransform);
             }
         }
 

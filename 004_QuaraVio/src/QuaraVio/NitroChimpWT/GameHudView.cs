@@ -344,7 +344,7 @@ namespace QuaraVio.NitroChimpWT
 						if(TrackController.PlayerTrackVehicle.LapCount != currentLapSound)
 						{
 							if(lapSound != null)
-								lapSound.Play();
+								lapSound.PlayAllClips();
 							currentLapSound = TrackController.PlayerTrackVehicle.LapCount;
 						}
 
@@ -530,7 +530,7 @@ namespace QuaraVio.NitroChimpWT
 
 	        if(this.countdownSFX != null)
             {
-                this.countdownSFX.Play();
+                this.countdownSFX.PlayAllClips();
             }
 	    }
 

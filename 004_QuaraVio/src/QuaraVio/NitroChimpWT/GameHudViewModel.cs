@@ -1,6 +1,5 @@
 using QuaraVio.ActionProcessing;
 using QuaraVio.Contracts;
-using QuaraVio.Contracts.Localization;
 using QuaraVio.Contracts.Trace;
 using QuaraVio.Contracts.UI;
 using QuaraVio.Core;
@@ -12,7 +11,6 @@ using QuaraVio.Core.Interfaces;
 using QuaraVio.Core.NotifyPropertyChanged;
 using QuaraVio.Core.Map;
 using QuaraVio.Core.SubActions;
-using QuaraVio.Core.SubActions.Behaviors;
 using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;

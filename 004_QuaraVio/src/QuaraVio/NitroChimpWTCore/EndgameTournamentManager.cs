@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWTCore.Controllers;
-using QuaraVio.NitroChimpWTCore.Utils.Extensions;
 using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
 
 using QuaraVio.NitroChimpWT;

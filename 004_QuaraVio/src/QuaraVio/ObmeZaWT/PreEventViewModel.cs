@@ -3,7 +3,6 @@ using QuaraVio.Core.Map;
 using QuaraVio.Core.Map.Events;
 using QuaraVio.Core.NotifyPropertyChanged;
 using QuaraVio.ObmeZaWT;
-using QuaraVio.ObmeZaWT.Cameras;
 using QuaraVio.ObmeZaWTCore;
 using QuaraVio.ObmeZaWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Model;

@@ -1,12 +1,8 @@
 using QuaraVio.Contracts;
-using QuaraVio.Contracts.Json;
 using QuaraVio.Core;
 using QuaraVio.ObmeZaWT;
-using QuaraVio.ObmeZaWT.Maps;
 using QuaraVio.ObmeZaWTCore;
 using QuaraVio.ObmeZaWTCore.Controllers;
-using QuaraVio.ObmeZaWTCore.Leaderboards;
-using QuaraVio.ObmeZaWTCore.UI;
 using UnityEngine;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;

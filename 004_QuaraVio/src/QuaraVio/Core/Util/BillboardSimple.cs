@@ -11,7 +11,7 @@ namespace QuaraVio.Core.Util
     {
         private void LateUpdate()
         {
-            Camera mainCamera = Camera.main;
+            UnityEngine.Camera mainCamera = UnityEngine.Camera.main;
             if (mainCamera != null)
             {
                 Transform cameraTransform = mainCamera.transform;

@@ -44,6 +44,11 @@ namespace QuaraVio.NitroChimpWT.Map
 			}
 		}
 
+		/// <summary>
+		/// The camera that shows this point.
+		/// </summary>
+		public Transform PointCameraTransform { get; set; }
+
 		public int CoinsToUnlock {
 			get {
 				return coinsToUnlock;

@@ -1,7 +1,6 @@
 using System;
 using QuaraVio.Core;
 using QuaraVio.Core.Binding;
-using QuaraVio.Core.Extensions;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Model;
@@ -312,7 +311,7 @@ namespace QuaraVio.NitroChimpWT.UI
                             break;
                     }
 
-                    Quavarel.LogAnalytic(analyticsEvent);
+                    Quavarel.LogAnalytic(analyticsEvent, null);
                 }
         }
             

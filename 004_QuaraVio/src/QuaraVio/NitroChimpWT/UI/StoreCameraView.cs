@@ -2,7 +2,6 @@ using UnityEngine;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.Core;
-using QuaraVio.Core.Extensions;
 namespace QuaraVio.NitroChimpWT.UI
 {
     [AddComponentMenu("NitroChimpWT/UI/Store Camera mover")]

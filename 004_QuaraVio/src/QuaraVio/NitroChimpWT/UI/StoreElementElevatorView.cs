@@ -7,7 +7,6 @@ using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
-using Animation = QuaraVio.NitroChimpWT.View.Animation;
 using Random = UnityEngine.Random;
 using QuaraVio.NitroChimpWTCore.Model;
 

@@ -4,7 +4,6 @@ using QuaraVio.Core.Binding;
 using QuaraVio.Core.EventAggregator.Events;
 using QuaraVio.Core.NotifyPropertyChanged;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
-using QuaraVio.NitroChimpWT.Utils.Extensions;
 using QuaraVio.NitroChimpWTCore.Events;
 using UnityEngine;
 

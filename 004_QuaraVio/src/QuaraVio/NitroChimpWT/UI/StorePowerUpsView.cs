@@ -1,7 +1,6 @@
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
-using QuaraVio.NitroChimpWT.Utils.Extensions;
 using QuaraVio.NitroChimpWTCore.Events;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using QuaraVio.Core;
 using QuaraVio.Core.Binding;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
-using QuaraVio.NitroChimpWT.Utils.Extensions;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;

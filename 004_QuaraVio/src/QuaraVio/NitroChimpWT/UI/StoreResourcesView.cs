@@ -3,7 +3,6 @@ using QuaraVio.Core.Binding;
 using QuaraVio.Core.EventAggregator.Events;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
-using QuaraVio.NitroChimpWT.Utils.Extensions;
 using QuaraVio.NitroChimpWTCore.Events;
 using System;
 using UnityEngine;

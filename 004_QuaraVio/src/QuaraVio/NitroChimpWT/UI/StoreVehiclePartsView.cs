@@ -1,6 +1,5 @@
 using QuaraVio.Core;
 using QuaraVio.Core.Binding;
-using QuaraVio.Core.EventExtensions;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Events;

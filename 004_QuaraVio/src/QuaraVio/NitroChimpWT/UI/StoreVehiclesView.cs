@@ -1,5 +1,4 @@
 using QuaraVio.Core;
-using QuaraVio.Core.EventExtensions;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWTCore.Events;
 using System;

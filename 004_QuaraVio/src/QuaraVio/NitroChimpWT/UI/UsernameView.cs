@@ -1,6 +1,5 @@
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.NitroChimpWT.InputManagement;
 using UnityEngine;
 using QuaraVio.ObmeZaWT;
 using QuaraVio.ObmeZaWT.UI;
@@ -46,7 +45,7 @@ namespace QuaraVio.NitroChimpWT.UI
             }
         }
 
-        NitroChimpWT.UI.MapView mapView;
+        ObmeZaWT.UI.MapView mapView;
         public MapView MapView
         {
             get { 

@@ -1,7 +1,6 @@
 namespace QuaraVio.NitroChimpWTCore.Controllers
 {
 	using QuaraVio.Core;
-	using QuaraVio.Core.Extensions;
 	using QuaraVio.NitroChimpWTCore.Interfaces;
 	using UnityEngine;
 

@@ -3,7 +3,6 @@
 using System;
 using QuaraVio.Core;
 using QuaraVio.Core.EventAggregator.Events;
-using QuaraVio.Core.Helpers;
 using QuaraVio.Core.Interfaces;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Analytics;
 using QuaraVio.NitroChimpWTCore.Events;

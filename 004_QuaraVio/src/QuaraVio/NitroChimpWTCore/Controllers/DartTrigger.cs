@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using QuaraVio.Core.Audio;
 using QuaraVio.Core;
-using QuaraVio.Core.Helpers;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 

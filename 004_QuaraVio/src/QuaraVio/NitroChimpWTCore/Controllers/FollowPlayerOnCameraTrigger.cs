@@ -1,5 +1,4 @@
 using QuaraVio.Core;
-using QuaraVio.Core.Helpers;
 using UnityEngine;
 
 namespace QuaraVio.NitroChimpWTCore.Controllers

@@ -9,7 +9,6 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 	using QuaraVio.Core.Util;
 	using QuaraVio.NitroChimpWTCore.Controllers.Props;
 	using QuaraVio.NitroChimpWTCore.Events;
-	using QuaraVio.NitroChimpWTCore.Extensions;
     using QuaraVio.NitroChimpWTCore.Interfaces;
     using QuaraVio.NitroChimpWTCore.Model;
 

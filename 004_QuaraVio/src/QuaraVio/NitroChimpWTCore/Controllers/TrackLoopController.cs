@@ -2,7 +2,6 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 {
     using QuaraVio.ActionProcessing;
     using QuaraVio.Core;
-    using QuaraVio.Core.Extensions;
     using QuaraVio.Core.Interfaces;
     using QuaraVio.Core.Util;
     using QuaraVio.NitroChimpWTCore.Events;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuaraVio.Core.Util;
-using QuaraVio.NitroChimpWTCore.Helpers;
 using QuaraVio.NitroChimpWTCore.Model;
 
 namespace QuaraVio.NitroChimpWTCore.Interfaces

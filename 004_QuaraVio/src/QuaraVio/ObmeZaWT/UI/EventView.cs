@@ -3,7 +3,6 @@ using QuaraVio.Core.NotifyPropertyChanged;
 using QuaraVio.ObmeZaWT;
 using QuaraVio.NitroChimpWT.Cameras;
 using QuaraVio.ObmeZaWTCore;
-using QuaraVio.ObmeZaWTCore.Model;
 using System;
 using UnityEngine;
 using QuaraVio.ObmeZaWTCore.Controllers;

@@ -6,7 +6,6 @@ using QuaraVio.Store.Repository;
 using QuaraVio.Store.StoreEntities;
 using UnityEngine;
 
-using PackRepository = QuaraVio.Store.Repository.Implementations.Deprecated.RepositoryPacksAssetBundledv2;
 
 namespace QuaraVio.NitroChimpWT.Adapters.Repository
 {

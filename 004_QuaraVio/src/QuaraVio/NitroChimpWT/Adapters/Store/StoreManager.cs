@@ -14,11 +14,7 @@ using QuaraVio.Contracts.Repository;
 using QuaraVio.Contracts.Store;
 
 using QuaraVio.Core;
-using QuaraVio.Core.Controllers;
-using QuaraVio.Core.Components.Extensions;
 using QuaraVio.Core.Interfaces;
-using QuaraVio.Core.Repository;
-using QuaraVio.Core.Boot;
 
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
@@ -29,7 +25,6 @@ using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
 
 using QuaraVio.Store;
 using QuaraVio.Store.Controllers;
-using QuaraVio.Store.Model;
 using QuaraVio.Store.StoreEntities;
 using QuaraVio.Store.Repository;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Prime31;
 using QuaraVio;
-using QuaraVio.NitroChimpWT.Core;
 using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
 using QuaraVio.NitroChimpWT.Adapters.Legal;
