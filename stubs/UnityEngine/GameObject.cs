@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -205,6 +206,7 @@ namespace UnityEngine
                 }
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);
+            FillSerializedFields(component, 0);
             component.Attach(this);
             components.Add(component);
             if (!detached && activeInHierarchy)
@@ -227,6 +229,55 @@ namespace UnityEngine
             components[components.IndexOf(transformValue)] = rect;
             transformValue = rect;
             return rect;
+        }
+
+        /// <summary>
+        /// As Unity's serializer does for a component in a scene: serialized fields of strings,
+        /// arrays, lists and [Serializable] classes are never null.
+        /// </summary>
+        static void FillSerializedFields(object target, int depth)
+        {
+            for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    bool serialized = field.IsPublic ? !field.IsNotSerialized : field.IsDefined(typeof(SerializeField), false);
+                    if (!serialized || field.IsInitOnly || field.GetValue(target) != null)
+                    {
+                        continue;
+                    }
+                    object value = NewSerializedValue(field.FieldType, depth);
+                    if (value != null)
+                    {
+                        field.SetValue(target, value);
+                    }
+                }
+            }
+        }
+
+        static object NewSerializedValue(Type type, int depth)
+        {
+            if (type == typeof(string))
+            {
+                return string.Empty;
+            }
+            if (type.IsArray && type.GetArrayRank() == 1)
+            {
+                return Array.CreateInstance(type.GetElementType(), 0);
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return Activator.CreateInstance(type);
+            }
+            if (depth < 7 && type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(Object).IsAssignableFrom(type)
+                && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null
+                && (type.Namespace == null || !type.Namespace.StartsWith("System")))
+            {
+                object value = Activator.CreateInstance(type);
+                FillSerializedFields(value, depth + 1);
+                return value;
+            }
+            return null;
         }
 
         public T GetComponent<T>()
