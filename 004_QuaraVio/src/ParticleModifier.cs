@@ -8,7 +8,7 @@ using System.Collections.Generic;
 [ExecuteInEditMode]
 public class ParticleModifier : MonoBehaviour
 {
-  public enum MODIFIER_UPDATE_MODE { Constant, Aditive }
+  public enum MODIFIER_UPDATE_MODE { Constant, Aditive, Replace = Constant }
 
   public Transform modifierTransform;
   public float radius = 1f;

@@ -101,7 +101,7 @@ public class PreRaceConsumableSelectIntegration : MonoBehaviour {
 	/// Sentinel meaning "nothing selected". Code compares against this exact instance, so it must
 	/// not be replaced.
 	/// </summary>
-	private BasePowerUp powerupCleaner = new BasePowerUp{Id = "None", PowerupType = PowerupType.None};
+	private BasePowerUp powerupCleaner = new BasePowerUp{Id = "None", PowerupType = InGamePowerUpType.None};
 	private List<BasePowerUp> playerPowerUps = new List<BasePowerUp>();
 	private StoreCatalogController catalogController;
 	public List<BasePowerUp> PlayerPowerUps { get {return playerPowerUps;}}

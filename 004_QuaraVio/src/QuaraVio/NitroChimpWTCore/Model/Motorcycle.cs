@@ -4,7 +4,6 @@ using QuaraVio.ActionProcessing;
 using QuaraVio.Contracts.AssetBundle;
 using QuaraVio.Core;
 using QuaraVio.Core.EventAggregator.Events;
-using QuaraVio.Core.PlayMakerToolkit.ActionDefinitions;
 using QuaraVio.Core.SubActions;
 using QuaraVio.Core.Util;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Analytics;

@@ -222,5 +222,89 @@ namespace QuaraVio.NitroChimpWTCore.Model
 		public float AverageOvertakesInRace{get;set;}
 
 		public StuntStats Stunts{get;set;}
+
+		// The Update methods fold one race into the averages over TotalPlayerRaces, which the
+		// caller counts up for the race first: avg += (value - avg) / TotalPlayerRaces.
+
+		public void UpdateAverageHazardsInRace(float hazardsInRace)
+		{
+			AverageHazardsInRace = RunningAverage(AverageHazardsInRace, hazardsInRace);
+		}
+
+		public void UpdateAverageHazardsCrashed(float hazardsCrashed)
+		{
+			AverageHazardsCrashed = RunningAverage(AverageHazardsCrashed, hazardsCrashed);
+		}
+
+		/// <summary>
+		/// Counts the race's start (one start boost chance per race) and, until
+		/// UpdateAverageSuccessfullStartBoost says otherwise for the same race, a failed start
+		/// boost.
+		/// </summary>
+		public void UpdateAverageStartBoosts()
+		{
+			AverageStartBoosts = RunningAverage(AverageStartBoosts, 1f);
+			AverageSuccessfullStartBoosts = RunningAverage(AverageSuccessfullStartBoosts, 0f);
+		}
+
+		/// <summary>
+		/// Turns the race's start boost, counted as failed by UpdateAverageStartBoosts, into a
+		/// successful one, so AverageSuccessfullStartBoosts is the share of races with a successful
+		/// start boost.
+		/// </summary>
+		public void UpdateAverageSuccessfullStartBoost()
+		{
+			if (TotalPlayerRaces > 0f)
+			{
+				AverageSuccessfullStartBoosts = Mathf.Min(1f, AverageSuccessfullStartBoosts + 1f / TotalPlayerRaces);
+			}
+			else
+			{
+				AverageSuccessfullStartBoosts = 1f;
+			}
+		}
+
+		public void UpdateAveragePickupsInRace(float pickupsInRace)
+		{
+			AveragePickupsInRace = RunningAverage(AveragePickupsInRace, pickupsInRace);
+		}
+
+		public void UpdateAveragePickedRacePickups(float pickedPickups)
+		{
+			AveragePickedRacePickups = RunningAverage(AveragePickedRacePickups, pickedPickups);
+		}
+
+		public void UpdateAverageItemUsedCount(float itemsUsed)
+		{
+			AverageItemsUsed = RunningAverage(AverageItemsUsed, itemsUsed);
+		}
+
+		public void UpdateAverageBoostOverPercentage(float boostOverPercentage)
+		{
+			AverageBoostOverPercentage = RunningAverage(AverageBoostOverPercentage, boostOverPercentage);
+		}
+
+		public void UpdateAverageBumpsInRace(float bumpsInRace)
+		{
+			AverageBumpsInRace = RunningAverage(AverageBumpsInRace, bumpsInRace);
+		}
+
+		public void UpdateAverageOvertakesInRace(float overtakesInRace)
+		{
+			AverageOvertakesInRace = RunningAverage(AverageOvertakesInRace, overtakesInRace);
+		}
+
+		/// <summary>
+		/// For the first race counted the race's value is the average.
+		/// </summary>
+		private float RunningAverage(float average, float raceValue)
+		{
+			if (TotalPlayerRaces <= 1f)
+			{
+				return raceValue;
+			}
+
+			return average + (raceValue - average) / TotalPlayerRaces;
+		}
 	}
 }

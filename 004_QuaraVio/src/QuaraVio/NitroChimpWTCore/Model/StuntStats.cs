@@ -102,6 +102,36 @@ namespace QuaraVio.NitroChimpWTCore.Model
         }
 
         /// <summary>
+        /// Counts one trick of the given type at the given chain place (0 to 3). A place outside
+        /// the chain, or a type outside the arrays, is ignored.
+        /// </summary>
+        public void UpdateStat(int chainIndex, TrickType trickType)
+        {
+            float[] counts = this[chainIndex];
+            int trickIndex = (int)trickType;
+            if (counts != null && trickIndex >= 0 && trickIndex < counts.Length)
+            {
+                counts[trickIndex] += 1f;
+            }
+        }
+
+        /// <summary>
+        /// Sets every per-trick total of the four chain places back to zero; the arrays keep their
+        /// size.
+        /// </summary>
+        public void ClearTotals()
+        {
+            for (int i = 0; i < ChainTotal; i++)
+            {
+                float[] counts = this[i];
+                if (counts != null)
+                {
+                    Array.Clear(counts, 0, counts.Length);
+                }
+            }
+        }
+
+        /// <summary>
         /// Any index outside 0 to 3 returns null instead of throwing.
         /// </summary>
         public float[] this [int i]

@@ -12,8 +12,50 @@ namespace QuaraVio.NitroChimpWTCore.Model
 	[RequireComponent(typeof(BoxCollider))]
 	public class VehiclePartCache : DestructablePartCache
     {
+        [SerializeField]
+        private bool crashPart;
+
+        [SerializeField]
+        private bool enabledWhileRacing = true;
+
         public VehiclePartCache()
         {
+        }
+
+        /// <summary>
+        /// True for a part that belongs to the vehicle's crash (pieces that fly off).
+        /// </summary>
+        public bool CrashPart
+        {
+            get { return crashPart; }
+        }
+
+        /// <summary>
+        /// False for a crash part that stays hidden while the vehicle races.
+        /// </summary>
+        public bool EnabledWhileRacing
+        {
+            get { return enabledWhileRacing; }
+        }
+
+        /// <summary>
+        /// The part's own copy of its renderer's material, made on first read; the vehicle shares
+        /// it with its other parts and destroys it with itself. Null when the part has no renderer.
+        /// </summary>
+        public Material MaterialCache
+        {
+            get { return HasRenderer ? MyRenderer.material : null; }
+        }
+
+        /// <summary>
+        /// Draws the part with the given material (the one the vehicle's parts share).
+        /// </summary>
+        public void UpdateCacheMaterial(Material material)
+        {
+            if (HasRenderer && material != null)
+            {
+                MyRenderer.sharedMaterial = material;
+            }
         }
 
 		public void UseSpecialShader()

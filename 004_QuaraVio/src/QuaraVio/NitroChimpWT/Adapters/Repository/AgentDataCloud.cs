@@ -3,7 +3,6 @@ using UnityEngine;
 using QuaraVio.Core.Gamification;
 using Bitrave.Azure;
 using System.Collections.Generic;
-using QuaraVio.Contracts.Core.Models.Resources;
 using QuaraVio.NitroChimpWT.TrimProfile;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;

@@ -1095,7 +1095,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Analytics
 						this.ReportEquipmentAnalytic(contextParamCollection, partType, motorcycle.Parts[i].PartName);
 					}
 
-					this.ReportEquipmentAnalytic(contextParamCollection, "Character", this.EntityTarget.Character.CharacterType.ToString());
+					this.ReportEquipmentAnalytic(contextParamCollection, "Character", this.EntityTarget.DriverCharacter.CharacterType.ToString());
 
 					// Log Character accessories
 					for (int i = 0; i < character.Accesories.Length; i++)
