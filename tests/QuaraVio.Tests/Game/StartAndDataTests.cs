@@ -1,0 +1,248 @@
+using System;
+using System.IO;
+using System.Linq;
+using DeltaDNA;
+using QuaraVio.Contracts.Trace;
+using QuaraVio.Core;
+using QuaraVio.NitroChimpWTCore.Interfaces;
+using QuaraVio.NitroChimpWT.Adapters.Components.Android;
+using QuaraVio.NitroChimpWT.Adapters.Legal;
+using QuaraVio.NitroChimpWT.Adapters.Repository;
+using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Controllers.QualityLevelSettings;
+using QuaraVio.NitroChimpWTCore.Events;
+using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
+using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.ObmeZaWTCore.Controllers;
+using QuaraVio.Store.Controllers;
+using QuaraVio.Tests.Core;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+using Xunit;
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>G1: the first scene's GameSetup composes the game, sets the quality and saves the player's data.</summary>
+    public class StartTests
+    {
+        static string SavedPreferences()
+        {
+            string file = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+            return File.Exists(file) ? File.ReadAllText(file) : string.Empty;
+        }
+
+        [Fact]
+        public void G1_GameSetupComposesTheGameAndSavesTheProfileWhenFocusIsLost()
+        {
+            QualityLevelManager.Instance.QualityLevelSettings = 0;
+
+            StartAndDataScene.StartGame();
+
+            Assert.IsType<DeltaDNAAndroid>(Quavarel.Trace);
+            Assert.Same(Quavarel.Resolve<StoreManagerBase>(), Quavarel.Resolve<IStoreProfileUpdater>());
+            Assert.Equal(QualityElements.UseShieldParticles, QualityLevelManager.Instance.QualityLevelSettings);
+            Assert.NotNull(Object.FindObjectOfType<TimeEventsManager>());
+
+            SceneManager.LoadScene("Map");
+            EngineLoop.Step();
+            Assert.NotNull(Object.FindObjectOfType<LevelManager>());
+            Assert.Null(Object.FindObjectOfType<TimeEventsManager>());
+            Assert.Same(GameSetup.Instance, Object.FindObjectOfType<GameSetup>());
+
+            ProfileManager profiles = StartAndDataScene.FreshProfile();
+            profiles.CurrentPlayerProfile.Name = "Rider";
+            EngineLoop.Broadcast("OnApplicationFocus", true);
+            Assert.DoesNotContain("Rider", SavedPreferences());
+            EngineLoop.Broadcast("OnApplicationFocus", false);
+            Assert.Contains("Rider", SavedPreferences());
+        }
+
+        [Fact]
+        public void G1_TheDebugMenuIsMadeOnTheFirstSceneLoadedWhileDebugIsEnabled()
+        {
+            GameSetup setup = StartAndDataScene.StartGame();
+            Resources.PlaceForTests("StaticPrefabs/SRDebugger.Init", new GameObject("SRDebugger.Init"));
+            ProfileManager profiles = Quavarel.Resolve<ProfileManager>();
+
+            profiles.DebugEnable = 0;
+            new GameObject("Map").AddComponent<SceneLoaderNotifier>();
+            EngineLoop.Step();
+            Assert.Equal(0, setup.transform.childCount);
+
+            profiles.DebugEnable = 1;
+            new GameObject("Garage").AddComponent<SceneLoaderNotifier>();
+            new GameObject("Race").AddComponent<SceneLoaderNotifier>();
+            EngineLoop.Step();
+            Assert.Equal(1, setup.transform.childCount);
+            Assert.Equal("SRDebugger.Init(Clone)", setup.transform.GetChild(0).name);
+            profiles.DebugEnable = 0;
+        }
+    }
+
+    /// <summary>G2: labels show the sheets' text in the current language and follow a language switch.</summary>
+    public class LocalisationTests : IDisposable
+    {
+        public LocalisationTests()
+        {
+            StartAndDataScene.StartGame();
+        }
+
+        public void Dispose()
+        {
+            Quavarel.Language.SwitchLanguage("en");
+        }
+
+        [Fact]
+        public void G2_LabelsShowTheSheetsTextAndFollowALanguageSwitch()
+        {
+            var priceObject = new GameObject("Price");
+            priceObject.SetActive(false);
+            var price = priceObject.AddComponent<Text>();
+            var priceBinding = priceObject.AddComponent<LocalizedBinding_uGUI>();
+            Inspector.Set(priceBinding, "text", price);
+            Inspector.Set(priceBinding, "key", "FREE");
+            Inspector.Set(priceBinding, "sheetTitle", "General");
+            Inspector.Set(priceBinding, "useUppercase", true);
+            priceObject.SetActive(true);
+            var lockObject = new GameObject("Lock");
+            lockObject.SetActive(false);
+            var lockText = lockObject.AddComponent<TextMeshProUGUI>();
+            var lockBinding = lockObject.AddComponent<LocalizedBindingWord_TextMeshPro>();
+            Inspector.Set(lockBinding, "text", lockText);
+            Inspector.Set(lockBinding, "key", "ITEM_LOCKED_BY_LEVEL_PRE");
+            Inspector.Set(lockBinding, "sheetTitle", "MessageDialogs");
+            Inspector.Set(lockBinding, "word", "5");
+            lockObject.SetActive(true);
+
+            EngineLoop.Step();
+            Assert.Equal("FREE", price.text);
+            Assert.Equal("Unlocks at level 5", lockText.text);
+
+            Assert.True(Quavarel.Language.SwitchLanguage("es"));
+            Quavarel.EventAggregator.GetEvent<SwitchLanguageEvent>().Publish();
+            Assert.Equal("GRATIS", price.text);
+            Assert.Equal("Se desbloquea en el nivel 5", lockText.text);
+
+            Assert.False(Quavarel.Language.SwitchLanguage("xx"));
+            Assert.Equal("Gratis", Quavarel.Language.Get("FREE", "General"));
+        }
+    }
+
+    /// <summary>G3: the player's profile, kept in the preferences, with its inventory, event progress and flags.</summary>
+    public class ProfileTests
+    {
+        public ProfileTests()
+        {
+            StartAndDataScene.StartGame();
+        }
+
+        [Fact]
+        public void G3_TheProfileKeepsItsInventoryEventProgressAndFlagsUntilItIsReset()
+        {
+            ProfileManager profiles = StartAndDataScene.FreshProfile();
+            var bike = new MotorcyleBaseDefinition { Id = "bike_01", Name = "Raptor" };
+            var nitro = new BasePowerUp { Id = "nitro", ItemQuantity = 3 };
+            Assert.True(profiles.AddItem(bike, 1));
+            Assert.True(profiles.AddItem(nitro, 3));
+            profiles.CurrentPlayerProfile.SelectedVehicleId = "bike_01";
+            profiles.GetEventProfileById("desert_1", false).HasGoldMedal = true;
+            profiles.CurrentPlayerProfile.ControlGroup = 2;
+            profiles.CurrentPlayerProfile.DebugEnable = 1;
+            string id = profiles.CurrentPlayerProfile.Id;
+            profiles.SaveCurrentPlayerProfile();
+
+            // Read back from the preferences, as on the next start of the game.
+            profiles.CurrentPlayerProfile = null;
+            int controlGroup = -1;
+            profiles.GetControlGroupAsync(group => controlGroup = group);
+
+            Assert.Equal(id, profiles.CurrentPlayerProfile.Id);
+            Assert.Equal("Raptor", profiles.GetVehicleById("bike_01").Name);
+            Assert.True(profiles.IsItemEquipped(bike));
+            Assert.True(profiles.IsPowerUp(nitro));
+            Assert.Equal(3, profiles.ItemQuantity(nitro));
+            Assert.True(profiles.GetEventProfileById("desert_1", false).HasGoldMedal);
+            Assert.Equal(2, controlGroup);
+            Assert.Equal(1, profiles.DebugEnable);
+
+            profiles.ResetEventProfiles("desert_1");
+            Assert.False(profiles.GetEventProfileById("desert_1", false).HasGoldMedal);
+            profiles.RestoreDefaultValuesCurrentPlayerProfile();
+            Assert.NotEqual(id, profiles.CurrentPlayerProfile.Id);
+            Assert.Null(profiles.GetVehicleById("bike_01"));
+            profiles.DebugEnable = 0;
+        }
+    }
+
+    /// <summary>G4: experience from the game's experience table raises the level, with rewards, caps and a report.</summary>
+    public class ExperienceTests
+    {
+        readonly ProfileExperienceManager experience;
+        readonly PlayerProfile profile;
+
+        public ExperienceTests()
+        {
+            // A new process: the experience manager finds no table repository until GameSetup registers one.
+            Quavarel.UnregisterSingleton<IRepositoryExperienceTables>();
+            StartAndDataScene.StartGame();
+            PlayerPrefs.SetInt(CoppaView.COPPA_VALIDATE_KEY, 30);
+            var table = ScriptableObject.CreateInstance<ExperienceRowAssetCollection>();
+            table.LevelCap = 3;
+            AddRow(table, "{\"Level\":1,\"MaxExperienceValue\":100,\"ResourceCaps\":[{\"ResourceType\":\"SoftCurrency\",\"MaxResourceValue\":500}]}");
+            AddRow(table, "{\"Level\":2,\"MaxExperienceValue\":200,\"ResourceCaps\":[{\"ResourceType\":\"SoftCurrency\",\"MaxResourceValue\":1000,\"ValueToAdd\":300},{\"ResourceType\":\"HardCurrency\",\"ValueToAdd\":5}]}");
+            AddRow(table, "{\"Level\":3,\"MaxExperienceValue\":300}");
+            Resources.PlaceForTests("AssetCollections/Experience", table);
+            experience = Quavarel.Resolve<ProfileExperienceManager>();
+            profile = StartAndDataScene.FreshProfile().CurrentPlayerProfile;
+        }
+
+        static void AddRow(ExperienceRowAssetCollection table, string savedRow)
+        {
+            Inspector.Set(table.AddItem(), "serializeditem", savedRow);
+        }
+
+        [Fact]
+        public void G4_ExperienceOverTheLevelCarriesIntoALevelUpWithItsRewardsCapsAndReport()
+        {
+            experience.ReloadProfileExperienceTable(0f);
+            profile.Resources.SoftCurrency.Quantity = 900;
+            profile.Resources.Experience.Quantity = 150;
+            int reported = DDNA.Instance.RecordedEvents.Count;
+
+            experience.ReloadProfileExperienceTable(profile.Resources.Experience.Quantity);
+
+            Assert.Equal(2, experience.CurrentPlayerLevel);
+            Assert.Equal(3, experience.LevelCap);
+            Assert.Equal(50f, profile.Resources.Experience.Quantity);
+            Assert.Equal(0.25f, experience.GetCurrentLevelProgress(50f));
+            Assert.Equal(5f, profile.Resources.HardCurrency.Quantity);
+            Assert.Equal(1000f, profile.Resources.SoftCurrency.MaxQuantity);
+            Assert.Equal(1000f, profile.Resources.SoftCurrency.Quantity);
+            DDNA.RecordedEvent levelUp = Assert.Single(DDNA.Instance.RecordedEvents.Skip(reported));
+            Assert.Equal("levelUp", levelUp.Name);
+            Assert.Equal(2, levelUp.Parameters["userLevel"]);
+            Assert.Equal(25, levelUp.Parameters["userXP"]);
+        }
+
+        [Fact]
+        public void G4_AReloadWithoutReportGrantsNothingAndExperiencePastTheLastLevelIsFullProgress()
+        {
+            experience.ReloadProfileExperienceTable(0f);
+            profile.Resources.Experience.Quantity = 450;
+
+            experience.ReloadProfileExperienceTable(profile.Resources.Experience.Quantity, false);
+            Assert.Equal(3, experience.CurrentPlayerLevel);
+            Assert.Equal(0f, profile.Resources.HardCurrency.Quantity);
+            Assert.Equal(150f, profile.Resources.Experience.Quantity);
+
+            profile.Resources.Experience.Quantity = 1000;
+            experience.ReloadProfileExperienceTable(profile.Resources.Experience.Quantity, false);
+            Assert.Equal(3, experience.CurrentExperienceRow.Level);
+            Assert.Null(experience.NextExperienceRow);
+            Assert.Equal(1f, experience.GetCurrentLevelProgress(1000f));
+        }
+    }
+}
