@@ -47,13 +47,17 @@ namespace UnityEngine
         static readonly string[] textExtensions = { ".xml", ".txt", ".json", ".bytes", ".csv" };
         static readonly Dictionary<string, Object> placed = new Dictionary<string, Object>();
 
-        /// <summary>For tests only: the path gives this asset until EngineLoop.Reset; null takes it away.</summary>
+        /// <summary>
+        /// For tests only: the path gives this asset until EngineLoop.Reset; null takes it away. A
+        /// GameObject placed leaves the scene and becomes a prefab: only its copies run.
+        /// </summary>
         public static void PlaceForTests(string path, Object asset)
         {
             placed.Remove(path);
             if (asset != null)
             {
                 placed.Add(path, asset);
+                (asset as GameObject)?.DetachFromScene();
             }
         }
 

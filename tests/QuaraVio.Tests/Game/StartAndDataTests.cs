@@ -8,11 +8,14 @@ using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWT.Adapters.Components.Android;
 using QuaraVio.NitroChimpWT.Adapters.Legal;
 using QuaraVio.NitroChimpWT.Adapters.Repository;
+using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers;
+using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Controllers.QualityLevelSettings;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
 using QuaraVio.ObmeZaWTCore.Controllers;
 using QuaraVio.Store.Controllers;
 using QuaraVio.Tests.Core;
@@ -243,6 +246,101 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(3, experience.CurrentExperienceRow.Level);
             Assert.Null(experience.NextExperienceRow);
             Assert.Equal(1f, experience.GetCurrentLevelProgress(1000f));
+        }
+    }
+
+    /// <summary>G5: a game data file read from the copy shipped with the game, the device's cache and the data server.</summary>
+    public class GameDataTests : IDisposable
+    {
+        const string Rewards = "<REWARDS><VERSION>{0}</VERSION><REWARD><LEVEL>1</LEVEL><FIRST_PLACE>{1}</FIRST_PLACE></REWARD></REWARDS>";
+
+        readonly GameSetup setup;
+        readonly string server = Path.Combine(Path.GetTempPath(), "QuaraVio.DataServer." + Guid.NewGuid().ToString("N"));
+        readonly string serverUrl = SerializedDataManager.DataServerUrl;
+        readonly string cache = SerializedDataManager.GetXPRewardDataUrl(true);
+
+        public GameDataTests()
+        {
+            setup = StartAndDataScene.StartGame();
+            Directory.CreateDirectory(server);
+            Directory.CreateDirectory(Path.GetDirectoryName(cache));
+            SerializedDataManager.DataServerUrl = "file://" + server;
+        }
+
+        public void Dispose()
+        {
+            SerializedDataManager.DataServerUrl = serverUrl;
+            Application.internetReachability = NetworkReachability.NotReachable;
+            File.Delete(cache);
+            Directory.Delete(server, true);
+        }
+
+        ExperienceRewardContainer Load()
+        {
+            ExperienceRewardContainer loaded = null;
+            setup.StartCoroutine(ExperienceRewardContainer.GetWWWTextResourceCR(
+                SerializedDataManager.GetDefaultXPRewardsDataUrl(), cache, SerializedDataManager.GetXPRewardDataUrl(), container => loaded = container));
+            EngineLoop.Run(3);
+            return loaded;
+        }
+
+        [Fact]
+        public void G5_TheNewestOfTheShippedCachedAndServedDataWinsAndADownloadIsCached()
+        {
+            File.WriteAllText(cache, string.Format(Rewards, "1.1.0", 70));
+            File.WriteAllText(Path.Combine(server, "XP_Rewards.xml"), string.Format(Rewards, "1.2.0", 90));
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+            ExperienceRewardContainer rewards = Load();
+
+            Assert.Equal("1.2.0", rewards.Version);
+            Assert.Equal(90f, Assert.Single(rewards.ItemList).RewardAtFirstPlace);
+            Assert.Contains("<VERSION>1.2.0</VERSION>", File.ReadAllText(cache));
+        }
+
+        [Fact]
+        public void G5_OfflineTheCacheIsReadAndAnUnreadableCacheLeavesTheShippedData()
+        {
+            File.WriteAllText(cache, string.Format(Rewards, "1.1.0", 70));
+            Assert.Equal(70f, Load().ItemList[0].RewardAtFirstPlace);
+
+            File.WriteAllText(cache, "<REWARDS><VERSION>9.0.0");
+            ExperienceRewardContainer shipped = Load();
+            Assert.Equal("1.0.0", shipped.Version);
+            Assert.Equal(new[] { 1, 2 }, shipped.ItemList.Select(reward => reward.Level));
+        }
+    }
+
+    /// <summary>G6: the game's configuration and the balance tables that pay a race.</summary>
+    public class BalanceTests
+    {
+        public BalanceTests()
+        {
+            StartAndDataScene.StartGame();
+            GlobalBalanceDataManager.ClearData();
+            new GameObject("Balance").AddComponent<GlobalBalanceDataManager>();
+            EngineLoop.Run(3);
+        }
+
+        [Fact]
+        public void G6_TheConfigurationAndTheShippedBalanceTablesPayARace()
+        {
+            NitroGameConfiguration configuration = Quavarel.Resolve<GameConfigurationManager>().CurrentConfigurationFile;
+
+            Assert.Equal(180f, configuration.EnergyConfiguration.TimeToAddResourceInSeconds);
+            Assert.Equal(300f, configuration.TournamentRewardCapTime.TimeToAddResourceInSeconds);
+            Assert.Equal(55f, GlobalBalanceDataManager.GetExperienceRewardFromPlayerLevel(2, 2));
+            Assert.Equal(400f, GlobalBalanceDataManager.GetCoinPayoutRewardForRace(2, 1));
+        }
+
+        [Fact]
+        public void G6_RepeatedRacesPayTheGrindColumnAndUnlistedLevelsPayTheBase()
+        {
+            Assert.Equal(200f, GlobalBalanceDataManager.GetCoinPayoutRewardForRace(2, 1, true));
+            Assert.Equal(80f, GlobalBalanceDataManager.GetCoinPayoutRewardForRace(2, 5, true));
+            Assert.Equal(100f, GlobalBalanceDataManager.GetCoinPayoutRewardForRace(9, 1));
+            Assert.Equal(15f, GlobalBalanceDataManager.GetExperienceRewardFromPlayerLevel(2, 6));
+            Assert.Equal(0f, GlobalBalanceDataManager.GetExperienceRewardFromPlayerLevel(9, 1));
         }
     }
 }
