@@ -48,17 +48,13 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> placed = new Dictionary<string, Object>();
 
         /// <summary>
-        /// For tests only: the path gives this asset until EngineLoop.Reset; null takes it away. A
-        /// GameObject placed leaves the scene and becomes a prefab: only its copies run.
+        /// For tests only: the path gives this asset until EngineLoop.Reset. A GameObject placed
+        /// leaves the scene, as a prefab asset is: only its copies run.
         /// </summary>
         public static void PlaceForTests(string path, Object asset)
         {
-            placed.Remove(path);
-            if (asset != null)
-            {
-                placed.Add(path, asset);
-                (asset as GameObject)?.DetachFromScene();
-            }
+            placed[path] = asset;
+            (asset as GameObject)?.DetachFromScene();
         }
 
         internal static void ClearPlaced()

@@ -2,9 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using DeltaDNA;
-using QuaraVio.Contracts.Trace;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Components.Commons;
+using QuaraVio.NitroChimpWT.Adapters.Legal;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Controllers.Analytics;
@@ -73,13 +73,18 @@ namespace QuaraVio.Tests.Game
     }
 
     /// <summary>G33: the game's analytics events go to deltaDNA through the trace provider GameSetup opens.</summary>
-    public class AnalyticsTests
+    public class AnalyticsTests : IDisposable
     {
+        public void Dispose()
+        {
+            CoppaView.ResetCoppaPrefs();
+        }
+
         [Fact]
         public void G33_AnEventWithRangedCountsAndTimesIsRecordedByDeltaDNA()
         {
             StartAndDataScene.StartGame();
-            PlayerPrefs.SetInt(QuaraVio.NitroChimpWT.Adapters.Legal.CoppaView.COPPA_VALIDATE_KEY, 30);
+            PlayerPrefs.SetInt(CoppaView.COPPA_VALIDATE_KEY, 30);
             var context = new GameContextParameterCollection();
             context.AddRanged("Races", 7);
             context.AddRanged("Lap", DateTime.MinValue.AddMinutes(1).AddSeconds(15));
@@ -129,6 +134,7 @@ namespace QuaraVio.Tests.Game
         {
             SROptions.Current.PropertyChanged -= OnOptionChanged;
             SROptions.Current.ExperienceMultiplier = 1;
+            GlobalBalanceDataManager.ClearData();
             Screen.SetResolution(1280, 720, true);
         }
 

@@ -2,9 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using DeltaDNA;
-using QuaraVio.Contracts.Trace;
 using QuaraVio.Core;
-using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWT.Adapters.Components.Android;
 using QuaraVio.NitroChimpWT.Adapters.Legal;
 using QuaraVio.NitroChimpWT.Adapters.Repository;
@@ -13,6 +11,7 @@ using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Controllers.QualityLevelSettings;
 using QuaraVio.NitroChimpWTCore.Events;
+using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
@@ -23,8 +22,8 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace QuaraVio.Tests.Game
 {
@@ -181,7 +180,7 @@ namespace QuaraVio.Tests.Game
     }
 
     /// <summary>G4: experience from the game's experience table raises the level, with rewards, caps and a report.</summary>
-    public class ExperienceTests
+    public class ExperienceTests : IDisposable
     {
         readonly ProfileExperienceManager experience;
         readonly PlayerProfile profile;
@@ -200,6 +199,11 @@ namespace QuaraVio.Tests.Game
             Resources.PlaceForTests("AssetCollections/Experience", table);
             experience = Quavarel.Resolve<ProfileExperienceManager>();
             profile = StartAndDataScene.FreshProfile().CurrentPlayerProfile;
+        }
+
+        public void Dispose()
+        {
+            CoppaView.ResetCoppaPrefs();
         }
 
         static void AddRow(ExperienceRowAssetCollection table, string savedRow)
@@ -312,7 +316,7 @@ namespace QuaraVio.Tests.Game
     }
 
     /// <summary>G6: the game's configuration and the balance tables that pay a race.</summary>
-    public class BalanceTests
+    public class BalanceTests : IDisposable
     {
         public BalanceTests()
         {
@@ -322,9 +326,15 @@ namespace QuaraVio.Tests.Game
             EngineLoop.Run(3);
         }
 
+        public void Dispose()
+        {
+            GlobalBalanceDataManager.ClearData();
+        }
+
         [Fact]
         public void G6_TheConfigurationAndTheShippedBalanceTablesPayARace()
         {
+            // The build's configuration asset keeps no definition (its field is not serialized), so the defaults are in use.
             NitroGameConfiguration configuration = Quavarel.Resolve<GameConfigurationManager>().CurrentConfigurationFile;
 
             Assert.Equal(180f, configuration.EnergyConfiguration.TimeToAddResourceInSeconds);
