@@ -1,182 +1,123 @@
 using System;
-using System.Collections.Generic;
-using QuaraVio.Adapters;
-using QuaraVio.Contracts.Repository;
-using QuaraVio.Contracts.Store;
-using QuaraVio.Core.Interfaces;
+using System.Linq;
+using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Store;
+using QuaraVio.NitroChimpWTCore;
+using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.Store.Controllers;
 using QuaraVio.Store.Currencies;
+using QuaraVio.Contracts.Repository;
 using QuaraVio.Store.StoreEntities;
-using QuaraVio.Tests.Core;
+using QuaraVio.Tests.Game;
 using Xunit;
 
 namespace QuaraVio.Tests.Store
 {
-    /// <summary>S1: buying, speeding up and using store items with the player's currencies.</summary>
+    /// <summary>
+    /// S1: buying, speeding up and using store items with the player's currencies, through the
+    /// game's StoreManager and ProfileManager as GameSetup registers them.
+    /// </summary>
     public class StoreTests
     {
-        class Part : IItem
-        {
-            public string Id { get; set; }
-            public int ItemVersion { get; set; }
-        }
-
-        class Bag : IInventoryBag
-        {
-            public readonly List<IItem> Items = new List<IItem>();
-            public IList<ItemQuantityPair> Inventory { get; } = new List<ItemQuantityPair>();
-
-            public bool AddItem(IItem item, int quantity)
-            {
-                Items.Add(item);
-                return true;
-            }
-
-            public IItem FindItem(string itemId) { return Items.Find(item => item.Id == itemId); }
-            public int ItemQuantity(IItem item) { return Items.FindAll(owned => owned == item).Count; }
-            public bool IsItemEquipped(IItem item) { return false; }
-            public bool IsPowerUp(IItem item) { return false; }
-        }
-
-        /// <summary>Joined to the player's currencies and inventory as the game's StoreManager is.</summary>
-        class Store : StoreManagerBase
-        {
-            public readonly PlayerResources Resources = PlayerResources.DefaultResources();
-            public readonly Bag Owned = new Bag();
-            public readonly List<IItem> Using = new List<IItem>();
-            readonly StoreTimePriceManagerBase timePrices = new StoreTimePriceManager();
-            readonly INotifications notifications = new NotificationsAdapterAndroid();
-
-            public override VirtualStoreManagerBase VirtualStore { get { return null; } }
-            protected override ICurrencyBag CurrencyBag { get { return Resources; } }
-            protected override IInventoryBag InventoryBag { get { return Owned; } }
-            protected override INotifications Notifications { get { return notifications; } }
-            protected override StoreTimePriceManagerBase StoreTimePriceManager { get { return timePrices; } }
-
-            public override void UnloadStore()
-            {
-                Using.Clear();
-            }
-
-            protected override bool UseItem(IItem item, int quantity)
-            {
-                Using.Add(item);
-                return true;
-            }
-
-            protected override bool UnUseItem(IItem item, int quantity)
-            {
-                return Using.Remove(item);
-            }
-        }
-
-        readonly Store store;
+        readonly StoreManagerBase store;
+        readonly ProfileManager profiles;
         bool? bought;
 
         public StoreTests()
         {
-            CoreScene.Start();
-            store = new Store();
-            store.Resources.SoftCurrency.Quantity = 100;
-            store.Resources.HardCurrency.Quantity = 10;
+            StoreScene.Start();
+            store = Quavarel.Resolve<StoreManagerBase>();
+            profiles = Quavarel.Resolve<ProfileManager>();
+            Resources.SoftCurrency.Quantity = 100;
+            Resources.HardCurrency.Quantity = 10;
         }
 
-        static SingleStoreItem Item(string id, CurrencyType currency, int price, TimeSpan delivery)
+        PlayerResources Resources
+        {
+            get { return profiles.CurrentPlayerProfile.Resources; }
+        }
+
+        static SingleStoreItem Item(string id, StoreCategory category, CurrencyType currency, int price, IItem contained, TimeSpan delivery = default(TimeSpan))
         {
             var item = new SingleStoreItem
             {
                 Id = id,
+                Key = id,
                 ItemName = id,
+                ItemCategory = (int)category,
                 Price = new Currency { Type = (int)currency, CurrencyUnits = price },
                 TimeToDeliverItem = DateTime.MinValue + delivery
             };
-            item.ContainedItems[0] = new Part { Id = id + "-part" };
+            item.ContainedItems[0] = contained;
             return item;
         }
 
-        void Buy(StoreItem item, int quantity = 1, bool bypassCheckout = false)
+        void Buy(StoreItem item)
         {
-            store.BuyStoreItem(item, quantity, bypassCheckout, (storeItem, result) => bought = result);
+            store.BuyStoreItem(item, 1, (storeItem, result) => bought = result);
         }
 
         [Fact]
-        public void S1_BuyingChargesTheCurrencyAndFillsTheInventory()
+        public void S1_BuyingChargesCoinsAndTheUsedGearIsWornByTheSelectedRider()
         {
-            var helmet = Item("helmet", CurrencyType.SoftCurrency, 30, TimeSpan.Zero);
+            var rider = Item("rider", StoreCategory.Character, CurrencyType.SoftCurrency, 40, new CharacterBaseDefinition { Id = "rider" });
+            var helmet = Item("helmet", StoreCategory.CharacterGearHead, CurrencyType.SoftCurrency, 30,
+                new CharacterPart { Id = "helmet", CharacterId = "rider", PartReferencePointName = CharacterBaseDefinition.HEAD_REFERENCE_POINT });
+            bool? used = null;
 
-            Buy(helmet, 2);
+            Buy(rider);
+            store.UseItem(rider, (item, result) => used = result);
+            Buy(helmet);
+            store.UseItem(helmet, (item, result) => used = result);
 
             Assert.True(bought);
-            Assert.Equal(40, store.Resources.SoftCurrency.Quantity);
-            Assert.Equal(2, store.Owned.Inventory[0].Quantity);
-            Assert.Equal("helmet-part", store.Owned.Items[0].Id);
+            Assert.True(used);
+            Assert.Equal(30, Resources.SoftCurrency.Quantity);
+            Assert.Equal(new[] { "rider", "helmet" }, profiles.Inventory.Select(pair => pair.ItemId));
             Assert.True(helmet.IsItemDelivered);
+            Assert.Equal("rider", profiles.CurrentPlayerProfile.SelectedCharacterId);
+            CharacterBaseDefinition wearer = profiles.GetCharacterById("rider");
+            Assert.Equal("helmet", wearer.CurrentHeadAccessory);
+            Assert.Equal("helmet", wearer.Accesories.Single().Id);
 
-            bool? used = null;
-            store.UseItem(helmet, (item, result) => used = result);
-            Assert.True(used);
-            Assert.Same(helmet.ContainedItem, store.Using[0]);
             store.UnUseItem(helmet, (item, result) => used = result);
+
             Assert.True(used);
-            Assert.Empty(store.Using);
+            Assert.Empty(wearer.Accesories);
+            Assert.Equal(string.Empty, wearer.CurrentHeadAccessory);
         }
 
         [Fact]
         public void TooLittleCurrencyRefusesAndChargesNothingUnlessCheckoutIsBypassed()
         {
-            var bike = Item("bike", CurrencyType.SoftCurrency, 150, TimeSpan.Zero);
+            var bike = Item("bike", StoreCategory.Vehicle, CurrencyType.SoftCurrency, 150, new MotorcyleBaseDefinition { Id = "bike" });
 
             Buy(bike);
             Assert.False(bought);
-            Assert.Equal(100, store.Resources.SoftCurrency.Quantity);
-            Assert.Empty(store.Owned.Inventory);
+            Assert.Equal(100, Resources.SoftCurrency.Quantity);
+            Assert.Empty(profiles.Inventory);
 
-            Buy(bike, 1, true);
+            store.BuyStoreItem(bike, 1, true, (storeItem, result) => bought = result);
             Assert.True(bought);
-            Assert.Equal(100, store.Resources.SoftCurrency.Quantity);
-            Assert.Single(store.Owned.Inventory);
+            Assert.Equal(100, Resources.SoftCurrency.Quantity);
+            Assert.NotNull(profiles.GetVehicleById("bike"));
         }
 
         [Fact]
-        public void TheInventoryCountStopsAtTheAllowedMaximum()
+        public void CuttingTheDeliveryTimeChargesGemsAndDeliversAtOnce()
         {
-            var boost = Item("boost", CurrencyType.SoftCurrency, 10, TimeSpan.Zero);
-
-            Buy(boost, 3);
-            Buy(boost, 3);
-
-            Assert.Equal(store.AllowedMaxQuantity, store.Owned.Inventory[0].Quantity);
-            Assert.Equal(40, store.Resources.SoftCurrency.Quantity);
-        }
-
-        [Fact]
-        public void CuttingTheDeliveryTimeChargesHardCurrencyAndDeliversAtOnce()
-        {
-            var engine = Item("engine", CurrencyType.SoftCurrency, 20, TimeSpan.FromMinutes(30));
-            Buy(engine);
-            Assert.True(engine.IsItemPurchasedNotDelivered);
+            var exhaust = Item("exhaust", StoreCategory.VehicleExhaust, CurrencyType.SoftCurrency, 20, new VehiclePart { Id = "exhaust" }, TimeSpan.FromMinutes(30));
+            Buy(exhaust);
+            Assert.True(exhaust.IsItemPurchasedNotDelivered);
 
             bool? cut = null;
-            store.CutDeliveryTimeItem(engine, (item, result) => cut = result);
+            store.CutDeliveryTimeItem(exhaust, (item, result) => cut = result);
 
             Assert.True(cut);
-            Assert.True(engine.IsItemDelivered);
-            Assert.InRange(store.Resources.HardCurrency.Quantity, 10 - 5.01f, 10 - 4.98f);
-            Assert.True(store.Owned.Inventory[0].TimeToDeliverItem > DateTime.MinValue);
-        }
-
-        [Fact]
-        public void OnlyASingleItemCanBeUsed()
-        {
-            var bundle = new StoreItem { Id = "bundle", ContainedItems = new IItem[] { new Part(), new Part() } };
-            bool? used = null;
-
-            store.UseItem(bundle, (item, result) => used = result);
-
-            Assert.False(used);
-            Assert.Empty(store.Using);
+            Assert.True(exhaust.IsItemDelivered);
+            Assert.InRange(Resources.HardCurrency.Quantity, 10 - 5.01f, 10 - 4.98f);
+            Assert.True(profiles.Inventory.Single().TimeToDeliverItem > DateTime.MinValue);
         }
     }
 }

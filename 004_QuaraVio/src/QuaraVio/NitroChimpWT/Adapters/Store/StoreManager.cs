@@ -2117,7 +2117,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Store
         {
             var opSucceded = false;
 
-            if (characterAccessory != null && !String.IsNullOrEmpty(ProfileManager.CurrentPlayerProfile.SelectedVehicleId))
+            if (characterAccessory != null && !String.IsNullOrEmpty(ProfileManager.CurrentPlayerProfile.SelectedCharacterId))
             {
                 var character = ProfileManager.GetCharacterById(ProfileManager.CurrentPlayerProfile.SelectedCharacterId);
 

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using QuaraVio.Contracts.Store;
+using QuaraVio.Core;
+using QuaraVio.NitroChimpWT.Adapters.Repository;
+using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
+using QuaraVio.ObmeZaWTCore.Controllers;
+using QuaraVio.Tests.Core;
+using QuaraVio.Store.StoreEntities;
+using UnityEngine;
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>
+    /// The game's first scene for the store tests: GameSetup composes the services as it does on
+    /// a device (its static components are left out; each test builds the ones its screen needs),
+    /// on a fresh device (no saved preferences, a new player profile).
+    /// </summary>
+    internal static class StoreScene
+    {
+        class StoreSetup : GameSetup
+        {
+            protected override List<SetupStaticPrefab> CreateStaticPrefabList()
+            {
+                return new List<SetupStaticPrefab>();
+            }
+        }
+
+        public static GameObject Start()
+        {
+            EngineLoop.Reset();
+            PlayerPrefs.DeleteAll();
+            Prime31.GoogleIAB.ResetForTests();
+            Heyzap.HZIncentivizedAd.ResetForTests();
+            PlayMakerFSM.BroadcastEvents.Clear();
+            new ProfileManager().CurrentPlayerProfile = null;
+            Quavarel.UnregisterSingleton<ICurrencyBag>();
+            Quavarel.UnregisterSingleton<IInventoryBag>();
+            // A new process: the experience manager finds no table repository until GameSetup registers one.
+            Quavarel.UnregisterSingleton<IRepositoryExperienceTables>();
+
+            var setup = new GameObject("GameSetup");
+            setup.AddComponent<StoreSetup>();
+            Quavarel.Resolve<ProfileManager>().LoadCurrentPlayerProfile();
+            return setup;
+        }
+
+        /// <summary>The player at level 1 of the build's experience table (one level of 100 points).</summary>
+        public static void LevelOne()
+        {
+            var table = ScriptableObject.CreateInstance<ExperienceRowAssetCollection>();
+            Inspector.Set(table.AddItem(), "serializeditem", "{\"Level\":1,\"MaxExperienceValue\":100}");
+            Resources.PlaceForTests("AssetCollections/Experience", table);
+            Quavarel.Resolve<ProfileExperienceManager>().ReloadProfileExperienceTable(0f);
+        }
+
+        /// <summary>
+        /// The catalogue partitions ("Vehicles", "Characters", ...) as the build holds them in
+        /// Resources/AssetCollections: asset collections of store items, built by code.
+        /// </summary>
+        public static void ShipCatalogue(string partition, params StoreItem[] items)
+        {
+            var collection = ScriptableObject.CreateInstance<StoreItemAssetCollection>();
+            var assets = new List<StoreItemAsset>();
+            foreach (StoreItem item in items)
+            {
+                assets.Add(new StoreItemAsset { Item = item, Key = item.Key });
+            }
+            collection.Definition = assets.ToArray();
+            Resources.PlaceForTests("AssetCollections/" + partition, collection);
+        }
+    }
+}

@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Prime31;
+using QuaraVio.Contracts.Store;
+using QuaraVio.Core;
+using QuaraVio.Core.Audio;
+using QuaraVio.NitroChimpWT.Adapters.Store;
+using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
+using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.Store.Controllers;
+using QuaraVio.Store.Currencies;
+using QuaraVio.Store.StoreEntities;
+using TMPro;
+using QuaraVio.Tests.Core;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>G23: the store screens, their item rows and the store view model behind them.</summary>
+    public class StoreScreensTests : IDisposable
+    {
+        readonly ProfileManager profiles;
+        readonly StoreViewModel viewModel;
+
+        public StoreScreensTests()
+        {
+            StoreScene.Start();
+            StoreScene.LevelOne();
+            profiles = Quavarel.Resolve<ProfileManager>();
+            profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity = 100;
+            viewModel = new GameObject("StoreViewModel").AddComponent<StoreViewModel>();
+        }
+
+        public void Dispose()
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+        }
+
+        internal static SingleStoreItem ChiliPack()
+        {
+            var pack = new SingleStoreItem
+            {
+                Id = "chili01",
+                Key = "chili01",
+                ItemName = "3 chilies",
+                ItemCategory = (int)StoreCategory.PowerUps,
+                Price = new Currency { Type = (int)CurrencyType.SoftCurrency, CurrencyUnits = 30 }
+            };
+            pack.ContainedItems[0] = new BasePowerUp { Id = "chili", PowerupType = InGamePowerUpType.Chilli, ItemQuantity = 3 };
+            return pack;
+        }
+
+        /// <summary>The chili store panel with its chili badge and one row, as its prefab holds them.</summary>
+        internal static (ConsumableStoreIntegration store, ConsumableItemInventoryIntegration chilies, StoreListItem row) ChiliStore()
+        {
+            var panel = new GameObject("ConsumableStore");
+            panel.SetActive(false);
+            var store = panel.AddComponent<ConsumableStoreIntegration>();
+
+            var chiliSlot = new GameObject("ChiliInventory");
+            chiliSlot.transform.parent = panel.transform;
+            var chilies = chiliSlot.AddComponent<ConsumableItemInventoryIntegration>();
+            chilies.badge = new GameObject("Badge");
+            chilies.badge.transform.parent = chiliSlot.transform;
+            chilies.badgeLabel = chilies.badge.AddComponent<TextMeshProUGUI>();
+            chilies.purchaseParticleController = chiliSlot.AddComponent<CoinsUIParticleController>();
+            chilies.purchaseParticleController.particleSystem = chiliSlot.AddComponent<ParticleSystem>();
+            chilies.purchaseParticleController.audioManager = chiliSlot.AddComponent<AudioManager>();
+            store.chilliInventoryItem = chilies;
+
+            var rowObject = new GameObject("ChiliRow");
+            rowObject.transform.parent = panel.transform;
+            rowObject.AddComponent<RectTransform>();
+            var row = rowObject.AddComponent<StoreListItem>();
+            row.itemFSM = rowObject.AddComponent<PlayMakerFSM>();
+
+            panel.SetActive(true);
+            EngineLoop.Step();
+            return (store, chilies, row);
+        }
+
+        [Fact]
+        public void G23_AChiliPackRowShowsItsOfferAndBuysItIntoTheChiliBadge()
+        {
+            StoreScene.ShipCatalogue("PowerUps", ChiliPack());
+            var (store, chilies, row) = ChiliStore();
+            viewModel.LoadStoreItemsFilteredByCategory(StoreCategory.PowerUps);
+
+            row.SetItem(0);
+            row.RefreshItem();
+            var rowVariables = row.itemFSM.FsmVariables;
+            Assert.Equal("3 chilies", rowVariables.GetFsmString("ItemName").Value);
+            Assert.Equal("30", rowVariables.GetFsmString("Price").Value);
+            Assert.False(rowVariables.GetFsmBool("IsLocked").Value);
+            Assert.Equal("Refresh", row.itemFSM.Fsm.ReceivedEvents.Last());
+
+            row.CompareItem();
+            EngineLoop.Run(5);
+
+            Assert.Equal(70f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);
+            Assert.Equal(3, profiles.CurrentPlayerProfile.CharacterPowerUps.Length);
+            Assert.True(chilies.badge.activeSelf);
+            Assert.Equal("3", chilies.badgeLabel.text);
+            Assert.Equal(row.transform.position + Vector3.back, chilies.purchaseParticleController.transform.position);
+        }
+
+        [Fact]
+        public void AGemsPackRowOfTheIAPStoreIsPaidThroughGooglePlayAndAnUnpaidOneIsReportedFailed()
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            var pack = new SingleStoreItem { Id = "gems100", Key = "gems_100", ItemCategory = ItemCategories.InAppPurchase };
+            pack.ContainedItems[0] = new VirtualStoreItem
+            {
+                IapItemId = "gems_100",
+                IsConsumable = true,
+                ContainedCurrencies = new[] { new VirtualCurrency { Resource = new QuaraVio.NitroChimpWTCore.Model.Resource { ResourceId = "HardCurrency", Quantity = 100 } } }
+            };
+            StoreScene.ShipCatalogue("InAppPurchases", pack);
+            // Google Play's listing of the pack, which the billing stand-in cannot reach.
+            Quavarel.Resolve<VirtualStoreManagerBase>().StoreItemsDataCache = new List<VirtualStoreItemData>
+            {
+                new VirtualStoreItemData("supernitrochimp_gems_100", "0.99", "USD", "100 gems")
+            };
+
+            var iapObject = new GameObject("IAPStore");
+            iapObject.SetActive(false);
+            var iapStore = iapObject.AddComponent<IAPStoreIntegration>();
+            iapStore.IAPStoreFSM = iapObject.AddComponent<PlayMakerFSM>();
+            var currencyTab = new GameObject("CurrencyTab").AddComponent<Toggle>();
+            currencyTab.isOn = false;
+            Inspector.Set(iapStore, "currencyListButton", currencyTab);
+            var rowObject = new GameObject("GemsRow");
+            rowObject.transform.parent = iapObject.transform;
+            rowObject.AddComponent<RectTransform>();
+            var row = rowObject.AddComponent<StoreListItem>();
+            row.itemFSM = rowObject.AddComponent<PlayMakerFSM>();
+            iapObject.SetActive(true);
+            EngineLoop.Step();
+
+            currencyTab.isOn = true;
+            row.SetItem(0);
+            row.RefreshItem();
+            Assert.Equal("USD 0.99", row.itemFSM.FsmVariables.GetFsmString("Price").Value);
+
+            row.CompareItem();
+            EngineLoop.Run(10);
+            Assert.Equal(new[] { "Refresh", "IAPPurchaseRequestStarted", "IAPPurchaseFail" }, iapStore.IAPStoreFSM.Fsm.ReceivedEvents);
+            Assert.Equal(0f, profiles.CurrentPlayerProfile.Resources.HardCurrency.Quantity);
+
+            GoogleIAB.QueuePurchaseForTests("supernitrochimp_gems_100");
+            row.CompareItem();
+            EngineLoop.Run(10);
+            Assert.Equal(100f, profiles.CurrentPlayerProfile.Resources.HardCurrency.Quantity);
+            Assert.Equal("HardCurrency", iapStore.IAPStoreFSM.FsmVariables.GetFsmString("LastIAPCurrencyID").Value);
+            Assert.Equal(100, iapStore.IAPStoreFSM.FsmVariables.GetFsmInt("LastIAPQuantity").Value);
+        }
+    }
+}
