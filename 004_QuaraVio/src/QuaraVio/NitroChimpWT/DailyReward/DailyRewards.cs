@@ -20,6 +20,9 @@ namespace QuaraVio.NitroChimpWT.DailyReward
     {
         public const string LAST_REWARD_TIME = "c2.LastRewardTime";
         public const string LAST_REWARD = "c2.LastReward";
+        // The notifications adapter keeps the reminder's platform id under this key, so it is
+        // not the key of the last claimed day.
+        private const string REMINDER_ID = "c2.DailyRewardReminder";
 
         private static DailyRewards instance;
         public static DailyRewards Instance { get { return instance; } }
@@ -147,12 +150,12 @@ namespace QuaraVio.NitroChimpWT.DailyReward
 
             DateTime nextReward = LastRewardTime == DateTime.MinValue ? DateTime.Now.AddDays(1) : LastRewardTime.AddDays(1);
             int seconds = Math.Max(1, (int)(nextReward - DateTime.Now).TotalSeconds);
-            notifications.CancelNotification(LAST_REWARD);
+            notifications.CancelNotification(REMINDER_ID);
             notifications.ScheduleLocalNotification(seconds,
                 Quavarel.Language.Get("DAILY_REWARD_TITLE", "LocalNotifications"),
                 Quavarel.Language.Get("DAILY_REWARD_READY", "LocalNotifications"),
                 Quavarel.Language.Get("DAILY_REWARD_TICKER", "LocalNotifications"),
-                1, string.Empty, string.Empty, string.Empty, LAST_REWARD);
+                1, string.Empty, string.Empty, string.Empty, REMINDER_ID);
         }
 
         /// <summary>
