@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -34,7 +33,7 @@ namespace QuaraVio.Tests.Game
                 Offer("Cap", StoreCategory.CharacterGearHead, 200, 0, new CharacterPart { Id = "cap", CharacterId = "nitro", PartReferencePointName = CharacterBaseDefinition.HEAD_REFERENCE_POINT }));
         }
 
-        internal static SingleStoreItem Offer(string key, StoreCategory category, int coins, int requiredLevel, IItem contained)
+        static SingleStoreItem Offer(string key, StoreCategory category, int coins, int requiredLevel, IItem contained)
         {
             var item = new SingleStoreItem
             {

@@ -142,7 +142,7 @@ namespace QuaraVio.Tests.Game
             profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity = 100;
             StoreScene.ShipCatalogue("PowerUps", StoreScreensTests.ChiliPack());
             new GameObject("StoreViewModel").AddComponent<StoreViewModel>().LoadStoreItemsFilteredByCategory(StoreCategory.PowerUps);
-            var (store, chilies, row) = StoreScreensTests.ChiliStore();
+            var (chilies, row) = StoreScreensTests.ChiliStore();
             row.SetItem(0);
 
             row.CompareItem();

@@ -1,13 +1,14 @@
-using System;
 using System.Collections.Generic;
+using System.IO;
 using QuaraVio.Contracts.Store;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Repository;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
+using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
 using QuaraVio.ObmeZaWTCore.Controllers;
-using QuaraVio.Tests.Core;
 using QuaraVio.Store.StoreEntities;
+using QuaraVio.Tests.Core;
 using UnityEngine;
 
 namespace QuaraVio.Tests.Game
@@ -31,6 +32,11 @@ namespace QuaraVio.Tests.Game
         {
             EngineLoop.Reset();
             PlayerPrefs.DeleteAll();
+            string cachedBalanceData = Path.Combine(Application.persistentDataPath, SerializedDataManager.CACHE_DATA_FOLDER);
+            if (Directory.Exists(cachedBalanceData))
+            {
+                Directory.Delete(cachedBalanceData, true);
+            }
             Prime31.GoogleIAB.ResetForTests();
             Heyzap.HZIncentivizedAd.ResetForTests();
             PlayMakerFSM.BroadcastEvents.Clear();

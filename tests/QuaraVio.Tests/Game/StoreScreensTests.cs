@@ -12,8 +12,8 @@ using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.Store.Controllers;
 using QuaraVio.Store.Currencies;
 using QuaraVio.Store.StoreEntities;
-using TMPro;
 using QuaraVio.Tests.Core;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -55,7 +55,7 @@ namespace QuaraVio.Tests.Game
         }
 
         /// <summary>The chili store panel with its chili badge and one row, as its prefab holds them.</summary>
-        internal static (ConsumableStoreIntegration store, ConsumableItemInventoryIntegration chilies, StoreListItem row) ChiliStore()
+        internal static (ConsumableItemInventoryIntegration chilies, StoreListItem row) ChiliStore()
         {
             var panel = new GameObject("ConsumableStore");
             panel.SetActive(false);
@@ -72,22 +72,45 @@ namespace QuaraVio.Tests.Game
             chilies.purchaseParticleController.audioManager = chiliSlot.AddComponent<AudioManager>();
             store.chilliInventoryItem = chilies;
 
-            var rowObject = new GameObject("ChiliRow");
+            StoreListItem row = Row(panel, "ChiliRow");
+
+            panel.SetActive(true);
+            EngineLoop.Step();
+            return (chilies, row);
+        }
+
+        /// <summary>The IAP store panel with its currency tab and one row, as its prefab holds them.</summary>
+        static (IAPStoreIntegration store, Toggle currencyTab, StoreListItem row) IAPStore()
+        {
+            var panel = new GameObject("IAPStore");
+            panel.SetActive(false);
+            var store = panel.AddComponent<IAPStoreIntegration>();
+            store.IAPStoreFSM = panel.AddComponent<PlayMakerFSM>();
+            var currencyTab = new GameObject("CurrencyTab").AddComponent<Toggle>();
+            currencyTab.isOn = false;
+            Inspector.Set(store, "currencyListButton", currencyTab);
+            StoreListItem row = Row(panel, "GemsRow");
+
+            panel.SetActive(true);
+            EngineLoop.Step();
+            return (store, currencyTab, row);
+        }
+
+        static StoreListItem Row(GameObject panel, string name)
+        {
+            var rowObject = new GameObject(name);
             rowObject.transform.parent = panel.transform;
             rowObject.AddComponent<RectTransform>();
             var row = rowObject.AddComponent<StoreListItem>();
             row.itemFSM = rowObject.AddComponent<PlayMakerFSM>();
-
-            panel.SetActive(true);
-            EngineLoop.Step();
-            return (store, chilies, row);
+            return row;
         }
 
         [Fact]
         public void G23_AChiliPackRowShowsItsOfferAndBuysItIntoTheChiliBadge()
         {
             StoreScene.ShipCatalogue("PowerUps", ChiliPack());
-            var (store, chilies, row) = ChiliStore();
+            var (chilies, row) = ChiliStore();
             viewModel.LoadStoreItemsFilteredByCategory(StoreCategory.PowerUps);
 
             row.SetItem(0);
@@ -126,20 +149,7 @@ namespace QuaraVio.Tests.Game
                 new VirtualStoreItemData("supernitrochimp_gems_100", "0.99", "USD", "100 gems")
             };
 
-            var iapObject = new GameObject("IAPStore");
-            iapObject.SetActive(false);
-            var iapStore = iapObject.AddComponent<IAPStoreIntegration>();
-            iapStore.IAPStoreFSM = iapObject.AddComponent<PlayMakerFSM>();
-            var currencyTab = new GameObject("CurrencyTab").AddComponent<Toggle>();
-            currencyTab.isOn = false;
-            Inspector.Set(iapStore, "currencyListButton", currencyTab);
-            var rowObject = new GameObject("GemsRow");
-            rowObject.transform.parent = iapObject.transform;
-            rowObject.AddComponent<RectTransform>();
-            var row = rowObject.AddComponent<StoreListItem>();
-            row.itemFSM = rowObject.AddComponent<PlayMakerFSM>();
-            iapObject.SetActive(true);
-            EngineLoop.Step();
+            var (iapStore, currencyTab, row) = IAPStore();
 
             currencyTab.isOn = true;
             row.SetItem(0);

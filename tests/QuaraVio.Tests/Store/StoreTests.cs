@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using QuaraVio.Contracts.Repository;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWTCore;
@@ -7,7 +8,6 @@ using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.Store.Controllers;
 using QuaraVio.Store.Currencies;
-using QuaraVio.Contracts.Repository;
 using QuaraVio.Store.StoreEntities;
 using QuaraVio.Tests.Game;
 using Xunit;
