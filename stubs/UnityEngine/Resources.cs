@@ -47,14 +47,14 @@ namespace UnityEngine
         static readonly string[] textExtensions = { ".xml", ".txt", ".json", ".bytes", ".csv" };
         static readonly Dictionary<string, Object> placed = new Dictionary<string, Object>();
 
-        /// <summary>For tests only: the path gives this asset until EngineLoop.Reset; null takes it away.</summary>
+        /// <summary>
+        /// For tests only: the path gives this asset until EngineLoop.Reset. A GameObject placed
+        /// leaves the scene, as a prefab asset is: only its copies run.
+        /// </summary>
         public static void PlaceForTests(string path, Object asset)
         {
-            placed.Remove(path);
-            if (asset != null)
-            {
-                placed.Add(path, asset);
-            }
+            placed[path] = asset;
+            (asset as GameObject)?.DetachFromScene();
         }
 
         internal static void ClearPlaced()
