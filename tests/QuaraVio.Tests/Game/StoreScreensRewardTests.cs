@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using DeltaDNA;
@@ -6,6 +7,7 @@ using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Components.Android;
 using QuaraVio.NitroChimpWT.UI;
 using QuaraVio.NitroChimpWT.UI.Settings.ViewModels;
+using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Model;
@@ -16,12 +18,13 @@ using Xunit;
 namespace QuaraVio.Tests.Game
 {
     /// <summary>G29: the rewarded video and the surprise box it gives.</summary>
-    public class StoreScreensRewardTests
+    public class StoreScreensRewardTests : IDisposable
     {
         readonly ProfileManager profiles;
         readonly AdsIntegration ads;
         readonly GatchaBoxIntegration box;
         readonly DialogView dialog;
+        readonly GatchaTableContainer balanceTablesFound = GlobalBalanceDataManager.GatchaTableContainer;
 
         public StoreScreensRewardTests()
         {
@@ -57,6 +60,11 @@ namespace QuaraVio.Tests.Game
             box.rewardFSM = boxObject.AddComponent<PlayMakerFSM>();
             boxObject.SetActive(true);
             EngineLoop.Run(5);
+        }
+
+        public void Dispose()
+        {
+            GlobalBalanceDataManager.GatchaTableContainer = balanceTablesFound;
         }
 
         [Fact]
