@@ -171,14 +171,16 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 				}
 				else
 				{
+				    // Without bundles the scene is loaded by its own name, after the bundle prefix.
+				    string sceneName = SyncLevelLoader.StoreSceneName.Substring(SyncLevelLoader.StoreSceneName.IndexOf("@") + 1);
 				    if (this.GameRoot == null)
 				    {
-                        this.StartCoroutine(this.LoadStoreCoroutine(SyncLevelLoader.StoreSceneName));
+                        this.StartCoroutine(this.LoadStoreCoroutine(sceneName));
 				    }
 				    else
 				    {
                         this.GameRoot.SetActive(false);
-                        this.StartCoroutine(this.LoadStoreAdditiveCoroutine(SyncLevelLoader.StoreSceneName));
+                        this.StartCoroutine(this.LoadStoreAdditiveCoroutine(sceneName));
 				    }
 				}
 			}

@@ -262,7 +262,6 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
                 // When no track is under the point, the closest waypoint on the current lane is
                 // used as the position.
                 response = EntityTarget.CurrentLane.GetClosestWayPoint(EntityTarget.MyTransform.position, EntityTarget.CurrentLaneOffset).Point;
-                CalculateHeightRespawnPosition(response);
                 Quavarel.LogWarning("No track found.");
             }
 

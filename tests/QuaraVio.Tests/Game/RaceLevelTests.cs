@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using QuaraVio.Core;
+using QuaraVio.Core.EventAggregator.Events;
+using QuaraVio.NitroChimpWTCore;
+using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Interfaces;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>G10: the level and store scenes loaded by the static loaders of the first scene.</summary>
+    public class RaceLevelTests
+    {
+        readonly List<int> sceneLoading = new List<int>();
+        readonly List<BackgroundProcessPhase> phases = new List<BackgroundProcessPhase>();
+
+        public RaceLevelTests()
+        {
+            RaceRig.Start();
+            EngineLoop.Step();
+            Quavarel.EventAggregator.GetEvent<SceneLoadingEvent>().Subscribe(sceneLoading.Add, true);
+            Quavarel.EventAggregator.GetEvent<BackgroundProcessEvent>().Subscribe(args => phases.Add(args.Phase), true);
+        }
+
+        [Fact]
+        public void G10_AnEventIsPreparedInTheLoaderCacheAndItsTrackSceneReplacesTheCurrentOne()
+        {
+            var mapRoot = new GameObject("MapRoot");
+            var raceEvent = RaceRig.Event("Track01_SCN", 3, 3, "Rival1", "Rival2");
+
+            LevelManager.Instance.LoadEvent(raceEvent, false, true);
+
+            var cache = Quavarel.Resolve<ILevelLoaderCache>();
+            Assert.Same(raceEvent, cache.CurrentEvent);
+            Assert.Equal("Track01_SCN", cache.CurrentTrack.TrackSceneName);
+            // The event's laps and racers override the track's own.
+            Assert.Equal(3, cache.CurrentTrack.TotalLaps);
+            Assert.Equal(3, cache.CurrentTrack.TotalRacers);
+            Assert.Equal(new[] { "Rival1", "Rival2" }, System.Array.ConvertAll(cache.ComputerCharacters, c => c.Id));
+            Assert.Equal(2, cache.ComputerVehicles.Length);
+
+            // The loader clears the added scene roots, tag by tag, a frame or two each, first.
+            EngineLoop.Run(40);
+
+            Assert.Equal("Track01_SCN", SceneManager.GetActiveScene().name);
+            Assert.True(mapRoot == null);
+            Assert.NotNull(LevelManager.Instance);
+            Assert.Contains(-1, sceneLoading);
+            Assert.Equal(BackgroundProcessPhase.Init, phases[0]);
+            Assert.Contains(BackgroundProcessPhase.Update, phases);
+        }
+
+        [Fact]
+        public void TheStoreIsAddedOverAKeptGameRootAndUnloadingItShowsTheGameRootAgain()
+        {
+            var gameRoot = new GameObject("Map") { tag = "GameRoot" };
+            Object.DontDestroyOnLoad(gameRoot);
+            var storeLoader = Quavarel.Resolve<IStoreLoader>();
+
+            storeLoader.LoadStore();
+            EngineLoop.Run(10);
+
+            Assert.False(gameRoot.activeSelf);
+            Assert.NotNull(gameRoot);
+
+            var storeRoot = new GameObject("Store") { tag = "StoreRoot" };
+            storeLoader.UnloadStore();
+            EngineLoop.Run(10);
+
+            Assert.True(gameRoot.activeSelf);
+            Assert.True(storeRoot == null);
+        }
+
+        [Fact]
+        public void WithoutAGameRootTheStoreSceneReplacesTheCurrentOneByItsSceneName()
+        {
+            Quavarel.Resolve<IStoreLoader>().LoadStore();
+            EngineLoop.Run(10);
+
+            Assert.Equal("Store_v2_SCN", SceneManager.GetActiveScene().name);
+        }
+    }
+}

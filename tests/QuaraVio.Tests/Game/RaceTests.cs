@@ -1,0 +1,196 @@
+using System.Collections.Generic;
+using HutongGames.PlayMaker;
+using QuaraVio.Core;
+using QuaraVio.Core.Audio;
+using QuaraVio.NitroChimpWTCore;
+using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Events;
+using QuaraVio.NitroChimpWTCore.Interfaces;
+using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.Tests.Core;
+using UnityEngine;
+using Xunit;
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>G11: the race on a loaded track, from the countdown to the finish line.</summary>
+    public class RaceTests
+    {
+        readonly TrackLoopController track;
+        readonly RaceRig.Rider player;
+        readonly RaceRig.Rider rival;
+        readonly FinishLineTrigger finishLine;
+        readonly AudioManager countdownSounds;
+        readonly List<string> raceEvents = new List<string>();
+        readonly List<RaceFinishedEventArguments> finishes = new List<RaceFinishedEventArguments>();
+
+        public RaceTests()
+        {
+            RaceRig.Start();
+            EngineLoop.Step();
+            LevelManager.Instance.LoadEvent(RaceRig.Event("Track01_SCN", 2, 2, "Rival1"), false, false);
+
+            // The track scene: its loading notifier, the track, the finish line and the countdown.
+            new GameObject("LevelLoaded").AddComponent<LevelLoaderNotifier>();
+            track = RaceRig.Track();
+            finishLine = FinishLine();
+            countdownSounds = Countdown();
+            EngineLoop.Step();
+
+            player = RaceRig.Ride(RaceRig.Bike("Player", true));
+            rival = RaceRig.Ride(RaceRig.Bike("Rival", false));
+            var events = Quavarel.EventAggregator;
+            events.GetEvent<RaceLoadedEvent>().Subscribe(() => raceEvents.Add("loaded"), true);
+            events.GetEvent<RaceStartCountdownEvent>().Subscribe(() => raceEvents.Add("countdown"), true);
+            events.GetEvent<RaceStartEvent>().Subscribe(() => raceEvents.Add("start"), true);
+            events.GetEvent<RaceFinishedEvent>().Subscribe(finishes.Add, true);
+            EngineLoop.Step();
+        }
+
+        static FinishLineTrigger FinishLine()
+        {
+            var go = new GameObject("FinishLine");
+            go.SetActive(false);
+            go.transform.position = new Vector3(0f, 0f, 10f);
+            var trigger = go.AddComponent<FinishLineTrigger>();
+            Inspector.Set(trigger, "finishLineCollider", go.AddComponent<BoxCollider>());
+            go.SetActive(true);
+            return trigger;
+        }
+
+        static AudioManager Countdown()
+        {
+            var soundObject = new GameObject("CountdownSounds");
+            soundObject.SetActive(false);
+            var sounds = soundObject.AddComponent<AudioManager>();
+            sounds.isSoundFX = true;
+            sounds.audioClip.Add(new C2AudioClip { name = "beep", clip = Resources.Load<AudioClip>("Audio/beep"), volume = 1f });
+            sounds.audioClip.Add(new C2AudioClip { name = "go", clip = Resources.Load<AudioClip>("Audio/go"), volume = 1f });
+            soundObject.SetActive(true);
+
+            new GameObject("Hud").AddComponent<QuaraVio.NitroChimpWT.GameHudViewModel>();
+            var go = new GameObject("StartCountdown");
+            go.SetActive(false);
+            var countdown = go.AddComponent<StartCountdownIntegration>();
+            countdown.mainFSM = go.AddComponent<PlayMakerFSM>();
+            countdown.boostStateLabelFSM = go.AddComponent<PlayMakerFSM>();
+            countdown.orientationChangeFSM = go.AddComponent<PlayMakerFSM>();
+            countdown.startCountdownView = go.AddComponent<StartCountdownView>();
+            countdown.SFX = sounds;
+            go.SetActive(true);
+            return sounds;
+        }
+
+        void MoveTo(RaceRig.Rider rider, float z)
+        {
+            rider.Bike.transform.position = new Vector3(rider.Bike.transform.position.x, 1f, z);
+        }
+
+        void CrossFinishLine(RaceRig.Rider rider)
+        {
+            finishLine.SendMessage("OnTriggerEnter", rider.Bike.GetComponent<BoxCollider>());
+        }
+
+        TrackVehicle Entry(RaceRig.Rider rider)
+        {
+            return track.GetVehicleByID(rider.Bike.GetInstanceID());
+        }
+
+        void LoadTrackAndCountDown()
+        {
+            // As LevelManager does once the racers are spawned: the player first.
+            track.LoadTrack(LevelManager.Instance.CurrentTrack, new List<IVehicleActionObject> { player.Bike, rival.Bike });
+            LevelManager.Instance.StartRaceCountDown();
+        }
+
+        [Fact]
+        public void G11_TheCountdownStartsTheRaceAndLapsPositionsAndTheFinishFollowTheBikes()
+        {
+            LoadTrackAndCountDown();
+            EngineLoop.Step();
+            Assert.True(countdownSounds.IsPlaying(0));
+
+            // Three countdown steps one second apart, then the start.
+            EngineLoop.Run(148);
+            Assert.Equal(new[] { "loaded", "countdown", "countdown", "countdown" }, raceEvents);
+            Assert.False(player.Bike.IsRacing);
+            Assert.False(countdownSounds.IsPlaying(1));
+            EngineLoop.Run(2);
+            Assert.Equal("start", raceEvents[raceEvents.Count - 1]);
+            Assert.True(player.Bike.IsRacing && rival.Bike.IsRacing);
+            Assert.True(countdownSounds.IsPlaying(1));
+
+            // Positions follow the distance run along the track.
+            MoveTo(rival, 100f);
+            MoveTo(player, 60f);
+            EngineLoop.Run(20);
+            Assert.Equal(2, Entry(player).RacePosition);
+            Assert.Equal(1, Entry(rival).RacePosition);
+
+            // The finish line is armed five seconds after the start; crossing it and running on
+            // starts the next lap.
+            EngineLoop.Run(250);
+            Assert.True(finishLine.GetComponent<BoxCollider>().enabled);
+            MoveTo(player, 390f);
+            EngineLoop.Run(10);
+            CrossFinishLine(player);
+            MoveTo(player, 15f);
+            EngineLoop.Run(10);
+            Assert.Equal(2, Entry(player).LapCount);
+            Assert.Equal(1, Entry(player).RacePosition);
+            Assert.Empty(finishes);
+
+            // Crossing after the last lap finishes the race for the player, in first place.
+            MoveTo(player, 390f);
+            EngineLoop.Run(10);
+            CrossFinishLine(player);
+            Assert.Single(finishes);
+            Assert.Equal(1, finishes[0].PlayerFinishedPosition);
+            Assert.True(Entry(player).RaceTime > System.DateTime.MinValue);
+        }
+
+        [Fact]
+        public void PausingStopsTheRaceClockAndHoldsACrashedBikesRespawnUntilTheGameResumes()
+        {
+            LoadTrackAndCountDown();
+            EngineLoop.Run(160);
+            bool restored = false;
+            rival.Bike.ActionProcessor.ActionObjectEventAggregator.GetEvent<VehicleRestoreCrashEvent>().Subscribe(racing => restored = true, true);
+
+            CrashTrigger.SendCrashMessage(rival.Bike, CrashResponsible.Track);
+            EngineLoop.Run(50);
+            PauseGame.Pause();
+            System.TimeSpan raceTime = track.RaceTimeTimeSpan;
+            EngineLoop.Run(150);
+
+            Assert.True(PauseGame.IsGamePaused);
+            Assert.Equal(raceTime, track.RaceTimeTimeSpan);
+            Assert.False(restored);
+
+            PauseGame.Unpause();
+            EngineLoop.Run(60);
+            Assert.True(restored);
+            Assert.True(track.RaceTimeTimeSpan > raceTime);
+        }
+
+        [Fact]
+        public void ARestartPutsTheBikesBackOnTheStartLineAndCountsDownAgain()
+        {
+            LoadTrackAndCountDown();
+            EngineLoop.Run(160);
+            MoveTo(player, 200f);
+            EngineLoop.Run(20);
+            raceEvents.Clear();
+
+            LevelManager.Instance.Restart();
+            EngineLoop.Step();
+
+            Assert.False(player.Bike.IsRacing);
+            Assert.Equal(10f, player.Bike.transform.position.z, 3);
+            Assert.Equal(0f, Entry(player).RunningDistance);
+            EngineLoop.Run(150);
+            Assert.Equal(new[] { "countdown", "countdown", "countdown", "start" }, raceEvents);
+            Assert.True(player.Bike.IsRacing);
+        }
+    }
+}
