@@ -74,7 +74,7 @@ namespace QuaraVio.Tests.Game
         public static RaceEvent Event(string trackScene, int laps, int racers, params string[] rivals)
         {
             var trackAsset = ScriptableObject.CreateInstance<TrackAsset>();
-            trackAsset.Definition = new Track { Name = trackScene, TrackSceneName = trackScene, TotalLaps = 1, TotalRacers = 1 };
+            trackAsset.Definition = new Track { Name = trackScene, TrackSceneName = trackScene, TotalLaps = 1, TotalRacers = 1, DefaultSurfaceType = SurfaceType.Asphalt };
             var characters = new List<CharacterAsset>();
             foreach (string rival in rivals)
             {
@@ -130,7 +130,7 @@ namespace QuaraVio.Tests.Game
         }
 
         /// <summary>
-        /// The track scene: the track section (its TrackConfig with two lanes side by side, the
+        /// The track scene: the track section (its TrackConfig with two lanes side by side, the bikes starting on the first, the
         /// distance lane, the start and finish line points) and the loop track controller.
         /// </summary>
         public static TrackLoopController Track()
@@ -140,8 +140,8 @@ namespace QuaraVio.Tests.Game
             var config = section.AddComponent<TrackConfig>();
             config.Lanes = new List<TrackLane>
             {
-                Lane(Spline("Lane0", section.transform, -4f, 0f, TrackLength)),
-                Lane(Spline("Lane1", section.transform, 4f, 0f, TrackLength)),
+                Lane(Spline("Lane0", section.transform, 0f, 0f, TrackLength)),
+                Lane(Spline("Lane1", section.transform, 8f, 0f, TrackLength)),
             };
             config.DistanceLanes = new List<TrackLaneBase> { Lane(Spline("DistanceLane", section.transform, 0f, 0f, TrackLength)) };
             config.ReferencePoints = new[]
@@ -255,6 +255,7 @@ namespace QuaraVio.Tests.Game
             public ChangeGearAction Gears;
             public PickupEffectsAction Pickups;
             public VehicleRespawnAction Respawn;
+            public ChangeSurfaceFrictionAction Surface;
             public WheelieAction Wheelie;
             public FlipAction Flip;
             public PlayerInputAction Input;
@@ -269,6 +270,7 @@ namespace QuaraVio.Tests.Game
                 Gears = new ChangeGearAction(),
                 Pickups = new PickupEffectsAction(),
                 Respawn = new VehicleRespawnAction(),
+                Surface = new ChangeSurfaceFrictionAction(),
                 Wheelie = new WheelieAction(),
                 Flip = new FlipAction(),
             };
@@ -280,6 +282,7 @@ namespace QuaraVio.Tests.Game
             processor.AddAction(rider.Gears);
             processor.AddAction(rider.Pickups);
             processor.AddAction(rider.Respawn);
+            processor.AddAction(rider.Surface);
             processor.AddAction(rider.Wheelie);
             processor.AddAction(rider.Flip);
             if (bike.IsPlayer)
@@ -295,6 +298,44 @@ namespace QuaraVio.Tests.Game
                 processor.AddAction(rider.Input);
             }
             return rider;
+        }
+
+        /// <summary>
+        /// A race on the track scene of a two-lap event: the player and a rival spawned and
+        /// loaded on the track as LevelManager does, ready for the start.
+        /// </summary>
+        public class Race
+        {
+            public TrackLoopController Track;
+            public Rider Player;
+            public Rider Rival;
+
+            public static Race Load(AIProfile rivalProfile = null)
+            {
+                Start();
+                LevelManager.Instance.LoadEvent(Event("Track01_SCN", 2, 2, "Rival1"), false, false);
+                var race = new Race
+                {
+                    Track = RaceRig.Track(),
+                    Player = Ride(Bike("Player", true)),
+                    Rival = Ride(Bike("Rival", false, aiProfile: rivalProfile)),
+                };
+                EngineLoop.Step();
+                race.Track.LoadTrack(LevelManager.Instance.CurrentTrack, new List<IVehicleActionObject> { race.Player.Bike, race.Rival.Bike });
+                return race;
+            }
+
+            /// <summary>Starts the race as the end of the countdown does, and lets the start boost run out.</summary>
+            public void Go()
+            {
+                Track.StartRace();
+                EngineLoop.Run(200);
+            }
+
+            public TrackVehicle Entry(Rider rider)
+            {
+                return Track.GetVehicleByID(rider.Bike.GetInstanceID());
+            }
         }
     }
 }

@@ -1,0 +1,124 @@
+using QuaraVio.Core;
+using QuaraVio.NitroChimpWTCore.ComponentAction.Movement;
+using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Events;
+using QuaraVio.NitroChimpWTCore.GameInput;
+using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.Tests.Core;
+using UnityEngine;
+using Xunit;
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>G12: the player rides the bike through the race's input controls.</summary>
+    public class RaceRidingTests
+    {
+        readonly RaceRig.Race race;
+        readonly Motorcycle bike;
+        readonly GamepadInput gamepad;
+        readonly InputManager keyboard;
+
+        public RaceRidingTests()
+        {
+            race = RaceRig.Race.Load();
+            bike = race.Player.Bike;
+            // The race scene's keyboard and game pad receivers.
+            keyboard = new GameObject("Keyboard").AddComponent<InputManager>();
+            gamepad = new GameObject("Gamepad").AddComponent<GamepadInput>();
+            race.Go();
+        }
+
+        static float Torque(WheelCollider[] wheels)
+        {
+            return wheels[0].motorTorque;
+        }
+
+        [Fact]
+        public void G12_ThrottleBrakeLaneChangesAndBoostReachTheBikeThroughItsInputControl()
+        {
+            var config = (BikeConfig)bike.VehicleConfig;
+
+            // Holding D accelerates: the back wheel is driven with the gear's acceleration.
+            Input.SetKey(KeyCode.D, true);
+            EngineLoop.Step();
+            Assert.True(bike.Acceleration > 0f);
+            Assert.True(Torque(config.BackWheels) > 0f);
+            Input.SetKey(KeyCode.D, false);
+            // The keyboard receiver also sends "no lane change" on every frame, so it is taken
+            // away before the lane changes of the game pad and the touch controls.
+            Object.Destroy(keyboard.gameObject);
+
+            // Braking cuts the drive and brakes both wheels with a quarter of the acceleration.
+            gamepad.Deaccelerate();
+            Assert.Equal(0f, Torque(config.BackWheels));
+            Assert.Equal(bike.Acceleration / 4f, config.FrontWheels[0].brakeTorque);
+
+            // A lane change moves the bike one sub lane to the right within the lane it rides (the
+            // one on whose spline it started), and its check point on the spline follows.
+            gamepad.ChangeLanesDown();
+            EngineLoop.Step();
+            gamepad.ChangeLanesNone();
+            EngineLoop.Run(2);
+            Assert.Same(race.Track.TrackConfig.Lanes[0], bike.CurrentLane);
+            Assert.Equal(RaceRig.SubLaneSeparation, bike.CurrentLaneOffset.x);
+            Assert.Equal(1, bike.LaneChangeDirection);
+            Assert.Equal(RaceRig.SubLaneSeparation, bike.LastCheckPoint.Point.x, 2);
+
+            // Held, the changes go on one every 0.2 s up to the lane's edge.
+            TouchInput.ChangeLanesDown();
+            EngineLoop.Run(50);
+            TouchInput.ChangeLanesNone();
+            Assert.Equal(RaceRig.LaneRadius, bike.CurrentLaneOffset.x);
+
+            // The boost spends the turbo the bike has gathered.
+            bool boosted = false;
+            Quavarel.EventAggregator.GetEvent<ManualBoostUsedEvent>().Subscribe(() => boosted = true, true);
+            bike.TurboTimer = 2f;
+            TouchInput.EnableTurbo();
+            Assert.True(bike.EnableTurbo);
+            Assert.True(boosted);
+            EngineLoop.Run(50);
+            Assert.Equal(1.5f, bike.TurboTimer, 1);
+        }
+
+        [Fact]
+        public void ASurfaceHoldsWhileTheBikeIsOnItAndLeavingItReturnsToTheTracksOwnSurface()
+        {
+            var mud = new GameObject("MudPatch").AddComponent<SwitchSurfaceTrigger>();
+            mud.SurfaceType = SurfaceType.Mud;
+            var dirt = new GameObject("DirtPatch").AddComponent<SwitchSurfaceTrigger>();
+            dirt.SurfaceType = SurfaceType.Dirt;
+            var body = bike.GetComponent<BoxCollider>();
+            Assert.Equal(SurfaceType.Asphalt, race.Player.Surface.CurrentSurface);
+
+            mud.SendMessage("OnTriggerEnter", body);
+            Assert.Equal(SurfaceType.Mud, race.Player.Surface.CurrentSurface);
+            dirt.SendMessage("OnTriggerEnter", body);
+            mud.SendMessage("OnTriggerExit", body);
+
+            // Not back to the dirt it is still on: leaving any surface returns to the default.
+            Assert.Equal(SurfaceType.Asphalt, race.Player.Surface.CurrentSurface);
+            Assert.Equal(SurfaceType.Dirt, race.Player.Surface.PreviousSurface);
+        }
+
+        [Fact]
+        public void ACrashedBikeIgnoresThrottleAndLaneInputUntilItIsRestored()
+        {
+            var backWheel = bike.VehicleConfig.BackWheels[0];
+            CrashTrigger.SendCrashMessage(bike, CrashResponsible.Track);
+
+            TouchInput.Accelerate();
+            TouchInput.ChangeLanesDown();
+            EngineLoop.Run(5);
+            Assert.Equal(0f, backWheel.motorTorque);
+            Assert.Equal(LaneSwitch.None, race.Player.Lanes.LaneSwitch);
+
+            // The track controller restores the bike two seconds after the crash.
+            EngineLoop.Run(100);
+            TouchInput.Accelerate();
+            TouchInput.ChangeLanesDown();
+            Assert.True(backWheel.motorTorque > 0f);
+            Assert.Equal(LaneSwitch.LaneDown, race.Player.Lanes.LaneSwitch);
+        }
+    }
+}
