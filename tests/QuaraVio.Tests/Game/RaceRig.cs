@@ -74,7 +74,8 @@ namespace QuaraVio.Tests.Game
         public static RaceEvent Event(string trackScene, int laps, int racers, params string[] rivals)
         {
             var trackAsset = ScriptableObject.CreateInstance<TrackAsset>();
-            trackAsset.Definition = new Track { Name = trackScene, TrackSceneName = trackScene, TotalLaps = 1, TotalRacers = 1, DefaultSurfaceType = SurfaceType.Asphalt };
+            trackAsset.Definition = new Track { Name = trackScene, TrackSceneName = trackScene, TotalLaps = 1, TotalRacers = 1, DefaultSurfaceType = SurfaceType.Asphalt,
+                RewardCaps = new[] { RewardCap.DefaultRewardCap(), RewardCap.DefaultRewardCap(), RewardCap.DefaultRewardCap() } };
             var characters = new List<CharacterAsset>();
             foreach (string rival in rivals)
             {
@@ -259,6 +260,9 @@ namespace QuaraVio.Tests.Game
             public WheelieAction Wheelie;
             public FlipAction Flip;
             public PlayerInputAction Input;
+            public DetectEnviromentAction Detect;
+            public OvertakeAction Overtake;
+            public AIInputAction2 AI;
         }
 
         public static Rider Ride(Motorcycle bike)
@@ -300,9 +304,29 @@ namespace QuaraVio.Tests.Game
             return rider;
         }
 
+        /// <summary>The rival's computer driver, joined to the bike's actions as its prefab joins it.</summary>
+        public static void Drive(Rider rider)
+        {
+            rider.Detect = new DetectEnviromentAction();
+            rider.Overtake = new OvertakeAction { DetectEnviromentComponent = rider.Detect };
+            rider.AI = new AIInputAction2
+            {
+                ChangeGearComponent = rider.Gears,
+                ChangeLaneComponent = rider.Lanes,
+                FlipActionComponent = rider.Flip,
+                WheelieActionComponent = rider.Wheelie,
+                DetectEnviromentComponent = rider.Detect,
+                OvertakeComponent = rider.Overtake,
+            };
+            rider.Bike.ActionProcessor.AddAction(rider.Detect);
+            rider.Bike.ActionProcessor.AddAction(rider.Overtake);
+            rider.Bike.ActionProcessor.AddAction(rider.AI);
+        }
+
         /// <summary>
-        /// A race on the track scene of a two-lap event: the player and a rival spawned and
-        /// loaded on the track as LevelManager does, ready for the start.
+        /// A race on the track scene of a two-lap event: the player and a rival (driven by the
+        /// computer when it has an AI profile) spawned and loaded on the track as LevelManager
+        /// does, ready for the start.
         /// </summary>
         public class Race
         {
@@ -320,6 +344,10 @@ namespace QuaraVio.Tests.Game
                     Player = Ride(Bike("Player", true)),
                     Rival = Ride(Bike("Rival", false, aiProfile: rivalProfile)),
                 };
+                if (rivalProfile != null)
+                {
+                    Drive(race.Rival);
+                }
                 EngineLoop.Step();
                 race.Track.LoadTrack(LevelManager.Instance.CurrentTrack, new List<IVehicleActionObject> { race.Player.Bike, race.Rival.Bike });
                 return race;
