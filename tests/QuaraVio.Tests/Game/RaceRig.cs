@@ -75,6 +75,7 @@ namespace QuaraVio.Tests.Game
         {
             var trackAsset = ScriptableObject.CreateInstance<TrackAsset>();
             trackAsset.Definition = new Track { Name = trackScene, TrackSceneName = trackScene, TotalLaps = 1, TotalRacers = 1, DefaultSurfaceType = SurfaceType.Asphalt,
+                PickupTypes = new[] { PickupEffectType.Chilli, PickupEffectType.SuperChilli, PickupEffectType.Shield },
                 RewardCaps = new[] { RewardCap.DefaultRewardCap(), RewardCap.DefaultRewardCap(), RewardCap.DefaultRewardCap() } };
             var characters = new List<CharacterAsset>();
             foreach (string rival in rivals)

@@ -1,0 +1,126 @@
+using QuaraVio.Core;
+using QuaraVio.Core.SubActions;
+using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Events;
+using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.Tests.Core;
+using UnityEngine;
+using Xunit;
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>G14: surprise boxes on the track hand the riders power-ups, held and then fired.</summary>
+    public class RacePickupTests
+    {
+        readonly RaceRig.Race race;
+        readonly Motorcycle bike;
+
+        public RacePickupTests()
+        {
+            race = RaceRig.Race.Load();
+            bike = race.Player.Bike;
+            race.Go();
+        }
+
+        /// <summary>A surprise box as the track prefab holds it: a trigger collider and its preset effect.</summary>
+        static SurpriseBoxTrigger Box(PickupEffectType effect, bool autoActivate = false)
+        {
+            var go = new GameObject("SurpriseBox");
+            go.SetActive(false);
+            go.AddComponent<BoxCollider>().isTrigger = true;
+            var box = go.AddComponent<SurpriseBoxTrigger>();
+            Inspector.Set(box, "isRandom", false);
+            Inspector.Set(box, "autoActivate", autoActivate);
+            box.PickupEffectType = effect;
+            go.SetActive(true);
+            EngineLoop.Step();
+            return box;
+        }
+
+        void RunInto(SurpriseBoxTrigger box)
+        {
+            box.SendMessage("OnTriggerEnter", bike.GetComponent<BoxCollider>());
+        }
+
+        [Fact]
+        public void G14_ASurpriseBoxGivesItsPowerUpWhichFiresWhenTheRiderUsesIt()
+        {
+            PickupDetailArguments shown = null;
+            Quavarel.EventAggregator.GetEvent<SurpriseBoxPickedEvent>().Subscribe(args => shown = args, true);
+            var box = Box(PickupEffectType.SuperChilli);
+            float turbo = bike.TurboTimer;
+
+            RunInto(box);
+
+            // The box is gone, the roulette shows the super chilli, the rider gets turbo and holds the power-up.
+            Assert.False(box.GetComponent<BoxCollider>().enabled);
+            Assert.Equal((int)PickupEffectType.SuperChilli, shown.ItemIndex);
+            Assert.Equal(turbo + RaceActionRewards.ItemBoxPickupBoost, bike.TurboTimer, 3);
+            Assert.True(race.Player.Pickups.SelectedEffect);
+            Assert.Equal(1, race.Player.Pickups.CurrentSubActionActiveRemainingCount);
+            Assert.False(bike.IsSuperChillOn);
+
+            // The rider fires it: six seconds of super chilli, on the chilli layer.
+            bike.ActionProcessor.ActionObjectEventAggregator.GetEvent<SubActionActivatedEvent>().Publish();
+            Assert.True(bike.IsSuperChillOn);
+            Assert.True(bike.ChilliTurboTimer >= 6f);
+            Assert.False(race.Player.Pickups.IsQueueWithActions);
+            EngineLoop.Step();
+            Assert.Equal(14, bike.gameObject.layer);
+
+            EngineLoop.Run(310);
+            Assert.False(bike.IsSuperChillOn);
+            Assert.Equal(Layers.Vehicle, bike.gameObject.layer);
+
+            // The box comes back eight seconds after it was taken.
+            EngineLoop.Run(100);
+            Assert.True(box.GetComponent<BoxCollider>().enabled);
+        }
+
+        [Fact]
+        public void WhileAPowerUpIsHeldAnotherBoxsIsLostAndAnAutoFiringOneWaitsForTheCooldown()
+        {
+            RunInto(Box(PickupEffectType.Chilli));
+            RunInto(Box(PickupEffectType.SuperChilli));
+            Assert.Single(race.Player.Pickups.ActionFiredQueue);
+            Assert.Equal((int)PickupEffectType.Chilli, race.Player.Pickups.ActionFiredQueue.Peek().SubActionId);
+
+            bike.ActionProcessor.ActionObjectEventAggregator.GetEvent<SubActionActivatedEvent>().Publish();
+            Assert.True(bike.IsChilliTurboOn);
+            Assert.False(bike.IsSuperChillOn);
+
+            // Half a second must pass between two power-ups.
+            RunInto(Box(PickupEffectType.SuperChilli, autoActivate: true));
+            Assert.False(bike.IsSuperChillOn);
+            EngineLoop.Run(25);
+            Assert.True(bike.IsSuperChillOn);
+        }
+
+        [Fact]
+        public void CoinsAddTurboAndTenOfThemRaiseTheRidersMultiplier()
+        {
+            var go = new GameObject("Coins");
+            go.SetActive(false);
+            go.AddComponent<BoxCollider>().isTrigger = true;
+            var coins = go.AddComponent<CoinPickupTrigger>();
+            coins.coinsToAward = 5;
+            coins.extraBoostToAward = 0.2f;
+            go.SetActive(true);
+            EngineLoop.Step();
+            float turbo = bike.TurboTimer;
+
+            coins.SendMessage("OnTriggerEnter", bike.GetComponent<BoxCollider>());
+            Assert.Equal(5, bike.PickedUpCoins);
+            Assert.Equal(1f, bike.PickedUpCoinMultiplier);
+            Assert.Equal(turbo + RaceActionRewards.CoinPickupBoost + 0.2f, bike.TurboTimer, 3);
+
+            // The coins are taken until they come back.
+            Assert.False(go.GetComponent<BoxCollider>().enabled);
+            EngineLoop.Run(400);
+            Assert.True(go.GetComponent<BoxCollider>().enabled);
+            coins.SendMessage("OnTriggerEnter", bike.GetComponent<BoxCollider>());
+            Assert.Equal(10, bike.PickedUpCoins);
+            Assert.Equal(1.5f, bike.PickedUpCoinMultiplier);
+        }
+    }
+}
