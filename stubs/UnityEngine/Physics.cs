@@ -235,7 +235,7 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        static readonly string[] builtInLayers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        static readonly string[] builtInLayers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "", "Vehicle" };
 
         int maskValue;
 
@@ -255,7 +255,10 @@ namespace UnityEngine
             return new LayerMask { maskValue = intVal };
         }
 
-        /// <summary>The index of a built-in layer; the game's own layers are not set up, so -1.</summary>
+        /// <summary>
+        /// The index of a built-in layer or of the game's vehicle layer (9, where Motorcycle.Reset
+        /// puts the bikes); the game's other layers are not set up, so -1.
+        /// </summary>
         public static int NameToLayer(string layerName)
         {
             return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(builtInLayers, layerName);
