@@ -6,6 +6,7 @@ using QuaraVio.Core;
 using QuaraVio.Core.Trace;
 using QuaraVio.NitroChimpWT.Adapters.Spline;
 using QuaraVio.NitroChimpWTCore;
+using QuaraVio.NitroChimpWTCore.ComponentAction.Character;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Movement;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle;
 using QuaraVio.NitroChimpWTCore.Controllers;
@@ -219,7 +220,13 @@ namespace QuaraVio.Tests.Game
             go.layer = Layers.Vehicle;
             go.AddComponent<Rigidbody>().mass = 200f;
             go.AddComponent<BoxCollider>();
+            // The frame's mesh turns about its pivot point in a wheelie.
+            var mesh = new GameObject("Mesh");
+            mesh.transform.SetParent(go.transform);
+            var pivot = new GameObject("PivotPoint");
+            pivot.transform.SetParent(mesh.transform);
             var moto = go.AddComponent<Motorcycle>();
+            Inspector.Set(moto, "referencePoints", new[] { new ActionObjectReferencePoint { Id = "PivotPoint", PointTransform = pivot.transform } });
             Inspector.Set(moto, "vehicleConfig", new BikeConfig
             {
                 FrontWheels = new[] { Wheel("FrontWheel", go.transform, 1f) },
@@ -246,8 +253,9 @@ namespace QuaraVio.Tests.Game
 
         /// <summary>
         /// The actions the bike's prefab runs on it, joined as the prefab joins them: spline lane
-        /// changes, snapping to the track, gears, pickups, respawn, wheelies and flips, and for
-        /// the player the input action that drives them.
+        /// changes, snapping to the track, gears, pickups, respawn, surface and ground detection,
+        /// wheelies, flips and the trick totals, and for the player the input action that drives
+        /// them.
         /// </summary>
         public class Rider
         {
@@ -261,6 +269,7 @@ namespace QuaraVio.Tests.Game
             public WheelieAction Wheelie;
             public FlipAction Flip;
             public PlayerInputAction Input;
+            public TricksControllerAction Tricks;
             public DetectEnviromentAction Detect;
             public OvertakeAction Overtake;
             public AIInputAction2 AI;
@@ -290,6 +299,8 @@ namespace QuaraVio.Tests.Game
             processor.AddAction(rider.Surface);
             processor.AddAction(rider.Wheelie);
             processor.AddAction(rider.Flip);
+            rider.Tricks = new TricksControllerAction { TrickDispatcherEventAggregator = processor.ActionObjectEventAggregator, IsPlayerAction = bike.IsPlayer };
+            processor.AddAction(rider.Tricks);
             if (bike.IsPlayer)
             {
                 rider.Input = new PlayerInputAction
