@@ -3,7 +3,6 @@ using QuaraVio.Core.EventAggregator.Events;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.Tests.Core;
 using UnityEngine;
 using Xunit;
 

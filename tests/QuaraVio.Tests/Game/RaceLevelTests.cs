@@ -19,7 +19,6 @@ namespace QuaraVio.Tests.Game
         public RaceLevelTests()
         {
             RaceRig.Start();
-            EngineLoop.Step();
             Quavarel.EventAggregator.GetEvent<SceneLoadingEvent>().Subscribe(sceneLoading.Add, true);
             Quavarel.EventAggregator.GetEvent<BackgroundProcessEvent>().Subscribe(args => phases.Add(args.Phase), true);
         }
@@ -62,8 +61,9 @@ namespace QuaraVio.Tests.Game
             storeLoader.LoadStore();
             EngineLoop.Run(10);
 
+            // Hidden and kept, under the store added to the scene.
+            Assert.True(gameRoot != null);
             Assert.False(gameRoot.activeSelf);
-            Assert.NotNull(gameRoot);
 
             var storeRoot = new GameObject("Store") { tag = "StoreRoot" };
             storeLoader.UnloadStore();

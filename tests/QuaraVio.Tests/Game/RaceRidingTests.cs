@@ -4,7 +4,6 @@ using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.GameInput;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.Tests.Core;
 using UnityEngine;
 using Xunit;
 
@@ -28,11 +27,6 @@ namespace QuaraVio.Tests.Game
             race.Go();
         }
 
-        static float Torque(WheelCollider[] wheels)
-        {
-            return wheels[0].motorTorque;
-        }
-
         [Fact]
         public void G12_ThrottleBrakeLaneChangesAndBoostReachTheBikeThroughItsInputControl()
         {
@@ -42,7 +36,7 @@ namespace QuaraVio.Tests.Game
             Input.SetKey(KeyCode.D, true);
             EngineLoop.Step();
             Assert.True(bike.Acceleration > 0f);
-            Assert.True(Torque(config.BackWheels) > 0f);
+            Assert.True(config.BackWheels[0].motorTorque > 0f);
             Input.SetKey(KeyCode.D, false);
             // The keyboard receiver also sends "no lane change" on every frame, so it is taken
             // away before the lane changes of the game pad and the touch controls.
@@ -50,7 +44,7 @@ namespace QuaraVio.Tests.Game
 
             // Braking cuts the drive and brakes both wheels with a quarter of the acceleration.
             gamepad.Deaccelerate();
-            Assert.Equal(0f, Torque(config.BackWheels));
+            Assert.Equal(0f, config.BackWheels[0].motorTorque);
             Assert.Equal(bike.Acceleration / 4f, config.FrontWheels[0].brakeTorque);
 
             // A lane change moves the bike one sub lane to the right within the lane it rides (the

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QuaraVio.ActionProcessing;
-using QuaraVio.Contracts;
 using QuaraVio.Contracts.Trace;
 using QuaraVio.Core;
 using QuaraVio.Core.Trace;
@@ -75,9 +74,16 @@ namespace QuaraVio.Tests.Game
         public static RaceEvent Event(string trackScene, int laps, int racers, params string[] rivals)
         {
             var trackAsset = ScriptableObject.CreateInstance<TrackAsset>();
-            trackAsset.Definition = new Track { Name = trackScene, TrackSceneName = trackScene, TotalLaps = 1, TotalRacers = 1, DefaultSurfaceType = SurfaceType.Asphalt,
+            trackAsset.Definition = new Track
+            {
+                Name = trackScene,
+                TrackSceneName = trackScene,
+                TotalLaps = 1,
+                TotalRacers = 1,
+                DefaultSurfaceType = SurfaceType.Asphalt,
                 PickupTypes = new[] { PickupEffectType.Chilli, PickupEffectType.SuperChilli, PickupEffectType.Shield },
-                RewardCaps = new[] { RewardCap.DefaultRewardCap(), RewardCap.DefaultRewardCap(), RewardCap.DefaultRewardCap() } };
+                RewardCaps = new[] { RewardCap.DefaultRewardCap(), RewardCap.DefaultRewardCap(), RewardCap.DefaultRewardCap() },
+            };
             var characters = new List<CharacterAsset>();
             foreach (string rival in rivals)
             {
@@ -133,8 +139,9 @@ namespace QuaraVio.Tests.Game
         }
 
         /// <summary>
-        /// The track scene: the track section (its TrackConfig with two lanes side by side, the bikes starting on the first, the
-        /// distance lane, the start and finish line points) and the loop track controller.
+        /// The track scene: the track section (its TrackConfig with two lanes side by side, the
+        /// bikes starting on the first, the distance lane, the start and finish line points), the
+        /// race camera and the loop track controller.
         /// </summary>
         public static TrackLoopController Track()
         {
@@ -210,10 +217,10 @@ namespace QuaraVio.Tests.Game
 
         /// <summary>
         /// A bike as its frame prefab holds it (body, collider, two wheels, three gears) on the
-        /// vehicle layer, with its rider's definition and its parts loaded as LevelManager loads
-        /// them. The handling of the parts is the bike's turn speed.
+        /// vehicle layer, with its rider and the rider's definition, and its parts loaded as
+        /// LevelManager loads them.
         /// </summary>
-        public static Motorcycle Bike(string name, bool player, float handling = 4f, AIProfile aiProfile = null)
+        public static Motorcycle Bike(string name, bool player, AIProfile aiProfile = null)
         {
             var go = new GameObject(name);
             go.SetActive(false);
@@ -247,7 +254,7 @@ namespace QuaraVio.Tests.Game
 
             moto.IsPlayer = player;
             moto.CharacterDefinition = new CharacterBaseDefinition { CharacterAIProfile = aiProfile ?? new AIProfile() };
-            moto.LoadVehiclePartsAsync(new[] { new VehiclePart { Handling = handling } }, false, null);
+            moto.LoadVehiclePartsAsync(new[] { new VehiclePart { Handling = 4f } }, false, null);
             return moto;
         }
 
@@ -354,7 +361,7 @@ namespace QuaraVio.Tests.Game
                 {
                     Track = RaceRig.Track(),
                     Player = Ride(Bike("Player", true)),
-                    Rival = Ride(Bike("Rival", false, aiProfile: rivalProfile)),
+                    Rival = Ride(Bike("Rival", false, rivalProfile)),
                 };
                 if (rivalProfile != null)
                 {

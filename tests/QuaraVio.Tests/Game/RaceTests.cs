@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using HutongGames.PlayMaker;
 using QuaraVio.Core;
 using QuaraVio.Core.Audio;
-using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces;
@@ -27,13 +25,14 @@ namespace QuaraVio.Tests.Game
         public RaceTests()
         {
             RaceRig.Start();
-            EngineLoop.Step();
             LevelManager.Instance.LoadEvent(RaceRig.Event("Track01_SCN", 2, 2, "Rival1"), false, false);
 
-            // The track scene: its loading notifier, the track, the finish line and the countdown.
+            // The track scene: its loading notifier, the track, the finish line, the HUD and the
+            // countdown.
             new GameObject("LevelLoaded").AddComponent<LevelLoaderNotifier>();
             track = RaceRig.Track();
             finishLine = FinishLine();
+            new GameObject("Hud").AddComponent<QuaraVio.NitroChimpWT.GameHudViewModel>();
             countdownSounds = Countdown();
             EngineLoop.Step();
 
@@ -68,7 +67,6 @@ namespace QuaraVio.Tests.Game
             sounds.audioClip.Add(new C2AudioClip { name = "go", clip = Resources.Load<AudioClip>("Audio/go"), volume = 1f });
             soundObject.SetActive(true);
 
-            new GameObject("Hud").AddComponent<QuaraVio.NitroChimpWT.GameHudViewModel>();
             var go = new GameObject("StartCountdown");
             go.SetActive(false);
             var countdown = go.AddComponent<StartCountdownIntegration>();

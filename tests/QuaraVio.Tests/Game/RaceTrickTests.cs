@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QuaraVio.Core;
-using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.GameInput;
