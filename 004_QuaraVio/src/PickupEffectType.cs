@@ -15,15 +15,5 @@ public enum PickupEffectType
     Oil = 6,
     SuperChilli = 7,
     DroneMissile = 8,
-    Bat = 9,
-
-    /// <summary>
-    /// Earlier names of the effects above, still read by the pickup analytics: the same
-    /// values, so a picked shield counts as FullShield and so on.
-    /// </summary>
-    FullShield = Shield,
-    GuidedNapalm = Missiles,
-    OilBomb = Bomb,
-    PunchSpeedIncreased = Punch,
-    OilDispenser = Oil
+    Bat = 9
 }

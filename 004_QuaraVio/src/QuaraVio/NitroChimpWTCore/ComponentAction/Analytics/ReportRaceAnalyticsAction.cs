@@ -831,23 +831,23 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Analytics
 					this.ChilliCount += 1;
 					break;
 
-				case (int) PickupEffectType.FullShield:
+				case (int) PickupEffectType.Shield:
 					this.ShieldCount += 1;
 					break;
 
-				case (int) PickupEffectType.GuidedNapalm:
+				case (int) PickupEffectType.Missiles:
 					this.MissileCount += 1;
 					break;
 
-				case (int) PickupEffectType.OilBomb:
+				case (int) PickupEffectType.Bomb:
 					this.BombCount += 1;
 					break;
 
-				case (int) PickupEffectType.PunchSpeedIncreased:
+				case (int) PickupEffectType.Punch:
 					this.PunchCount += 1;
 					break;
 
-				case (int) PickupEffectType.OilDispenser:
+				case (int) PickupEffectType.Oil:
 					this.OilCount += 1;
 					break;
 
