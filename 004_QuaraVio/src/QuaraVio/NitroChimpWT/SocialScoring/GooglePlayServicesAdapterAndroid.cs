@@ -178,12 +178,12 @@ namespace QuaraVio.NitroChimpWT.SocialScoring
 
 		protected override void ShowNativeLeaderboard(string leaderboardId, Action<bool, string> result)
         {
-			bool success = false;
+			bool success = true;
 			string operationResult = "No response expeceted";
 			PlayGameServices.showLeaderboard(leaderboardId);
 
-			// The result is reported at once with success false, as showing the leaderboard gives
-			// no completion signal.
+			// The result is reported at once as a success, as showing the leaderboard gives no
+			// completion signal (a failure would put the retry dialog over the leaderboard).
 			result?.Invoke(success, operationResult);
 		}
 
