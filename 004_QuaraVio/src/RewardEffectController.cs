@@ -166,7 +166,7 @@ public class RewardEffectController : MonoBehaviour
             Quavarel.Log("-->> reward type 2");
             customSoftCurrencyRewardVariable.Value = rewardAmount.ToString();
             customRewardAmountVariable.Value = rewardAmount;
-            ProfileManager.CurrentPlayerProfile.Resources.HardCurrency.Quantity += rewardAmount;
+            ProfileManager.CurrentPlayerProfile.Resources.SoftCurrency.Quantity += rewardAmount;
             customRewardTypeVariable.Value = rewardType;
 
             customRewardFMS.SendEvent("BringInInfo");

@@ -41,6 +41,9 @@ namespace QuaraVio.Adapters
 			if(localNotifId != 0)				
 				// Cancel the android notification
 				EtceteraAndroid.cancelNotification(localNotifId);
+
+			// Forgotten once cancelled, so the next notification scheduled under this key is kept.
+			PlayerPrefs.DeleteKey(id);
 		}
 		
 		public void CancelAllNotifications()
