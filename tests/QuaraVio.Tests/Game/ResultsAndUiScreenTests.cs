@@ -1,7 +1,13 @@
 using System;
 using System.Collections.Generic;
 using QuaraVio.Core;
+using QuaraVio.Core.Binding;
+using QuaraVio.Core.Map;
+using QuaraVio.Core.Map.Events;
+using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWT.Adapters.Legal;
+using QuaraVio.NitroChimpWT.Map;
+using QuaraVio.NitroChimpWT.ValueConverters;
 using QuaraVio.NitroChimpWT.UI;
 using QuaraVio.NitroChimpWT.UI.Settings.ViewModels;
 using QuaraVio.NitroChimpWTCore.Controllers;
@@ -9,6 +15,8 @@ using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.ObmeZaWT;
 using QuaraVio.ObmeZaWT.UI;
+using QuaraVio.Store.Currencies;
+using QuaraVio.Store.StoreEntities;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -214,6 +222,204 @@ namespace QuaraVio.Tests.Game
             Assert.Equal("There is a new version of Super Nitro available", dialog.DialogLabel);
             dialog.OkDialog();
             Assert.Equal("https://play.example/store/nitro", Application.OpenedURLs[opened]);
+        }
+    }
+}
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>G21: view-model bindings and value converters.</summary>
+    public class BindingTests
+    {
+        public BindingTests()
+        {
+            ResultsAndUiScene.Start();
+        }
+
+        static T Label<T>(Transform row, string name, out ViewModelPropertyBaseBinding binding, string path, float updateRate = 0f, ValueConverterBase converter = null)
+            where T : Component
+        {
+            T label = null;
+            ViewModelPropertyBaseBinding made = null;
+            var go = new GameObject(name);
+            go.transform.parent = row;
+            label = go.AddComponent<T>();
+            made = label is TMPro.TextMeshProUGUI
+                ? (ViewModelPropertyBaseBinding)go.AddComponent<ViewModelPropertyBindingTextMeshPro>()
+                : go.AddComponent<ViewModelPropertyBindingNewUI>();
+            Set(made, "spriteText", label);
+            Set(made, "propertyPath", path);
+            Set(made, "updateRate", updateRate);
+            if (converter != null)
+            {
+                Set(made, "valueConverter", converter);
+            }
+            binding = made;
+            return label;
+        }
+
+        [Fact]
+        public void G21_AStoreRowShowsItsItemThroughBindingsAndConverters()
+        {
+            var rocket = new SingleStoreItem { Id = "rocket", ItemName = "Rocket", Price = new Currency { Type = (int)CurrencyType.SoftCurrency, CurrencyUnits = 30 } };
+            rocket.PurchasedTime = DateTime.Now;
+            rocket.TimeToDeliverItem = DateTime.MinValue + TimeSpan.FromMinutes(60);
+            rocket.RecalculateDeliveryDate();
+            TMPro.TextMeshProUGUI name = null;
+            UnityEngine.UI.Text price = null, finishNow = null;
+            Prefab("StoreRow", row =>
+            {
+                row.AddComponent<ListItemUI>().Data = rocket;
+                var gemsForDelivery = row.AddComponent<StoreItemToHardCurrencyValueConverter>();
+                name = Label<TMPro.TextMeshProUGUI>(row.transform, "Name", out _, "ItemName");
+                price = Label<UnityEngine.UI.Text>(row.transform, "Price", out _, "Price.CurrencyUnits");
+                finishNow = Label<UnityEngine.UI.Text>(row.transform, "FinishNow", out _, "", 1f, gemsForDelivery);
+            });
+            EngineLoop.Step();
+
+            Assert.Equal("Rocket", name.text);
+            Assert.Equal("30", price.text);
+            Assert.Equal("10", finishNow.text);
+
+            // Delivered: the row's own refresh shows the new price to finish it; labels that do
+            // not refresh themselves keep what they showed.
+            rocket.RecalculateDeliverNow();
+            rocket.ItemName = "Big rocket";
+            EngineLoop.Run(60);
+
+            Assert.Equal("1", finishNow.text);
+            Assert.Equal("Rocket", name.text);
+        }
+
+        [Fact]
+        public void AViewBindsItsLabelsToItsPropertiesAndHiddenOnesOnlyWhenAskedTo()
+        {
+            UnityEngine.UI.Text title = null, message = null, ok = null;
+            ViewModelPropertyBaseBinding okBinding = null;
+            DialogView dialog = null;
+            Prefab("ConfirmDialog", go =>
+            {
+                title = Label<UnityEngine.UI.Text>(go.transform, "Title", out _, "TitleLabel");
+                message = Label<UnityEngine.UI.Text>(go.transform, "Message", out _, "DialogLabel");
+                ok = Label<UnityEngine.UI.Text>(go.transform, "Ok", out okBinding, "OkLabel");
+                message.gameObject.SetActive(false);
+                ok.gameObject.SetActive(false);
+                dialog = go.AddComponent<DialogView>();
+                Set(dialog, "updatableInvisibleBindings", new[] { okBinding });
+            });
+
+            dialog.ShowDialog("Quit", "Leave the race?", "Yes", "No", true, null);
+
+            Assert.Equal("Quit", title.text);
+            Assert.Equal(string.Empty, message.text);
+            Assert.Equal("Yes", ok.text);
+        }
+    }
+
+    /// <summary>G22: the map screen.</summary>
+    public class MapScreenTests
+    {
+        class Road : MonoBehaviour
+        {
+        }
+
+        NitroMapPoint[] points;
+        NitroMapController map;
+
+        public MapScreenTests()
+        {
+            ResultsAndUiScene.Start();
+            new RepositoryMapInfoList().DeleteById(string.Empty);
+            Prefab("LoadingScreen", go =>
+            {
+                var loading = go.AddComponent<LoadScreenController>();
+                loading.root = new GameObject("Root");
+                loading.mainFSM = Fsm(go.transform);
+            });
+        }
+
+        /// <summary>Three points in a row; the player races at the middle one; the last needs level 3 and 2 cups.</summary>
+        void OpenMap(bool raceWon)
+        {
+            points = new NitroMapPoint[3];
+            for (int i = 0; i < points.Length; i++)
+            {
+                points[i] = new GameObject("Point" + i).AddComponent<NitroMapPoint>();
+                points[i].pointId = "P" + i;
+                points[i].state = i == 0 ? MapPointState.Success : i == 1 ? MapPointState.Unlocked : MapPointState.Locked;
+            }
+            Set(points[2], "levelToUnlock", 3);
+            Set(points[2], "cupsToUnlockPoint", 2);
+            for (int i = 0; i < 2; i++)
+            {
+                var road = new GameObject("Road" + i).AddComponent<Road>();
+                points[i].right = new MapPoint.MapPath { point = points[i + 1], Spline = road };
+                points[i + 1].left = new MapPoint.MapPath { point = points[i], Spline = road };
+            }
+            points[0].left = new MapPoint.MapPath();
+            points[2].right = new MapPoint.MapPath();
+
+            Prefab("Map", go =>
+            {
+                map = go.AddComponent<NitroMapController>();
+                map.points = points;
+                map.startingPoint = points[0];
+                map.MapLevel.CurrentPointIndex = 1;
+                map.MapLevel.LevelComplete = raceWon;
+            });
+        }
+
+        [Fact]
+        public void G22_AWonRaceCompletesThePointAndOpensTheNextOnceLevelAndCupsAreMet()
+        {
+            var profile = Profiles.CurrentPlayerProfile;
+            profile.CurrentLevel = 2;
+            profile.Resources.EventsCups.Quantity = 2;
+            var succeeded = new List<MapPoint>();
+            Quavarel.EventAggregator.GetEvent<MapPointSuccessEvent>().Subscribe(succeeded.Add, true);
+
+            OpenMap(true);
+            EngineLoop.Run(40);
+
+            Assert.Equal(new MapPoint[] { points[1] }, succeeded);
+            Assert.Equal(MapPointState.Success, points[1].state);
+            Assert.Equal(MapPointState.Locked, points[2].state);
+            Assert.Equal("LoadComplete", LoadScreenController.Instance.mainFSM.Fsm.ReceivedEvents[0]);
+
+            profile.CurrentLevel = 3;
+            UnityEngine.Object.DestroyImmediate(map.gameObject);
+            OpenMap(true);
+            EngineLoop.Run(40);
+
+            Assert.Equal(MapPointState.Success, points[1].state);
+            Assert.Equal(MapPointState.Unlocked, points[2].state);
+            Assert.Equal(MapPathState.Unlocked, points[1].right.state);
+            Assert.Equal(1, map.LastPointSuccess);
+        }
+
+        [Fact]
+        public void OnTheMapTheBackKeyAsksToQuitAndOkQuits()
+        {
+            var dialog = Prefab("ConfirmDialog", go => go.AddComponent<DialogView>()).GetComponent<DialogView>();
+            PlayMakerFSM hud = null;
+            Prefab("MapHUD", go =>
+            {
+                go.AddComponent<MapHUDIntegration>().mainFSM = hud = Fsm(go.transform);
+                go.AddComponent<MapViewModel>();
+            });
+            EngineLoop.Step();
+
+            MapViewModel.Instance.ShowMainPanel();
+            Assert.Equal(new[] { "ShowUI" }, hud.Fsm.ReceivedEvents);
+
+            Input.SetKey(KeyCode.Escape, true);
+            EngineLoop.Step();
+            Assert.True(dialog.IsShowing);
+
+            dialog.OkDialog();
+            int frame = Time.frameCount;
+            EngineLoop.Run(3);
+            Assert.Equal(frame, Time.frameCount);
         }
     }
 }
