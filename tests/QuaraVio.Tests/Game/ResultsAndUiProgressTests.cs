@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using QuaraVio.Core;
+using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Events;
+using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.Store.Currencies;
+using UnityEngine;
+using Xunit;
+using static QuaraVio.Tests.Game.ResultsAndUiScene;
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>G24: missions, achievements and the player's stats.</summary>
+    public class AchievementTests
+    {
+        [Fact]
+        public void G24_EarnedCoinsCompleteAnAchievementStepWhoseRewardIsClaimedFromThePanel()
+        {
+            ResultsAndUiScene.Start();
+            // Prefab assets: active templates kept out of the running scene.
+            var assets = new GameObject("Assets");
+            assets.SetActive(false);
+            Mission Step(int coins, int reward)
+            {
+                var go = new GameObject("EarnCoins" + coins);
+                go.transform.parent = assets.transform;
+                var mission = go.AddComponent<TotalCurrencyEarnedMission>();
+                mission.type = CurrencyType.SoftCurrency;
+                mission.amount = coins;
+                mission.description = "Earn " + coins + " coins";
+                mission.reward = go.AddComponent<MissionReward>();
+                mission.reward.rewardType = MissionReward.MissionRewardType.SOFT_CURRENCY;
+                mission.reward.rewardAmount = reward;
+                return mission;
+            }
+            var collectorAsset = new GameObject("Collector");
+            collectorAsset.transform.parent = assets.transform;
+            var collector = collectorAsset.AddComponent<Achievement>();
+            collector.id = "collector";
+            collector.missions = new[] { Step(100, 50), Step(300, 150) };
+
+            // The static components of the first scene, then the achievements panel with one row.
+            Prefab("MissionController", go => go.AddComponent<MissionController>().achievements = new[] { collector });
+            Prefab("GlobalPlayerStats", go => go.AddComponent<GlobalPlayerStats>());
+            PlayMakerFSM panelFsm = null, rowFsm = null;
+            AchivmentsPanelIntegration panel = null;
+            AchivementsItemIntegration row = null;
+            Prefab("AchievementsPanel", go =>
+            {
+                panel = go.AddComponent<AchivmentsPanelIntegration>();
+                panel.mainFSM = panelFsm = Fsm(go.transform);
+                panel.achivmentItem = go.AddComponent<AchivmentItem>();
+                Prefab("Row", child =>
+                {
+                    row = child.AddComponent<AchivementsItemIntegration>();
+                    row.itemFSM = rowFsm = Fsm(child.transform);
+                    row.claimRewardEffect = child.AddComponent<ParticleSystem>();
+                }, go.transform);
+            });
+            var completed = new List<string>();
+            MissionController.OnAchievementMissionComplete = mission => completed.Add(mission.ID);
+            EngineLoop.Step();
+            var resources = Profiles.CurrentPlayerProfile.Resources;
+            float coins = resources.SoftCurrency.Quantity;
+
+            // Race rewards pay 120 coins.
+            Quavarel.EventAggregator.GetEvent<CurrencyAwardedEvent>().Publish(new CurrencyAwardedArguments { Amount = 120, Type = CurrencyType.SoftCurrency });
+            EngineLoop.Run(60);
+
+            Assert.Equal(new[] { "collector_0" }, completed);
+            panel.BringIn();
+            AchivmentItem.AchivmentsItemList shown = panel.achivmentItem.achivmentsList[0];
+            Assert.Equal("collector_0", shown.currentMissionId);
+            Assert.Equal("50", shown.reward);
+            Assert.True(shown.isSoftCurrency);
+            Assert.Equal("120/100", shown.progressString);
+            Assert.Equal(1, shown.currentLevel);
+
+            // The row's FSM shows the panel's entry; the player taps Claim.
+            rowFsm.FsmVariables.GetFsmString("id").Value = shown.id;
+            rowFsm.FsmVariables.GetFsmString("CurrentMissionId").Value = shown.currentMissionId;
+            rowFsm.FsmVariables.GetFsmString("Reward").Value = shown.reward;
+            rowFsm.FsmVariables.GetFsmBool("isSoftCurrency").Value = shown.isSoftCurrency;
+            rowFsm.FsmVariables.GetFsmInt("achievementIndex").Value = shown.achievementIndex;
+            row.ClaimReward();
+            row.ClaimReward();
+
+            Assert.Equal(coins + 50, resources.SoftCurrency.Quantity);
+            Assert.Single(rowFsm.Fsm.ReceivedEvents, "CoinsEffect");
+            Assert.Equal("collector_1", rowFsm.FsmVariables.GetFsmString("CurrentMissionId").Value);
+            Assert.Equal("120/300", rowFsm.FsmVariables.GetFsmString("ProgressString").Value);
+            Assert.Equal(new[] { 1 }, Profiles.CurrentPlayerProfile.Achievements.rewardClaimed);
+        }
+    }
+
+    /// <summary>G26: the story dialogs.</summary>
+    public class StoryDialogTests
+    {
+        [Fact]
+        public void AStoryDialogIsLoadedIntoTheDialogSystemWithItsLinesAndSpeakers()
+        {
+            ResultsAndUiScene.Start();
+            DialogSystem system = null;
+            Prefab("DialogSystem", go => system = go.AddComponent<DialogSystem>());
+            var definition = Prefab("IntroDialog", go =>
+            {
+                var sequence = go.AddComponent<DialogSequence>();
+                sequence.dialogText = new TextAsset("<dialog><line character=\"Chimp\" line=\"Ready?\"/><line character=\"Coach\" line=\"Go!\" side=\"R\" event=\"StartRace\"/></dialog>");
+                sequence.actors = new[] { Actor("Chimp"), Actor("Coach") };
+            });
+
+            Quavarel.Resolve<DialogSystem>().LoadDialog(definition.GetComponent<DialogSequence>());
+
+            DialogSequence loaded = system.dialogDefinition;
+            Assert.NotSame(definition, loaded.gameObject);
+            Assert.Same(system.transform, loaded.transform.parent);
+            Assert.Equal("Chimp:Ready?\nCoach:Go!\n", loaded.GetParsedDialog());
+            Assert.Equal(1, loaded.DialogLines[1].actorIndex);
+            Assert.Equal(DialogSequence.CHARACTER_SIDE.RIGHT_SIDE, loaded.DialogLines[1].characterSide);
+            Assert.Equal("StartRace", loaded.DialogLines[1].eventToFire);
+            // The speakers are character prefabs, which are not written: the dialog waits for them.
+            Assert.False(loaded.LoadComplete);
+        }
+
+        static CinemaActor Actor(string name)
+        {
+            var character = ScriptableObject.CreateInstance<CharacterAsset>();
+            character.Definition = new CharacterBaseDefinition { Id = name, CharacterPrefabAbsolutePath = "Assets/GameAssets/Resources/Characters/" + name + ".prefab" };
+            var asset = ScriptableObject.CreateInstance<CinemaActorAsset>();
+            asset.characterAsset = character;
+            return new CinemaActor { name = name, cinemaActorAsset = asset };
+        }
+    }
+}
