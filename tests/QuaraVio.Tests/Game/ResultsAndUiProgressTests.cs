@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.IO;
+using Prime31;
 using QuaraVio.Core;
+using QuaraVio.Core.SubActions;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Model;
@@ -129,6 +132,144 @@ namespace QuaraVio.Tests.Game
             var asset = ScriptableObject.CreateInstance<CinemaActorAsset>();
             asset.characterAsset = character;
             return new CinemaActor { name = name, cinemaActorAsset = asset };
+        }
+    }
+}
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>G27: the tutorial's instructions, completed by the gesture they teach.</summary>
+    public class TutorialTests
+    {
+        TutorialDemoIntegration tutorial;
+        PlayMakerFSM fsm;
+        TMPro.TextMeshProUGUI label;
+        readonly List<bool> closed = new List<bool>();
+
+        public TutorialTests()
+        {
+            ResultsAndUiScene.Start();
+            // The race HUD of the tutorial track.
+            Prefab("TutorialHUD", go =>
+            {
+                go.AddComponent<TutorialInputSimulator>();
+                tutorial = go.AddComponent<TutorialDemoIntegration>();
+                fsm = Fsm(go.transform);
+                label = go.AddComponent<TMPro.TextMeshProUGUI>();
+                Set(tutorial, "mainFsm", fsm);
+                Set(tutorial, "instructionLabelField", label);
+                Set(tutorial, "tutorialInstructionLocalizationKeys", new[] { "TUT_ACCEL", "TUT_LANES", "TUT_FLIPS", "TUT_WHEELIE", "TUT_ITEMS", "TUT_BOOST", "TUT_STUNTS" });
+            });
+            EngineLoop.Step();
+        }
+
+        /// <summary>A finger on the right of the screen drags from one point to another.</summary>
+        static void Swipe(Vector2 from, Vector2 to)
+        {
+            Input.SetTouches(new Touch { fingerId = 1, position = from, phase = TouchPhase.Began });
+            EngineLoop.Step();
+            Input.SetTouches(new Touch { fingerId = 1, position = to, deltaPosition = to - from, phase = TouchPhase.Moved });
+            EngineLoop.Step();
+            Input.SetTouches(new Touch { fingerId = 1, position = to, phase = TouchPhase.Ended });
+            EngineLoop.Step();
+            Input.SetTouches();
+            EngineLoop.Step();
+        }
+
+        [Fact]
+        public void G27_AnInstructionPausesTheRaceUntilThePlayerMakesItsGesture()
+        {
+            // The track's trigger opens the boost instruction.
+            tutorial.TogglePause(true, TutorialDemoIntegration.TutorialStep.Boost, closed.Add);
+
+            Assert.True(PauseGame.IsGamePaused);
+            Assert.Equal(new[] { "BringIn" }, fsm.Fsm.ReceivedEvents);
+            Assert.Equal(Quavarel.Language.Get("TUT_BOOST", "Tutorial"), label.text);
+            Assert.Equal(new[] { true }, closed);
+
+            Swipe(new Vector2(900, 500), new Vector2(900, 200));
+            Assert.True(PauseGame.IsGamePaused);
+            Assert.Equal(new[] { "BringIn" }, fsm.Fsm.ReceivedEvents);
+
+            Swipe(new Vector2(900, 200), new Vector2(900, 500));
+            Assert.False(PauseGame.IsGamePaused);
+            Assert.Equal(new[] { "BringIn", "Dismiss" }, fsm.Fsm.ReceivedEvents);
+        }
+
+        [Fact]
+        public void UsingAnItemClosesTheItemInstruction()
+        {
+            tutorial.TogglePause(true, TutorialDemoIntegration.TutorialStep.Items, closed.Add);
+            Assert.True(PauseGame.IsGamePaused);
+
+            Quavarel.EventAggregator.GetEvent<SubActionActivatedEvent>().Publish();
+
+            Assert.False(PauseGame.IsGamePaused);
+            Assert.Equal(new[] { "BringIn", "Dismiss" }, fsm.Fsm.ReceivedEvents);
+            Assert.True(tutorial.AlreadyUsedItem);
+        }
+    }
+
+    /// <summary>G32: photo mode, the snapshot and sharing it.</summary>
+    public class PhotoModeTests
+    {
+        [Fact]
+        public void G32_PhotoModeOrbitsFromTheRaceCameraAndSharesTheSnapshotTakenAsAPng()
+        {
+            ResultsAndUiScene.Start();
+            var mainCamera = new GameObject("RaceCamera") { tag = "MainCamera" };
+            mainCamera.AddComponent<Camera>();
+            mainCamera.transform.position = new Vector3(0, 3, -8);
+            Camera snapshotCamera = null;
+            C2TouchOrbitCamera orbit = null;
+            Prefab("BulletTime", go =>
+            {
+                var bulletTime = go.AddComponent<BulletTimeSnapshot>();
+                bulletTime.snapshotCamera = snapshotCamera = go.AddComponent<Camera>();
+                bulletTime.snapshot = go.AddComponent<TakeSnapshot>();
+                Prefab("Orbit", child =>
+                {
+                    bulletTime.orbitCamera = orbit = child.AddComponent<C2TouchOrbitCamera>();
+                    bulletTime.orbitCameraParams = child.AddComponent<SetOrbitCameraHeight>();
+                    bulletTime.orbitCameraParams.orbitCamera = orbit;
+                }, go.transform);
+            });
+            SnapshotIntegration photo = null;
+            Prefab("SnapshotUI", go =>
+            {
+                photo = go.AddComponent<SnapshotIntegration>();
+                photo.mainFSM = Fsm(go.transform);
+                photo.image = go.AddComponent<UnityEngine.UI.RawImage>();
+                photo.ratio = go.AddComponent<UnityEngine.UI.AspectRatioFitter>();
+            });
+            EngineLoop.Run(2);
+            EtceteraAndroid.Calls.Clear();
+
+            photo.SnapshotInit();
+            BulletTimeSnapshot.Instance.StartBulletTimeSnapshot();
+
+            Assert.True(PauseGame.IsGamePaused);
+            Assert.False(mainCamera.activeSelf);
+            Assert.True(snapshotCamera.enabled && orbit.enabled);
+            Assert.Equal(mainCamera.transform.position, orbit.transform.position);
+
+            // The snap button is pressed during a frame.
+            photo.Invoke("Snapshot", 0f);
+            EngineLoop.Run(3);
+
+            string shared = Path.Combine(Application.persistentDataPath, "snapshot.png");
+            Assert.Equal("shareImageWithNativeShareIntent", EtceteraAndroid.Calls[0].Method);
+            Assert.Equal(shared, Path.GetFullPath((string)EtceteraAndroid.Calls[0].Arguments[0]));
+            Assert.Equal(Screen.width, new WWW("file://" + shared).texture.width);
+            Assert.Same(TakeSnapshot.Instance.Snapshot, photo.image.texture);
+            Assert.Equal(new[] { "Dismiss", "DismissShare", "BringIn" }, photo.mainFSM.Fsm.ReceivedEvents);
+
+            photo.Dismiss();
+
+            Assert.False(PauseGame.IsGamePaused);
+            Assert.True(mainCamera.activeSelf);
+            Assert.False(File.Exists(shared));
+            Assert.Null(TakeSnapshot.Instance.Snapshot);
         }
     }
 }
