@@ -73,7 +73,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.RunPending();
         }
 
-        /// <summary>Destroys every object at once, drops pending scene loads and input, and sets the clock back to zero.</summary>
+        /// <summary>Destroys every object at once, drops pending scene loads, input and the assets tests placed, and sets the clock back to zero.</summary>
         public static void Reset()
         {
             foreach (GameObject go in SceneObjects.ToList())
@@ -89,6 +89,7 @@ namespace UnityEngine
             invokes.Clear();
             SceneManagement.SceneManager.Reset();
             Input.Reset();
+            Resources.ClearPlaced();
             Application.quitRequested = false;
             Time.Restart();
         }

@@ -123,6 +123,17 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Takes the object and its children out of the scene, as a prefab asset is.</summary>
+        internal void DetachFromScene()
+        {
+            detached = true;
+            EngineLoop.SceneObjects.Remove(this);
+            foreach (Transform child in transformValue.children)
+            {
+                child.gameObject.DetachFromScene();
+            }
+        }
+
         internal void ActivateHierarchy()
         {
             if (detached || isDestroyed || !activeInHierarchy)

@@ -2,8 +2,10 @@
 // named "Resources" in the part folders (00*/Resources/<path>.xml|.txt|.json|.bytes) under the
 // repository root. Art (textures, sprites, audio clips, materials) comes back as a blank
 // placeholder named after the path; prefabs and other engine assets are not written and come
-// back null, as Unity answers for a path it does not hold.
+// back null, as Unity answers for a path it does not hold. A test may place an engine asset that it
+// built by code (a prefab's GameObject, a ScriptableObject) at a path, as the game's build holds it.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -43,14 +45,37 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly string[] textExtensions = { ".xml", ".txt", ".json", ".bytes", ".csv" };
+        static readonly Dictionary<string, Object> placed = new Dictionary<string, Object>();
+
+        /// <summary>
+        /// For tests only: the path gives this asset until EngineLoop.Reset. A GameObject placed
+        /// leaves the scene, as a prefab asset is: only its copies run.
+        /// </summary>
+        public static void PlaceForTests(string path, Object asset)
+        {
+            placed[path] = asset;
+            (asset as GameObject)?.DetachFromScene();
+        }
+
+        internal static void ClearPlaced()
+        {
+            placed.Clear();
+        }
 
         public static Object Load(string path)
         {
-            return LoadText(path);
+            Object asset;
+            return placed.TryGetValue(path, out asset) ? asset : LoadText(path);
         }
 
         public static Object Load(string path, Type systemTypeInstance)
         {
+            Object asset;
+            if (placed.TryGetValue(path, out asset))
+            {
+                // A component type asked of a prefab gives that component of its root, as in Unity.
+                return systemTypeInstance.IsInstanceOfType(asset) ? asset : (asset as GameObject)?.GetComponent(systemTypeInstance);
+            }
             if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
             {
                 return LoadText(path);

@@ -4,6 +4,7 @@ using QuaraVio.Contracts.Trace;
 using QuaraVio.Core;
 using QuaraVio.Core.Trace;
 using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.Tests.Core;
 using UnityEngine;
 
@@ -39,9 +40,18 @@ namespace QuaraVio.Tests.Game
 
         public static GameObject Start(params Type[] staticComponents)
         {
-            EngineLoop.Reset();
             PlayerPrefs.DeleteAll();
+            return Restart(staticComponents);
+        }
+
+        /// <summary>Starts the first scene again, keeping what the player saved.</summary>
+        public static GameObject Restart(params Type[] staticComponents)
+        {
+            EngineLoop.Reset();
             Application.internetReachability = NetworkReachability.NotReachable;
+            // As in a new process, the experience manager GameSetup makes finds no table
+            // repository of an earlier scene.
+            Quavarel.UnregisterSingleton<IRepositoryExperienceTables>();
             Setup.StaticComponents = staticComponents;
             var setup = new GameObject("GameSetup");
             setup.AddComponent<Setup>();

@@ -1,0 +1,272 @@
+using System;
+using System.Collections.Generic;
+using QuaraVio.ActionProcessing;
+using QuaraVio.Core;
+using QuaraVio.NitroChimpWT;
+using QuaraVio.NitroChimpWT.Adapters.Repository;
+using QuaraVio.NitroChimpWT.Adapters.Spline;
+using QuaraVio.NitroChimpWTCore;
+using QuaraVio.NitroChimpWTCore.ComponentAction.Character;
+using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Interfaces;
+using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.ObmeZaWTCore.Controllers;
+using UnityEngine;
+using Xunit;
+using static QuaraVio.Tests.Game.ResultsAndUiScene;
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>
+    /// A race as the race scenes hold it: the first scene with the race's static components, the
+    /// event loaded by LevelManager, a straight track section, the player's bike and a rival's,
+    /// and the race HUD's view model. The bikes do not need to ride: the finish line reports them.
+    /// </summary>
+    internal class ResultsRace
+    {
+        public TrackController Track;
+        public Motorcycle Player;
+        public Motorcycle Rival;
+        public GameHudViewModel Hud;
+
+        public static RaceEvent Event(TrackEventType type, int hardCurrency = 0)
+        {
+            var trackAsset = ScriptableObject.CreateInstance<TrackAsset>();
+            trackAsset.Definition = new Track
+            {
+                Name = "Desert", TrackSceneName = "Track01_SCN", TotalLaps = 1, DefaultSurfaceType = SurfaceType.Asphalt,
+                ExperienceReward = 100, ExpPercentageOnLoss = 0.5f, HardCurrencyReward = hardCurrency,
+                RewardCaps = new[] { RewardCap.DefaultRewardCap(), RewardCap.DefaultRewardCap(), RewardCap.DefaultRewardCap() },
+            };
+            var rival = ScriptableObject.CreateInstance<CharacterAsset>();
+            rival.Definition = new CharacterBaseDefinition { Id = "rival", Name = "Rival" };
+            var bike = ScriptableObject.CreateInstance<MotorcycleAsset>();
+            bike.Definition = new MotorcyleBaseDefinition { Id = "rival_bike" };
+            return new RaceEvent
+            {
+                Name = "Desert cup", EventType = type, EventTrack = trackAsset, TotalLaps = 1, TotalRacers = 2,
+                EventCharacters = new[] { rival }, EventVehicles = new[] { bike },
+            };
+        }
+
+        public static ResultsRace Load(RaceEvent raceEvent, bool tournament = false, bool newPlayer = true)
+        {
+            var staticComponents = new[] { typeof(AsyncLevelLoader), typeof(LevelManager), typeof(TricksController) };
+            if (newPlayer)
+            {
+                ResultsAndUiScene.Start(staticComponents);
+            }
+            else
+            {
+                ResultsAndUiScene.Restart(staticComponents);
+            }
+            // The experience table the game ships as an asset collection.
+            var table = ScriptableObject.CreateInstance<ExperienceRowAssetCollection>();
+            table.LevelCap = 3;
+            for (int level = 1; level <= 3; level++)
+            {
+                Set(table.AddItem(), "serializeditem", "{\"Level\":" + level + ",\"MaxExperienceValue\":" + level * 100 + "}");
+            }
+            Resources.PlaceForTests("AssetCollections/Experience", table);
+            EngineLoop.Step();
+            LevelManager.Instance.LoadEvent(raceEvent, tournament, false);
+            var race = new ResultsRace
+            {
+                Track = TrackSection(),
+                Player = Bike("Player", true, "player", "Ana"),
+                Rival = Bike("Rival", false, "rival", "Rival"),
+            };
+            Prefab("GameHud", go => race.Hud = go.AddComponent<GameHudViewModel>());
+            // The race scene tells the game it has loaded.
+            new GameObject("LevelLoaded").AddComponent<LevelLoaderNotifier>();
+            EngineLoop.Step();
+            race.Track.LoadTrack(LevelManager.Instance.CurrentTrack, new List<IVehicleActionObject> { race.Player, race.Rival });
+            race.Track.StartRace();
+            return race;
+        }
+
+        /// <summary>Runs the race for some seconds, then the bike crosses the finish line.</summary>
+        public void Finish(Motorcycle bike, int frames)
+        {
+            EngineLoop.Run(frames);
+            Quavarel.EventAggregator.GetEvent<CrossFinishLineEvent>().Publish(bike.GetInstanceID());
+        }
+
+        static TrackController TrackSection()
+        {
+            var section = Prefab("Track_PREF", go =>
+            {
+                var config = go.AddComponent<TrackConfig>();
+                config.Lanes = new List<TrackLane> { Lane("Lane0", go.transform, 0f), Lane("Lane1", go.transform, 8f) };
+                config.DistanceLanes = new List<TrackLaneBase> { Lane("DistanceLane", go.transform, 0f) };
+                config.ReferencePoints = new[]
+                {
+                    new ActionObjectReferencePoint { Id = "StartPosition", PointTransform = Point("Start", go.transform) },
+                    new ActionObjectReferencePoint { Id = "FinishLinePosition", PointTransform = Point("FinishLine", go.transform) },
+                };
+            });
+            TrackController controller = null;
+            Prefab("TrackController", go =>
+            {
+                controller = go.AddComponent<TrackLoopController>();
+                Set(controller, "trackPrefabInstance", section);
+            });
+            return controller;
+        }
+
+        static Transform Point(string name, Transform parent)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent);
+            go.transform.position = new Vector3(0f, 0f, 10f);
+            return go.transform;
+        }
+
+        static TrackLane Lane(string name, Transform parent, float x)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent);
+            var shape = go.AddComponent<MegaShape>();
+            var spline = new MegaSpline();
+            spline.knots.Add(new MegaKnot { p = new Vector3(x, 0f, 0f), invec = new Vector3(x, 0f, -100f), outvec = new Vector3(x, 0f, 100f) });
+            spline.knots.Add(new MegaKnot { p = new Vector3(x, 0f, 300f), invec = new Vector3(x, 0f, 200f), outvec = new Vector3(x, 0f, 400f) });
+            shape.splines.Add(spline);
+            return new TrackLane { Spline = shape, ISplineTypeString = MegaShapeSplineProcessor.FULL_TYPE_NAME, Radius = 3f, SubLaneSeparation = 1.5f };
+        }
+
+        static Motorcycle Bike(string name, bool player, string riderId, string riderName)
+        {
+            Motorcycle moto = null;
+            Prefab(name, go =>
+            {
+                go.layer = Layers.Vehicle;
+                go.AddComponent<Rigidbody>().mass = 200f;
+                go.AddComponent<BoxCollider>();
+                moto = go.AddComponent<Motorcycle>();
+                Set(moto, "vehicleConfig", new BikeConfig { FrontWheels = new[] { Wheel(go.transform, 1f) }, BackWheels = new[] { Wheel(go.transform, -1f) } });
+                moto.shieldEnhancementProp.propPrefab = new GameObject("ShieldEnhancement_PREF");
+                moto.speedEnhancementProp.propPrefab = new GameObject("SpeedEnhancement_PREF");
+                Set(moto, "bikeParams", new BikeParams { Gears = new[] { new VehicleGear { MinSpeed = 0f, MaxSpeed = 60f, Torque = 300f, UpShiftRPM = 0.9f, DownShiftRPM = 0.3f, RpmTime = 1f } } });
+            });
+            var rider = new GameObject(name + "Rider");
+            rider.transform.SetParent(moto.transform);
+            moto.Character = rider.AddComponent<Character>();
+            moto.IsPlayer = player;
+            moto.CharacterDefinition = new CharacterBaseDefinition { Id = riderId, Name = riderName, CharacterAIProfile = new AIProfile() };
+            // The bike prefab's stunt counter.
+            moto.ActionProcessor.AddAction(new TricksControllerAction { TrickDispatcherEventAggregator = moto.ActionProcessor.ActionObjectEventAggregator, IsPlayerAction = player });
+            return moto;
+        }
+
+        static WheelCollider Wheel(Transform parent, float z)
+        {
+            var go = new GameObject("Wheel");
+            go.transform.SetParent(parent);
+            go.transform.localPosition = new Vector3(0f, -0.5f, z);
+            return go.AddComponent<WheelCollider>();
+        }
+    }
+
+    /// <summary>G17: race results and rewards.</summary>
+    public class RaceResultsTests
+    {
+        [Fact]
+        public void G17_TheFinishedRaceIsRankedRewardedSavedAndShownOnTheResultsBoard()
+        {
+            var race = ResultsRace.Load(ResultsRace.Event(TrackEventType.SpeedCup));
+            var profile = Profiles.CurrentPlayerProfile;
+            float coins = profile.Resources.SoftCurrency.Quantity;
+
+            race.Finish(race.Rival, 100);
+            race.Finish(race.Player, 25);
+            EngineLoop.Step();
+            // The finish panel's FSM asks for the results.
+            race.Hud.UpdateRaceResults();
+
+            IList<RaceResultItem> results = race.Hud.RaceResults;
+            Assert.Equal(new[] { "rival", "player" }, new[] { results[0].RacerId, results[1].RacerId });
+            Assert.Equal(new[] { 1, 2 }, new[] { results[0].RacePosition, results[1].RacePosition });
+            Assert.True(results[1].IsPlayerVehicle);
+            Assert.True(results[0].TotalTime < results[1].TotalTime);
+            Assert.False(race.Hud.IsVictory);
+            float payout = GlobalBalanceDataManager.GetCoinPayoutRewardForRace(profile.CurrentLevel, 2, false);
+            Assert.Equal(coins + payout, profile.Resources.SoftCurrency.Quantity);
+            RaceEventProfile saved = Profiles.GetEventProfileById(LevelManager.Instance.CurrentEvent.ProfileId, false);
+            Assert.Equal(2, saved.PlayerEventResult.EventPosition);
+            Assert.False(saved.HasBronceMedal);
+
+            // The results board: one row per racer, in finish order.
+            PlayMakerFSM boardFsm = null, listFsm = null;
+            RaceResultList board = null;
+            var integration = Prefab("RaceResults", go =>
+            {
+                go.AddComponent<RaceResultPicture>();
+                board = go.AddComponent<RaceResultList>();
+                var results = go.AddComponent<RaceResultsIntegration>();
+                results.mainFSM = boardFsm = Fsm(go.transform);
+                results.leaderBoardFSM = listFsm = Fsm(go.transform, "List");
+                results.leaderboard = board;
+            }).GetComponent<RaceResultsIntegration>();
+            EngineLoop.Step();
+            integration.RaceFinished();
+
+            Assert.Equal(new[] { "BringIn", "Refresh" }, boardFsm.Fsm.ReceivedEvents);
+            Assert.Equal(new[] { "RaceResultLoaded" }, listFsm.Fsm.ReceivedEvents);
+            Assert.Equal(new[] { "Rival", "Ana" }, new[] { board.resultItemList[0].playerName, board.resultItemList[1].playerName });
+            Assert.Equal(new[] { "1", "2" }, new[] { board.resultItemList[0].position, board.resultItemList[1].position });
+            Assert.True(board.resultItemList[1].isPlayerVehicle);
+            Assert.Equal(integration.ConvertToRaceTime(results[1].TotalTime), board.resultItemList[1].time);
+        }
+
+        /// <summary>Wins the event's race and goes back to the map; gives the rewards panel's FSM.</summary>
+        static PlayMakerFSM WinAndLeave(RaceEvent cup, bool newPlayer)
+        {
+            var race = ResultsRace.Load(cup, newPlayer: newPlayer);
+            PlayMakerFSM rewardsFsm = null;
+            RaceRewardsIntegration rewards = null;
+            Prefab("RaceRewards", go =>
+            {
+                rewards = go.AddComponent<RaceRewardsIntegration>();
+                rewards.mainFSM = rewardsFsm = Fsm(go.transform);
+                rewards.doubleRewardFSM = Fsm(go.transform, "DoubleReward");
+                rewards.doubleRewardButton = new GameObject("DoubleReward");
+                var message = new[] { new RaceRewardsIntegration.CupsMessageItem { key = string.Empty, sheet = string.Empty, testText = "Well done" } };
+                rewards.cupsMessageList3Cups = rewards.cupsMessageList2Cups = rewards.cupsMessageList1Cups = rewards.cupsMessageListNoCups = message;
+            });
+            race.Finish(race.Player, 100);
+            race.Finish(race.Rival, 25);
+            EngineLoop.Step();
+            race.Hud.UpdateRaceResults();
+            rewards.BringIn();
+            race.Hud.LoadMap();
+            EngineLoop.Step();
+            return rewardsFsm;
+        }
+
+        [Fact]
+        public void AWonEventPaysItsGemsAndCupsOnlyTheFirstTime()
+        {
+            RaceEvent cup = ResultsRace.Event(TrackEventType.SpeedCup, hardCurrency: 5);
+
+            PlayMakerFSM first = WinAndLeave(cup, true);
+            var resources = Profiles.CurrentPlayerProfile.Resources;
+            float gems = resources.HardCurrency.Quantity, cups = resources.EventsCups.Quantity;
+
+            Assert.True(first.FsmVariables.GetFsmBool("isWin").Value);
+            Assert.True(first.FsmVariables.GetFsmBool("HasGold").Value);
+            Assert.False(first.FsmVariables.GetFsmBool("AlreadyHadGold").Value);
+            Assert.Equal("5", first.FsmVariables.GetFsmString("HardReward").Value);
+            Assert.Equal(3f, cups);
+            Assert.Equal(PlayerResources.DefaultResources().HardCurrency.Quantity + 5, gems);
+
+            PlayMakerFSM again = WinAndLeave(cup, false);
+            resources = Profiles.CurrentPlayerProfile.Resources;
+
+            Assert.True(again.FsmVariables.GetFsmBool("isWin").Value);
+            Assert.True(again.FsmVariables.GetFsmBool("AlreadyHadGold").Value);
+            Assert.Equal("0", again.FsmVariables.GetFsmString("HardReward").Value);
+            Assert.Equal(gems, resources.HardCurrency.Quantity);
+            Assert.Equal(cups, resources.EventsCups.Quantity);
+        }
+    }
+}
