@@ -41,6 +41,12 @@ namespace QuaraVio.Tests.Game
         public static GameObject Start(params Type[] staticComponents)
         {
             PlayerPrefs.DeleteAll();
+            // The profile manager keeps the profile it loaded for the whole process: a new player
+            // has none yet.
+            if (Quavarel.CanResolve<ProfileManager>())
+            {
+                Profiles.CurrentPlayerProfile = null;
+            }
             return Restart(staticComponents);
         }
 
