@@ -28,6 +28,8 @@ namespace QuaraVio.Tests.Game
         public Motorcycle Player;
         public Motorcycle Rival;
         public GameHudViewModel Hud;
+        public TricksControllerAction PlayerStunts;
+        public TricksControllerAction RivalStunts;
 
         public static RaceEvent Event(TrackEventType type, int hardCurrency = 0)
         {
@@ -46,6 +48,24 @@ namespace QuaraVio.Tests.Game
             {
                 Name = "Desert cup", EventType = type, EventTrack = trackAsset, TotalLaps = 1, TotalRacers = 2,
                 EventCharacters = new[] { rival }, EventVehicles = new[] { bike },
+            };
+        }
+
+        /// <summary>A regular tournament of two stages on the same track, against the rival.</summary>
+        public static TournamentEvent Tournament(int hardCurrency)
+        {
+            var stages = new RaceEventAsset[2];
+            for (int i = 0; i < stages.Length; i++)
+            {
+                stages[i] = ScriptableObject.CreateInstance<RaceEventAsset>();
+                stages[i].Definition = Event(TrackEventType.StyleCup);
+            }
+            return new TournamentEvent
+            {
+                Name = "Desert tournament", RaceEvents = stages, TotalRacers = 2, HardCurrencyReward = hardCurrency,
+                OverrideRewards = true, CashReward = 300, CashPercentageOnLoss = 0.5f, ExperienceReward = 50,
+                EventCharacters = stages[0].Definition.EventCharacters,
+                RewardCaps = new[] { new RewardCap { ScoreCap = 100 }, new RewardCap { ScoreCap = 400 }, new RewardCap { ScoreCap = 1000 } },
             };
         }
 
@@ -69,13 +89,18 @@ namespace QuaraVio.Tests.Game
             }
             Resources.PlaceForTests("AssetCollections/Experience", table);
             EngineLoop.Step();
+            // The player owns and rides a bike and a rider.
+            Profiles.AddItem(new MotorcyleBaseDefinition { Id = "player_bike", Cylinders = 250 }, 1);
+            Profiles.AddItem(new CharacterBaseDefinition { Id = "player" }, 1);
+            Profiles.CurrentPlayerProfile.SelectedVehicleId = "player_bike";
+            Profiles.CurrentPlayerProfile.SelectedCharacterId = "player";
             LevelManager.Instance.LoadEvent(raceEvent, tournament, false);
             var race = new ResultsRace
             {
                 Track = TrackSection(),
-                Player = Bike("Player", true, "player", "Ana"),
-                Rival = Bike("Rival", false, "rival", "Rival"),
             };
+            race.Player = Bike("Player", true, "player", "Ana", out race.PlayerStunts);
+            race.Rival = Bike("Rival", false, "rival", "Rival", out race.RivalStunts);
             Prefab("GameHud", go => race.Hud = go.AddComponent<GameHudViewModel>());
             // The race scene tells the game it has loaded.
             new GameObject("LevelLoaded").AddComponent<LevelLoaderNotifier>();
@@ -134,7 +159,7 @@ namespace QuaraVio.Tests.Game
             return new TrackLane { Spline = shape, ISplineTypeString = MegaShapeSplineProcessor.FULL_TYPE_NAME, Radius = 3f, SubLaneSeparation = 1.5f };
         }
 
-        static Motorcycle Bike(string name, bool player, string riderId, string riderName)
+        static Motorcycle Bike(string name, bool player, string riderId, string riderName, out TricksControllerAction stunts)
         {
             Motorcycle moto = null;
             Prefab(name, go =>
@@ -154,7 +179,8 @@ namespace QuaraVio.Tests.Game
             moto.IsPlayer = player;
             moto.CharacterDefinition = new CharacterBaseDefinition { Id = riderId, Name = riderName, CharacterAIProfile = new AIProfile() };
             // The bike prefab's stunt counter.
-            moto.ActionProcessor.AddAction(new TricksControllerAction { TrickDispatcherEventAggregator = moto.ActionProcessor.ActionObjectEventAggregator, IsPlayerAction = player });
+            stunts = new TricksControllerAction { TrickDispatcherEventAggregator = moto.ActionProcessor.ActionObjectEventAggregator, IsPlayerAction = player };
+            moto.ActionProcessor.AddAction(stunts);
             return moto;
         }
 
@@ -267,6 +293,55 @@ namespace QuaraVio.Tests.Game
             Assert.Equal("0", again.FsmVariables.GetFsmString("HardReward").Value);
             Assert.Equal(gems, resources.HardCurrency.Quantity);
             Assert.Equal(cups, resources.EventsCups.Quantity);
+        }
+    }
+}
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>G18: tournaments.</summary>
+    public class TournamentTests
+    {
+        /// <summary>Races the tournament's next stage: both riders finish with their stunt points.</summary>
+        static ResultsRace Stage(TournamentEvent tournament, bool newPlayer, float playerPoints, float rivalPoints)
+        {
+            var race = ResultsRace.Load(tournament, tournament: true, newPlayer: newPlayer);
+            race.PlayerStunts.TotalStuntScore = playerPoints;
+            race.RivalStunts.TotalStuntScore = rivalPoints;
+            race.Finish(race.Player, 100);
+            race.Finish(race.Rival, 25);
+            EngineLoop.Step();
+            race.Hud.UpdateRaceResults();
+            return race;
+        }
+
+        [Fact]
+        public void G18_EachStageAddsItsPointsAndTheLastOnePaysTheWinner()
+        {
+            TournamentEvent tournament = ResultsRace.Tournament(10);
+
+            Stage(tournament, true, 300, 350);
+            var results = LevelManager.Instance.TournamentResultsController;
+
+            Assert.Equal(1, results.CurrentEventIndex);
+            Assert.False(results.IsTournamentFinished);
+            Assert.Equal(300f, results.PlayerTournamentScore);
+            Assert.Equal(2, results.PlayerTournamentResults.EventPosition);
+            var profile = Profiles.CurrentPlayerProfile;
+            float gems = profile.Resources.HardCurrency.Quantity, coins = profile.Resources.SoftCurrency.Quantity;
+
+            var last = Stage(tournament, false, 200, 100);
+            results = LevelManager.Instance.TournamentResultsController;
+
+            Assert.True(results.IsTournamentFinished);
+            Assert.Equal(500f, results.PlayerTournamentScore);
+            Assert.True(results.WonTournament);
+            Assert.True(results.IsSilverCup);
+            Assert.False(results.IsGoldCup);
+            Assert.Equal(gems + 10, profile.Resources.HardCurrency.Quantity);
+            Assert.Equal(coins + 300, profile.Resources.SoftCurrency.Quantity);
+            Assert.Equal(new[] { "localPlayer", "rival" }, new[] { last.Hud.TournamentResults[0].RacerId, last.Hud.TournamentResults[1].RacerId });
+            Assert.Equal("300 + 200", last.Hud.TournamentResults[0].TotalScore);
         }
     }
 }
