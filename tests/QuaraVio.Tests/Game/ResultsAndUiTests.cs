@@ -8,6 +8,7 @@ using QuaraVio.NitroChimpWT.Adapters.Spline;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Character;
 using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.ObmeZaWTCore.Controllers;
@@ -25,6 +26,7 @@ namespace QuaraVio.Tests.Game
     internal class ResultsRace
     {
         public TrackController Track;
+        public QuaraVio.NitroChimpWT.Cameras.RaceStartCameraAnimator Camera;
         public Motorcycle Player;
         public Motorcycle Rival;
         public GameHudViewModel Hud;
@@ -69,9 +71,9 @@ namespace QuaraVio.Tests.Game
             };
         }
 
-        public static ResultsRace Load(RaceEvent raceEvent, bool tournament = false, bool newPlayer = true)
+        public static ResultsRace Load(RaceEvent raceEvent, bool tournament = false, bool newPlayer = true, bool start = true)
         {
-            var staticComponents = new[] { typeof(AsyncLevelLoader), typeof(LevelManager), typeof(TricksController) };
+            var staticComponents = new[] { typeof(AsyncLevelLoader), typeof(LevelManager), typeof(TricksController), typeof(QuaraVio.NitroChimpWT.Adapters.Animation.TweenAdapter) };
             if (newPlayer)
             {
                 ResultsAndUiScene.Start(staticComponents);
@@ -97,6 +99,7 @@ namespace QuaraVio.Tests.Game
             LevelManager.Instance.LoadEvent(raceEvent, tournament, false);
             var race = new ResultsRace
             {
+                Camera = RaceCameraRig(),
                 Track = TrackSection(),
             };
             race.Player = Bike("Player", true, "player", "Ana", out race.PlayerStunts);
@@ -106,8 +109,39 @@ namespace QuaraVio.Tests.Game
             new GameObject("LevelLoaded").AddComponent<LevelLoaderNotifier>();
             EngineLoop.Step();
             race.Track.LoadTrack(LevelManager.Instance.CurrentTrack, new List<IVehicleActionObject> { race.Player, race.Rival });
-            race.Track.StartRace();
+            if (start)
+            {
+                race.Track.StartRace();
+            }
             return race;
+        }
+
+        /// <summary>
+        /// The race camera rig: the main camera under its shake parent, a chase preset, and the
+        /// intro animator that flies the camera along the track.
+        /// </summary>
+        static QuaraVio.NitroChimpWT.Cameras.RaceStartCameraAnimator RaceCameraRig()
+        {
+            QuaraVio.NitroChimpWT.Cameras.RaceStartCameraAnimator animator = null;
+            Prefab("RaceCamera", rig =>
+            {
+                var shake = new GameObject("CameraShake").transform;
+                shake.SetParent(rig.transform);
+                var cameraObject = new GameObject("MainCamera") { tag = "MainCamera" };
+                cameraObject.transform.SetParent(shake);
+                var toggler = rig.AddComponent<ToggleCameras>();
+                toggler.mainCamera = cameraObject.AddComponent<Camera>();
+                var chase = new GameObject("ChaseCamera");
+                chase.transform.SetParent(rig.transform);
+                toggler.cameras = new[] { chase.AddComponent<Camera>() };
+                var path = new GameObject("CameraPath").transform;
+                path.SetParent(rig.transform);
+                animator = rig.AddComponent<QuaraVio.NitroChimpWT.Cameras.RaceStartCameraAnimator>();
+                Set(animator, "cameraToggler", toggler);
+                Set(animator, "animationParent", path);
+                Set(animator, "mainCameraParent", shake);
+            });
+            return animator;
         }
 
         /// <summary>Runs the race for some seconds, then the bike crosses the finish line.</summary>
@@ -342,6 +376,75 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(coins + 300, profile.Resources.SoftCurrency.Quantity);
             Assert.Equal(new[] { "localPlayer", "rival" }, new[] { last.Hud.TournamentResults[0].RacerId, last.Hud.TournamentResults[1].RacerId });
             Assert.Equal("300 + 200", last.Hud.TournamentResults[0].TotalScore);
+        }
+    }
+}
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>G20: the race's intro, cameras and HUD.</summary>
+    public class RaceHudTests
+    {
+        [Fact]
+        public void G20_TheIntroFliesTheCameraDownTheTrackThenHandsItToTheRace()
+        {
+            var race = ResultsRace.Load(ResultsRace.Event(TrackEventType.SpeedCup), start: false);
+            var raised = new List<string>();
+            Quavarel.EventAggregator.GetEvent<RaceFadePreCountdownEvent>().Subscribe(() => raised.Add("fade"), true);
+            Quavarel.EventAggregator.GetEvent<StartAnimationFinishedEvent>().Subscribe(() => raised.Add("finished"), true);
+            Transform path = race.Camera.transform.Find("CameraPath"), shake = race.Camera.transform.Find("CameraShake");
+            Camera main = Camera.main;
+
+            RaceIntroAnimationController.Instance.StartIntro();
+            EngineLoop.Step();
+
+            // The camera rides the path drawn along the track's distance lane, to 40 m before its end.
+            Assert.Same(path, main.transform.parent);
+            Assert.Equal(0f, path.position.x, 3);
+            Assert.InRange(path.position.z, 250f, 270f);
+
+            EngineLoop.Run(600);
+
+            Assert.Equal(new[] { "fade", "finished" }, raised);
+            Assert.Same(shake, main.transform.parent);
+        }
+
+        [Fact]
+        public void TheHudShowsTheRacersLapPlaceAndTimeAndLosingFocusPausesOnlyWhileRacing()
+        {
+            var race = ResultsRace.Load(ResultsRace.Event(TrackEventType.SpeedCup), start: false);
+            PlayMakerFSM hudFsm = null;
+            RaceHudIntegration hud = null;
+            Prefab("RaceHud", go =>
+            {
+                var view = go.AddComponent<GameHudView>();
+                view.viewModel = race.Hud;
+                hud = go.AddComponent<RaceHudIntegration>();
+                hud.mainFSM = hudFsm = Fsm(go.transform);
+                hud.StyleCupPositionsFSM = Fsm(go.transform, "StyleCup");
+            });
+            EngineLoop.Step();
+            race.Track.StartRace();
+            race.Finish(race.Rival, 60);
+            EngineLoop.Run(30);
+            hud.BringIn();
+
+            Assert.Equal("1", hudFsm.FsmVariables.GetFsmString("MaxLap").Value);
+            Assert.Equal("1", hudFsm.FsmVariables.GetFsmString("CurrentLap").Value);
+            Assert.Equal("2", hudFsm.FsmVariables.GetFsmString("Position").Value);
+            Assert.Equal(Quavarel.Language.Get("ORDINAL_2", "General"), hudFsm.FsmVariables.GetFsmString("PositionCardinal").Value);
+            DateTime raceTime = race.Track.RaceTime;
+            Assert.Equal(string.Format("{0:00}:{1:00}:{2:000}", raceTime.Minute, raceTime.Second, raceTime.Millisecond), hudFsm.FsmVariables.GetFsmString("Timer").Value);
+            Assert.True(hudFsm.FsmVariables.GetFsmBool("IsSpeedEvent").Value);
+
+            EngineLoop.Broadcast("OnApplicationFocus", false);
+            Assert.True(PauseGame.IsGamePaused);
+            Assert.Contains("LoadPauseMenu", PlayMakerFSM.BroadcastEvents);
+            race.Hud.UnPause();
+
+            race.Finish(race.Player, 10);
+            EngineLoop.Broadcast("OnApplicationFocus", false);
+            Assert.False(PauseGame.IsGamePaused);
         }
     }
 }
