@@ -100,29 +100,81 @@ namespace QuaraVio.Tests.Game
     public class StoryDialogTests
     {
         [Fact]
-        public void AStoryDialogIsLoadedIntoTheDialogSystemWithItsLinesAndSpeakers()
+        public void AStoryDialogShowsEachLineWithItsSpeakerUntilItEnds()
         {
             ResultsAndUiScene.Start();
+            // The riders' prefabs in the game's Resources.
+            foreach (string rider in new[] { "Chimp", "Coach" })
+            {
+                var prefab = new GameObject(rider);
+                prefab.AddComponent<Animator>();
+                prefab.AddComponent<Character>();
+                Resources.PlaceForTests("Characters/" + rider, prefab);
+            }
             DialogSystem system = null;
-            Prefab("DialogSystem", go => system = go.AddComponent<DialogSystem>());
+            TMPro.TextMeshProUGUI speaker = null, text = null;
+            UnityEngine.UI.RawImage left = null, right = null;
+            Prefab("DialogSystem", go =>
+            {
+                system = go.AddComponent<DialogSystem>();
+                var ui = go.AddComponent<DialogSystemUI>();
+                ui.dialogSystem = system;
+                ui.camera = go.AddComponent<Camera>();
+                ui.uiCanvas = new GameObject("Canvas").AddComponent<Canvas>();
+                ui.uiCanvas.transform.SetParent(go.transform);
+                ui.characterName = speaker = Part<TMPro.TextMeshProUGUI>(ui.uiCanvas.transform, "Name");
+                ui.dialogText = text = Part<TMPro.TextMeshProUGUI>(ui.uiCanvas.transform, "Text");
+                ui.leftSidePortrait = left = Part<UnityEngine.UI.RawImage>(ui.uiCanvas.transform, "LeftPortrait");
+                ui.rightSidePortrait = right = Part<UnityEngine.UI.RawImage>(ui.uiCanvas.transform, "RightPortrait");
+                left.gameObject.AddComponent<ChangePositionOnOrientationChange>();
+                right.gameObject.AddComponent<ChangePositionOnOrientationChange>();
+                ui.leftSideSpeechIndicator = new GameObject("LeftBubble");
+                ui.rightSideSpeechIndicator = new GameObject("RightBubble");
+                ui.speechBubbleFrame = Part<RectTransform>(ui.uiCanvas.transform, "Bubble");
+                ui.changePositionOnOrientationChange = ui.speechBubbleFrame.gameObject.AddComponent<ChangePositionOnOrientationChange>();
+            });
             var definition = Prefab("IntroDialog", go =>
             {
                 var sequence = go.AddComponent<DialogSequence>();
-                sequence.dialogText = new TextAsset("<dialog><line character=\"Chimp\" line=\"Ready?\"/><line character=\"Coach\" line=\"Go!\" side=\"R\" event=\"StartRace\"/></dialog>");
+                sequence.dialogText = new TextAsset("<dialog><line character=\"Chimp\" line=\"Ready?\"/><line character=\"Coach\" line=\"Go!\" side=\"R\"/></dialog>");
                 sequence.actors = new[] { Actor("Chimp"), Actor("Coach") };
+                sequence.startOnSequenceLoaded = true;
+                sequence.AutoDestroy = true;
             });
+            var ended = new List<string>();
+            Quavarel.EventAggregator.GetEvent<CharacterDialogEnd>().Subscribe(() => ended.Add("end"), true);
+            EngineLoop.Step();
 
             Quavarel.Resolve<DialogSystem>().LoadDialog(definition.GetComponent<DialogSequence>());
 
+            Assert.Equal("Chimp", speaker.text);
+            Assert.Equal("Ready?", text.text);
+            Assert.True(left.gameObject.activeSelf && !right.gameObject.activeSelf);
+            Assert.Same(system.InstancedCharacters[0].rendertexture, left.texture);
+            Assert.True(system.InstancedCharacters[0].character.gameObject.activeSelf);
+            Assert.False(system.InstancedCharacters[1].character.gameObject.activeSelf);
+
+            system.AdvanceDialog();
+
+            Assert.Equal("Coach", speaker.text);
+            Assert.Equal("Go!", text.text);
+            Assert.True(right.gameObject.activeSelf && !left.gameObject.activeSelf);
+            Assert.Same(system.InstancedCharacters[1].rendertexture, right.texture);
+
             DialogSequence loaded = system.dialogDefinition;
-            Assert.NotSame(definition, loaded.gameObject);
-            Assert.Same(system.transform, loaded.transform.parent);
-            Assert.Equal("Chimp:Ready?\nCoach:Go!\n", loaded.GetParsedDialog());
-            Assert.Equal(1, loaded.DialogLines[1].actorIndex);
-            Assert.Equal(DialogSequence.CHARACTER_SIDE.RIGHT_SIDE, loaded.DialogLines[1].characterSide);
-            Assert.Equal("StartRace", loaded.DialogLines[1].eventToFire);
-            // The speakers are character prefabs, which are not written: the dialog waits for them.
-            Assert.False(loaded.LoadComplete);
+            system.AdvanceDialog();
+            EngineLoop.Run(2);
+
+            Assert.Equal(new[] { "end" }, ended);
+            Assert.True(loaded == null);
+            Assert.Contains("DialogClosed", PlayMakerFSM.BroadcastEvents);
+        }
+
+        static T Part<T>(Transform parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent);
+            return go.AddComponent<T>();
         }
 
         static CinemaActor Actor(string name)
