@@ -71,16 +71,20 @@ namespace QuaraVio.Tests.Game
             };
         }
 
-        public static ResultsRace Load(RaceEvent raceEvent, bool tournament = false, bool newPlayer = true, bool start = true)
+        public static ResultsRace Load(RaceEvent raceEvent, bool tournament = false, bool newPlayer = true, bool start = true, bool endgame = false)
         {
-            var staticComponents = new[] { typeof(AsyncLevelLoader), typeof(LevelManager), typeof(TricksController), typeof(QuaraVio.NitroChimpWT.Adapters.Animation.TweenAdapter) };
+            var staticComponents = new List<Type> { typeof(AsyncLevelLoader), typeof(LevelManager), typeof(TricksController), typeof(QuaraVio.NitroChimpWT.Adapters.Animation.TweenAdapter) };
+            if (endgame)
+            {
+                staticComponents.Add(typeof(EndgameTournamentManager));
+            }
             if (newPlayer)
             {
-                ResultsAndUiScene.Start(staticComponents);
+                ResultsAndUiScene.Start(staticComponents.ToArray());
             }
             else
             {
-                ResultsAndUiScene.Restart(staticComponents);
+                ResultsAndUiScene.Restart(staticComponents.ToArray());
             }
             // The experience table the game ships as an asset collection.
             var table = ScriptableObject.CreateInstance<ExperienceRowAssetCollection>();
@@ -339,7 +343,7 @@ namespace QuaraVio.Tests.Game
         /// <summary>Races the tournament's next stage: both riders finish with their stunt points.</summary>
         static ResultsRace Stage(TournamentEvent tournament, bool newPlayer, float playerPoints, float rivalPoints)
         {
-            var race = ResultsRace.Load(tournament, tournament: true, newPlayer: newPlayer);
+            var race = ResultsRace.Load(tournament, tournament: true, newPlayer: newPlayer, endgame: tournament is EndgameTournamentEvent);
             race.PlayerStunts.TotalStuntScore = playerPoints;
             race.RivalStunts.TotalStuntScore = rivalPoints;
             race.Finish(race.Player, 100);
@@ -376,6 +380,30 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(coins + 300, profile.Resources.SoftCurrency.Quantity);
             Assert.Equal(new[] { "localPlayer", "rival" }, new[] { last.Hud.TournamentResults[0].RacerId, last.Hud.TournamentResults[1].RacerId });
             Assert.Equal("300 + 200", last.Hud.TournamentResults[0].TotalScore);
+        }
+
+        [Fact]
+        public void AnEndgameTournamentKeepsItsProgressInThePlayersProfile()
+        {
+            TournamentEvent regular = ResultsRace.Tournament(10);
+            var endgame = new EndgameTournamentEvent
+            {
+                Name = "Endgame", ProfileId = "endgame-1", TotalRacers = 2, OverrideRewards = true,
+                TournamentEventDefinitions = new[] { regular.RaceEvents[0].Definition, regular.RaceEvents[1].Definition },
+                EventCharacterDefinitions = new[] { regular.EventCharacters[0].Definition },
+                EventVehicleDefinitions = new[] { new MotorcyleBaseDefinition { Id = "rival_bike" } },
+                RewardCaps = regular.RewardCaps,
+            };
+
+            Stage(endgame, true, 120, 80);
+
+            var manager = Quavarel.Resolve<EndgameTournamentManager>();
+            var saved = Profiles.CurrentPlayerProfile.Tournament;
+            Assert.True(manager.IsTournamentAlreadyStarted("endgame-1", false));
+            Assert.Equal(1, saved.currEvtIndex);
+            Assert.Equal(120, saved.scorePlayer.score);
+            Assert.Equal(new[] { "rival" }, Array.ConvertAll(saved.scoresAi, ai => ai.id));
+            Assert.Equal(80, saved.scoresAi[0].score);
         }
     }
 }

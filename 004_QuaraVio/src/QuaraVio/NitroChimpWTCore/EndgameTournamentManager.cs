@@ -521,7 +521,9 @@ namespace QuaraVio.NitroChimpWTCore
                 // Points scores are cast to int, so any fractional part is dropped, for example
                 // 152.9 is saved as 152.
                 int playerScore = (int)(ProfileManager.CurrentTournamentProfile.PlayerEventResult.EventScore as EventPointsScore).PointsScore;
-                string tournamentId = ProfileManager.CurrentTournamentProfile.Id;
+                // The tournament's id (its event id), which the selection screen and the rebuild
+                // from the trimmed profile look the tournament up by.
+                string tournamentId = ProfileManager.CurrentTournamentProfile.EventId;
 
                 // create ai profiles
                 for (int i = 0; i < ProfileManager.CurrentTournamentProfile.RacersEventResults.Length; i++)
