@@ -46,6 +46,8 @@ namespace QuaraVio.Tests.Game
             if (Quavarel.CanResolve<ProfileManager>())
             {
                 Profiles.CurrentPlayerProfile = null;
+                Profiles.CurrentRaceEventProfile = null;
+                Profiles.CurrentTournamentProfile = null;
             }
             return Restart(staticComponents);
         }
