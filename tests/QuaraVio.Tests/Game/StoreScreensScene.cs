@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using QuaraVio.NitroChimpWT.Adapters.Legal;
 using QuaraVio.Contracts.Store;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Repository;
@@ -32,6 +33,8 @@ namespace QuaraVio.Tests.Game
         {
             EngineLoop.Reset();
             PlayerPrefs.DeleteAll();
+            // An adult player: once an age screen has run in the process, analytics follow the stored age.
+            PlayerPrefs.SetInt(CoppaView.COPPA_VALIDATE_KEY, 30);
             string cachedBalanceData = Path.Combine(Application.persistentDataPath, SerializedDataManager.CACHE_DATA_FOLDER);
             if (Directory.Exists(cachedBalanceData))
             {
