@@ -401,7 +401,34 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle {
 			totalTimeDraft = 0.0f;
 		}
 
+		/// <summary>
+		/// Links to the nearest detected rival ahead that is aligned with this car and within link
+		/// distance. A car keeps the link it has until it is dropped.
+		/// </summary>
 		private void EvaluateDetectedVehicles() {
+			if ( linkedVehicle != null || FoundRacers == null || EntityTarget.IsInvulnerable ) {
+				return;
+			}
+
+			float nearestDistance = float.MaxValue;
+			for ( int i = 0; i < FoundRacers.Count; i++ ) {
+				Collider racerCollider = FoundRacers[ i ];
+				IVehicleActionObject racer = racerCollider != null ? racerCollider.GetComponent( typeof( IVehicleActionObject ) ) as IVehicleActionObject : null;
+				if ( racer == null || racer == EntityTarget || racer.IsInvulnerable || racer.Layer != VEHICLE_LAYER || racer.CurrentLane == null ) {
+					continue;
+				}
+
+				float distance = DistanceToVehicle( racer, racerCollider );
+				if ( distance < nearestDistance && VehicleAtLinkedDistance( racer, racerCollider ) && VehiclesAligned( EntityTarget, racer ) ) {
+					nearestDistance = distance;
+					linkedVehicle = racer;
+					linkedVehicleCollider = racerCollider;
+				}
+			}
+
+			if ( linkedVehicle != null ) {
+				lastSameLane = Time.time;
+			}
 		}
 
 		private void OvertakeTriggered() {
