@@ -6,8 +6,7 @@ using UnityEngine;
 /// Editor helper that widens or narrows, and raises or lowers, a stretch of a race track section.
 /// Its keys sit on the track (each on an object kept there by a SnapToTrack); the section builds
 /// the loft's cross scale curves from the keys' places along the track, their scales (width) and
-/// their heights, from the start key through the middle keys to the end key. The start and end
-/// keys are made when the component is added.
+/// their heights, from the start key through the middle keys to the end key.
 /// </summary>
 [ExecuteInEditMode]
 public class TrackScaleModifier : MonoBehaviour
@@ -36,32 +35,4 @@ public class TrackScaleModifier : MonoBehaviour
     public ScaleKey EndKey;
 
     public List<ScaleKey> Keys = new List<ScaleKey>();
-
-    /// <summary>
-    /// Makes the start and end keys, as prop clusters below this object, when they are missing.
-    /// </summary>
-    private void Reset()
-    {
-        if (StartKey == null || StartKey.TrackSnap == null)
-        {
-            StartKey = new ScaleKey { TrackSnap = CreateKeySnap(name + "_Start") };
-        }
-
-        if (EndKey == null || EndKey.TrackSnap == null)
-        {
-            EndKey = new ScaleKey { TrackSnap = CreateKeySnap(name + "_End") };
-        }
-    }
-
-    private SnapToTrack CreateKeySnap(string keyName)
-    {
-        PropCluster cluster = PropCluster.CreatePropCluster(keyName);
-        cluster.transform.parent = transform;
-        cluster.transform.localPosition = Vector3.zero;
-
-        // A key is moved along the track by dragging it, but stays on the track's centre line.
-        SnapToTrack snap = cluster.MySnapTrack;
-        snap.EnablePositionChange = true;
-        return snap;
-    }
 }

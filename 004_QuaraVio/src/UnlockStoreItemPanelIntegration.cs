@@ -105,7 +105,7 @@ public class UnlockStoreItemPanelIntegration : MonoBehaviour
             return;
         }
 
-        StoreItem item = RetrieveItem(itemKey, category);
+        StoreItem item = CatalogController != null ? CatalogController.RetrieveItemFromCategory(itemKey, category) : null;
 
         if (item != null)
         {
@@ -181,27 +181,6 @@ public class UnlockStoreItemPanelIntegration : MonoBehaviour
                 Quavarel.LogWarning(string.Format("Unlock panel: item [{0}] could not be given", givenItem.Key));
             }
         });
-    }
-
-    /// <summary>
-    /// The catalogue's direct lookup first, then the whole category list (locked items included),
-    /// which also covers the categories the direct lookup does not.
-    /// </summary>
-    private StoreItem RetrieveItem(string itemKey, StoreCategory category)
-    {
-        StoreItem item = null;
-
-        if (CatalogController != null && !string.IsNullOrEmpty(itemKey))
-        {
-            item = CatalogController.RetrieveItem(itemKey, category);
-
-            if (item == null)
-            {
-                item = FindItem(CatalogController.RetrieveStoreItems(category, false, false), itemKey);
-            }
-        }
-
-        return item;
     }
 
     private static StoreItem FindItem(IList<StoreItem> items, string itemKey)

@@ -182,34 +182,14 @@ namespace UnityEngine
             return owner.GetComponentsInParent<T>(includeInactive);
         }
 
-        public void SendMessage(string methodName)
-        {
-            owner.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            owner.SendMessage(methodName, value);
-        }
-
         public void SendMessage(string methodName, SendMessageOptions options)
         {
             owner.SendMessage(methodName, options);
         }
 
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             owner.SendMessage(methodName, value, options);
-        }
-
-        public void SendMessageUpwards(string methodName)
-        {
-            owner.SendMessageUpwards(methodName);
-        }
-
-        public void SendMessageUpwards(string methodName, object value)
-        {
-            owner.SendMessageUpwards(methodName, value);
         }
 
         public void SendMessageUpwards(string methodName, SendMessageOptions options)
@@ -217,19 +197,9 @@ namespace UnityEngine
             owner.SendMessageUpwards(methodName, options);
         }
 
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             owner.SendMessageUpwards(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            owner.BroadcastMessage(methodName);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            owner.BroadcastMessage(methodName, parameter);
         }
 
         public void BroadcastMessage(string methodName, SendMessageOptions options)
@@ -237,7 +207,7 @@ namespace UnityEngine
             owner.BroadcastMessage(methodName, options);
         }
 
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             owner.BroadcastMessage(methodName, parameter, options);
         }

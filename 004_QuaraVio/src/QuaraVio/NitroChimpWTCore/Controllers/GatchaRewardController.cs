@@ -122,27 +122,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         /// </summary>
         public StoreItem RetrieveItemFromCatalog(string itemKey, StoreCategory category)
         {
-            StoreItem item = null;
-
-            if (CatalogController != null && !string.IsNullOrEmpty(itemKey))
-            {
-                item = CatalogController.RetrieveItem(itemKey, category);
-
-                // The direct lookup does not cover every category (characters), so the category
-                // list is searched as well, locked items included.
-                if (item == null)
-                {
-                    List<StoreItem> categoryItems = CatalogController.RetrieveStoreItems(category, false, false);
-                    for (int i = 0; i < categoryItems.Count; i++)
-                    {
-                        if (categoryItems[i].Key == itemKey)
-                        {
-                            item = categoryItems[i];
-                            break;
-                        }
-                    }
-                }
-            }
+            StoreItem item = CatalogController != null ? CatalogController.RetrieveItemFromCategory(itemKey, category) : null;
 
             if (item == null)
             {

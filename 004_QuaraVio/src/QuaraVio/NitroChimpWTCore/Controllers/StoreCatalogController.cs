@@ -128,6 +128,26 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         }
 
         /// <summary>
+        /// RetrieveItem first, then the whole category list (locked items included), which also
+        /// covers the categories RetrieveItem does not map; null for an empty key.
+        /// </summary>
+        public StoreItem RetrieveItemFromCategory(string itemKey, StoreCategory category)
+        {
+            StoreItem item = null;
+
+            if (!string.IsNullOrEmpty(itemKey))
+            {
+                item = RetrieveItem(itemKey, category);
+                if (item == null)
+                {
+                    item = RetrieveStoreItems(category, false, false).Find(listedItem => listedItem.Key == itemKey);
+                }
+            }
+
+            return item;
+        }
+
+        /// <summary>
         /// Returns all vehicles and accessories from store that have a matching unlockLevel</summary>
         /// <param name="unlockLevel">
         /// A <see cref="System.Int32"/>

@@ -1391,14 +1391,14 @@ namespace QuaraVio.NitroChimpWT.UI.Store.ViewModels
                 }
             }
 
-            if (virtualStoreItem.BundledItems != null && StoreManager != null)
+            if (virtualStoreItem.BundledItems != null && StoreManager != null && CatalogController != null)
             {
                 for (int i = 0; i < virtualStoreItem.BundledItems.Length; i++)
                 {
                     BundledItemData bundledItemData = virtualStoreItem.BundledItems[i];
                     if (bundledItemData != null)
                     {
-                        StoreItem bundledItem = RetrieveCatalogItem(bundledItemData.ItemId, (StoreCategory)bundledItemData.ItemCategory);
+                        StoreItem bundledItem = CatalogController.RetrieveItemFromCategory(bundledItemData.ItemId, (StoreCategory)bundledItemData.ItemCategory);
                         if (bundledItem != null && !bundledItem.IsItemPurchased)
                         {
                             StoreManager.BuyStoreItem(bundledItem, 1, true, null);
@@ -1462,34 +1462,6 @@ namespace QuaraVio.NitroChimpWT.UI.Store.ViewModels
             }
 
             return resource;
-        }
-
-        /// <summary>
-        /// The catalogue's direct lookup first, then the whole category list, which also covers
-        /// the categories the direct lookup does not.
-        /// </summary>
-        private StoreItem RetrieveCatalogItem(string itemKey, StoreCategory category)
-        {
-            StoreItem item = null;
-
-            if (CatalogController != null && !string.IsNullOrEmpty(itemKey))
-            {
-                item = CatalogController.RetrieveItem(itemKey, category);
-                if (item == null)
-                {
-                    List<StoreItem> categoryItems = CatalogController.RetrieveStoreItems(category, false, false);
-                    for (int i = 0; i < categoryItems.Count; i++)
-                    {
-                        if (categoryItems[i].Key == itemKey)
-                        {
-                            item = categoryItems[i];
-                            break;
-                        }
-                    }
-                }
-            }
-
-            return item;
         }
 
         private bool TryGetVirtualStoreItemData(string iapItemId, out VirtualStoreItemData itemData)
