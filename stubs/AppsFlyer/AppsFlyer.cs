@@ -1,4 +1,4 @@
-// Stand-in for the AppsFlyer Unity SDK's AppsFlyer: sends nothing and records what it is given.
+// Stand-in for the AppsFlyer Unity SDK's AppsFlyer: sends nothing.
 // Conversion data needs the network, so a request for it is answered on the next frame by sending
 // the failure method to the named object, as the SDK's native side does.
 using NativeCallbacks;
@@ -6,32 +6,20 @@ using UnityEngine;
 
 public static class AppsFlyer
 {
-    public static string DevKey { get; private set; }
-
-    public static string AppId { get; private set; }
-
-    public static string GcmProjectNumber { get; private set; }
-
-    public static int ConversionDataRequests { get; private set; }
-
     public static void setAppsFlyerKey(string key)
     {
-        DevKey = key;
     }
 
     public static void setAppID(string appId)
     {
-        AppId = appId;
     }
 
     public static void setGCMProjectNumber(string googleGCMNumber)
     {
-        GcmProjectNumber = googleGCMNumber;
     }
 
     public static void loadConversionData(string callbackObject, string callbackMethod, string callbackFailedMethod)
     {
-        ConversionDataRequests++;
         NativeCallbackQueue.Post(() =>
         {
             GameObject receiver = GameObject.Find(callbackObject);

@@ -9,18 +9,12 @@ namespace Bitrave.Azure
 {
     public class AzureMobileServices
     {
-        /// <param name="url">The server's address (recorded; never contacted).</param>
-        /// <param name="applicationKey">The application key (recorded).</param>
+        /// <param name="url">The server's address (never contacted).</param>
+        /// <param name="applicationKey">The application key (the local server has no use for it).</param>
         /// <param name="option">The callers pass true; the local server has no use for it.</param>
         public AzureMobileServices(string url, string applicationKey, bool option)
         {
-            Url = url;
-            ApplicationKey = applicationKey;
         }
-
-        public string Url { get; private set; }
-
-        public string ApplicationKey { get; private set; }
 
         /// <summary>
         /// Calls the server's custom API: the answer is the list of rows as TResult, or the error,

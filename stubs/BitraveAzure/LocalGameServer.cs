@@ -13,11 +13,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using NativeCallbacks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json.Serialization;
 
 namespace Bitrave.Azure
 {
@@ -29,7 +27,8 @@ namespace Bitrave.Azure
 
         static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings
         {
-            ContractResolver = new ReadWriteMembersResolver(),
+            // Rows hold what fastJSON's stand-in writes: public fields and read-write properties.
+            ContractResolver = new fastJSON.JSON.ReadWriteMembersResolver(),
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
             ObjectCreationHandling = ObjectCreationHandling.Replace
         });
@@ -192,17 +191,6 @@ namespace Bitrave.Azure
                     return !(bool)value;
                 default:
                     return false;
-            }
-        }
-
-        /// <summary>Public fields, and public properties with both a getter and a setter.</summary>
-        sealed class ReadWriteMembersResolver : DefaultContractResolver
-        {
-            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
-            {
-                List<MemberInfo> members = base.GetSerializableMembers(objectType);
-                members.RemoveAll(m => m is PropertyInfo p && (p.GetSetMethod() == null || p.GetGetMethod() == null || p.GetIndexParameters().Length > 0));
-                return members;
             }
         }
     }

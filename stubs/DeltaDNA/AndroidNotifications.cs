@@ -1,6 +1,5 @@
 // Stand-in for the DeltaDNA SDK's AndroidNotifications: registering for push notifications needs
-// the network, so it fails on the next frame. A push message can be delivered by a test's own call
-// (ReceivePushNotificationForTests).
+// the network, so it fails on the next frame.
 using System;
 using NativeCallbacks;
 
@@ -8,17 +7,17 @@ namespace DeltaDNA
 {
     public class AndroidNotifications
     {
-        // Registration never succeeds offline and the game is never launched from a notification
-        // here, so these two are never raised.
+        // Registration never succeeds offline, and no push message arrives or launches the game
+        // here, so these three are never raised.
 #pragma warning disable CS0067
         public event Action<string> OnDidRegisterForPushNotifications;
 
         public event Action<string> OnDidLaunchWithPushNotification;
+
+        public event Action<string> OnDidReceivePushNotification;
 #pragma warning restore CS0067
 
         public event Action<string> OnDidFailToRegisterForPushNotifications;
-
-        public event Action<string> OnDidReceivePushNotification;
 
         public int RegisterRequests { get; private set; }
 
@@ -26,12 +25,6 @@ namespace DeltaDNA
         {
             RegisterRequests++;
             NativeCallbackQueue.Post(() => OnDidFailToRegisterForPushNotifications?.Invoke("Can't register for push notifications: there is no network"));
-        }
-
-        /// <summary>For tests only: a push message arrives while the game runs.</summary>
-        public void ReceivePushNotificationForTests(string payload)
-        {
-            OnDidReceivePushNotification?.Invoke(payload);
         }
     }
 }

@@ -36,10 +36,6 @@ namespace DeltaDNA
 
         public string EnvironmentKey { get; private set; }
 
-        public string CollectURL { get; private set; }
-
-        public string EngageURL { get; private set; }
-
         public string UserID { get; private set; }
 
         public Settings Settings
@@ -60,8 +56,6 @@ namespace DeltaDNA
         public void StartSDK(string envKey, string collectURL, string engageURL)
         {
             EnvironmentKey = envKey;
-            CollectURL = collectURL;
-            EngageURL = engageURL;
             if (UserID == null)
             {
                 UserID = Guid.NewGuid().ToString();

@@ -1,5 +1,5 @@
 // Stand-in for EZ GUI / SpriteManager 2: the base of a sprite. Nothing is drawn; the sprite holds
-// its size, colour, hidden state, clipping and the texture area it shows.
+// its size, colour and clipping.
 using UnityEngine;
 
 public class SpriteRoot : MonoBehaviour
@@ -8,12 +8,8 @@ public class SpriteRoot : MonoBehaviour
     public float height;
     public Color color = Color.white;
 
-    bool hidden;
     bool clippingIgnored;
     Rect3D clippingRect;
-    Vector2 lowerLeftPixel;
-    Vector2 pixelDimensions;
-    Material material;
 
     public bool ignoreClipping
     {
@@ -29,12 +25,6 @@ public class SpriteRoot : MonoBehaviour
 
     public virtual void Hide(bool tf)
     {
-        hidden = tf;
-    }
-
-    public bool IsHidden()
-    {
-        return hidden;
     }
 
     public void SetSize(float width, float height)
@@ -50,16 +40,13 @@ public class SpriteRoot : MonoBehaviour
 
     public void SetMaterial(Material mat)
     {
-        material = mat;
     }
 
     public void SetLowerLeftPixel(float x, float y)
     {
-        lowerLeftPixel = new Vector2(x, y);
     }
 
     public void SetPixelDimensions(float x, float y)
     {
-        pixelDimensions = new Vector2(x, y);
     }
 }

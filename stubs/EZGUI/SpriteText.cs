@@ -1,11 +1,10 @@
-// Stand-in for EZ GUI's SpriteText: a text label. Nothing is drawn; it holds its text, colour and
-// hidden state.
+// Stand-in for EZ GUI's SpriteText: a text label. Nothing is drawn; it holds its text and hidden
+// state.
 using UnityEngine;
 
 public class SpriteText : MonoBehaviour
 {
     public string text = string.Empty;
-    public Color color = Color.white;
 
     bool hidden;
 
@@ -27,6 +26,5 @@ public class SpriteText : MonoBehaviour
 
     public void SetColor(Color c)
     {
-        color = c;
     }
 }

@@ -10,7 +10,6 @@ public class UIScrollList : MonoBehaviour
 
     readonly List<IUIListObject> items = new List<IUIListObject>();
     float scrollPosition;
-    int selectedIndex = -1;
 
     public int Count
     {
@@ -51,7 +50,6 @@ public class UIScrollList : MonoBehaviour
             }
         }
         items.Clear();
-        selectedIndex = -1;
     }
 
     public void ScrollListTo(float pos)
@@ -66,6 +64,5 @@ public class UIScrollList : MonoBehaviour
 
     public void SetSelectedItem(int index)
     {
-        selectedIndex = index >= 0 && index < items.Count ? index : -1;
     }
 }

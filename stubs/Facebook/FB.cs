@@ -1,7 +1,7 @@
-// Stand-in for the Facebook SDK for Unity's FB: app events are recorded, not sent; Graph API calls
+// Stand-in for the Facebook SDK for Unity's FB: app events are not sent; Graph API calls
 // fail as they do offline (no network here), answering on the next frame. Nobody is signed in:
 // a login asks a person who is not there, so it answers cancelled on the next frame. Only a
-// test's own call (SignInForTests) signs a user in; then a login answers with that user's token.
+// test's own call (SignInForTests) signs a user in; then a login succeeds with that user's token.
 using System;
 using System.Collections.Generic;
 using NativeCallbacks;
@@ -11,51 +11,6 @@ namespace Facebook.Unity
 {
     public static class FB
     {
-        /// <summary>One app event the game logged.</summary>
-        public sealed class LoggedAppEvent
-        {
-            internal LoggedAppEvent(string name, float? valueToSum, Dictionary<string, object> parameters)
-            {
-                Name = name;
-                ValueToSum = valueToSum;
-                Parameters = parameters;
-            }
-
-            public string Name { get; private set; }
-
-            public float? ValueToSum { get; private set; }
-
-            public Dictionary<string, object> Parameters { get; private set; }
-        }
-
-        /// <summary>One Graph API request the game made.</summary>
-        public sealed class ApiRequest
-        {
-            internal ApiRequest(string query, HttpMethod method, WWWForm form)
-            {
-                Query = query;
-                Method = method;
-                Fields = form == null ? new Dictionary<string, string>() : new Dictionary<string, string>(form.Fields);
-                Files = form == null ? new Dictionary<string, byte[]>() : new Dictionary<string, byte[]>(form.Files);
-            }
-
-            public string Query { get; private set; }
-
-            public HttpMethod Method { get; private set; }
-
-            /// <summary>The form's text fields.</summary>
-            public Dictionary<string, string> Fields { get; private set; }
-
-            /// <summary>The form's binary contents by field name.</summary>
-            public Dictionary<string, byte[]> Files { get; private set; }
-        }
-
-        /// <summary>App events logged, in order.</summary>
-        public static readonly List<LoggedAppEvent> LoggedAppEvents = new List<LoggedAppEvent>();
-
-        /// <summary>Graph API requests made, in order.</summary>
-        public static readonly List<ApiRequest> ApiRequests = new List<ApiRequest>();
-
         static bool initialized;
 
         static AccessToken testUser;
@@ -67,14 +22,12 @@ namespace Facebook.Unity
             AccessToken.CurrentAccessToken = testUser;
         }
 
-        /// <summary>For tests only: signs the user out and forgets the recorded events and requests.</summary>
+        /// <summary>For tests only: signs the user out.</summary>
         public static void ResetForTests()
         {
             testUser = null;
             AccessToken.CurrentAccessToken = null;
             initialized = false;
-            LoggedAppEvents.Clear();
-            ApiRequests.Clear();
         }
 
         public static bool IsInitialized
@@ -129,7 +82,6 @@ namespace Facebook.Unity
         /// <summary>A Graph API read: it fails as it does offline.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
         {
-            ApiRequests.Add(new ApiRequest(query, method, null));
             if (callback != null)
             {
                 IGraphResult result = new OfflineResult("The Graph API can't be reached: there is no network");
@@ -139,13 +91,10 @@ namespace Facebook.Unity
 
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
         {
-            Dictionary<string, object> copy = parameters == null ? new Dictionary<string, object>() : new Dictionary<string, object>(parameters);
-            LoggedAppEvents.Add(new LoggedAppEvent(logEvent, valueToSum, copy));
         }
 
         public static void API(string query, HttpMethod method, Action<IResult> callback, WWWForm formData)
         {
-            ApiRequests.Add(new ApiRequest(query, method, formData));
             if (callback != null)
             {
                 IResult result = new OfflineResult("The Graph API can't be reached: there is no network");
@@ -155,12 +104,12 @@ namespace Facebook.Unity
 
         sealed class LoginResult : ILoginResult
         {
+            readonly AccessToken token;
+
             internal LoginResult(AccessToken token)
             {
-                AccessToken = token;
+                this.token = token;
             }
-
-            public AccessToken AccessToken { get; private set; }
 
             public string Error
             {
@@ -170,7 +119,7 @@ namespace Facebook.Unity
             /// <summary>With nobody to sign in, the login dialog is closed without an answer.</summary>
             public bool Cancelled
             {
-                get { return AccessToken == null; }
+                get { return token == null; }
             }
 
             public string RawResult

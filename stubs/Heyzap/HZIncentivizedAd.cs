@@ -1,7 +1,7 @@
 // Stand-in for the Heyzap SDK's HZIncentivizedAd (rewarded video): Fetch loads an ad for a tag,
 // available from the next frame; showing an available ad uses it up and, on the next frame,
 // reports it shown and watched to the end: "show", "incentivized_result_complete", then "hide".
-// Showing a tag that is not loaded reports "failed". Fetches and shows are recorded.
+// Showing a tag that is not loaded reports "failed". Shows are recorded.
 using System.Collections.Generic;
 using NativeCallbacks;
 
@@ -16,9 +16,6 @@ namespace Heyzap
         static readonly HashSet<string> loaded = new HashSet<string>();
         static AdDisplayListener displayListener;
 
-        /// <summary>Tags the game asked to fetch, in order.</summary>
-        public static readonly List<string> FetchRequests = new List<string>();
-
         /// <summary>Tags of the ads shown, in order.</summary>
         public static readonly List<string> ShownTags = new List<string>();
 
@@ -27,14 +24,12 @@ namespace Heyzap
         {
             loaded.Clear();
             displayListener = null;
-            FetchRequests.Clear();
             ShownTags.Clear();
         }
 
         public static void Fetch(string tag)
         {
             string key = TagOrDefault(tag);
-            FetchRequests.Add(key);
             NativeCallbackQueue.Post(() => loaded.Add(key));
         }
 
@@ -72,7 +67,7 @@ namespace Heyzap
             displayListener?.Invoke(state, tag);
         }
 
-        static string TagOrDefault(string tag)
+        internal static string TagOrDefault(string tag)
         {
             return string.IsNullOrEmpty(tag) ? DefaultTag : tag;
         }

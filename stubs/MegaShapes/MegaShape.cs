@@ -31,9 +31,7 @@ public class MegaShape : MonoBehaviour
     /// <summary>The local-space point at alpha (0..1) along the curve; see MegaSpline.</summary>
     public Vector3 InterpCurve3D(int curve, float alpha, bool type)
     {
-        int segment;
-        float t;
-        return splines[curve].Interpolate(alpha, type, out segment, out t);
+        return splines[curve].Interpolate(alpha, type);
     }
 
     /// <summary>

@@ -75,10 +75,8 @@ public class MegaSpline
     /// The point at alpha (0..1, clamped) along the spline. Normalized: alpha is a fraction of the
     /// arc length. Otherwise each segment takes an equal share of alpha whatever its length.
     /// </summary>
-    internal Vector3 Interpolate(float alpha, bool normalized, out int segment, out float t)
+    internal Vector3 Interpolate(float alpha, bool normalized)
     {
-        segment = 0;
-        t = 0f;
         if (knots.Count == 0)
         {
             return Vector3.zero;
@@ -91,15 +89,15 @@ public class MegaSpline
         if (!normalized)
         {
             float u = alpha * SegmentCount;
-            segment = Mathf.Min(Mathf.FloorToInt(u), SegmentCount - 1);
-            t = u - segment;
-            return Segment(segment, t);
+            int k = Mathf.Min(Mathf.FloorToInt(u), SegmentCount - 1);
+            return Segment(k, u - k);
         }
         if (!Measured)
         {
             CalcLength();
         }
         float distance = alpha * length;
+        int segment;
         for (segment = 0; segment < SegmentCount - 1; segment++)
         {
             if (distance <= samples[segment][samples[segment].Length - 1])
@@ -116,8 +114,7 @@ public class MegaSpline
         }
         float span = table[j] - table[j - 1];
         float within = span > 0f ? Mathf.Clamp01((distance - table[j - 1]) / span) : 0f;
-        t = (j - 1 + within) / steps;
-        return Segment(segment, t);
+        return Segment(segment, (j - 1 + within) / steps);
     }
 
     /// <summary>The fraction of the arc length at t of segment k.</summary>

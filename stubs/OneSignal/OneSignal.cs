@@ -1,7 +1,6 @@
-// Stand-in for the OneSignal Unity SDK's OneSignal: records the app id and project number it is
-// started with and keeps the notification handler. No push service is reachable here, so a
-// notification only arrives through a test's own call (ReceiveNotificationForTests), which hands it
-// to the handler as the SDK does.
+// Stand-in for the OneSignal Unity SDK's OneSignal: keeps the notification handler it is started
+// with. No push service is reachable here, so a notification only arrives through a test's own
+// call (ReceiveNotificationForTests), which hands it to the handler as the SDK does.
 using System.Collections.Generic;
 
 public static class OneSignal
@@ -10,14 +9,8 @@ public static class OneSignal
 
     static NotificationReceived notificationHandler;
 
-    public static string AppId { get; private set; }
-
-    public static string GoogleProjectNumber { get; private set; }
-
     public static void Init(string appId, string googleProjectNumber, NotificationReceived inNotificationDelegate)
     {
-        AppId = appId;
-        GoogleProjectNumber = googleProjectNumber;
         notificationHandler = inNotificationDelegate;
     }
 

@@ -1,21 +1,18 @@
 // Stand-in for PlayMaker (HutongGames.PlayMaker): the base of the game's own FSM actions and the
 // attribute that files them under a category in the editor. OnEnter runs when the state is
-// entered; Finish marks the action done.
+// entered; with no state graph running here, Finish has nothing to move on.
 using System;
 
 namespace HutongGames.PlayMaker
 {
     public abstract class FsmStateAction
     {
-        public bool Finished { get; private set; }
-
         public virtual void OnEnter()
         {
         }
 
         public void Finish()
         {
-            Finished = true;
         }
     }
 

@@ -33,11 +33,6 @@ namespace Prime31
             get { return scheduled; }
         }
 
-        public static bool IsProgressDialogShown { get; private set; }
-
-        /// <summary>The address the inline web view shows, or null when it is closed.</summary>
-        public static string InlineWebViewUrl { get; private set; }
-
         public static void showWebView(string url)
         {
             Calls.Add(new Call("showWebView", url));
@@ -46,13 +41,11 @@ namespace Prime31
         public static void inlineWebViewShow(string url, int x, int y, int width, int height)
         {
             Calls.Add(new Call("inlineWebViewShow", url, x, y, width, height));
-            InlineWebViewUrl = url;
         }
 
         public static void inlineWebViewClose()
         {
             Calls.Add(new Call("inlineWebViewClose"));
-            InlineWebViewUrl = null;
         }
 
         public static void showAlert(string title, string message, string positiveButton)
@@ -63,13 +56,11 @@ namespace Prime31
         public static void showProgressDialog(string title, string message)
         {
             Calls.Add(new Call("showProgressDialog", title, message));
-            IsProgressDialogShown = true;
         }
 
         public static void hideProgressDialog()
         {
             Calls.Add(new Call("hideProgressDialog"));
-            IsProgressDialogShown = false;
         }
 
         public static void shareImageWithNativeShareIntent(string pathToImage, string title)

@@ -19,9 +19,6 @@ namespace Prime31
         /// <summary>The skus the game asked to buy, in order.</summary>
         public static readonly List<string> PurchaseRequests = new List<string>();
 
-        /// <summary>The key the game started billing with.</summary>
-        public static string PublicKey { get; private set; }
-
         /// <summary>Purchases made and not consumed yet (only ever those a test queued).</summary>
         public static IList<GooglePurchase> OwnedPurchases
         {
@@ -43,12 +40,10 @@ namespace Prime31
             queuedTestPurchases.Clear();
             owned.Clear();
             PurchaseRequests.Clear();
-            PublicKey = null;
         }
 
         public static void init(string publicKey)
         {
-            PublicKey = publicKey;
             NativeCallbackQueue.Post(GoogleIABManager.RaiseBillingSupported);
         }
 

@@ -22,8 +22,6 @@ namespace Prime31
         /// <summary>Leaderboards the game asked to show.</summary>
         public static readonly List<string> ShownLeaderboards = new List<string>();
 
-        public static int ShowAchievementsCount { get; private set; }
-
         /// <summary>For tests only: signs a player in with this display name.</summary>
         public static void SignInForTests(string playerName)
         {
@@ -37,7 +35,6 @@ namespace Prime31
             SubmittedScores.Clear();
             AchievementIncrements.Clear();
             ShownLeaderboards.Clear();
-            ShowAchievementsCount = 0;
         }
 
         public static bool isSignedIn()
@@ -112,7 +109,6 @@ namespace Prime31
 
         public static void showAchievements()
         {
-            ShowAchievementsCount++;
         }
     }
 }

@@ -1,9 +1,8 @@
 // Stand-in for the Tapjoy Unity SDK's TJPlacement: RequestContent (while connected) makes the
 // placement's content available and ready on the next frame, raising OnRequestSuccess and
 // OnContentReady; ShowContent on ready content reports it shown and then dismissed on the next
-// frame, and uses it up. Requests and shows are recorded by placement name.
+// frame, and uses it up.
 using System;
-using System.Collections.Generic;
 using NativeCallbacks;
 
 namespace TapjoyUnity
@@ -20,12 +19,6 @@ namespace TapjoyUnity
         public static event Action<TJPlacement> OnContentShow;
 
         public static event Action<TJPlacement> OnContentDismiss;
-
-        /// <summary>Names of the placements whose content was requested, in order.</summary>
-        public static readonly List<string> ContentRequests = new List<string>();
-
-        /// <summary>Names of the placements whose content was shown, in order.</summary>
-        public static readonly List<string> ShownContent = new List<string>();
 
         TJPlacement(string name)
         {
@@ -44,7 +37,6 @@ namespace TapjoyUnity
 
         public void RequestContent()
         {
-            ContentRequests.Add(name);
             if (!Tapjoy.IsConnected)
             {
                 return;
@@ -74,7 +66,6 @@ namespace TapjoyUnity
                 return;
             }
             contentReady = false;
-            ShownContent.Add(name);
             NativeCallbackQueue.Post(() =>
             {
                 OnContentShow?.Invoke(this);

@@ -1,5 +1,5 @@
 // Stand-in for the Tapjoy Unity SDK's Tapjoy: Connect connects on the next frame and raises
-// OnConnectSuccess. Connection requests are counted.
+// OnConnectSuccess.
 using System;
 using NativeCallbacks;
 
@@ -19,18 +19,8 @@ namespace TapjoyUnity
 
         public static bool IsConnected { get; private set; }
 
-        public static int ConnectRequests { get; private set; }
-
-        /// <summary>For tests only: disconnects and forgets the count.</summary>
-        public static void ResetForTests()
-        {
-            IsConnected = false;
-            ConnectRequests = 0;
-        }
-
         public static void Connect()
         {
-            ConnectRequests++;
             NativeCallbackQueue.Post(() =>
             {
                 IsConnected = true;

@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine's animation components. Nothing is animated: Animation holds its
-// clip states (AnimationState: name, time) and which one plays; Animator holds the
-// parameters the code sets (by name or by StringToHash id) and gives them back.
+// Stand-in for the Unity engine's animation components. Nothing is animated: Animation has no clip
+// states; Animator holds the parameters the code sets (by name or by StringToHash id) and gives
+// them back.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,91 +14,49 @@ namespace UnityEngine
         Clamp = 1
     }
 
-    /// <summary>A clip is engine data; here it is only a name an Animation can hold a state for.</summary>
-    public class AnimationClip : Object
-    {
-    }
-
     public class AnimationState
     {
-        internal AnimationClip clip;
-
         public string name { get; set; }
-        public bool enabled { get; set; }
         public float time { get; set; }
     }
 
+    /// <summary>
+    /// The clip states come from the scenes and prefabs, which are not written here, so an
+    /// Animation has none and plays nothing.
+    /// </summary>
     public class Animation : Behaviour, IEnumerable
     {
-        readonly List<AnimationState> states = new List<AnimationState>();
-
-        public AnimationClip clip { get; set; }
-
         public bool isPlaying
         {
-            get { return states.Any(s => s.enabled); }
-        }
-
-        public AnimationState this[string name]
-        {
-            get { return states.FirstOrDefault(s => s.name == name); }
+            get { return false; }
         }
 
         public IEnumerator GetEnumerator()
         {
-            return states.ToList().GetEnumerator();
+            return Enumerable.Empty<AnimationState>().GetEnumerator();
         }
 
-        /// <summary>Gives the Animation a state for the clip (Unity's scenes and prefabs do this; here the host or a test).</summary>
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            states.RemoveAll(s => s.name == newName);
-            states.Add(new AnimationState { name = newName, clip = clip });
-        }
-
-        /// <summary>Plays the default clip (the first state when no clip is set).</summary>
         public bool Play()
         {
-            AnimationState state = (clip == null ? null : states.FirstOrDefault(s => s.clip == clip)) ?? states.FirstOrDefault();
-            return state != null && Play(state.name);
+            return false;
         }
 
-        /// <summary>Plays the named state and stops the others; false when there is no such state.</summary>
+        /// <summary>False: there is no such state.</summary>
         public bool Play(string animation)
         {
-            AnimationState state = this[animation];
-            if (state == null)
-            {
-                return false;
-            }
-            foreach (AnimationState other in states)
-            {
-                other.enabled = false;
-            }
-            state.enabled = true;
-            return true;
+            return false;
         }
 
         public void CrossFade(string animation, float fadeLength)
         {
-            Play(animation);
         }
 
         public void Stop()
         {
-            foreach (AnimationState state in states)
-            {
-                state.enabled = false;
-                state.time = 0f;
-            }
         }
 
         public void Rewind()
         {
-            foreach (AnimationState state in states)
-            {
-                state.time = 0f;
-            }
         }
     }
 
@@ -115,7 +73,6 @@ namespace UnityEngine
     {
         readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
         int currentState;
-        double playbackTime;
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
@@ -210,7 +167,6 @@ namespace UnityEngine
             return Get<Vector3>(StringToHash(name));
         }
 
-
         // ---------------------------------------------------------------- states
 
         /// <summary>The state last played; a change of state is immediate, so never in a transition.</summary>
@@ -232,7 +188,6 @@ namespace UnityEngine
         public void Play(int stateNameHash)
         {
             currentState = stateNameHash;
-            playbackTime = 0;
         }
 
         public void CrossFade(string stateName, float transitionDuration)
@@ -252,7 +207,6 @@ namespace UnityEngine
 
         public void SetTime(double time)
         {
-            playbackTime = time;
         }
     }
 }

@@ -62,38 +62,6 @@ namespace UnityEngine
             get { return keyList.Count; }
         }
 
-        public Keyframe this[int index]
-        {
-            get { return keyList[index]; }
-        }
-
-        public int AddKey(float time, float value)
-        {
-            return AddKey(new Keyframe(time, value));
-        }
-
-        public int AddKey(Keyframe key)
-        {
-            if (keyList.Exists(k => k.time == key.time))
-            {
-                return -1;
-            }
-            keyList.Add(key);
-            keyList.Sort((a, b) => a.time.CompareTo(b.time));
-            return keyList.IndexOf(key);
-        }
-
-        public void MoveKey(int index, Keyframe key)
-        {
-            keyList[index] = key;
-            keyList.Sort((a, b) => a.time.CompareTo(b.time));
-        }
-
-        public void RemoveKey(int index)
-        {
-            keyList.RemoveAt(index);
-        }
-
         public float Evaluate(float time)
         {
             if (keyList.Count == 0)
@@ -130,11 +98,6 @@ namespace UnityEngine
         {
             float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
     }
 }

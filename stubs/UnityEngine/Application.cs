@@ -11,9 +11,8 @@ namespace UnityEngine
 {
     public enum NetworkReachability
     {
-        NotReachable,
-        ReachableViaCarrierDataNetwork,
-        ReachableViaLocalAreaNetwork
+        NotReachable = 0,
+        ReachableViaLocalAreaNetwork = 2
     }
 
     public enum SystemLanguage

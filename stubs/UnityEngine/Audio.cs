@@ -4,14 +4,11 @@ namespace UnityEngine
 {
     public enum AudioRolloffMode
     {
-        Logarithmic,
-        Linear,
-        Custom
+        Logarithmic
     }
 
     public class AudioClip : Object
     {
-        public float length { get; set; }
     }
 
     public class AudioSource : Behaviour
@@ -22,7 +19,6 @@ namespace UnityEngine
         public bool loop;
         public bool mute;
         public bool playOnAwake = true;
-        public float time;
         public float minDistance = 1f;
         public float maxDistance = 500f;
         public float spread;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's coroutine handle and yield instructions (WaitForSeconds on game
-// time, WaitForSecondsRealtime, WaitForEndOfFrame, WaitForFixedUpdate), resumed by EngineLoop.
+// time, WaitForEndOfFrame), resumed by EngineLoop.
 using System.Collections;
 
 namespace UnityEngine
@@ -38,21 +38,7 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float Seconds;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            Seconds = time;
-        }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 

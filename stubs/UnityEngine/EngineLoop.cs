@@ -49,7 +49,7 @@ namespace UnityEngine
                 if (!behaviour.started && behaviour.awoken && behaviour.enabled && behaviour.gameObject.activeInHierarchy)
                 {
                     behaviour.started = true;
-                    object result = Call(behaviour, "Start", null, false);
+                    object result = Call(behaviour, "Start");
                     if (result is IEnumerator routine)
                     {
                         StartCoroutine(behaviour, routine, null);
@@ -200,10 +200,10 @@ namespace UnityEngine
             }
         }
 
-        static object Call(Component target, string methodName, object argument, bool hasArgument)
+        static object Call(Component target, string methodName)
         {
-            MethodInfo method = FindMethod(target.GetType(), methodName, hasArgument ? 1 : 0);
-            return method == null ? null : Invoke(target, method, hasArgument ? new[] { argument } : null);
+            MethodInfo method = FindMethod(target.GetType(), methodName, 0);
+            return method == null ? null : Invoke(target, method, null);
         }
 
         static object Invoke(Component target, MethodInfo method, object[] arguments)
@@ -265,11 +265,6 @@ namespace UnityEngine
             invokes.RemoveAll(i => ReferenceEquals(i.Owner, owner) && (methodName == null || i.Method == methodName));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            return invokes.Any(i => ReferenceEquals(i.Owner, owner) && (methodName == null || i.Method == methodName));
-        }
-
         static void RunInvokes()
         {
             foreach (InvokeCall call in invokes.OrderBy(i => i.At).ToList())
@@ -291,7 +286,7 @@ namespace UnityEngine
                 {
                     invokes.Remove(call);
                 }
-                Call(call.Owner, call.Method, null, false);
+                Call(call.Owner, call.Method);
             }
         }
 
@@ -387,10 +382,6 @@ namespace UnityEngine
             {
                 coroutine.ResumeAt = Time.time + wait.Seconds;
             }
-            else if (yielded is WaitForSecondsRealtime realtimeWait)
-            {
-                coroutine.ResumeAt = Time.realtimeSinceStartup + realtimeWait.Seconds;
-            }
             else if (yielded is WaitForEndOfFrame)
             {
                 coroutine.AtEndOfFrame = true;
@@ -436,8 +427,6 @@ namespace UnityEngine
             {
                 case WaitForSeconds _:
                     return Time.time + 0.00001f >= c.ResumeAt;
-                case WaitForSecondsRealtime _:
-                    return Time.realtimeSinceStartup + 0.00001f >= c.ResumeAt;
                 case Coroutine other:
                     return other.Done;
                 case AsyncOperation operation:

@@ -26,14 +26,6 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type type in components)
-            {
-                AddComponent(type);
-            }
-        }
-
         GameObject(string name, bool active, bool isDetached)
         {
             this.name = name;
@@ -208,12 +200,9 @@ namespace UnityEngine
             }
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                if (require.m_Type0 != null && GetComponent(require.m_Type0) == null)
                 {
-                    if (required != null && GetComponent(required) == null)
-                    {
-                        AddComponent(required);
-                    }
+                    AddComponent(require.m_Type0);
                 }
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);
@@ -252,8 +241,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    bool serialized = field.IsPublic ? !field.IsNotSerialized : field.IsDefined(typeof(SerializeField), false);
-                    if (!serialized || field.IsInitOnly || field.GetValue(target) != null)
+                    if (!JsonUtility.IsSerialized(field) || field.IsInitOnly || field.GetValue(target) != null)
                     {
                         continue;
                     }
@@ -333,11 +321,6 @@ namespace UnityEngine
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
-        }
-
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             return ComponentsInChildren(type, includeInactive).FirstOrDefault();
@@ -351,11 +334,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return ComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return ComponentsInChildren(type, includeInactive).ToArray();
         }
 
         IEnumerable<Component> ComponentsInChildren(Type type, bool includeInactive)
@@ -383,24 +361,14 @@ namespace UnityEngine
 
         public Component GetComponentInParent(Type type)
         {
-            return ComponentsInParent(type, false).FirstOrDefault();
+            return ComponentsInParent(type).FirstOrDefault();
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            return ComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
-        }
-
-        IEnumerable<Component> ComponentsInParent(Type type, bool includeInactive)
+        IEnumerable<Component> ComponentsInParent(Type type)
         {
             for (Transform t = transformValue; t != null; t = t.parent)
             {
-                if (includeInactive || t.gameObject.activeInHierarchy)
+                if (t.gameObject.activeInHierarchy)
                 {
                     foreach (Component c in t.gameObject.GetComponents(type))
                     {
@@ -507,11 +475,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
         }
 
         public static GameObject FindGameObjectWithTag(string tag)

@@ -14,6 +14,12 @@ namespace UnityEngine
             TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { SerializedFieldsOnly } }
         };
 
+        /// <summary>Whether Unity serializes the field: a public one not [NonSerialized], or a [SerializeField] one.</summary>
+        internal static bool IsSerialized(FieldInfo field)
+        {
+            return field.IsPublic ? !field.IsDefined(typeof(NonSerializedAttribute)) : field.IsDefined(typeof(SerializeField));
+        }
+
         static void SerializedFieldsOnly(JsonTypeInfo info)
         {
             if (info.Kind != JsonTypeInfoKind.Object)
@@ -25,8 +31,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    bool serialized = field.IsPublic ? !field.IsDefined(typeof(NonSerializedAttribute)) : field.IsDefined(typeof(SerializeField));
-                    if (!serialized || field.IsInitOnly)
+                    if (!IsSerialized(field) || field.IsInitOnly)
                     {
                         continue;
                     }

@@ -76,23 +76,6 @@ namespace UnityEngine
             return r;
         }
 
-        public Vector4 GetColumn(int index)
-        {
-            return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        }
-
-        public Vector4 GetRow(int index)
-        {
-            return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-        }
-
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            Vector3 r = MultiplyPoint3x4(p);
-            float w = this[3, 0] * p.x + this[3, 1] * p.y + this[3, 2] * p.z + this[3, 3];
-            return w == 0f ? r : r / w;
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {
             return MultiplyVector(p) + new Vector3(this[0, 3], this[1, 3], this[2, 3]);
@@ -104,56 +87,6 @@ namespace UnityEngine
                 this[0, 0] * v.x + this[0, 1] * v.y + this[0, 2] * v.z,
                 this[1, 0] * v.x + this[1, 1] * v.y + this[1, 2] * v.z,
                 this[2, 0] * v.x + this[2, 1] * v.y + this[2, 2] * v.z);
-        }
-
-        /// <summary>Gauss-Jordan inverse; a singular matrix gives zero.</summary>
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                float[,] a = new float[4, 8];
-                for (int i = 0; i < 4; i++)
-                {
-                    for (int j = 0; j < 4; j++)
-                    {
-                        a[i, j] = this[i, j];
-                    }
-                    a[i, i + 4] = 1f;
-                }
-                for (int c = 0; c < 4; c++)
-                {
-                    int pivot = c;
-                    for (int r = c + 1; r < 4; r++)
-                    {
-                        if (Math.Abs(a[r, c]) > Math.Abs(a[pivot, c])) pivot = r;
-                    }
-                    if (Math.Abs(a[pivot, c]) < 1e-12f)
-                    {
-                        return zero;
-                    }
-                    for (int j = 0; j < 8; j++)
-                    {
-                        float t = a[c, j]; a[c, j] = a[pivot, j]; a[pivot, j] = t;
-                    }
-                    float d = a[c, c];
-                    for (int j = 0; j < 8; j++) a[c, j] /= d;
-                    for (int r = 0; r < 4; r++)
-                    {
-                        if (r == c) continue;
-                        float f = a[r, c];
-                        for (int j = 0; j < 8; j++) a[r, j] -= f * a[c, j];
-                    }
-                }
-                Matrix4x4 result = zero;
-                for (int i = 0; i < 4; i++)
-                {
-                    for (int j = 0; j < 4; j++)
-                    {
-                        result[i, j] = a[i, j + 4];
-                    }
-                }
-                return result;
-            }
         }
     }
 }

@@ -1,22 +1,18 @@
 // Stand-in for smaller parts of the Unity engine: the legacy ParticleEmitter, AudioListener,
-// TouchScreenKeyboard, JsonUtility, LightmapSettings/LightProbes, the Android Java bridge, and
+// TouchScreenKeyboard, LightmapSettings/LightProbes, the Android Java bridge, and
 // UnityEngine.Assertions/Rendering/Serialization types the code names.
 using System;
-using System.Text.Json;
 
 namespace UnityEngine
 {
-    /// <summary>The legacy particle emitter: holds whether it emits, and counts what Emit adds.</summary>
+    /// <summary>The legacy particle emitter: holds whether it emits; nothing is emitted.</summary>
     public class ParticleEmitter : Component
     {
-        internal int emitted;
-
         public bool enabled { get; set; } = true;
         public bool emit { get; set; } = true;
 
         public void Emit()
         {
-            emitted++;
         }
     }
 

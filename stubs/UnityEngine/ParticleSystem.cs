@@ -17,7 +17,6 @@ namespace UnityEngine
         readonly List<Particle> particles = new List<Particle>();
         float simulatedTime;
         bool playing;
-        bool paused;
 
         public struct Particle
         {
@@ -28,39 +27,29 @@ namespace UnityEngine
             public float remainingLifetime { get; set; }
         }
 
-        /// <summary>A value that may vary over a particle's life; here a constant.</summary>
+        /// <summary>A value that may vary over a particle's life.</summary>
         public struct MinMaxCurve
         {
             public MinMaxCurve(float constant)
             {
-                this.constant = constant;
             }
-
-            public float constant { get; set; }
         }
 
-        /// <summary>The emission settings, which read and write the system they belong to.</summary>
+        /// <summary>The emission settings: only Emit adds particles here, so the rate is not kept.</summary>
         public struct EmissionModule
         {
-            internal ParticleSystem system;
-
             public MinMaxCurve rate
             {
-                get { return system.emissionRate; }
-                set { system.emissionRate = value; }
+                set { }
             }
         }
-
-        MinMaxCurve emissionRate = new MinMaxCurve(10f);
 
         public EmissionModule emission
         {
-            get { return new EmissionModule { system = this }; }
+            get { return new EmissionModule(); }
         }
 
         public float startLifetime { get; set; } = 5f;
-        public bool loop { get; set; } = true;
-        public bool playOnAwake { get; set; } = true;
         public bool enableEmission { get; set; } = true;
         public int maxParticles { get; set; } = 1000;
         public ParticleSystemSimulationSpace simulationSpace { get; set; }
@@ -96,17 +85,18 @@ namespace UnityEngine
 
         public bool isPlaying
         {
-            get { return playing && !paused; }
+            get { return playing; }
         }
 
+        /// <summary>Nothing pauses a system here.</summary>
         public bool isPaused
         {
-            get { return paused; }
+            get { return false; }
         }
 
         public bool isStopped
         {
-            get { return !playing && !paused && particleCount == 0; }
+            get { return !playing && particleCount == 0; }
         }
 
         public void Emit(int count)
@@ -122,21 +112,11 @@ namespace UnityEngine
         public void Play()
         {
             playing = true;
-            paused = false;
         }
 
         public void Stop()
         {
             playing = false;
-            paused = false;
-        }
-
-        public void Pause()
-        {
-            if (playing)
-            {
-                paused = true;
-            }
         }
 
         public void Clear()

@@ -84,7 +84,6 @@ namespace UnityEngine
     public enum ForceMode
     {
         Force = 0,
-        Impulse = 1,
         VelocityChange = 2,
         Acceleration = 5
     }
@@ -92,8 +91,7 @@ namespace UnityEngine
     public enum RigidbodyInterpolation
     {
         None,
-        Interpolate,
-        Extrapolate
+        Interpolate
     }
 
     public enum RigidbodyConstraints
@@ -103,9 +101,8 @@ namespace UnityEngine
 
     public enum CollisionDetectionMode
     {
-        Discrete,
-        Continuous,
-        ContinuousDynamic
+        Discrete = 0,
+        ContinuousDynamic = 2
     }
 
     /// <summary>Forces act only in the physics step, which does not run here: velocity is what the code sets.</summary>
@@ -189,30 +186,20 @@ namespace UnityEngine
         {
             get { return collider == null ? null : collider.gameObject; }
         }
-
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
-        }
     }
 
     public struct Ray
     {
+        /// <summary>Nothing is hit by a ray here, so it keeps neither end.</summary>
         public Ray(Vector3 origin, Vector3 direction)
         {
-            this.origin = origin;
-            this.direction = direction.normalized;
         }
-
-        public Vector3 origin { get; set; }
-        public Vector3 direction { get; set; }
     }
 
     public struct JointSpring
     {
         public float spring;
         public float damper;
-        public float targetPosition;
     }
 
     public class HingeJoint : Component

@@ -79,11 +79,6 @@ namespace UnityEngine
             Set(key, "float", value.ToString("R", CultureInfo.InvariantCulture));
         }
 
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
         public static float GetFloat(string key, float defaultValue)
         {
             string value = Get(key, "float");

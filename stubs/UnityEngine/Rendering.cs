@@ -20,11 +20,10 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Holds the colours, floats, textures and texture offsets set on it, by property name.</summary>
+    /// <summary>Holds the colours, textures and texture offsets set on it, by property name.</summary>
     public class Material : Object
     {
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 
@@ -36,7 +35,6 @@ namespace UnityEngine
         {
             name = source.name;
             colors = new Dictionary<string, Color>(source.colors);
-            floats = new Dictionary<string, float>(source.floats);
             textures = new Dictionary<string, Texture>(source.textures);
             offsets = new Dictionary<string, Vector2>(source.offsets);
         }
@@ -58,9 +56,9 @@ namespace UnityEngine
             colors[name] = value;
         }
 
+        /// <summary>Nothing reads a float back here, so it is not kept.</summary>
         public void SetFloat(string name, float value)
         {
-            floats[name] = value;
         }
 
         public void SetTextureOffset(string name, Vector2 value)
@@ -76,19 +74,15 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture };
+            return new Sprite();
         }
     }
 
     public enum SkinQuality
     {
         Auto = 0,
-        Bone1 = 1,
-        Bone2 = 2,
         Bone4 = 4
     }
 

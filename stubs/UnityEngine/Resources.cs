@@ -31,11 +31,6 @@ namespace UnityEngine
             get { return Encoding.UTF8.GetString(content); }
         }
 
-        public byte[] bytes
-        {
-            get { return (byte[])content.Clone(); }
-        }
-
         public override string ToString()
         {
             return text;

@@ -8,22 +8,16 @@ namespace UnityEngine
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float fixedTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeSinceLevelLoad
-        {
-            get { return time - levelLoadTime; }
-        }
         public static float smoothDeltaTime
         {
             get { return deltaTime; }
         }
         public static int frameCount { get; private set; }
 
-        static float levelLoadTime;
         static float frameDeltaTime;
 
         public static float timeScale
@@ -36,7 +30,6 @@ namespace UnityEngine
         {
             frameCount++;
             unscaledDeltaTime = step;
-            unscaledTime += step;
             realtimeSinceStartup += step;
             frameDeltaTime = step * timeScaleValue;
             deltaTime = frameDeltaTime;
@@ -54,14 +47,9 @@ namespace UnityEngine
             deltaTime = frameDeltaTime;
         }
 
-        internal static void MarkLevelLoad()
-        {
-            levelLoadTime = time;
-        }
-
         internal static void Restart()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = levelLoadTime = frameDeltaTime = 0f;
+            time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = frameDeltaTime = 0f;
             frameCount = 0;
             timeScaleValue = 1f;
             fixedDeltaTime = 0.02f;

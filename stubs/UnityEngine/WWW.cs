@@ -2,42 +2,26 @@
 // the file at once; any other address fails at once as it would offline (error set, isDone true).
 // Asset bundles are engine assets that are not written, so assetBundle is always null.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
 namespace UnityEngine
 {
+    /// <summary>No form is sent anywhere here, so what is added to it is not kept.</summary>
     public class WWWForm
     {
-        readonly Dictionary<string, string> fields = new Dictionary<string, string>();
-        readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
-
-        /// <summary>The text fields added, by name.</summary>
-        public IReadOnlyDictionary<string, string> Fields
-        {
-            get { return fields; }
-        }
-
-        /// <summary>The binary fields added, by name.</summary>
-        public IReadOnlyDictionary<string, byte[]> Files
-        {
-            get { return files; }
-        }
-
         public void AddField(string fieldName, string value)
         {
-            fields[fieldName] = value;
         }
 
         public void AddBinaryData(string fieldName, byte[] contents, string fileName)
         {
-            files[fieldName] = contents;
         }
     }
 
     public class WWW : IDisposable
     {
+        readonly string url;
         readonly byte[] content = new byte[0];
 
         public WWW(string url)
@@ -75,8 +59,6 @@ namespace UnityEngine
         {
             return new WWW(url);
         }
-
-        readonly string url;
 
         public bool isDone { get; private set; }
         public string error { get; private set; }

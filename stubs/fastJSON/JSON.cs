@@ -70,7 +70,7 @@ namespace fastJSON
         }
 
         /// <summary>Public fields, and public properties with both a getter and a setter.</summary>
-        sealed class ReadWriteMembersResolver : DefaultContractResolver
+        internal sealed class ReadWriteMembersResolver : DefaultContractResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {

@@ -48,11 +48,6 @@ public class iTween : MonoBehaviour
         return table;
     }
 
-    static Hashtable Args(params object[] args)
-    {
-        return Hash(args);
-    }
-
     /// <summary>The target named in the arguments, else the tweened object (null once destroyed).</summary>
     static GameObject Receiver(object named, GameObject tweened)
     {
@@ -165,7 +160,7 @@ public class iTween : MonoBehaviour
 
     public static void MoveTo(GameObject target, Vector3 position, float time)
     {
-        MoveTo(target, Args("position", position, "time", time));
+        MoveTo(target, Hash("position", position, "time", time));
     }
 
     public static void MoveTo(GameObject target, Hashtable args)
@@ -214,7 +209,7 @@ public class iTween : MonoBehaviour
 
     public static void MoveBy(GameObject target, Vector3 amount, float time)
     {
-        MoveBy(target, Args("amount", amount, "time", time));
+        MoveBy(target, Hash("amount", amount, "time", time));
     }
 
     public static void MoveBy(GameObject target, Hashtable args)
@@ -307,7 +302,7 @@ public class iTween : MonoBehaviour
 
     public static void PunchScale(GameObject target, Vector3 amount, float time)
     {
-        PunchScale(target, Args("amount", amount, "time", time));
+        PunchScale(target, Hash("amount", amount, "time", time));
     }
 
     public static void PunchScale(GameObject target, Hashtable args)
@@ -317,7 +312,7 @@ public class iTween : MonoBehaviour
 
     public static void ShakePosition(GameObject target, Vector3 amount, float time)
     {
-        ShakePosition(target, Args("amount", amount, "time", time));
+        ShakePosition(target, Hash("amount", amount, "time", time));
     }
 
     public static void ShakePosition(GameObject target, Hashtable args)
@@ -327,7 +322,7 @@ public class iTween : MonoBehaviour
 
     public static void ShakeRotation(GameObject target, Vector3 amount, float time)
     {
-        ShakeRotation(target, Args("amount", amount, "time", time));
+        ShakeRotation(target, Hash("amount", amount, "time", time));
     }
 
     public static void ShakeRotation(GameObject target, Hashtable args)

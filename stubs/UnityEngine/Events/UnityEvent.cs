@@ -1,39 +1,13 @@
-// Stand-in for the Unity engine's UnityEngine.Events: UnityEvent and UnityEvent<T> keep a list of
-// listeners and Invoke calls each of them in the order they were added.
+// Stand-in for the Unity engine's UnityEngine.Events: UnityEvent<T> keeps a list of listeners and
+// Invoke calls each of them in the order they were added. The game only declares a UnityEvent field.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
     public delegate void UnityAction<T0>(T0 arg0);
 
     public class UnityEvent
     {
-        readonly List<UnityAction> listeners = new List<UnityAction>();
-
-        public void AddListener(UnityAction call)
-        {
-            listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
-        public void Invoke()
-        {
-            foreach (UnityAction listener in listeners.ToArray())
-            {
-                listener();
-            }
-        }
     }
 
     public class UnityEvent<T0>
@@ -43,16 +17,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
         }
 
         public void Invoke(T0 arg0)

@@ -103,7 +103,6 @@ namespace UnityEngine.SceneManagement
                     }
                 }
                 activeSceneName = load.Name;
-                Time.MarkLevelLoad();
             }
             if (load.Operation != null)
             {

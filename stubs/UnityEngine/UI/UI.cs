@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's UnityEngine.UI: plain holders of what the code sets and reads
-// (Text.text, Image.sprite, Toggle.isOn, ...). Nothing is drawn or laid out; the events
-// (Button.onClick, Toggle.onValueChanged, InputField.onEndEdit) call their listeners when invoked,
-// and a Toggle invokes onValueChanged when isOn changes.
+// (Text.text, Image.sprite, Toggle.isOn, ...). Nothing is drawn or laid out; a Toggle invokes
+// onValueChanged, which calls its listeners, when isOn changes.
 using System;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -17,15 +16,12 @@ namespace UnityEngine.UI
 
     public abstract class Graphic : UIBehaviour
     {
-        internal float fadeAlpha = 1f;
-
         public virtual Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
 
         /// <summary>Fades the drawn alpha (not color); nothing is drawn, so the fade ends at once.</summary>
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
         {
-            fadeAlpha = alpha;
         }
 
         /// <summary>Unity calls it to build the mesh when it draws; nothing is drawn here.</summary>
@@ -64,12 +60,6 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
-        [Serializable]
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
     }
 
     public class Toggle : Selectable
@@ -99,13 +89,7 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
         public string text { get; set; } = string.Empty;
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
     }
 
     public class Scrollbar : Selectable
