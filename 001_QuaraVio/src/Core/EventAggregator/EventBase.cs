@@ -54,21 +54,5 @@ namespace QuaraVio.Core.EventAggregator
                 strategy(arguments);
             }
         }
-
-        public virtual void Unsubscribe(SubscriptionToken token)
-        {
-            lock (Subscriptions)
-            {
-                subscriptions.RemoveAll(s => s.SubscriptionToken.Equals(token));
-            }
-        }
-
-        public virtual bool Contains(SubscriptionToken token)
-        {
-            lock (Subscriptions)
-            {
-                return subscriptions.Exists(s => s.SubscriptionToken.Equals(token));
-            }
-        }
     }
 }
