@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWTCore.Model;

@@ -2,7 +2,6 @@ namespace QuaraVio.NitroChimpWTCore.Interfaces
 {
 	using System;
 
-	using QuaraVio.NitroChimpWTCore.Controllers;
 	using QuaraVio.NitroChimpWTCore.Model;
 	using QuaraVio.ObmeZaWTCore.Controllers;
 

@@ -196,18 +196,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
         /// </summary>
         public Transform GetReferencePointTransform(string id)
         {
-            if (ReferencePoints != null)
-            {
-                for (int i = 0; i < ReferencePoints.Length; i++)
-                {
-                    if (ReferencePoints[i] != null && ReferencePoints[i].Id == id)
-                    {
-                        return ReferencePoints[i].PointTransform;
-                    }
-                }
-            }
-
-            return null;
+            return ReferencePoints != null ? ReferencePoints.GetTransform(id) : null;
         }
 
         protected override void Awake()

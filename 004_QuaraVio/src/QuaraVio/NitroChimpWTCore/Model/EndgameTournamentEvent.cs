@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using QuaraVio.NitroChimpWTCore.Controllers;
 
 namespace QuaraVio.NitroChimpWTCore.Model
 {

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using QuaraVio.Core;
 using QuaraVio.Core.Util;
 using QuaraVio.Core.Util.Spline;
@@ -273,9 +272,9 @@ namespace QuaraVio.NitroChimpWTCore.Model
         #region Private methods
 
         /// <summary>
-        /// Creates the ISpline named by typeString. The name is looked up as given first; when its
-        /// assembly is not loaded (Unity names the game assembly Assembly-CSharp), the type is
-        /// looked up by its full name in the loaded assemblies.
+        /// Creates the ISpline named by typeString, found as Reflection.GetTypeFromCache finds a
+        /// type (in any loaded assembly when the named one, such as Unity's Assembly-CSharp, is
+        /// not loaded).
         /// </summary>
         private static ISpline CreateSplineProcessor(string typeString)
         {
@@ -283,18 +282,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
 
             if (!string.IsNullOrEmpty(typeString))
             {
-                Type processorType = Type.GetType(typeString, false);
-
-                if (processorType == null)
-                {
-                    string fullName = typeString.Split(',')[0].Trim();
-                    Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
-
-                    for (int i = 0; i < assemblies.Length && processorType == null; i++)
-                    {
-                        processorType = assemblies[i].GetType(fullName, false);
-                    }
-                }
+                Type processorType = Reflection.GetTypeFromCache(typeString);
 
                 if (processorType != null && typeof(ISpline).IsAssignableFrom(processorType) && !processorType.IsAbstract)
                 {

@@ -33,14 +33,5 @@ namespace QuaraVio.NitroChimpWTCore.Utilities
 
             samples.Enqueue(new Vector2(Time.time, value));
         }
-
-        /// <summary>
-        /// The samples of a graph, oldest first; empty for a name never logged.
-        /// </summary>
-        public static Vector2[] GetSamples(string graphName)
-        {
-            Queue<Vector2> samples;
-            return graphs.TryGetValue(graphName, out samples) ? samples.ToArray() : new Vector2[0];
-        }
     }
 }

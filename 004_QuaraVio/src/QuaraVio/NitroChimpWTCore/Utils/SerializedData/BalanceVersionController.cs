@@ -29,14 +29,5 @@ namespace QuaraVio.NitroChimpWTCore.Utils.SerializedData
             versions[element] = version;
             Quavarel.Log(string.Format("Balance version of {0}: {1}", element, version));
         }
-
-        /// <summary>
-        /// The recorded version of a data set, or null while none is recorded.
-        /// </summary>
-        public string GetVersionValue(BalanceVersionElement element)
-        {
-            string version;
-            return versions.TryGetValue(element, out version) ? version : null;
-        }
     }
 }
