@@ -1,4 +1,3 @@
-using UnityEngine;
 using System;
 using System.Linq;
 using System.Collections.Generic;

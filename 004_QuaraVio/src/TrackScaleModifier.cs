@@ -8,7 +8,6 @@ using UnityEngine;
 /// the loft's cross scale curves from the keys' places along the track, their scales (width) and
 /// their heights, from the start key through the middle keys to the end key.
 /// </summary>
-[ExecuteInEditMode]
 public class TrackScaleModifier : MonoBehaviour
 {
     [Serializable]

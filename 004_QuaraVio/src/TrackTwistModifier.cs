@@ -8,7 +8,6 @@ using UnityEngine;
 /// curve from the keys' places along the track and their angles, from the start key through the
 /// middle keys to the end key.
 /// </summary>
-[ExecuteInEditMode]
 public class TrackTwistModifier : MonoBehaviour
 {
     [Serializable]

@@ -15,12 +15,8 @@ public class UserNamePanelIntegration : MonoBehaviour
 
     public PlayMakerFSM mainFSM;
 
-    public bool IsShowing { get; private set; }
-
     public void BringIn()
     {
-        IsShowing = true;
-
         if (mainFSM != null)
         {
             // The FSM must be enabled before the event is sent, or the event would not be
@@ -32,8 +28,6 @@ public class UserNamePanelIntegration : MonoBehaviour
 
     public void Dismiss()
     {
-        IsShowing = false;
-
         if (mainFSM != null)
         {
             mainFSM.SendEvent("Dismiss");
