@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
+using QuaraVio.Contracts.Util;
 using QuaraVio.Core;
 using QuaraVio.Core.Interfaces;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers;
@@ -87,11 +87,7 @@ namespace QuaraVio.NitroChimpWT.DailyReward
 
         private static DateTime LastRewardTime
         {
-            get
-            {
-                DateTime time;
-                return DateTime.TryParse(PlayerPrefs.GetString(LAST_REWARD_TIME, string.Empty), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out time) ? time : DateTime.MinValue;
-            }
+            get { return PlayerPrefs.GetString(LAST_REWARD_TIME, string.Empty).ParseSerializedStringToDateTime(); }
         }
 
         public void CheckRewards()
@@ -132,7 +128,7 @@ namespace QuaraVio.NitroChimpWT.DailyReward
             lastReward = day;
             availableReward = 0;
             PlayerPrefs.SetInt(LAST_REWARD, lastReward);
-            PlayerPrefs.SetString(LAST_REWARD_TIME, DateTime.Now.ToString("O"));
+            PlayerPrefs.SetString(LAST_REWARD_TIME, DateTime.Now.ConvertToSerializedString());
             PlayerPrefs.Save();
             ScheduleLocalNotification();
         }
@@ -164,7 +160,7 @@ namespace QuaraVio.NitroChimpWT.DailyReward
         public void AdvanceTime(TimeSpan time)
         {
             DateTime last = LastRewardTime == DateTime.MinValue ? DateTime.Now : LastRewardTime;
-            PlayerPrefs.SetString(LAST_REWARD_TIME, (last - time).ToString("O"));
+            PlayerPrefs.SetString(LAST_REWARD_TIME, (last - time).ConvertToSerializedString());
             CheckRewards();
         }
 
