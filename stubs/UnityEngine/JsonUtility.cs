@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's JsonUtility: JSON of the fields Unity serializes (public
 // fields and [SerializeField] private ones; no properties), through System.Text.Json.
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
@@ -46,6 +47,21 @@ namespace UnityEngine
         public static string ToJson(object obj)
         {
             return obj == null ? string.Empty : JsonSerializer.Serialize(obj, obj.GetType(), options);
+        }
+
+        /// <summary>
+        /// A data asset from its data file: "m_Script" names its class (full name, in any loaded
+        /// assembly), the other members are its serialized fields.
+        /// </summary>
+        internal static ScriptableObject FromDataFile(string json)
+        {
+            string className = JsonDocument.Parse(json).RootElement.GetProperty("m_Script").GetString();
+            Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className)).FirstOrDefault(t => t != null);
+            if (type == null || !typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                throw new ArgumentException("No data asset class " + className);
+            }
+            return (ScriptableObject)JsonSerializer.Deserialize(json, type, options);
         }
 
         /// <summary>Text that is not JSON of the type throws ArgumentException, as in Unity.</summary>

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's Resources and TextAsset. Text assets are read from the folders
 // named "Resources" in the part folders (00*/Resources/<path>.xml|.txt|.json|.bytes) under the
-// repository root. Art (textures, sprites, audio clips, materials) comes back as a blank
+// repository root. A data asset (a ScriptableObject) is read from a plain data file there,
+// <path>.asset: JSON whose "m_Script" names the asset's class and whose other members fill its
+// serialized fields as JsonUtility does; a path gives the same asset until EngineLoop.Reset. Art (textures, sprites, audio clips, materials) comes back as a blank
 // placeholder named after the path; prefabs and other engine assets are not written and come
 // back null, as Unity answers for a path it does not hold. A test may place an engine asset that it
 // built by code (a prefab's GameObject, a ScriptableObject) at a path, as the game's build holds it.
@@ -40,7 +42,9 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly string[] textExtensions = { ".xml", ".txt", ".json", ".bytes", ".csv" };
+        internal const string DataAssetExtension = ".asset";
         static readonly Dictionary<string, Object> placed = new Dictionary<string, Object>();
+        static readonly Dictionary<string, ScriptableObject> loadedDataAssets = new Dictionary<string, ScriptableObject>();
 
         /// <summary>
         /// For tests only: the path gives this asset until EngineLoop.Reset. A GameObject placed
@@ -55,12 +59,13 @@ namespace UnityEngine
         internal static void ClearPlaced()
         {
             placed.Clear();
+            loadedDataAssets.Clear();
         }
 
         public static Object Load(string path)
         {
             Object asset;
-            return placed.TryGetValue(path, out asset) ? asset : LoadText(path);
+            return placed.TryGetValue(path, out asset) ? asset : (Object)LoadDataAsset(path) ?? LoadText(path);
         }
 
         public static Object Load(string path, Type systemTypeInstance)
@@ -73,7 +78,12 @@ namespace UnityEngine
             }
             if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
             {
-                return LoadText(path);
+                return systemTypeInstance == typeof(TextAsset) ? LoadText(path) : Load(path);
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance))
+            {
+                ScriptableObject dataAsset = LoadDataAsset(path);
+                return systemTypeInstance.IsInstanceOfType(dataAsset) ? dataAsset : null;
             }
             return Placeholder(path, systemTypeInstance);
         }
@@ -91,21 +101,42 @@ namespace UnityEngine
 
         static TextAsset LoadText(string path)
         {
-            string root = RepositoryRoot.Path;
-            string relative = path.Replace('\\', '/').Trim('/');
-            foreach (string part in Directory.GetDirectories(root, "00*").OrderBy(d => d, StringComparer.Ordinal))
+            string file = FindFile(path, textExtensions);
+            return file == null ? null : new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+        }
+
+        static ScriptableObject LoadDataAsset(string path)
+        {
+            ScriptableObject asset;
+            if (!loadedDataAssets.TryGetValue(path, out asset))
             {
-                string folder = Path.Combine(part, "Resources");
-                if (!Directory.Exists(folder))
+                string file = FindFile(path, DataAssetExtension);
+                asset = file == null ? null : ReadDataAsset(file);
+                loadedDataAssets[path] = asset;
+            }
+            return asset;
+        }
+
+        /// <summary>The data asset that a plain data file holds, named after the file.</summary>
+        internal static ScriptableObject ReadDataAsset(string file)
+        {
+            ScriptableObject asset = JsonUtility.FromDataFile(File.ReadAllText(file));
+            asset.name = Path.GetFileNameWithoutExtension(file);
+            return asset;
+        }
+
+        /// <summary>The first part folder's Resources file of the path with one of the extensions.</summary>
+        static string FindFile(string path, params string[] extensions)
+        {
+            string relative = path.Replace('\\', '/').Trim('/');
+            foreach (string part in Directory.GetDirectories(RepositoryRoot.Path, "00*").OrderBy(d => d, StringComparer.Ordinal))
+            {
+                foreach (string extension in extensions)
                 {
-                    continue;
-                }
-                foreach (string extension in textExtensions)
-                {
-                    string file = Path.Combine(folder, relative + extension);
+                    string file = Path.Combine(part, "Resources", relative + extension);
                     if (File.Exists(file))
                     {
-                        return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(relative) };
+                        return file;
                     }
                 }
             }
