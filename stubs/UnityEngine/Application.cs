@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Application: the game runs in play mode on an Android phone
-// with no network; Quit() asks the host's player loop to stop; OpenURL only records the address.
+// whose network is the folder QUARAVIO_WEB_ROOT may name (see WWW), else none; Quit() asks the
+// host's player loop to stop; OpenURL only records the address.
 // persistentDataPath is a folder on this machine (QUARAVIO_DATA_PATH may point it elsewhere).
 // The level calls hand on to the scene loading in SceneManagement/SceneManager.cs.
 using System;
@@ -49,8 +50,24 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
-        /// <summary>No network on this machine unless the host or a test says otherwise.</summary>
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
+        internal static NetworkReachability? reachability;
+
+        /// <summary>$QUARAVIO_WEB_ROOT when it names a folder: the web that WWW serves addresses from.</summary>
+        internal static string webRoot
+        {
+            get
+            {
+                string root = Environment.GetEnvironmentVariable("QUARAVIO_WEB_ROOT");
+                return !string.IsNullOrEmpty(root) && Directory.Exists(root) ? root : null;
+            }
+        }
+
+        /// <summary>Reachable while there is a web root, unless a test has said otherwise since EngineLoop.Reset.</summary>
+        public static NetworkReachability internetReachability
+        {
+            get { return reachability ?? (webRoot != null ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable); }
+            set { reachability = value; }
+        }
 
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 

@@ -1,7 +1,12 @@
-// Stand-in for the Unity engine's AssetBundle, AssetBundleRequest and Caching. Bundles are engine
-// assets that are not written: none can be loaded (LoadFromFile answers null), and nothing is in
-// the download cache.
+// Stand-in for the Unity engine's AssetBundle, AssetBundleRequest and Caching. A bundle is a folder
+// (fetched through WWW from a file:// or served address, or opened by LoadFromFile) holding its
+// assets in the form Resources holds them: a data asset as <name>.asset (read by
+// Resources.ReadDataAsset), any other file as a text asset; they are read when the bundle is
+// opened, and Unload keeps them. Caching holds the versions of each address that
+// WWW.LoadFromCacheOrDownload has downloaded, until EngineLoop.Reset.
 using System;
+using System.Collections.Generic;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -12,19 +17,34 @@ namespace UnityEngine
 
     public class AssetBundle : Object
     {
+        readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+
+        internal AssetBundle(string folder)
+        {
+            name = Path.GetFileName(folder.TrimEnd('/'));
+            foreach (string file in Directory.GetFiles(folder))
+            {
+                Object asset = Path.GetExtension(file) == Resources.DataAssetExtension ? (Object)Resources.ReadDataAsset(file) : new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+                assets[asset.name] = asset;
+            }
+        }
+
+        /// <summary>The bundle in the folder at the path; null when there is none.</summary>
         public static AssetBundle LoadFromFile(string path)
         {
-            return null;
+            return Directory.Exists(path) ? new AssetBundle(path) : null;
         }
 
         public Object Load(string name)
         {
-            return null;
+            Object asset;
+            return assets.TryGetValue(name, out asset) ? asset : null;
         }
 
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
-            return new AssetBundleRequest { isDone = true };
+            Object asset = Load(name);
+            return new AssetBundleRequest { isDone = true, asset = type.IsInstanceOfType(asset) ? asset : null };
         }
 
         public void Unload(bool unloadAllLoadedObjects)
@@ -34,15 +54,18 @@ namespace UnityEngine
 
     public static class Caching
     {
+        /// <summary>The successful downloads by "version@address".</summary>
+        internal static readonly Dictionary<string, WWW> downloads = new Dictionary<string, WWW>();
+
         public static bool ready
         {
             get { return true; }
         }
 
-        /// <summary>Nothing is in the cache, so no cached bundle is marked.</summary>
+        /// <summary>Whether this version of the address is in the cache.</summary>
         public static bool MarkAsUsed(string url, int version)
         {
-            return false;
+            return downloads.ContainsKey(version + "@" + url);
         }
     }
 }

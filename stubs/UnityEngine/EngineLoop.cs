@@ -73,7 +73,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.RunPending();
         }
 
-        /// <summary>Destroys every object at once, drops pending scene loads, input and the assets tests placed, and sets the clock back to zero.</summary>
+        /// <summary>Destroys every object at once, drops pending scene loads, input, the assets tests placed, a reachability set and the download cache, and sets the clock back to zero.</summary>
         public static void Reset()
         {
             foreach (GameObject go in SceneObjects.ToList())
@@ -91,6 +91,8 @@ namespace UnityEngine
             Input.Reset();
             Resources.ClearPlaced();
             Application.quitRequested = false;
+            Application.reachability = null;
+            Caching.downloads.Clear();
             Time.Restart();
         }
 

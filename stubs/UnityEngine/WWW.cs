@@ -1,6 +1,8 @@
-// Stand-in for the Unity engine's WWW and WWWForm. There is no network: a file:// address reads
-// the file at once; any other address fails at once as it would offline (error set, isDone true).
-// Asset bundles are engine assets that are not written, so assetBundle is always null.
+// Stand-in for the Unity engine's WWW and WWWForm. A file:// address reads the file at once. The
+// web is a folder on this machine that QUARAVIO_WEB_ROOT may name: an http(s) address is read at
+// once from <folder>/<host>/<path>; with no such folder or file it fails at once as it would
+// offline (error set, isDone true). A folder at the address is an asset bundle (see AssetBundle).
+// LoadFromCacheOrDownload gives a version of an address downloaded before from the cache.
 using System;
 using System.IO;
 using System.Text;
@@ -23,26 +25,25 @@ namespace UnityEngine
     {
         readonly string url;
         readonly byte[] content = new byte[0];
+        readonly AssetBundle bundle;
 
         public WWW(string url)
         {
             this.url = url;
             isDone = true;
-            if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            bool file = url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase);
+            string path = file ? Uri.UnescapeDataString(url.Substring("file://".Length)) : ServedPath(url);
+            if (File.Exists(path))
             {
-                string path = Uri.UnescapeDataString(url.Substring("file://".Length));
-                if (File.Exists(path))
-                {
-                    content = File.ReadAllBytes(path);
-                }
-                else
-                {
-                    error = "Couldn't open file " + path;
-                }
+                content = File.ReadAllBytes(path);
+            }
+            else if (Directory.Exists(path))
+            {
+                bundle = new AssetBundle(path);
             }
             else
             {
-                error = "Cannot resolve destination host";
+                error = file ? "Couldn't open file " + path : "Cannot resolve destination host";
             }
         }
 
@@ -50,14 +51,31 @@ namespace UnityEngine
         {
         }
 
-        public static WWW LoadFromCacheOrDownload(string url, int version)
+        /// <summary>Where the web root serves an http(s) address from: null with no web root.</summary>
+        static string ServedPath(string url)
         {
-            return new WWW(url);
+            Uri address;
+            string root = Application.webRoot;
+            if (root == null || !Uri.TryCreate(url, UriKind.Absolute, out address) || (address.Scheme != Uri.UriSchemeHttp && address.Scheme != Uri.UriSchemeHttps))
+            {
+                return null;
+            }
+            return Path.Combine(root, address.Host, Uri.UnescapeDataString(address.AbsolutePath).TrimStart('/'));
         }
 
-        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
+        /// <summary>The cached download of this version of the address, else a new one, kept when it succeeds (the crc is not checked).</summary>
+        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc = 0)
         {
-            return new WWW(url);
+            WWW download;
+            if (!Caching.downloads.TryGetValue(version + "@" + url, out download))
+            {
+                download = new WWW(url);
+                if (download.error == null)
+                {
+                    Caching.downloads[version + "@" + url] = download;
+                }
+            }
+            return download;
         }
 
         public bool isDone { get; private set; }
@@ -87,7 +105,7 @@ namespace UnityEngine
 
         public AssetBundle assetBundle
         {
-            get { return null; }
+            get { return bundle; }
         }
 
         public void Dispose()

@@ -20,91 +20,96 @@ using ServerMentorStudentItem = QuaraVio.NitroChimpWT.Adapters.Repository.Mentor
 
 namespace QuaraVio.Tests.Game
 {
-    /// <summary>G8: the asset bundle index, versions and download queue.</summary>
-    public class AssetBundleTests
+    /// <summary>G8: the asset bundle index, versions and download queue, from the bundle server's address.</summary>
+    public class AssetBundleTests : IDisposable
     {
-        /// <summary>
-        /// The index comes from a downloaded index bundle, which the engine stand-in cannot load,
-        /// so the test gives the manager the index that bundle would hold.
-        /// </summary>
-        class Bundles : BundleDownloadManager
-        {
-            public static void UseIndex(AssetBundleIndex index)
-            {
-                BundleIndex = index;
-            }
-        }
-
-        readonly string folder = Path.Combine(Path.GetTempPath(), "QuaraVio.Bundles." + Guid.NewGuid().ToString("N"));
-        readonly AssetBundleIndex index = ScriptableObject.CreateInstance<AssetBundleIndex>();
-        IAssetBundleManager manager;
+        const string BundleServer = "https://bundle-storage.example/bundlestest/";
+        readonly ServedWeb web = new ServedWeb();
+        readonly IAssetBundleManager manager;
+        int downloads;
 
         public AssetBundleTests()
         {
             ResultsAndUiScene.Start();
-            Directory.CreateDirectory(folder);
-            index.indexedAssets = new List<AssetBundleIndexEntry>();
-            Index("Common", 1);
-            Index("chars_hero", 3);
-            Index("tracks_desert", 2);
-            Bundles.UseIndex(index);
-            Prefab("Bundles", go =>
-            {
-                var bundles = go.AddComponent<Bundles>();
-                // The bundle server's address, pointed at a folder on this machine.
-                Set(bundles, "baseBundleUrl", "file://" + folder + "/");
-            });
+            Prefab("Bundles", go => go.AddComponent<BundleDownloadManager>());
             manager = Quavarel.Resolve<IAssetBundleManager>();
+            Quavarel.EventAggregator.GetEvent<BackgroundProcessEvent>().Subscribe(
+                args => downloads++, true, args => args.ProcessName == "DownloadAssetBundle" && args.Phase == BackgroundProcessPhase.Start);
         }
 
-        void Index(string name, int version)
+        public void Dispose()
         {
-            var listing = ScriptableObject.CreateInstance<AssetBundleListing>();
-            listing.name = name;
-            Set(listing, "version", version);
-            index.AddIndexedAsset(listing);
+            web.Dispose();
         }
 
-        void Publish(string file)
+        static string Url(string bundle, int version)
         {
-            File.WriteAllText(Path.Combine(folder, file), "bundle");
+            return new AssetBundleIndexEntry { name = bundle, version = version }.GetBundleUrl(BundleServer);
+        }
+
+        /// <summary>Serves the index bundle (its Index asset listing the entries, if any are given); the game loads that index version.</summary>
+        void UseIndex(int version, string entries = null)
+        {
+            if (entries != null)
+            {
+                web.Serve(Url("Index", 0) + "/Index.asset", "{\"m_Script\":\"AssetBundleIndex\",\"indexedAssets\":[" + entries + "]}");
+            }
+            var loaded = new List<bool>();
+            manager.UseAssetBundleIndexVersionAsync(version, loaded.Add);
+            EngineLoop.Run(10);
+            Assert.Equal(new[] { true }, loaded);
+        }
+
+        void Publish(string bundle, int version, string asset = "Readme.txt")
+        {
+            web.Serve(Url(bundle, version) + "/" + asset, bundle);
         }
 
         [Fact]
         public void G8_TheDownloadQueueServesEachRequestInOrderAtItsIndexedVersion()
         {
-            Publish("Common_1_Android.unity3d");
-            Publish("chars_hero_3_Android.unity3d");
+            UseIndex(1, "{\"name\":\"Common\",\"version\":1},{\"name\":\"chars_hero\",\"version\":3},{\"name\":\"tracks_desert\",\"version\":2}");
+            Publish("Common", 1);
+            Publish("chars_hero", 3, "Hero.txt");
             var results = new List<string>();
 
             manager.CacheIndexAssetAsync("chars_hero", r => results.Add("chars_hero " + r.OperationComplete));
             manager.CacheIndexAssetAsync("tracks_desert", r => results.Add("tracks_desert " + r.OperationComplete));
             manager.CacheIndexAssetAsync("tracks_jungle", r => results.Add("tracks_jungle " + r.OperationComplete));
-            manager.InstanceIndexedAssetAsync("chars_hero", "Hero", r => results.Add("Hero " + (r.Instance != null)));
+            manager.InstanceIndexedAssetAsync("chars_hero", "Hero", r => results.Add("Hero " + (r.Instance as TextAsset)?.text));
             EngineLoop.Run(30);
 
-            // Only the published bundle at its indexed version downloads; none of them can be
-            // opened by the engine stand-in, so no instance is made.
-            Assert.Equal(new[] { "chars_hero True", "tracks_desert False", "tracks_jungle False", "Hero False" }, results);
+            // Only the published bundle at its indexed version downloads; its asset comes from it.
+            Assert.Equal(new[] { "chars_hero True", "tracks_desert False", "tracks_jungle False", "Hero chars_hero" }, results);
         }
 
         [Fact]
-        public void AnUpdateFetchesEveryIncludedBundleAndFailsWhenANewVersionIsMissing()
+        public void G8_ANewerIndexVersionQueuesTheBundlesItListsAndAnOlderOneQueuesNone()
         {
-            Publish("Common_1_Android.unity3d");
-            Publish("chars_hero_3_Android.unity3d");
-            index.FindAssetBundleByName("tracks_desert").includeBuild = false;
+            Publish("Common", 1);
+            Publish("chars_hero", 1);
+            Publish("chars_hero", 2);
             var updates = new List<bool>();
+            var downloaded = new List<int>();
+            void Update()
+            {
+                downloads = 0;
+                manager.UpdateBundlesAsync(0, 0, updates.Add);
+                EngineLoop.Run(30);
+                downloaded.Add(downloads);
+            }
 
-            manager.UpdateBundlesAsync(0, 1, updates.Add);
-            EngineLoop.Run(30);
-            Index("chars_hero", 4);
-            manager.UpdateBundlesAsync(1, 2, updates.Add);
-            EngineLoop.Run(30);
+            UseIndex(1, "{\"name\":\"Common\",\"version\":1},{\"name\":\"chars_hero\",\"version\":1},{\"name\":\"tracks_desert\",\"version\":1,\"includeBuild\":false}");
+            Update();
+            UseIndex(2, "{\"name\":\"Common\",\"version\":1},{\"name\":\"chars_hero\",\"version\":2},{\"name\":\"tracks_jungle\",\"version\":1}");
+            Update();
+            // Version 1 of the index comes from the cache as it was downloaded, and so do its bundles.
+            UseIndex(1);
+            Update();
 
-            Assert.Equal(new[] { true, false }, updates);
-            Assert.Equal(3, index.indexedAssets.Count);
-            Assert.False(index.IncludeAsset(index.FindAssetBundleByName("tracks_desert") as IAssetBundleListing));
+            Assert.Equal(new[] { 2, 2, 0 }, downloaded);
+            // The unpublished tracks_jungle fails the newer index's update.
+            Assert.Equal(new[] { true, false, true }, updates);
             Assert.True(VersionUtilities.IsLowerVersion("1.2.0.0", "1.1.9.9"));
             Assert.False(VersionUtilities.IsLowerVersion("1.1.9.9", "1.2.0.0"));
         }

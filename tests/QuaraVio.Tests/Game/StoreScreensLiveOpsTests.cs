@@ -132,13 +132,21 @@ namespace QuaraVio.Tests.Game
             Assert.Single(PendingDailyReminders().Except(earlierReminders));
         }
 
-        [Fact]
-        public void WhileTheChiliEventRunsAChiliPackRowBuysAsManyPacksAsItsMultiplier()
+        /// <summary>Serves the live-ops events file with the chili event ending at the time given; the game reads it on its start.</summary>
+        static UserEngagementEventsManager ServeChiliEvent(ServedWeb web, DateTime end)
         {
+            web.Serve("https://config.example/files/EventsConfigFile.txt", string.Format(
+                "<events><extraChiliEvent multiplicator=\"2\" startDate=\"{0:s}\" endDate=\"{1:s}\"/></events>", DateTime.Now.AddHours(-1), end));
             var events = new GameObject("UserEngagementController").AddComponent<UserEngagementEventsManager>();
-            events.chiliMultiplicator = 2;
-            events.chiliStartDate = DateTime.Now.AddHours(-1).ToString("s");
-            events.chiliEndDate = DateTime.Now.AddHours(1).ToString("s");
+            EngineLoop.Run(3);
+            return events;
+        }
+
+        [Fact]
+        public void WhileTheServedChiliEventRunsAChiliPackRowBuysAsManyPacksAsItsMultiplier()
+        {
+            using var web = new ServedWeb();
+            UserEngagementEventsManager events = ServeChiliEvent(web, DateTime.Now.AddHours(1));
             profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity = 100;
             StoreScene.ShipCatalogue("PowerUps", StoreScreensTests.ChiliPack());
             new GameObject("StoreViewModel").AddComponent<StoreViewModel>().LoadStoreItemsFilteredByCategory(StoreCategory.PowerUps);
@@ -150,7 +158,10 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(40f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);
             Assert.Equal("6", chilies.badgeLabel.text);
 
-            events.chiliEndDate = DateTime.Now.AddMinutes(-1).ToString("s");
+            // The next launch reads an event that has ended.
+            UnityEngine.Object.Destroy(events.gameObject);
+            EngineLoop.Step();
+            ServeChiliEvent(web, DateTime.Now.AddMinutes(-1));
             row.CompareItem();
             EngineLoop.Run(5);
             Assert.Equal(10f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);
@@ -158,7 +169,7 @@ namespace QuaraVio.Tests.Game
         }
 
         [Fact]
-        public void TheMessageOfTheDayIsNotShownOnTheFirstLaunchButADayAfterItWasLastSeen()
+        public void TheMessageOfTheDayIsShownADayAfterItWasLastSeenWithTheServedTextAndDeal()
         {
             var messageObject = new GameObject("MessageOfTheDay");
             messageObject.SetActive(false);
@@ -175,9 +186,20 @@ namespace QuaraVio.Tests.Game
             message.EvaluateTime();
             Assert.Equal("LoadMessageOfTheDay", PlayMakerFSM.BroadcastEvents.Last());
 
-            message.BringIn();
+            // Offline, the map's HUD follows at once.
+            message.GetMessageFromServerCourutine();
+            EngineLoop.Run(3);
+            Assert.Equal("LoadMapHUD", PlayMakerFSM.BroadcastEvents.Last());
+
+            using var web = new ServedWeb();
+            web.Serve("https://cdn.example/files/MessageOfTheDayConfigFile.txt",
+                "<config><info message=\"Chilies at a quarter off\" buyDeal=\"1\" discountPercentage=\"0.25\" storeItemName=\"chili_pack\"/></config>");
+            message.GetMessageFromServerCourutine();
+            EngineLoop.Run(3);
             Assert.True(message.mainFSM.FsmVariables.GetFsmBool("canShowMessage").Value);
             Assert.Equal(new[] { "BringIn", "Refresh" }, message.mainFSM.Fsm.ReceivedEvents.TakeLast(2));
+            Assert.Equal("Chilies at a quarter off", message.mainFSM.FsmVariables.GetFsmString("message").Value);
+            Assert.Equal(150f, message.SetDealNewValue(200f));
         }
     }
 }
