@@ -1,7 +1,10 @@
 // Stand-in for the Unity engine's physics: colliders and rigidbodies are plain holders of the
-// values the code sets and reads. There is no simulation: rays and overlaps hit nothing, and
-// collision/trigger messages are sent only when something calls them.
+// values the code sets and reads. There is no simulation: nothing moves by forces, and
+// collision/trigger messages are sent only when something calls them. Rays, sphere casts and
+// sphere overlaps answer from the enabled colliders of active objects, each taken as its bounds.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -190,9 +193,13 @@ namespace UnityEngine
 
     public struct Ray
     {
-        /// <summary>Nothing is hit by a ray here, so it keeps neither end.</summary>
+        internal readonly Vector3 origin;
+        internal readonly Vector3 direction;
+
         public Ray(Vector3 origin, Vector3 direction)
         {
+            this.origin = origin;
+            this.direction = direction.normalized;
         }
     }
 
@@ -252,41 +259,112 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>There are no physics shapes in the scene: every ray and overlap hits nothing.</summary>
+    /// <summary>
+    /// Queries over the enabled colliders of active objects on the mask's layers, each collider
+    /// taken as its bounds box. Triggers are hit too, as Unity's queries do by default. A ray hits
+    /// the nearest box it enters (slab test), not one it starts inside; a sphere cast is the ray
+    /// against the boxes grown by the radius; an overlap takes the boxes within the radius.
+    /// </summary>
     public static class Physics
     {
+        /// <summary>Every layer but Ignore Raycast (2), as Unity's default ray mask.</summary>
+        const int DefaultRaycastLayers = ~(1 << 2);
+
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
         {
-            hitInfo = default(RaycastHit);
-            return false;
+            return SphereCast(origin, 0f, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
-            hitInfo = default(RaycastHit);
-            return false;
+            return SphereCast(origin, 0f, direction, out hitInfo, maxDistance, layerMask);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
-            hitInfo = default(RaycastHit);
-            return false;
+            return SphereCast(ray.origin, 0f, ray.direction, out hitInfo, maxDistance, layerMask);
         }
 
+        /// <summary>The nearest hit within maxDistance; the point is where the sphere touches the box.</summary>
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default(RaycastHit);
-            return false;
+            direction = direction.normalized;
+            if (direction == Vector3.zero)
+            {
+                return false;
+            }
+            bool found = false;
+            foreach (Collider collider in Colliders(layerMask))
+            {
+                Bounds box = collider.bounds;
+                box.extents += Vector3.one * radius;
+                float distance;
+                Vector3 normal;
+                if (Enters(box, origin, direction, out distance, out normal) && distance <= maxDistance && (!found || distance < hitInfo.distance))
+                {
+                    found = true;
+                    hitInfo = new RaycastHit { point = origin + direction * distance - normal * radius, normal = normal, distance = distance, collider = collider };
+                }
+            }
+            return found;
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
         {
-            return new Collider[0];
+            return Colliders(layerMask).Where(collider =>
+            {
+                Bounds box = collider.bounds;
+                Vector3 closest = Vector3.Max(box.min, Vector3.Min(position, box.max));
+                return (closest - position).sqrMagnitude <= radius * radius;
+            }).ToArray();
         }
 
+        /// <summary>Fills results with as many overlapping colliders as it holds and returns their count.</summary>
         public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask)
         {
-            return 0;
+            Collider[] found = OverlapSphere(position, radius, layerMask);
+            int count = Mathf.Min(found.Length, results.Length);
+            Array.Copy(found, results, count);
+            return count;
+        }
+
+        static IEnumerable<Collider> Colliders(int layerMask)
+        {
+            return Object.FindObjectsOfType<Collider>().Where(collider => collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0);
+        }
+
+        /// <summary>
+        /// Slab test: the distance along the ray where it enters the box and the face it enters by.
+        /// False when it misses, or starts inside or past the box.
+        /// </summary>
+        static bool Enters(Bounds box, Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
+        {
+            distance = float.NegativeInfinity;
+            normal = Vector3.zero;
+            float exit = float.PositiveInfinity;
+            Vector3 lo = box.min, hi = box.max;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                if (direction[axis] == 0f)
+                {
+                    if (origin[axis] < lo[axis] || origin[axis] > hi[axis])
+                    {
+                        return false;
+                    }
+                    continue;
+                }
+                float near = ((direction[axis] > 0f ? lo[axis] : hi[axis]) - origin[axis]) / direction[axis];
+                float far = ((direction[axis] > 0f ? hi[axis] : lo[axis]) - origin[axis]) / direction[axis];
+                if (near > distance)
+                {
+                    distance = near;
+                    normal = Vector3.zero;
+                    normal[axis] = direction[axis] > 0f ? -1f : 1f;
+                }
+                exit = Mathf.Min(exit, far);
+            }
+            return distance >= 0f && distance <= exit;
         }
     }
 }

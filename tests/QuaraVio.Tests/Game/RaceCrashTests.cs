@@ -56,6 +56,25 @@ namespace QuaraVio.Tests.Game
         }
 
         [Fact]
+        public void ACrashedBikeRespawnsAboveTheRoadItsRayFindsUnderItsLane()
+        {
+            race.Go();
+            // The track's road collider, its surface two above the lane splines.
+            var road = new GameObject("Road") { layer = (int)LayerUsage.Floor };
+            road.transform.position = new Vector3(0f, 1.5f, 200f);
+            road.AddComponent<BoxCollider>().size = new Vector3(20f, 1f, 400f);
+            bike.transform.position = new Vector3(6f, 3f, 121f);
+
+            CrashTrigger.SendCrashMessage(bike, CrashResponsible.Track);
+            EngineLoop.Run(110);
+
+            // On its lane beside the crash, lifted 1.75 above the road's surface.
+            Assert.Equal(0f, bike.transform.position.x, 2);
+            Assert.Equal(3.75f, bike.transform.position.y, 2);
+            Assert.Equal(121f, bike.transform.position.z, 0);
+        }
+
+        [Fact]
         public void AfterThreeSecondsOfRacingABikeRunningIntoARivalBumpsItALaneOverAndWeakensIt()
         {
             var rival = race.Rival.Bike;

@@ -1,5 +1,8 @@
 using QuaraVio.Core;
+using QuaraVio.Core.EventAggregator.Events;
+using QuaraVio.Core.PreAllocatedObjects;
 using QuaraVio.Core.SubActions;
+using QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Model;
@@ -17,9 +20,35 @@ namespace QuaraVio.Tests.Game
 
         public RacePickupTests()
         {
-            race = RaceRig.Race.Load();
+            race = RaceRig.Race.Load(null, PickupPool);
             bike = race.Player.Bike;
             race.Go();
+        }
+
+        /// <summary>
+        /// The track scene's pickup pool factory, with a bomb as its prefab holds it: the pooled
+        /// object, and under it the bomb, a trigger sphere on a rigidbody on the projectile layer.
+        /// </summary>
+        static void PickupPool()
+        {
+            var pooled = new GameObject("Bomb_PREF");
+            pooled.SetActive(false);
+            var bomb = new GameObject("Bomb");
+            bomb.transform.SetParent(pooled.transform);
+            bomb.layer = Layers.Projectile;
+            bomb.AddComponent<Rigidbody>();
+            var sphere = bomb.AddComponent<SphereCollider>();
+            sphere.isTrigger = true;
+            var trigger = bomb.AddComponent<BombTrigger>();
+            Inspector.Set(trigger, "bombCollider", sphere);
+            pooled.AddComponent<PreAllocatedObject>().dataPayload = trigger;
+
+            var go = new GameObject("PickupPool");
+            go.SetActive(false);
+            var pools = go.AddComponent<PreAllocatedObjectManager>();
+            pools.objectPools = new[] { new ObjectPool { poolName = PickupEffectType.Bomb.ToString(), prefab = pooled, poolSize = 1 } };
+            Inspector.Set(go.AddComponent<PickupItemFactory>(), "pickupPool", pools);
+            go.SetActive(true);
         }
 
         /// <summary>A surprise box as the track prefab holds it: a trigger collider and its preset effect.</summary>
@@ -75,6 +104,29 @@ namespace QuaraVio.Tests.Game
             // The box comes back eight seconds after it was taken.
             EngineLoop.Run(100);
             Assert.True(box.GetComponent<BoxCollider>().enabled);
+        }
+
+        [Fact]
+        public void ABombDroppedNearARivalBlowsUpAfterTenSecondsAndCrashesIt()
+        {
+            CrashDetail crash = null;
+            Quavarel.EventAggregator.GetEvent<VehicleCrashedEvent>().Subscribe(detail => crash = detail, true);
+            var rival = race.Rival.Bike;
+            bike.transform.position = new Vector3(0f, 1f, 50f);
+            rival.transform.position = new Vector3(1.5f, 1f, 60f);
+
+            // The rider gets a bomb as a box hands it (its clip loads a little later), drops it and rides on.
+            bike.ActionProcessor.ActionObjectEventAggregator.GetEvent<SubActionFiredEvent>().Publish(new SubActionFiredArgument { SubActionId = (int)PickupEffectType.Bomb });
+            EngineLoop.Run(70);
+            bike.ActionProcessor.ActionObjectEventAggregator.GetEvent<SubActionActivatedEvent>().Publish();
+            bike.transform.position = new Vector3(0f, 1f, 90f);
+
+            EngineLoop.Run(490);
+            Assert.Null(crash);
+            EngineLoop.Run(20);
+            Assert.Equal(rival.GetInstanceID(), crash.VehicleID);
+            Assert.Equal(CrashResponsible.Bomb, crash.CrashResponsible);
+            Assert.Equal(bike.GetInstanceID(), crash.VehicleResponsibleID);
         }
 
         [Fact]

@@ -61,7 +61,7 @@ namespace QuaraVio.Tests.Game
             PlayerPrefs.DeleteAll();
             Application.internetReachability = NetworkReachability.NotReachable;
             PauseGame.Unpause();
-            var setup = new GameObject("GameSetup");
+            var setup = new GameObject("GameSetup") { tag = "GameSetup" };
             setup.AddComponent<RaceSetup>();
             EngineLoop.Step();
             return setup;
@@ -233,7 +233,13 @@ namespace QuaraVio.Tests.Game
             var pivot = new GameObject("PivotPoint");
             pivot.transform.SetParent(mesh.transform);
             var moto = go.AddComponent<Motorcycle>();
-            Inspector.Set(moto, "referencePoints", new[] { new ActionObjectReferencePoint { Id = "PivotPoint", PointTransform = pivot.transform } });
+            // Bombs are dropped from a point behind the rider.
+            var bombPoint = Point("BombPosition", go.transform, Vector3.back * 1.5f);
+            Inspector.Set(moto, "referencePoints", new[]
+            {
+                new ActionObjectReferencePoint { Id = "PivotPoint", PointTransform = pivot.transform },
+                new ActionObjectReferencePoint { Id = "BombPosition", PointTransform = bombPoint },
+            });
             Inspector.Set(moto, "vehicleConfig", new BikeConfig
             {
                 FrontWheels = new[] { Wheel("FrontWheel", go.transform, 1f) },
@@ -345,7 +351,7 @@ namespace QuaraVio.Tests.Game
         /// <summary>
         /// A race on the track scene of a two-lap event: the player and a rival (driven by the
         /// computer when it has an AI profile) spawned and loaded on the track as LevelManager
-        /// does, ready for the start.
+        /// does, ready for the start; trackScene builds what else the track scene holds.
         /// </summary>
         public class Race
         {
@@ -353,16 +359,17 @@ namespace QuaraVio.Tests.Game
             public Rider Player;
             public Rider Rival;
 
-            public static Race Load(AIProfile rivalProfile = null)
+            public static Race Load(AIProfile rivalProfile = null, System.Action trackScene = null)
             {
                 Start();
                 LevelManager.Instance.LoadEvent(Event("Track01_SCN", 2, 2, "Rival1"), false, false);
-                var race = new Race
+                var race = new Race { Track = RaceRig.Track() };
+                if (trackScene != null)
                 {
-                    Track = RaceRig.Track(),
-                    Player = Ride(Bike("Player", true)),
-                    Rival = Ride(Bike("Rival", false, rivalProfile)),
-                };
+                    trackScene();
+                }
+                race.Player = Ride(Bike("Player", true));
+                race.Rival = Ride(Bike("Rival", false, rivalProfile));
                 if (rivalProfile != null)
                 {
                     Drive(race.Rival);

@@ -1,4 +1,6 @@
 using QuaraVio.NitroChimpWTCore.ComponentAction.Movement;
+using QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle;
+using QuaraVio.NitroChimpWTCore.GameInput;
 using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
 using Xunit;
@@ -43,6 +45,25 @@ namespace QuaraVio.Tests.Game
             }
             Assert.Equal(LaneSwitch.LaneDown, race.Rival.Lanes.LaneSwitch);
             Assert.True(rival.EnableTurbo);
+        }
+
+        [Fact]
+        public void ARivalWithThePlayerCloseAheadInItsSubLaneDetectsItDraftsAndLinksToOvertake()
+        {
+            race.Go();
+            float maxSpeed = rival.MaxSpeed;
+            // The player steers into the rival's sub lane, eight ahead of it.
+            Place(rival, RaceRig.SubLaneSeparation, 50f);
+            Place(race.Player.Bike, RaceRig.SubLaneSeparation, 58f);
+            TouchInput.ChangeLanesDown();
+            EngineLoop.Step();
+            TouchInput.ChangeLanesNone();
+            EngineLoop.Run(30);
+
+            Assert.Contains(race.Player.Bike.GetComponent<BoxCollider>(), race.Rival.Detect.FoundRacers);
+            Assert.Same(race.Player.Bike, race.Rival.Overtake.LinkedVehicle);
+            Assert.True(rival.IsDrafting);
+            Assert.Equal(maxSpeed + OvertakeAction.DRAFTING_SPEED_ADDITION, rival.MaxSpeed);
         }
 
         [Fact]

@@ -1520,7 +1520,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                         // 1: lap 3 at 250 on a 1000 track gives 2 * 1000 + 250 = 2250. The clamp
                         // keeps the first lap at zero laps and caps at 99 laps.
                         distanceRunning = Mathf.Clamp(trackVehicle.LapCount - 1, 0, 99) * this.TrackLength + distanceSpline;
-						trackVehicle.RunningDistance = distanceRunning;
+						trackVehicle.RunningDistance = trackVehicle.Vehicle.RunningDistance = distanceRunning;
 
 						TrackLaneBase lane = trackVehicle.Vehicle.LastCheckPoint.GetLane();
 
