@@ -301,7 +301,16 @@ public class AdsIntegration : MonoBehaviour
         ShowHeyZapIncentivizedAd(HEYZAP_MAP_VIDEO_TAG);
 	}
 
-    private void ShowHeyZapIncentivizedAd(string tag)
+	/// <summary>
+	/// Shows the map video for a reward of the caller's own, outside the ad offer (a push that
+	/// opens a video): onWatched runs once it has been watched to the end.
+	/// </summary>
+	public void ShowRewardedVideo(Action onWatched)
+	{
+		ShowHeyZapIncentivizedAd(HEYZAP_MAP_VIDEO_TAG, onWatched);
+	}
+
+    private void ShowHeyZapIncentivizedAd(string tag, Action onWatched = null)
     {
         if (Heyzap.HZIncentivizedAd.IsAvailable(tag))
         {
@@ -320,9 +329,15 @@ public class AdsIntegration : MonoBehaviour
             if (adState.Equals("incentivized_result_complete"))
             {
                 Quavarel.Log ("-->> HZ video complete");
+                // A video for a reward of the caller's own leaves the ad offer's FSM alone.
+                if (onWatched != null)
+                {
+                    onWatched();
+                    QuaraVio.NitroChimpWT.UI.Settings.ViewModels.SettingsViewModel.Instance.TurnOnSoundAndMusic();
+                }
                 // Only the map tag sends YES on complete. Any incomplete result sends NO, whatever
                 // the tag.
-                if (String.Equals(adTag, HEYZAP_MAP_VIDEO_TAG))
+                else if (String.Equals(adTag, HEYZAP_MAP_VIDEO_TAG))
                 {
                     Quavarel.Log ("-->> MAP VIDEO");
                     this.mainFSM.SendEvent("YES");

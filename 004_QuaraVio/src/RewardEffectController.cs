@@ -89,6 +89,7 @@ public class RewardEffectController : MonoBehaviour
         customHardCurrencyRewardVariable = customRewardFMS.FsmVariables.GetFsmString(customHardCurrencyRewardVariableName);
         customRewardTypeVariable = customRewardFMS.FsmVariables.GetFsmInt(customRewardTypeVariableName);
         customRewardAmountVariable = customRewardFMS.FsmVariables.GetFsmInt(customRewardAmountVariableName);
+        TapjoyUnity.Tapjoy.OnEarnedCurrency += OnEarnedCurrency;
     }
 
     void Awake()
@@ -99,6 +100,7 @@ public class RewardEffectController : MonoBehaviour
     void OnDestroy()
     {
         instance = null;
+        TapjoyUnity.Tapjoy.OnEarnedCurrency -= OnEarnedCurrency;
     }
 
     public void CheckForPushContent()
@@ -129,6 +131,14 @@ public class RewardEffectController : MonoBehaviour
 
     private void OpenVideoAfterPush()
     {
+        // The push's reward is kept now, so a later push cannot change what this video gives.
+        int rewardType = OneSignalController.Instance.RewardType;
+        int rewardAmount = OneSignalController.Instance.videoReward;
+        OneSignalController.Instance.openVideo = false;
+        if (AdsIntegration.Instance != null)
+        {
+            AdsIntegration.Instance.ShowRewardedVideo(() => GiveCustomReward(rewardType, rewardAmount));
+        }
     }
 
     private void GivePushReward()

@@ -364,6 +364,8 @@ public class StoreBundlePreviewIntegration : PreviewPanelIntegrationBase
 			this.Dismiss();
 
 			Debug.Log("Purchase item");
+			StoreViewModel.OnVirtualStoreItemPurchased += PurchaseCompleted;
+			this.StoreViewModel.onIAPStorePurchaseComplete += IAPPurchaseCompleted;
 			this.StoreViewModel.BuyStoreItem(SelectedItem);
 			// Category 11 with price type 0 is what triggers the IAP request message.
 			if(SelectedItem.ItemCategory == 11 && SelectedItem.Price.Type == 0){

@@ -8,7 +8,8 @@
 //    false) replace the stored ones. The answer is the stored row.
 //  - any other name reads the table named after the answer's type: the rows whose columns equal
 //    every set, single value of the request that has a column of the same name (other request
-//    values are not columns and do not filter).
+//    values are not columns and do not filter); a racer's id (RacerFacebookId) is the column
+//    without "Racer" (FacebookId).
 // A table never written is empty. Answers reach the caller on the next frame.
 using System;
 using System.Collections.Generic;
@@ -147,7 +148,7 @@ namespace Bitrave.Azure
             {
                 if (value.Value is JValue && !IsUnset(value.Value))
                 {
-                    conditions.Add(value);
+                    conditions.Add(value.Name == "RacerFacebookId" ? new JProperty("FacebookId", value.Value) : value);
                 }
             }
             return rows.FindAll(row => conditions.TrueForAll(c => row[c.Name] == null || JToken.DeepEquals(row[c.Name], c.Value)));

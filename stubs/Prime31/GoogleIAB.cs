@@ -1,6 +1,7 @@
 // Stand-in for Prime31's Google in-app billing plug-in (GoogleIAB): the billing service answers,
 // but nothing is ever paid. A purchase request ends in purchaseFailedEvent (cancelled) unless a
-// test has queued a successful purchase for that sku with QueuePurchaseForTests. Answers come
+// test has queued a successful purchase for that sku with QueuePurchaseForTests, which also lists
+// the product (its store listing, given by the test); no other product is listed. Answers come
 // through GoogleIABManager's events on the next frame.
 using System.Collections.Generic;
 using NativeCallbacks;
@@ -14,6 +15,7 @@ namespace Prime31
 
         static readonly List<string> queuedTestPurchases = new List<string>();
         static readonly List<GooglePurchase> owned = new List<GooglePurchase>();
+        static readonly List<GoogleSkuInfo> listed = new List<GoogleSkuInfo>();
         static int orderCount;
 
         /// <summary>The skus the game asked to buy, in order.</summary>
@@ -27,18 +29,24 @@ namespace Prime31
 
         /// <summary>
         /// For tests only: the next purchase request for this sku succeeds. Nothing else can make a
-        /// purchase succeed.
+        /// purchase succeed. With a price, the product is listed from now on as the store lists it
+        /// (a price such as "$0.99", its currency code, a title such as "100 gems (App name)").
         /// </summary>
-        public static void QueuePurchaseForTests(string sku)
+        public static void QueuePurchaseForTests(string sku, string price = null, string priceCurrencyCode = null, string title = null)
         {
             queuedTestPurchases.Add(sku);
+            if (price != null)
+            {
+                listed.Add(new GoogleSkuInfo(sku, title, price, priceCurrencyCode));
+            }
         }
 
-        /// <summary>For tests only: forgets queued and owned purchases and the recorded requests.</summary>
+        /// <summary>For tests only: forgets queued and owned purchases, listings and the recorded requests.</summary>
         public static void ResetForTests()
         {
             queuedTestPurchases.Clear();
             owned.Clear();
+            listed.Clear();
             PurchaseRequests.Clear();
         }
 
@@ -62,8 +70,7 @@ namespace Prime31
                     found.Add(purchase);
                 }
             }
-            // No store listing is reachable from here, so no sku details come back.
-            List<GoogleSkuInfo> details = new List<GoogleSkuInfo>();
+            List<GoogleSkuInfo> details = listed.FindAll(info => System.Array.IndexOf(skus, info.productId) >= 0);
             NativeCallbackQueue.Post(() => GoogleIABManager.RaiseQueryInventorySucceeded(found, details));
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Tapjoy Unity SDK's Tapjoy: Connect connects on the next frame and raises
-// OnConnectSuccess.
+// OnConnectSuccess. No offer is completed here, so currency is earned on the offer wall only
+// through a test's own call (EarnCurrencyForTests), which raises OnEarnedCurrency on the next frame.
 using System;
 using NativeCallbacks;
 
@@ -9,13 +10,12 @@ namespace TapjoyUnity
     {
         public static event Action OnConnectSuccess;
 
-        // The stand-in always connects and no offer is ever completed here, so these are never
-        // raised.
+        // The stand-in always connects, so this is never raised.
 #pragma warning disable CS0067
         public static event Action OnConnectFailure;
+#pragma warning restore CS0067
 
         public static event Action<string, int> OnEarnedCurrency;
-#pragma warning restore CS0067
 
         public static bool IsConnected { get; private set; }
 
@@ -26,6 +26,12 @@ namespace TapjoyUnity
                 IsConnected = true;
                 OnConnectSuccess?.Invoke();
             });
+        }
+
+        /// <summary>For tests only: the player earned this currency on the offer wall.</summary>
+        public static void EarnCurrencyForTests(string currencyName, int amount)
+        {
+            NativeCallbackQueue.Post(() => OnEarnedCurrency?.Invoke(currencyName, amount));
         }
     }
 }

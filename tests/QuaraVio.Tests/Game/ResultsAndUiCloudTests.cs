@@ -158,6 +158,29 @@ namespace QuaraVio.Tests.Game
         }
 
         [Fact]
+        public void AFacebookIdFindsItsOwnPlayersProfileAndAnUnknownOneFindsNone()
+        {
+            var cloud = Quavarel.Resolve<IDataCloud>();
+            var answers = new List<bool>();
+            cloud.SaveAsync(new MapInfoList(), profile, "fb-100", answers.Add);
+            EngineLoop.Run(3);
+            // Another player's backup, from another device.
+            profile.Id = "other-device";
+            profile.Name = "Bo";
+            cloud.SaveAsync(new MapInfoList(), profile, "fb-200", answers.Add);
+            EngineLoop.Run(3);
+
+            cloud.ExistFacebookIdAsync("fb-200", answers.Add);
+            EngineLoop.Run(3);
+            Assert.Equal("Bo", cloud.PlayerProfileSwap.Name);
+            cloud.ExistFacebookIdAsync("fb-300", answers.Add);
+            EngineLoop.Run(3);
+
+            Assert.Equal(new[] { true, true, true, false }, answers);
+            Assert.Null(cloud.PlayerProfileSwap);
+        }
+
+        [Fact]
         public void LeaderboardsTournamentsAndMentorsGoThroughTheServerOnlyWhileOnline()
         {
             var results = new List<string>();

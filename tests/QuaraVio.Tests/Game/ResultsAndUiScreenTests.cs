@@ -219,7 +219,7 @@ namespace QuaraVio.Tests.Game
             EngineLoop.Run(2);
 
             Assert.True(dialog.IsShowing);
-            Assert.Equal("There is a new version of Super Nitro available", dialog.DialogLabel);
+            Assert.Equal("Version", dialog.TitleLabel);
             dialog.OkDialog();
             Assert.Equal("https://play.example/store/nitro", Application.OpenedURLs[opened]);
         }

@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Heyzap;
+using Prime31;
+using QuaraVio.Core;
+using QuaraVio.NitroChimpWT.Adapters.Components.Android;
+using QuaraVio.NitroChimpWT.Adapters.Store;
+using QuaraVio.NitroChimpWT.UI.Settings.ViewModels;
+using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
+using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.Store.Controllers;
+using QuaraVio.Store.StoreEntities;
+using QuaraVio.Tests.Core;
+using TapjoyUnity;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>
+    /// S2 and the store's paid packs: a gems pack and a bundle bought through Google Play, the
+    /// bundle from its preview panel.
+    /// </summary>
+    public class StoreScreensPaidPackTests : IDisposable
+    {
+        readonly ProfileManager profiles;
+        readonly VirtualStoreManagerBase googlePlay;
+        readonly StoreViewModel viewModel;
+        readonly StoreItem gemsPack = Pack("gems100", new VirtualStoreItem { IapItemId = "gems_100", IsConsumable = true });
+        readonly StoreItem bundle = Pack("starter", new VirtualStoreItem
+        {
+            IapItemId = "bundle_starter",
+            BundledItems = new[] { new BundledItemData { ItemId = "ninja", ItemCategory = (int)StoreCategory.Vehicle } }
+        });
+
+        public StoreScreensPaidPackTests()
+        {
+            StoreScene.Start();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            profiles = Quavarel.Resolve<ProfileManager>();
+            googlePlay = Quavarel.Resolve<VirtualStoreManagerBase>();
+            // The build's catalogue of paid packs (to read from the shipped catalogue once it is there).
+            StoreScene.ShipCatalogue("InAppPurchases", gemsPack, bundle);
+            viewModel = new GameObject("StoreViewModel").AddComponent<StoreViewModel>();
+        }
+
+        public void Dispose()
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+        }
+
+        static StoreItem Pack(string key, VirtualStoreItem product)
+        {
+            product.ContainedCurrencies = new[] { new VirtualCurrency { Resource = new Resource { ResourceId = "HardCurrency", Quantity = 100 } } };
+            var pack = new SingleStoreItem { Id = key, Key = key, ItemName = key, ItemCategory = ItemCategories.InAppPurchase };
+            pack.ContainedItems[0] = product;
+            return pack;
+        }
+
+        /// <summary>A test-queued purchase of the pack, with its listing as Google Play writes it.</summary>
+        string QueuePurchase(StoreItem pack, string title)
+        {
+            string sku = googlePlay.GetFullIapItemId(((VirtualStoreItem)pack.ContainedItems[0]).IapItemId);
+            GoogleIAB.QueuePurchaseForTests(sku, "$4.99", "USD", title + " (Test App)");
+            return sku;
+        }
+
+        [Fact]
+        public void S2_GemsArePaidThroughGooglePlayAtTheListingTheGameQueriedAndAnUnqueuedPackStaysUnpaid()
+        {
+            string sku = QueuePurchase(gemsPack, "100 gems");
+
+            viewModel.LoadStoreItemsFilteredByCategory(StoreCategory.InAppPurchase);
+            EngineLoop.Run(10);
+            Assert.Equal(new[] { gemsPack }, viewModel.StoreItems);
+            Assert.Equal("USD 4.99", viewModel.RetrieveIAPPrice("gems_100"));
+            Assert.Equal("100 gems", viewModel.RetrieveIAPItemName("gems_100"));
+
+            var paid = new List<bool>();
+            googlePlay.PurchaseProductAsync(gemsPack.ContainedItems[0] as VirtualStoreItem, (item, result) => paid.Add(result));
+            EngineLoop.Run(10);
+            googlePlay.PurchaseProductAsync(bundle.ContainedItems[0] as VirtualStoreItem, (item, result) => paid.Add(result));
+            EngineLoop.Run(10);
+
+            Assert.Equal(new[] { true, false }, paid);
+            Assert.Equal(new[] { sku }, GoogleIAB.PurchaseRequests);
+            Assert.Empty(GoogleIAB.OwnedPurchases);
+        }
+
+        [Fact]
+        public void TheBundlePreviewReportsAPaidPurchaseWithItsCardsAndAnUnpaidOneAsFailed()
+        {
+            new GameObject("AppsFlyer").AddComponent<AppsFlyerAndroid>();
+            new GameObject("StoreCatalogController").AddComponent<StoreCatalogController>();
+            QueuePurchase(bundle, "Starter bundle");
+
+            // The IAP store panel with its bundle tab, one row and the bundle preview, as its prefab holds them.
+            var panel = new GameObject("IAPStore");
+            panel.SetActive(false);
+            var iapStore = panel.AddComponent<IAPStoreIntegration>();
+            iapStore.IAPStoreFSM = panel.AddComponent<PlayMakerFSM>();
+            var bundleTab = new GameObject("BundleTab").AddComponent<Toggle>();
+            bundleTab.isOn = false;
+            Inspector.Set(iapStore, "bundleListButton", bundleTab);
+            var rowObject = new GameObject("BundleRow");
+            rowObject.transform.parent = panel.transform;
+            rowObject.AddComponent<RectTransform>();
+            var row = rowObject.AddComponent<StoreListItem>();
+            row.itemFSM = rowObject.AddComponent<PlayMakerFSM>();
+            var previewObject = new GameObject("BundlePreview");
+            previewObject.transform.parent = panel.transform;
+            var preview = previewObject.AddComponent<StoreBundlePreviewIntegration>();
+            var previewFsm = previewObject.AddComponent<PlayMakerFSM>();
+            var cards = previewObject.AddComponent<StoreBundlePreviewList>();
+            Inspector.Set(preview, "mainFSM", previewFsm);
+            Inspector.Set(preview, "previewElementList", cards);
+            panel.SetActive(true);
+            EngineLoop.Run(10);
+
+            bundleTab.isOn = true;
+            EngineLoop.Run(10);
+            row.SetItem(0);
+            row.ShowBundleContents();
+            Assert.Equal("USD 4.99", previewFsm.FsmVariables.GetFsmString("iapPrice").Value);
+
+            preview.PurchaseItem();
+            EngineLoop.Run(10);
+            var purchaseEvents = iapStore.IAPStoreFSM.Fsm.ReceivedEvents.Where(name => name.StartsWith("IAPPurchase"));
+            Assert.Equal(new[] { "IAPPurchaseRequestStarted" }, purchaseEvents);
+            Assert.Equal("BringIn", previewFsm.Fsm.ReceivedEvents.Last());
+            Assert.True(previewFsm.FsmVariables.GetFsmBool("animateCards").Value);
+            Assert.Equal(new[] { "HardCurrency" }, cards.ItemList.Select(card => card.CurrencyId));
+            Assert.Equal(100f, profiles.CurrentPlayerProfile.Resources.HardCurrency.Quantity);
+            Assert.Equal(100, iapStore.IAPStoreFSM.FsmVariables.GetFsmInt("LastIAPQuantity").Value);
+
+            preview.PurchaseItem();
+            EngineLoop.Run(10);
+            Assert.Equal(new[] { "IAPPurchaseRequestStarted", "IAPPurchaseRequestStarted", "IAPPurchaseFail" }, purchaseEvents);
+            Assert.Equal(100f, profiles.CurrentPlayerProfile.Resources.HardCurrency.Quantity);
+        }
+    }
+
+    /// <summary>G30 and G29: rewards that reach the player from outside the game, by push and by the offer wall.</summary>
+    public class StoreScreensOutsideRewardTests
+    {
+        readonly PlayerResources resources;
+        readonly PlayMakerFSM rewardPanel;
+
+        public StoreScreensOutsideRewardTests()
+        {
+            StoreScene.Start();
+            resources = Quavarel.Resolve<ProfileManager>().CurrentPlayerProfile.Resources;
+            // The static components GameSetup creates, from their prefabs.
+            new GameObject("OneSignal").AddComponent<OneSignalController>();
+            var rewardsObject = new GameObject("CustomRewardEffectController");
+            rewardsObject.SetActive(false);
+            rewardPanel = rewardsObject.AddComponent<PlayMakerFSM>();
+            rewardsObject.AddComponent<RewardEffectController>().customRewardFMS = rewardPanel;
+            rewardsObject.SetActive(true);
+            EngineLoop.Step();
+        }
+
+        [Fact]
+        public void AVideoPushRewardsOnceTheVideoIsWatchedAndALaterGemPushStillRewards()
+        {
+            new GameObject("Settings").AddComponent<SettingsViewModel>();
+            var adsObject = new GameObject("IncentivicedAds");
+            adsObject.SetActive(false);
+            var ads = adsObject.AddComponent<AdsIntegration>();
+            ads.mainFSM = adsObject.AddComponent<PlayMakerFSM>();
+            ads.addOfferFSM = adsObject.AddComponent<PlayMakerFSM>();
+            adsObject.SetActive(true);
+            // On the map the ads integration loads its video.
+            ads.StartAdOfferEvaluation();
+            EngineLoop.Run(2);
+
+            OneSignal.ReceiveNotificationForTests("Watch and win", new Dictionary<string, object> { { "OpenVideoGems", 20 } }, false);
+            EngineLoop.Broadcast("OnApplicationFocus", true);
+            EngineLoop.Run(60);
+            Assert.Equal(new[] { ads.HEYZAP_MAP_VIDEO_TAG }, HZIncentivizedAd.ShownTags);
+            Assert.Equal(20f, resources.HardCurrency.Quantity);
+            Assert.False(OneSignalController.Instance.openVideo);
+
+            OneSignal.ReceiveNotificationForTests("Gems for you", new Dictionary<string, object> { { "RewardGems", 5 } }, false);
+            EngineLoop.Broadcast("OnApplicationFocus", true);
+            EngineLoop.Run(60);
+            Assert.Equal(25f, resources.HardCurrency.Quantity);
+            Assert.Equal(new[] { "BringInInfo", "BringInInfo" }, rewardPanel.Fsm.ReceivedEvents);
+            Assert.Equal(new[] { "EvaluateIncentivicedAds" }, ads.mainFSM.Fsm.ReceivedEvents);
+        }
+
+        [Fact]
+        public void CurrencyEarnedOnTheOfferWallAddsGemsAndShowsTheRewardPanel()
+        {
+            Tapjoy.EarnCurrencyForTests("Gems", 15);
+            EngineLoop.Step();
+
+            Assert.Equal(15f, resources.HardCurrency.Quantity);
+            Assert.Equal("15", rewardPanel.FsmVariables.GetFsmString("HardReward").Value);
+            Assert.Equal(new[] { "BringInInfo" }, rewardPanel.Fsm.ReceivedEvents);
+        }
+    }
+}
