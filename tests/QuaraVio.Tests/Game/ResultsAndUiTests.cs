@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using QuaraVio.ActionProcessing;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT;
-using QuaraVio.NitroChimpWT.Adapters.Repository;
 using QuaraVio.NitroChimpWT.Adapters.Spline;
+using QuaraVio.NitroChimpWT.Map;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Character;
 using QuaraVio.NitroChimpWTCore.Controllers;
@@ -86,15 +86,8 @@ namespace QuaraVio.Tests.Game
             {
                 ResultsAndUiScene.Restart(staticComponents.ToArray());
             }
-            // The experience table the game ships as an asset collection.
-            var table = ScriptableObject.CreateInstance<ExperienceRowAssetCollection>();
-            table.LevelCap = 3;
-            for (int level = 1; level <= 3; level++)
-            {
-                Set(table.AddItem(), "serializeditem", "{\"Level\":" + level + ",\"MaxExperienceValue\":" + level * 100 + "}");
-            }
-            Resources.PlaceForTests("AssetCollections/Experience", table);
-            EngineLoop.Step();
+            // The endgame manager reads its tables and the store's bikes over some frames, as on the map before a race.
+            EngineLoop.Run(endgame ? 5 : 1);
             // The player owns and rides a bike and a rider.
             Profiles.AddItem(new MotorcyleBaseDefinition { Id = "player_bike", Cylinders = 250 }, 1);
             Profiles.AddItem(new CharacterBaseDefinition { Id = "player" }, 1);
@@ -321,7 +314,9 @@ namespace QuaraVio.Tests.Game
             Assert.False(first.FsmVariables.GetFsmBool("AlreadyHadGold").Value);
             Assert.Equal("5", first.FsmVariables.GetFsmString("HardReward").Value);
             Assert.Equal(3f, cups);
-            Assert.Equal(PlayerResources.DefaultResources().HardCurrency.Quantity + 5, gems);
+            // Where the win's experience reaches the next level, that level's row gives its own gems too.
+            ResourceCap levelUp = Quavarel.Resolve<ProfileExperienceManager>().CurrentExperienceRow.GetCapByResourceID("HardCurrency");
+            Assert.Equal(PlayerResources.DefaultResources().HardCurrency.Quantity + 5 + (levelUp == null ? 0 : levelUp.ValueToAdd), gems);
 
             PlayMakerFSM again = WinAndLeave(cup, false);
             resources = Profiles.CurrentPlayerProfile.Resources;
@@ -383,23 +378,22 @@ namespace QuaraVio.Tests.Game
         }
 
         [Fact]
-        public void AnEndgameTournamentKeepsItsProgressInThePlayersProfile()
+        public void AnEndgameTournamentOfTheShippedTableKeepsItsProgressInThePlayersProfile()
         {
-            TournamentEvent regular = ResultsRace.Tournament(10);
-            var endgame = new EndgameTournamentEvent
-            {
-                Name = "Endgame", ProfileId = "endgame-1", TotalRacers = 2, OverrideRewards = true,
-                TournamentEventDefinitions = new[] { regular.RaceEvents[0].Definition, regular.RaceEvents[1].Definition },
-                EventCharacterDefinitions = new[] { regular.EventCharacters[0].Definition },
-                EventVehicleDefinitions = new[] { new MotorcyleBaseDefinition { Id = "rival_bike" } },
-                RewardCaps = regular.RewardCaps,
-            };
+            // The map's tournament list: the tournaments the game ships, built by the endgame manager at the start.
+            ResultsAndUiScene.Start(typeof(LevelManager), typeof(EndgameTournamentManager), typeof(TournamentServerViewModel));
+            new GameObject("Map").AddComponent<NitroMapController>();
+            EngineLoop.Run(5);
+            EndgameTournamentEvent endgame = Quavarel.Resolve<EndgameTournamentManager>().BuiltTournamentDefintions[0];
+            Assert.Equal(2, endgame.TournamentEventDefinitions.Length);
+            // Its rival, which nothing in the game picks for an endgame tournament yet.
+            endgame.EventCharacterDefinitions = new[] { new CharacterBaseDefinition { Id = "rival", Name = "Rival" } };
 
             Stage(endgame, true, 120, 80);
 
             var manager = Quavarel.Resolve<EndgameTournamentManager>();
             var saved = Profiles.CurrentPlayerProfile.Tournament;
-            Assert.True(manager.IsTournamentAlreadyStarted("endgame-1", false));
+            Assert.True(manager.IsTournamentAlreadyStarted(endgame.ProfileId, false));
             Assert.Equal(1, saved.currEvtIndex);
             Assert.Equal(120, saved.scorePlayer.score);
             Assert.Equal(new[] { "rival" }, Array.ConvertAll(saved.scoresAi, ai => ai.id));

@@ -5,7 +5,7 @@ using DeltaDNA;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Components.Android;
 using QuaraVio.NitroChimpWT.Adapters.Legal;
-using QuaraVio.NitroChimpWT.Adapters.Repository;
+using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
@@ -81,6 +81,33 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(1, setup.transform.childCount);
             Assert.Equal("SRDebugger.Init(Clone)", setup.transform.GetChild(0).name);
             profiles.DebugEnable = 0;
+        }
+    }
+
+    /// <summary>G1: the start reads the data the game ships.</summary>
+    public class StartDataTests
+    {
+        [Fact]
+        public void TheStartLoadsTheShippedCatalogueAndTablesWithNoErrorLogged()
+        {
+            var log = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                StartAndDataScene.StartGame();
+                EngineLoop.Run(30);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            // The configuration asset keeps no definition, so the game does not ship it.
+            Assert.DoesNotContain(log.ToString().Split('\n'), line => line.StartsWith("Error:") || line.Contains("' was not found") && !line.Contains("'Configuration'"));
+            Assert.NotEmpty(Quavarel.Resolve<StoreCatalogController>().RetrieveStoreItems(StoreCategory.PowerUps));
+            Assert.NotEmpty(Quavarel.Resolve<EndgameTournamentManager>().CachedTournamentBalanceVersion);
+            Assert.NotEmpty(Quavarel.Resolve<EndgameTournamentManager>().CachedAIBalanceVersion);
         }
     }
 
@@ -191,12 +218,6 @@ namespace QuaraVio.Tests.Game
             Quavarel.UnregisterSingleton<IRepositoryExperienceTables>();
             StartAndDataScene.StartGame();
             PlayerPrefs.SetInt(CoppaView.COPPA_VALIDATE_KEY, 30);
-            var table = ScriptableObject.CreateInstance<ExperienceRowAssetCollection>();
-            table.LevelCap = 3;
-            AddRow(table, "{\"Level\":1,\"MaxExperienceValue\":100,\"ResourceCaps\":[{\"ResourceType\":\"SoftCurrency\",\"MaxResourceValue\":500}]}");
-            AddRow(table, "{\"Level\":2,\"MaxExperienceValue\":200,\"ResourceCaps\":[{\"ResourceType\":\"SoftCurrency\",\"MaxResourceValue\":1000,\"ValueToAdd\":300},{\"ResourceType\":\"HardCurrency\",\"ValueToAdd\":5}]}");
-            AddRow(table, "{\"Level\":3,\"MaxExperienceValue\":300}");
-            Resources.PlaceForTests("AssetCollections/Experience", table);
             experience = Quavarel.Resolve<ProfileExperienceManager>();
             profile = StartAndDataScene.FreshProfile().CurrentPlayerProfile;
         }
@@ -204,11 +225,6 @@ namespace QuaraVio.Tests.Game
         public void Dispose()
         {
             CoppaView.ResetCoppaPrefs();
-        }
-
-        static void AddRow(ExperienceRowAssetCollection table, string savedRow)
-        {
-            Inspector.Set(table.AddItem(), "serializeditem", savedRow);
         }
 
         [Fact]
@@ -341,6 +357,8 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(300f, configuration.TournamentRewardCapTime.TimeToAddResourceInSeconds);
             Assert.Equal(55f, GlobalBalanceDataManager.GetExperienceRewardFromPlayerLevel(2, 2));
             Assert.Equal(400f, GlobalBalanceDataManager.GetCoinPayoutRewardForRace(2, 1));
+            // An event whose row overrides the rewards of its map point.
+            Assert.Equal(500f, GlobalBalanceDataManager.GetEventData("1-3").SoftCurrencyReward);
         }
 
         [Fact]

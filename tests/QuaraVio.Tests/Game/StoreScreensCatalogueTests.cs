@@ -1,15 +1,12 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using QuaraVio.Contracts.Repository;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
-using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
 using QuaraVio.Store.Controllers;
-using QuaraVio.Store.Currencies;
 using QuaraVio.Store.StoreEntities;
 using UnityEngine;
 using Xunit;
@@ -25,27 +22,6 @@ namespace QuaraVio.Tests.Game
         {
             StoreScene.Start();
             profiles = Quavarel.Resolve<ProfileManager>();
-            StoreScene.ShipCatalogue("Vehicles",
-                Offer("Rusty Bike", StoreCategory.Vehicle, 0, 0, new MotorcyleBaseDefinition { Id = "rusty", Name = "Rusty Bike" }),
-                Offer("Ninja", StoreCategory.Vehicle, 500, 0, new MotorcyleBaseDefinition { Id = "ninja", Name = "Ninja" }),
-                Offer("Dragon", StoreCategory.Vehicle, 900, 5, new MotorcyleBaseDefinition { Id = "dragon", Name = "Dragon" }));
-            StoreScene.ShipCatalogue("Accessories",
-                Offer("Cap", StoreCategory.CharacterGearHead, 200, 0, new CharacterPart { Id = "cap", CharacterId = "nitro", PartReferencePointName = CharacterBaseDefinition.HEAD_REFERENCE_POINT }));
-        }
-
-        static SingleStoreItem Offer(string key, StoreCategory category, int coins, int requiredLevel, IItem contained)
-        {
-            var item = new SingleStoreItem
-            {
-                Id = key,
-                Key = key,
-                ItemName = key,
-                ItemCategory = (int)category,
-                RequiredLevel = requiredLevel,
-                Price = new Currency { Type = (int)CurrencyType.SoftCurrency, CurrencyUnits = coins }
-            };
-            item.ContainedItems[0] = contained;
-            return item;
         }
 
         /// <summary>The map scene's discount manager and push service, with the given pushed deals.</summary>
@@ -77,40 +53,41 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void G7_TheCatalogueListsTheUnlockedItemsAtTheirDealPricesAndBuysAndEquipsThem()
         {
-            CacheBikeBalance("<VEHICLE><ID>Ninja</ID><CURRENCY_CODE>1</CURRENCY_CODE><COIN_COST>450</COIN_COST><PARAMETERS/></VEHICLE>");
-            Discounts(new Dictionary<string, object> { { "Ninja", 0.2f } });
+            CacheBikeBalance("<VEHICLE><ID>Desert Racer</ID><CURRENCY_CODE>1</CURRENCY_CODE><COIN_COST>450</COIN_COST><PARAMETERS/></VEHICLE>");
+            Discounts(new Dictionary<string, object> { { "Desert Racer", 0.2f } });
             profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity = 1000;
 
             StoreCatalogController catalogue = Catalogue();
             List<StoreItem> bikes = catalogue.RetrieveStoreItems(StoreCategory.Vehicle);
-            StoreItem ninja = catalogue.RetrieveItem("Ninja", StoreCategory.Vehicle);
+            var racer = (SingleStoreItem)catalogue.RetrieveItem("Desert Racer", StoreCategory.Vehicle);
 
-            Assert.Equal(new[] { "Rusty Bike", "Ninja" }, bikes.Select(bike => bike.Key));
-            Assert.Equal(360f, ninja.Price.CurrencyUnits);
-            Assert.Equal("20 % off", ninja.DealText);
+            // The shipped bikes, less the one kept for tournament rivals; the default bike is granted.
+            Assert.Equal(new[] { "Rusty Bike", "Desert Racer" }, bikes.Select(bike => bike.Key));
+            Assert.Equal(360f, racer.Price.CurrencyUnits);
+            Assert.Equal("20 % off", racer.DealText);
             Assert.Equal("cap", ((SingleStoreItem)catalogue.RetrieveItem("Cap", StoreCategory.CharacterGearHead)).ContainedItem.Id);
-            Assert.NotNull(profiles.GetVehicleById("rusty"));
+            Assert.NotNull(profiles.GetVehicleById(((SingleStoreItem)bikes[0]).ContainedItem.Id));
 
             StoreManagerBase store = Quavarel.Resolve<StoreManagerBase>();
             bool? equipped = null;
-            store.BuyStoreItem(ninja, (item, bought) => store.UseItem(item, (used, result) => equipped = bought && result));
+            store.BuyStoreItem(racer, (item, bought) => store.UseItem(item, (used, result) => equipped = bought && result));
 
             Assert.True(equipped);
             Assert.Equal(640f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);
-            Assert.Equal("ninja", profiles.CurrentPlayerProfile.SelectedVehicleId);
+            Assert.Equal(racer.ContainedItem.Id, profiles.CurrentPlayerProfile.SelectedVehicleId);
         }
 
         [Fact]
         public void APushedDealIsSavedAndStillGivenInTheNextSession()
         {
-            DiscountManager firstSession = Discounts(new Dictionary<string, object> { { "Ninja", 0.2f } });
+            DiscountManager firstSession = Discounts(new Dictionary<string, object> { { "Desert Racer", 0.2f } });
             UnityEngine.Object.Destroy(firstSession.gameObject);
             UnityEngine.Object.Destroy(OneSignalController.Instance.gameObject);
             EngineLoop.Step();
 
             DiscountManager nextSession = Discounts(null);
 
-            Assert.Equal(0.2f, nextSession.itemsDiscounts["Ninja"]);
+            Assert.Equal(0.2f, nextSession.itemsDiscounts["Desert Racer"]);
         }
     }
 }

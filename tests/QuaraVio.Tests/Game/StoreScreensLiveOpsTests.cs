@@ -140,7 +140,6 @@ namespace QuaraVio.Tests.Game
             events.chiliStartDate = DateTime.Now.AddHours(-1).ToString("s");
             events.chiliEndDate = DateTime.Now.AddHours(1).ToString("s");
             profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity = 100;
-            StoreScene.ShipCatalogue("PowerUps", StoreScreensTests.ChiliPack());
             new GameObject("StoreViewModel").AddComponent<StoreViewModel>().LoadStoreItemsFilteredByCategory(StoreCategory.PowerUps);
             var (chilies, row) = StoreScreensTests.ChiliStore();
             row.SetItem(0);

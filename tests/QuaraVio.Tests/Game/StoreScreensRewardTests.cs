@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using DeltaDNA;
 using Heyzap;
@@ -7,24 +5,21 @@ using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Components.Android;
 using QuaraVio.NitroChimpWT.UI;
 using QuaraVio.NitroChimpWT.UI.Settings.ViewModels;
-using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
 using UnityEngine;
 using Xunit;
 
 namespace QuaraVio.Tests.Game
 {
     /// <summary>G29: the rewarded video and the surprise box it gives.</summary>
-    public class StoreScreensRewardTests : IDisposable
+    public class StoreScreensRewardTests
     {
         readonly ProfileManager profiles;
         readonly AdsIntegration ads;
         readonly GatchaBoxIntegration box;
         readonly DialogView dialog;
-        readonly GatchaTableContainer balanceTablesFound = GlobalBalanceDataManager.GatchaTableContainer;
 
         public StoreScreensRewardTests()
         {
@@ -32,13 +27,8 @@ namespace QuaraVio.Tests.Game
             StoreScene.LevelOne();
             profiles = Quavarel.Resolve<ProfileManager>();
 
-            // The ads surprise box as the game downloaded and cached its balance data on an earlier run.
-            string path = SerializedDataManager.GetGatchaDataUrl(true);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, "<GATCHA_TABLE><VERSION>1.0.0</VERSION><GATCHA_DATA><ID>gatcha_ads_table</ID><GATCHA_ITEMS>" +
-                "<GATCHA_ITEM><TABLE_ID>gatcha_ads_table</TABLE_ID><PRIZE_TYPE>1</PRIZE_TYPE><QUANTITY>50</QUANTITY><WEIGHT>1</WEIGHT></GATCHA_ITEM>" +
-                "</GATCHA_ITEMS></GATCHA_DATA></GATCHA_TABLE>");
-            GlobalBalanceDataManager.GatchaTableContainer = null;
+            // A new process: no balance table is loaded until the map's balance data manager reads the shipped ones.
+            GlobalBalanceDataManager.ClearData();
 
             // The static components GameSetup creates for the map, from their prefabs.
             new GameObject("BalanceData").AddComponent<GlobalBalanceDataManager>();
@@ -62,11 +52,6 @@ namespace QuaraVio.Tests.Game
             EngineLoop.Run(5);
         }
 
-        public void Dispose()
-        {
-            GlobalBalanceDataManager.GatchaTableContainer = balanceTablesFound;
-        }
-
         [Fact]
         public void G29_AWatchedVideoOpensTheSurpriseBoxWithAPrizeFromTheAdsTable()
         {
@@ -87,28 +72,29 @@ namespace QuaraVio.Tests.Game
 
             Assert.Equal(new[] { ads.HEYZAP_MAP_VIDEO_TAG }, HZIncentivizedAd.ShownTags);
             Assert.Equal("ShowGatchaBox", box.mainFSM.Fsm.ReceivedEvents.Last());
-            Assert.Equal(50f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);
+            // The prize is one of the shipped ads table's coin or gem prizes, and the player has it.
+            float amount = prize.GetFsmFloat("rewardAmount").Value;
+            GatchaTableItem won = Assert.Single(GlobalBalanceDataManager.RetrieveAdsGatchaTable().GatchaItems, item => item.Quantity == amount);
+            bool coins = won.ItemType == GatchaItemType.SoftCurrency;
+            Assert.Equal(coins ? 0 : 1, prize.GetFsmInt("rewardID").Value);
+            var resources = profiles.CurrentPlayerProfile.Resources;
+            Assert.Equal(amount, coins ? resources.SoftCurrency.Quantity : resources.HardCurrency.Quantity);
             var report = DDNA.Instance.RecordedEvents.Last(recorded => recorded.Name == "videoRewardAwarded");
-            Assert.Equal("Coins", report.Parameters["itemName"]);
-            Assert.Equal(50, report.Parameters["itemAmount"]);
+            Assert.Equal(coins ? "Coins" : "Gems", report.Parameters["itemName"]);
+            Assert.Equal((int)amount, report.Parameters["itemAmount"]);
         }
 
         [Fact]
         public void ThePrizeIsDrawnByWeightInTableOrderAndUnweightedPrizesAreNeverDrawn()
         {
             var controller = Quavarel.Resolve<GatchaRewardController>();
-            GatchaTableItem coins = Prize(GatchaItemType.SoftCurrency, 1), bike = Prize(GatchaItemType.Vehicle, 0), gems = Prize(GatchaItemType.HardCurrency, 3);
-            var table = new GatchaTable { TableId = "gatcha_ads_table", GatchaItems = new[] { coins, bike, gems } };
+            GatchaTable table = GlobalBalanceDataManager.RetrieveAdsGatchaTable();
 
-            Assert.Same(coins, controller.RetrieveGatchaItem(table, 0.2f));
-            Assert.Same(gems, controller.RetrieveGatchaItem(table, 0.25f));
-            Assert.Same(gems, controller.RetrieveGatchaItem(table, 1f));
-            Assert.Null(controller.RetrieveGatchaItem(new GatchaTable { GatchaItems = new[] { bike } }, 0.5f));
-        }
-
-        static GatchaTableItem Prize(GatchaItemType type, float weight)
-        {
-            return new GatchaTableItem { ItemType = type, Quantity = 1, Weight = weight };
+            Assert.Equal(new[] { 6f, 3f, 1f }, table.GatchaItems.Select(item => item.Weight));
+            Assert.Same(table.GatchaItems[0], controller.RetrieveGatchaItem(table, 0.55f));
+            Assert.Same(table.GatchaItems[1], controller.RetrieveGatchaItem(table, 0.65f));
+            Assert.Same(table.GatchaItems[2], controller.RetrieveGatchaItem(table, 1f));
+            Assert.Null(controller.RetrieveGatchaItem(new GatchaTable { GatchaItems = new[] { new GatchaTableItem { ItemType = GatchaItemType.Vehicle, Quantity = 1 } } }, 0.5f));
         }
 
         [Fact]

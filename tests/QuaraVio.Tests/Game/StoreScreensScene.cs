@@ -3,13 +3,10 @@ using System.IO;
 using QuaraVio.NitroChimpWT.Adapters.Legal;
 using QuaraVio.Contracts.Store;
 using QuaraVio.Core;
-using QuaraVio.NitroChimpWT.Adapters.Repository;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
 using QuaraVio.ObmeZaWTCore.Controllers;
-using QuaraVio.Store.StoreEntities;
-using QuaraVio.Tests.Core;
 using UnityEngine;
 
 namespace QuaraVio.Tests.Game
@@ -55,29 +52,10 @@ namespace QuaraVio.Tests.Game
             return setup;
         }
 
-        /// <summary>The player at level 1 of the build's experience table (one level of 100 points).</summary>
+        /// <summary>The map reads a new player's level (1) from the game's experience table.</summary>
         public static void LevelOne()
         {
-            var table = ScriptableObject.CreateInstance<ExperienceRowAssetCollection>();
-            Inspector.Set(table.AddItem(), "serializeditem", "{\"Level\":1,\"MaxExperienceValue\":100}");
-            Resources.PlaceForTests("AssetCollections/Experience", table);
             Quavarel.Resolve<ProfileExperienceManager>().ReloadProfileExperienceTable(0f);
-        }
-
-        /// <summary>
-        /// The catalogue partitions ("Vehicles", "Characters", ...) as the build holds them in
-        /// Resources/AssetCollections: asset collections of store items, built by code.
-        /// </summary>
-        public static void ShipCatalogue(string partition, params StoreItem[] items)
-        {
-            var collection = ScriptableObject.CreateInstance<StoreItemAssetCollection>();
-            var assets = new List<StoreItemAsset>();
-            foreach (StoreItem item in items)
-            {
-                assets.Add(new StoreItemAsset { Item = item, Key = item.Key });
-            }
-            collection.Definition = assets.ToArray();
-            Resources.PlaceForTests("AssetCollections/" + partition, collection);
         }
     }
 }

@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Prime31;
-using QuaraVio.Contracts.Store;
 using QuaraVio.Core;
 using QuaraVio.Core.Audio;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
 using QuaraVio.NitroChimpWTCore.Controllers;
-using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.Store.Controllers;
-using QuaraVio.Store.Currencies;
 using QuaraVio.Store.StoreEntities;
 using QuaraVio.Tests.Core;
 using TMPro;
@@ -38,20 +35,6 @@ namespace QuaraVio.Tests.Game
         public void Dispose()
         {
             Application.internetReachability = NetworkReachability.NotReachable;
-        }
-
-        internal static SingleStoreItem ChiliPack()
-        {
-            var pack = new SingleStoreItem
-            {
-                Id = "chili01",
-                Key = "chili01",
-                ItemName = "3 chilies",
-                ItemCategory = (int)StoreCategory.PowerUps,
-                Price = new Currency { Type = (int)CurrencyType.SoftCurrency, CurrencyUnits = 30 }
-            };
-            pack.ContainedItems[0] = new BasePowerUp { Id = "chili", PowerupType = InGamePowerUpType.Chilli, ItemQuantity = 3 };
-            return pack;
         }
 
         /// <summary>The chili store panel with its chili badge and one row, as its prefab holds them.</summary>
@@ -109,7 +92,6 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void G23_AChiliPackRowShowsItsOfferAndBuysItIntoTheChiliBadge()
         {
-            StoreScene.ShipCatalogue("PowerUps", ChiliPack());
             var (chilies, row) = ChiliStore();
             viewModel.LoadStoreItemsFilteredByCategory(StoreCategory.PowerUps);
 
@@ -135,19 +117,10 @@ namespace QuaraVio.Tests.Game
         public void AGemsPackRowOfTheIAPStoreIsPaidThroughGooglePlayAndAnUnpaidOneIsReportedFailed()
         {
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            var pack = new SingleStoreItem { Id = "gems100", Key = "gems_100", ItemCategory = ItemCategories.InAppPurchase };
-            pack.ContainedItems[0] = new VirtualStoreItem
-            {
-                IapItemId = "gems_100",
-                IsConsumable = true,
-                ContainedCurrencies = new[] { new VirtualCurrency { Resource = new QuaraVio.NitroChimpWTCore.Model.Resource { ResourceId = "HardCurrency", Quantity = 100 } } }
-            };
-            StoreScene.ShipCatalogue("InAppPurchases", pack);
-            // Google Play's listing of the pack, which the billing stand-in cannot reach.
-            Quavarel.Resolve<VirtualStoreManagerBase>().StoreItemsDataCache = new List<VirtualStoreItemData>
-            {
-                new VirtualStoreItemData("supernitrochimp_gems_100", "0.99", "USD", "100 gems")
-            };
+            // Google Play's listing of the game's gems pack, which the billing stand-in cannot reach.
+            var billing = Quavarel.Resolve<VirtualStoreManagerBase>();
+            string gemsPack = billing.GetFullIapItemId("gems_100");
+            billing.StoreItemsDataCache = new List<VirtualStoreItemData> { new VirtualStoreItemData(gemsPack, "0.99", "USD", "100 gems") };
 
             var (iapStore, currencyTab, row) = IAPStore();
 
@@ -161,7 +134,7 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(new[] { "Refresh", "IAPPurchaseRequestStarted", "IAPPurchaseFail" }, iapStore.IAPStoreFSM.Fsm.ReceivedEvents);
             Assert.Equal(0f, profiles.CurrentPlayerProfile.Resources.HardCurrency.Quantity);
 
-            GoogleIAB.QueuePurchaseForTests("supernitrochimp_gems_100");
+            GoogleIAB.QueuePurchaseForTests(gemsPack);
             row.CompareItem();
             EngineLoop.Run(10);
             Assert.Equal(100f, profiles.CurrentPlayerProfile.Resources.HardCurrency.Quantity);

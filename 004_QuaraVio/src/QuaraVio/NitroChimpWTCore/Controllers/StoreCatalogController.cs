@@ -533,7 +533,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
         void OnDestroy()
         {
-            // The static lists are cleared so a later instance does not see lists from this one.
+            // The static lists are cleared, and marked unfilled, so a later instance fills its own.
+            listFilled = false;
             CharactersList = null;
             AccessoriesList = null;
             VehiclesList = null;
