@@ -99,7 +99,8 @@ namespace QuaraVio.Tests.Game
 
         static string[] PendingDailyReminders()
         {
-            return EtceteraAndroid.ScheduledNotifications.Where(reminder => reminder.Value == "DAILY_REWARD_TITLE").Select(reminder => reminder.Key.ToString()).ToArray();
+            string title = Quavarel.Language.Get("DAILY_REWARD_TITLE", "LocalNotifications");
+            return EtceteraAndroid.ScheduledNotifications.Where(reminder => reminder.Value == title).Select(reminder => reminder.Key.ToString()).ToArray();
         }
 
         [Fact]
