@@ -99,7 +99,8 @@ namespace QuaraVio.Tests.Game
 
         static string[] PendingDailyReminders()
         {
-            return EtceteraAndroid.ScheduledNotifications.Where(reminder => reminder.Value == "DAILY_REWARD_TITLE").Select(reminder => reminder.Key.ToString()).ToArray();
+            string title = Quavarel.Language.Get("DAILY_REWARD_TITLE", "LocalNotifications");
+            return EtceteraAndroid.ScheduledNotifications.Where(reminder => reminder.Value == title).Select(reminder => reminder.Key.ToString()).ToArray();
         }
 
         [Fact]
@@ -148,7 +149,6 @@ namespace QuaraVio.Tests.Game
             using var web = new ServedWeb();
             UserEngagementEventsManager events = ServeChiliEvent(web, DateTime.Now.AddHours(1));
             profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity = 100;
-            StoreScene.ShipCatalogue("PowerUps", StoreScreensTests.ChiliPack());
             new GameObject("StoreViewModel").AddComponent<StoreViewModel>().LoadStoreItemsFilteredByCategory(StoreCategory.PowerUps);
             var (chilies, row) = StoreScreensTests.ChiliStore();
             row.SetItem(0);
