@@ -5,6 +5,7 @@ using Heyzap;
 using Prime31;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Components.Android;
+using QuaraVio.NitroChimpWT.Adapters.Repository;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWT.UI.Settings.ViewModels;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
@@ -29,12 +30,8 @@ namespace QuaraVio.Tests.Game
         readonly ProfileManager profiles;
         readonly VirtualStoreManagerBase googlePlay;
         readonly StoreViewModel viewModel;
-        readonly StoreItem gemsPack = Pack("gems100", new VirtualStoreItem { IapItemId = "gems_100", IsConsumable = true });
-        readonly StoreItem bundle = Pack("starter", new VirtualStoreItem
-        {
-            IapItemId = "bundle_starter",
-            BundledItems = new[] { new BundledItemData { ItemId = "ninja", ItemCategory = (int)StoreCategory.Vehicle } }
-        });
+        readonly StoreItem gemsPack;
+        readonly StoreItem bundle;
 
         public StoreScreensPaidPackTests()
         {
@@ -42,22 +39,22 @@ namespace QuaraVio.Tests.Game
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             profiles = Quavarel.Resolve<ProfileManager>();
             googlePlay = Quavarel.Resolve<VirtualStoreManagerBase>();
-            // The build's catalogue of paid packs (to read from the shipped catalogue once it is there).
-            StoreScene.ShipCatalogue("InAppPurchases", gemsPack, bundle);
+            gemsPack = ShippedPack("gems_100");
+            bundle = ShippedPack("bundle_starter");
             viewModel = new GameObject("StoreViewModel").AddComponent<StoreViewModel>();
+        }
+
+        /// <summary>A paid pack of the catalogue the game ships.</summary>
+        static StoreItem ShippedPack(string key)
+        {
+            IList<StoreItem> packs = null;
+            new StoreInAppPurchasesRepository().GetStoreItemsAsync(items => packs = items);
+            return packs.Single(pack => pack.Key == key);
         }
 
         public void Dispose()
         {
             Application.internetReachability = NetworkReachability.NotReachable;
-        }
-
-        static StoreItem Pack(string key, VirtualStoreItem product)
-        {
-            product.ContainedCurrencies = new[] { new VirtualCurrency { Resource = new Resource { ResourceId = "HardCurrency", Quantity = 100 } } };
-            var pack = new SingleStoreItem { Id = key, Key = key, ItemName = key, ItemCategory = ItemCategories.InAppPurchase };
-            pack.ContainedItems[0] = product;
-            return pack;
         }
 
         /// <summary>A test-queued purchase of the pack, with its listing as Google Play writes it.</summary>
@@ -88,6 +85,8 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(new[] { true, false }, paid);
             Assert.Equal(new[] { sku }, GoogleIAB.PurchaseRequests);
             Assert.Empty(GoogleIAB.OwnedPurchases);
+            Assert.StartsWith("TEST.", googlePlay.LastPurchasedReceipt.ReceiptId);
+            Assert.False(googlePlay.PurchaseStarted);
         }
 
         [Fact]
@@ -132,14 +131,16 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(new[] { "IAPPurchaseRequestStarted" }, purchaseEvents);
             Assert.Equal("BringIn", previewFsm.Fsm.ReceivedEvents.Last());
             Assert.True(previewFsm.FsmVariables.GetFsmBool("animateCards").Value);
-            Assert.Equal(new[] { "HardCurrency" }, cards.ItemList.Select(card => card.CurrencyId));
-            Assert.Equal(100f, profiles.CurrentPlayerProfile.Resources.HardCurrency.Quantity);
-            Assert.Equal(100, iapStore.IAPStoreFSM.FsmVariables.GetFsmInt("LastIAPQuantity").Value);
+            // The bundle's coins, and its bike and cap, now the player's.
+            Assert.Equal(new[] { "SoftCurrency" }, cards.ItemList.Select(card => card.CurrencyId));
+            Assert.Equal(500f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);
+            Assert.Equal(500, iapStore.IAPStoreFSM.FsmVariables.GetFsmInt("LastIAPQuantity").Value);
+            Assert.NotNull(profiles.GetVehicleById("desert_racer"));
 
             preview.PurchaseItem();
             EngineLoop.Run(10);
             Assert.Equal(new[] { "IAPPurchaseRequestStarted", "IAPPurchaseRequestStarted", "IAPPurchaseFail" }, purchaseEvents);
-            Assert.Equal(100f, profiles.CurrentPlayerProfile.Resources.HardCurrency.Quantity);
+            Assert.Equal(500f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);
         }
     }
 

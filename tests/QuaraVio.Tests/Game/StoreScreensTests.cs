@@ -117,29 +117,28 @@ namespace QuaraVio.Tests.Game
         public void AGemsPackRowOfTheIAPStoreIsPaidThroughGooglePlayAndAnUnpaidOneIsReportedFailed()
         {
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            // Google Play's listing of the game's gems pack, which the billing stand-in cannot reach.
-            var billing = Quavarel.Resolve<VirtualStoreManagerBase>();
-            string gemsPack = billing.GetFullIapItemId("gems_100");
-            billing.StoreItemsDataCache = new List<VirtualStoreItemData> { new VirtualStoreItemData(gemsPack, "0.99", "USD", "100 gems") };
+            // One paid purchase of the game's gems pack, listed by Google Play as the store queries it.
+            string gemsPack = Quavarel.Resolve<VirtualStoreManagerBase>().GetFullIapItemId("gems_100");
+            GoogleIAB.QueuePurchaseForTests(gemsPack, "$0.99", "USD", "100 gems (Test App)");
 
             var (iapStore, currencyTab, row) = IAPStore();
 
             currencyTab.isOn = true;
+            EngineLoop.Run(10);
             row.SetItem(0);
             row.RefreshItem();
             Assert.Equal("USD 0.99", row.itemFSM.FsmVariables.GetFsmString("Price").Value);
 
             row.CompareItem();
             EngineLoop.Run(10);
-            Assert.Equal(new[] { "Refresh", "IAPPurchaseRequestStarted", "IAPPurchaseFail" }, iapStore.IAPStoreFSM.Fsm.ReceivedEvents);
-            Assert.Equal(0f, profiles.CurrentPlayerProfile.Resources.HardCurrency.Quantity);
-
-            GoogleIAB.QueuePurchaseForTests(gemsPack);
-            row.CompareItem();
-            EngineLoop.Run(10);
             Assert.Equal(100f, profiles.CurrentPlayerProfile.Resources.HardCurrency.Quantity);
             Assert.Equal("HardCurrency", iapStore.IAPStoreFSM.FsmVariables.GetFsmString("LastIAPCurrencyID").Value);
             Assert.Equal(100, iapStore.IAPStoreFSM.FsmVariables.GetFsmInt("LastIAPQuantity").Value);
+
+            row.CompareItem();
+            EngineLoop.Run(10);
+            Assert.Equal("IAPPurchaseFail", iapStore.IAPStoreFSM.Fsm.ReceivedEvents.Last());
+            Assert.Equal(100f, profiles.CurrentPlayerProfile.Resources.HardCurrency.Quantity);
         }
     }
 }
