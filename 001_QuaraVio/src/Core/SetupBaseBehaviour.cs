@@ -9,7 +9,8 @@ namespace QuaraVio.Core
     /// <summary>
     /// Base of the first scene's setup component. On Awake it registers the core services and the
     /// game's own (ConfigureDependencies), the trace provider (CreateTraceProvider), and then
-    /// creates the static components (CreateStaticPrefabList) in list order.
+    /// creates the static components (CreateStaticPrefabList) in list order: a persistent one on its
+    /// own kept object, the others under the setup object, which the game keeps across loads.
     /// </summary>
     public abstract class SetupBaseBehaviour : MonoBehaviour
     {
@@ -60,6 +61,11 @@ namespace QuaraVio.Core
             if (staticPrefab.IsPersistent)
             {
                 DontDestroyOnLoad(owner);
+            }
+            else
+            {
+                // Kept across the game's own loads with the setup object that owns it.
+                owner.transform.SetParent(transform, false);
             }
         }
     }

@@ -51,7 +51,7 @@ namespace QuaraVio.Tests.Game
             SceneManager.LoadScene("Map");
             EngineLoop.Step();
             Assert.NotNull(Object.FindObjectOfType<LevelManager>());
-            Assert.Null(Object.FindObjectOfType<TimeEventsManager>());
+            Assert.NotNull(Object.FindObjectOfType<TimeEventsManager>());
             Assert.Same(GameSetup.Instance, Object.FindObjectOfType<GameSetup>());
 
             ProfileManager profiles = StartAndDataScene.FreshProfile();
@@ -72,14 +72,14 @@ namespace QuaraVio.Tests.Game
             profiles.DebugEnable = 0;
             new GameObject("Map").AddComponent<SceneLoaderNotifier>();
             EngineLoop.Step();
-            Assert.Equal(0, setup.transform.childCount);
+            int staticComponents = setup.transform.childCount;
 
             profiles.DebugEnable = 1;
             new GameObject("Garage").AddComponent<SceneLoaderNotifier>();
             new GameObject("Race").AddComponent<SceneLoaderNotifier>();
             EngineLoop.Step();
-            Assert.Equal(1, setup.transform.childCount);
-            Assert.Equal("SRDebugger.Init(Clone)", setup.transform.GetChild(0).name);
+            Assert.Equal(staticComponents + 1, setup.transform.childCount);
+            Assert.Equal("SRDebugger.Init(Clone)", setup.transform.GetChild(staticComponents).name);
             profiles.DebugEnable = 0;
         }
     }

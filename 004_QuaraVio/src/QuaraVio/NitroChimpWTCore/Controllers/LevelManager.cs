@@ -9,6 +9,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 	using QuaraVio.Core;
 	using QuaraVio.Core.Interfaces;
 	using QuaraVio.Core.Util;
+	using QuaraVio.NitroChimpWTCore.ComponentAction.Character;
+	using QuaraVio.NitroChimpWTCore.ComponentAction.Movement;
 	using QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle;
 	using QuaraVio.NitroChimpWTCore.Controllers.RaceEvents;
 	using QuaraVio.NitroChimpWTCore.Controllers.Tournament;
@@ -937,6 +939,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 			}
 
 			var tournament = raceEvent as TournamentEvent;
+			TournamentEvent previousTournament = CurrentTournamentEvent;
 			RaceEvent eventToRace = raceEvent;
 			if (tournament != null && loadingTournament)
 			{
@@ -949,6 +952,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 				eventToRace = GetTournamentStage(tournament, stageIndex);
 				if (eventToRace == null)
 				{
+					CurrentTournamentEvent = previousTournament;
 					Quavarel.LogError(string.Format("LevelManager: tournament {0} has no stage {1}", tournament.Name, stageIndex));
 					return;
 				}
@@ -1453,14 +1457,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 				vehicle.CalculateCaps(caps);
 				if (vehicle.ActionProcessor != null)
 				{
-					if (vehicle.IsPlayer)
-					{
-						vehicle.ActionProcessor.AddAction(new PlayerInputAction());
-					}
-					else
-					{
-						vehicle.ActionProcessor.AddAction(new AIInputAction2());
-					}
+					AddRaceActions(vehicle);
 				}
 
 				raceVehicles.Add(vehicle);
@@ -1469,6 +1466,43 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 			if (TrackController != null)
 			{
 				TrackController.LoadTrack(CurrentTrack ?? TrackController.TrackInfo, raceVehicles);
+			}
+		}
+
+		/// <summary>
+		/// Gives a race bike the actions it rides with: lane changes and the lane snap, gears,
+		/// pickups, respawn, surface friction, wheelie, flip and tricks, joined into the player's
+		/// input action, or into the computer driver with its environment detection and overtaking.
+		/// </summary>
+		private static void AddRaceActions(IVehicleActionObject vehicle)
+		{
+			ActionProcessingEntityBase processor = vehicle.ActionProcessor;
+			var lanes = new ChangeLaneSplineAction();
+			var snap = new VehicleSnapTrackLaneAction { ChangeLaneComponent = lanes };
+			var gears = new ChangeGearAction();
+			var wheelie = new WheelieAction();
+			var flip = new FlipAction();
+			vehicle.ChangeLaneComponent = lanes;
+			processor.AddAction(lanes);
+			processor.AddAction(snap);
+			processor.AddAction(gears);
+			processor.AddAction(new PickupEffectsAction());
+			processor.AddAction(new VehicleRespawnAction());
+			processor.AddAction(new ChangeSurfaceFrictionAction());
+			processor.AddAction(wheelie);
+			processor.AddAction(flip);
+			processor.AddAction(new TricksControllerAction { TrickDispatcherEventAggregator = processor.ActionObjectEventAggregator, IsPlayerAction = vehicle.IsPlayer });
+			if (vehicle.IsPlayer)
+			{
+				processor.AddAction(new PlayerInputAction { ChangeLaneComponent = lanes, ChangeGearComponent = gears, SnapToTrackAction = snap, WheelieActionComponent = wheelie, FlipActionComponent = flip });
+			}
+			else
+			{
+				var detect = new DetectEnviromentAction();
+				var overtake = new OvertakeAction { DetectEnviromentComponent = detect };
+				processor.AddAction(detect);
+				processor.AddAction(overtake);
+				processor.AddAction(new AIInputAction2 { ChangeGearComponent = gears, ChangeLaneComponent = lanes, FlipActionComponent = flip, WheelieActionComponent = wheelie, DetectEnviromentComponent = detect, OvertakeComponent = overtake });
 			}
 		}
 
