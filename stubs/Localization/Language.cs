@@ -1,9 +1,8 @@
 // Stand-in for the localisation package's static Language class (M2H Localization Package): texts
 // by key from sheets, in the current language. A key with no entry comes back as itself.
 //
-// The sheets are data files shipped in a part folder's Resources/Languages folder (or the folder
-// that the QUARAVIO_LOCALIZATION_PATH environment variable names): one sub-folder per language code,
-// one file per sheet, <folder>/<langCode>/<SheetTitle>.txt, with one KEY=text entry a line (blank
+// The sheets are data files shipped in a part folder's Resources/Languages folder: one sub-folder
+// per language code, one file per sheet, <folder>/<langCode>/<SheetTitle>.txt, with one KEY=text entry a line (blank
 // lines and lines starting with # are skipped; \n in a text stands for a line break). The
 // language is "en" until SwitchLanguage picks another that has a folder.
 using System;
@@ -21,11 +20,6 @@ public static class Language
 
     static string DataFolder()
     {
-        string folder = Environment.GetEnvironmentVariable("QUARAVIO_LOCALIZATION_PATH");
-        if (!string.IsNullOrEmpty(folder))
-        {
-            return folder;
-        }
         foreach (string part in Directory.GetDirectories(UnityEngine.Application.dataPath, "00*").OrderBy(d => d, StringComparer.Ordinal))
         {
             string languages = Path.Combine(part, "Resources", "Languages");

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using QuaraVio.Core.Binding;
 using UnityEngine;
 using UnityEngine.UI;
@@ -28,16 +26,12 @@ namespace QuaraVio.Tests.Core
         [Fact]
         public void C13_ALabelShowsItsKeysTextAndTheBackKeyCallsTheMethod()
         {
-            string sheets = Path.Combine(Application.persistentDataPath, "Languages");
-            Directory.CreateDirectory(Path.Combine(sheets, "en"));
-            File.WriteAllText(Path.Combine(sheets, "en", "General.txt"), "PLAY=Race now\n");
-            Environment.SetEnvironmentVariable("QUARAVIO_LOCALIZATION_PATH", sheets);
             var labelObject = new GameObject("Label");
             labelObject.SetActive(false);
             var text = labelObject.AddComponent<Text>();
             var binding = labelObject.AddComponent<LocalizedBinding_uGUI>();
             Inspector.Set(binding, "text", text);
-            Inspector.Set(binding, "key", "PLAY");
+            Inspector.Set(binding, "key", "CANCEL2");
             Inspector.Set(binding, "sheetTitle", "General");
             Inspector.Set(binding, "useUppercase", true);
             var panel = labelObject.AddComponent<PausePanel>();
@@ -47,12 +41,11 @@ namespace QuaraVio.Tests.Core
             labelObject.SetActive(true);
 
             EngineLoop.Step();
-            Assert.Equal("RACE NOW", text.text);
+            Assert.Equal("NOT NOW", text.text);
 
             Input.SetKey(KeyCode.Escape, true);
             EngineLoop.Run(3);
             Assert.Equal(1, panel.Closed);
-            Environment.SetEnvironmentVariable("QUARAVIO_LOCALIZATION_PATH", null);
         }
     }
 }
