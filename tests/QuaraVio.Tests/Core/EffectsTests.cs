@@ -44,7 +44,7 @@ namespace QuaraVio.Tests.Core
         {
             var shakes = new List<GameCameraShakeArguments>();
             Quavarel.EventAggregator.GetEvent<GameCameraShakeEvent>().Subscribe(shakes.Add, true);
-            var go = new GameObject("Nitro");
+            var go = new GameObject("Flames");
             go.SetActive(false);
             var visual = go.AddComponent<VisualEffectBase>();
             var flames = go.AddComponent<ParticleSystem>();

@@ -173,9 +173,9 @@ namespace QuaraVio.Tests.Game
         {
             ProfileManager profiles = StartAndDataScene.FreshProfile();
             var bike = new MotorcyleBaseDefinition { Id = "bike_01", Name = "Raptor" };
-            var nitro = new BasePowerUp { Id = "nitro", ItemQuantity = 3 };
+            var boost = new BasePowerUp { Id = "boost", ItemQuantity = 3 };
             Assert.True(profiles.AddItem(bike, 1));
-            Assert.True(profiles.AddItem(nitro, 3));
+            Assert.True(profiles.AddItem(boost, 3));
             profiles.CurrentPlayerProfile.SelectedVehicleId = "bike_01";
             profiles.GetEventProfileById("desert_1", false).HasGoldMedal = true;
             profiles.CurrentPlayerProfile.ControlGroup = 2;
@@ -191,8 +191,8 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(id, profiles.CurrentPlayerProfile.Id);
             Assert.Equal("Raptor", profiles.GetVehicleById("bike_01").Name);
             Assert.True(profiles.IsItemEquipped(bike));
-            Assert.True(profiles.IsPowerUp(nitro));
-            Assert.Equal(3, profiles.ItemQuantity(nitro));
+            Assert.True(profiles.IsPowerUp(boost));
+            Assert.Equal(3, profiles.ItemQuantity(boost));
             Assert.True(profiles.GetEventProfileById("desert_1", false).HasGoldMedal);
             Assert.Equal(2, controlGroup);
             Assert.Equal(1, profiles.DebugEnable);
