@@ -8,7 +8,6 @@ using QuaraVio.Core;
 using QuaraVio.Core.EventAggregator.Events;
 using QuaraVio.Core.Interfaces;
 using QuaraVio.Core.Map;
-using QuaraVio.NitroChimpWT.Adapters;
 using QuaraVio.NitroChimpWT.Adapters.Repository;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.NitroChimpWTCore.Model;
@@ -16,6 +15,7 @@ using Prime31;
 using UnityEngine;
 using Xunit;
 using static QuaraVio.Tests.Game.ResultsAndUiScene;
+using static QuaraVio.Tests.Game.StartAndDataScene;
 using ServerMentorStudentItem = QuaraVio.NitroChimpWT.Adapters.Repository.MentorStudentItem;
 
 namespace QuaraVio.Tests.Game
@@ -124,7 +124,7 @@ namespace QuaraVio.Tests.Game
         {
             FB.ResetForTests();
             FB.SignInForTests("fb-100");
-            ResultsAndUiScene.Start(typeof(FacebookAdapter));
+            ResultsAndUiScene.Start();
             LocalGameServer.DataFolder = Path.Combine(Path.GetTempPath(), "QuaraVio.Server." + Guid.NewGuid().ToString("N"));
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             EngineLoop.Step();
@@ -215,15 +215,10 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void G30_APushRewardIsGivenWhenThePlayerComesBackToTheGame()
         {
-            ResultsAndUiScene.Start(typeof(OneSignalController));
-            PlayMakerFSM fsm = null;
-            RewardEffectController rewards = null;
-            Prefab("CustomRewardEffectController", go =>
-            {
-                rewards = go.AddComponent<RewardEffectController>();
-                fsm = Fsm(go.transform);
-                rewards.customRewardFMS = fsm;
-            });
+            ResultsAndUiScene.Start(() => PlacedPrefab("StaticPrefabs/CustomRewardEffectController", go =>
+                go.AddComponent<RewardEffectController>().customRewardFMS = Fsm(go.transform)));
+            RewardEffectController rewards = RewardEffectController.Instance;
+            PlayMakerFSM fsm = rewards.customRewardFMS;
             EngineLoop.Step();
             var resources = Profiles.CurrentPlayerProfile.Resources;
             float coins = resources.SoftCurrency.Quantity, gems = resources.HardCurrency.Quantity;

@@ -10,6 +10,7 @@ using QuaraVio.Store.Currencies;
 using UnityEngine;
 using Xunit;
 using static QuaraVio.Tests.Game.ResultsAndUiScene;
+using static QuaraVio.Tests.Game.StartAndDataScene;
 
 namespace QuaraVio.Tests.Game
 {
@@ -19,32 +20,34 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void G24_EarnedCoinsCompleteAnAchievementStepWhoseRewardIsClaimedFromThePanel()
         {
-            ResultsAndUiScene.Start();
-            // Prefab assets: active templates kept out of the running scene.
-            var assets = new GameObject("Assets");
-            assets.SetActive(false);
-            Mission Step(int coins, int reward)
+            ResultsAndUiScene.Start(() =>
             {
-                var go = new GameObject("EarnCoins" + coins);
-                go.transform.parent = assets.transform;
-                var mission = go.AddComponent<TotalCurrencyEarnedMission>();
-                mission.type = CurrencyType.SoftCurrency;
-                mission.amount = coins;
-                mission.description = "Earn " + coins + " coins";
-                mission.reward = go.AddComponent<MissionReward>();
-                mission.reward.rewardType = MissionReward.MissionRewardType.SOFT_CURRENCY;
-                mission.reward.rewardAmount = reward;
-                return mission;
-            }
-            var collectorAsset = new GameObject("Collector");
-            collectorAsset.transform.parent = assets.transform;
-            var collector = collectorAsset.AddComponent<Achievement>();
-            collector.id = "collector";
-            collector.missions = new[] { Step(100, 50), Step(300, 150) };
+                // Prefab assets: active templates kept out of the running scene.
+                var assets = new GameObject("Assets");
+                assets.SetActive(false);
+                Mission Step(int coins, int reward)
+                {
+                    var go = new GameObject("EarnCoins" + coins);
+                    go.transform.parent = assets.transform;
+                    var mission = go.AddComponent<TotalCurrencyEarnedMission>();
+                    mission.type = CurrencyType.SoftCurrency;
+                    mission.amount = coins;
+                    mission.description = "Earn " + coins + " coins";
+                    mission.reward = go.AddComponent<MissionReward>();
+                    mission.reward.rewardType = MissionReward.MissionRewardType.SOFT_CURRENCY;
+                    mission.reward.rewardAmount = reward;
+                    return mission;
+                }
+                var collectorAsset = new GameObject("Collector");
+                collectorAsset.transform.parent = assets.transform;
+                var collector = collectorAsset.AddComponent<Achievement>();
+                collector.id = "collector";
+                collector.missions = new[] { Step(100, 50), Step(300, 150) };
+                // The static component of the first scene that holds the achievements.
+                PlacedPrefab("StaticPrefabs/MissionController_v1", go => go.AddComponent<MissionController>().achievements = new[] { collector });
+            });
 
-            // The static components of the first scene, then the achievements panel with one row.
-            Prefab("MissionController", go => go.AddComponent<MissionController>().achievements = new[] { collector });
-            Prefab("GlobalPlayerStats", go => go.AddComponent<GlobalPlayerStats>());
+            // The achievements panel with one row.
             PlayMakerFSM panelFsm = null, rowFsm = null;
             AchivmentsPanelIntegration panel = null;
             AchivementsItemIntegration row = null;
@@ -102,7 +105,25 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void AStoryDialogShowsEachLineWithItsSpeakerUntilItEnds()
         {
-            ResultsAndUiScene.Start();
+            ResultsAndUiScene.Start(() => PlacedPrefab("StaticPrefabs/DialogSystem_v1", go =>
+            {
+                var dialogs = go.AddComponent<DialogSystem>();
+                var ui = go.AddComponent<DialogSystemUI>();
+                ui.dialogSystem = dialogs;
+                ui.camera = go.AddComponent<Camera>();
+                ui.uiCanvas = new GameObject("Canvas").AddComponent<Canvas>();
+                ui.uiCanvas.transform.SetParent(go.transform);
+                ui.characterName = Part<TMPro.TextMeshProUGUI>(ui.uiCanvas.transform, "Name");
+                ui.dialogText = Part<TMPro.TextMeshProUGUI>(ui.uiCanvas.transform, "Text");
+                ui.leftSidePortrait = Part<UnityEngine.UI.RawImage>(ui.uiCanvas.transform, "LeftPortrait");
+                ui.rightSidePortrait = Part<UnityEngine.UI.RawImage>(ui.uiCanvas.transform, "RightPortrait");
+                ui.leftSidePortrait.gameObject.AddComponent<ChangePositionOnOrientationChange>();
+                ui.rightSidePortrait.gameObject.AddComponent<ChangePositionOnOrientationChange>();
+                ui.leftSideSpeechIndicator = Part<RectTransform>(ui.uiCanvas.transform, "LeftBubble").gameObject;
+                ui.rightSideSpeechIndicator = Part<RectTransform>(ui.uiCanvas.transform, "RightBubble").gameObject;
+                ui.speechBubbleFrame = Part<RectTransform>(ui.uiCanvas.transform, "Bubble");
+                ui.changePositionOnOrientationChange = ui.speechBubbleFrame.gameObject.AddComponent<ChangePositionOnOrientationChange>();
+            }));
             // The riders' prefabs in the game's Resources.
             foreach (string rider in new[] { "Chimp", "Coach" })
             {
@@ -111,28 +132,10 @@ namespace QuaraVio.Tests.Game
                 prefab.AddComponent<Character>();
                 Resources.PlaceForTests("Characters/" + rider, prefab);
             }
-            DialogSystem system = null;
-            TMPro.TextMeshProUGUI speaker = null, text = null;
-            UnityEngine.UI.RawImage left = null, right = null;
-            Prefab("DialogSystem", go =>
-            {
-                system = go.AddComponent<DialogSystem>();
-                var ui = go.AddComponent<DialogSystemUI>();
-                ui.dialogSystem = system;
-                ui.camera = go.AddComponent<Camera>();
-                ui.uiCanvas = new GameObject("Canvas").AddComponent<Canvas>();
-                ui.uiCanvas.transform.SetParent(go.transform);
-                ui.characterName = speaker = Part<TMPro.TextMeshProUGUI>(ui.uiCanvas.transform, "Name");
-                ui.dialogText = text = Part<TMPro.TextMeshProUGUI>(ui.uiCanvas.transform, "Text");
-                ui.leftSidePortrait = left = Part<UnityEngine.UI.RawImage>(ui.uiCanvas.transform, "LeftPortrait");
-                ui.rightSidePortrait = right = Part<UnityEngine.UI.RawImage>(ui.uiCanvas.transform, "RightPortrait");
-                left.gameObject.AddComponent<ChangePositionOnOrientationChange>();
-                right.gameObject.AddComponent<ChangePositionOnOrientationChange>();
-                ui.leftSideSpeechIndicator = new GameObject("LeftBubble");
-                ui.rightSideSpeechIndicator = new GameObject("RightBubble");
-                ui.speechBubbleFrame = Part<RectTransform>(ui.uiCanvas.transform, "Bubble");
-                ui.changePositionOnOrientationChange = ui.speechBubbleFrame.gameObject.AddComponent<ChangePositionOnOrientationChange>();
-            });
+            var system = Quavarel.Resolve<DialogSystem>();
+            var shown = system.GetComponent<DialogSystemUI>();
+            TMPro.TextMeshProUGUI speaker = shown.characterName, text = shown.dialogText;
+            UnityEngine.UI.RawImage left = shown.leftSidePortrait, right = shown.rightSidePortrait;
             var definition = Prefab("IntroDialog", go =>
             {
                 var sequence = go.AddComponent<DialogSequence>();

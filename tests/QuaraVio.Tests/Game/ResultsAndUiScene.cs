@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
-using QuaraVio.Contracts.Trace;
 using QuaraVio.Core;
-using QuaraVio.Core.Trace;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.Tests.Core;
@@ -11,34 +8,23 @@ using UnityEngine;
 namespace QuaraVio.Tests.Game
 {
     /// <summary>
-    /// Starts the game's first scene with GameSetup composing every service, as the host does;
-    /// only the static components a test names are created (the rest need prefabs that are not
-    /// written), and the trace is a plain one instead of the analytics SDK. Preferences, the saved
-    /// profile and the pause state start fresh.
+    /// Starts the game's first scene as the host does: GameSetup composes every service and creates
+    /// its static components, each from its prefab where a test has placed one at its Resources
+    /// path (after the scene is cleared, before GameSetup starts), else on a new object.
+    /// Preferences, the saved profile and the pause state start fresh.
     /// </summary>
     internal static class ResultsAndUiScene
     {
-        class Setup : GameSetup
+        /// <summary>
+        /// Starts with no prefab placed. The static component types the race tests name are
+        /// accepted and not used: GameSetup creates them all.
+        /// </summary>
+        public static GameObject Start(params Type[] staticComponents)
         {
-            internal static Type[] StaticComponents = new Type[0];
-
-            protected override List<SetupStaticPrefab> CreateStaticPrefabList()
-            {
-                var list = new List<SetupStaticPrefab>();
-                foreach (Type type in StaticComponents)
-                {
-                    list.Add(new SetupStaticPrefab { ComponentType = type });
-                }
-                return list;
-            }
-
-            protected override ITrace CreateTraceProvider()
-            {
-                return new C2Trace();
-            }
+            return Start((Action)null);
         }
 
-        public static GameObject Start(params Type[] staticComponents)
+        public static GameObject Start(Action placePrefabs)
         {
             PlayerPrefs.DeleteAll();
             // The profile manager keeps the profile it loaded for the whole process: a new player
@@ -49,20 +35,26 @@ namespace QuaraVio.Tests.Game
                 Profiles.CurrentRaceEventProfile = null;
                 Profiles.CurrentTournamentProfile = null;
             }
-            return Restart(staticComponents);
+            return Restart(placePrefabs);
+        }
+
+        /// <summary>Restarts with no prefab placed; the types are accepted and not used, as for Start.</summary>
+        public static GameObject Restart(params Type[] staticComponents)
+        {
+            return Restart((Action)null);
         }
 
         /// <summary>Starts the first scene again, keeping what the player saved.</summary>
-        public static GameObject Restart(params Type[] staticComponents)
+        public static GameObject Restart(Action placePrefabs)
         {
             EngineLoop.Reset();
             Application.internetReachability = NetworkReachability.NotReachable;
             // As in a new process, the experience manager GameSetup makes finds no table
             // repository of an earlier scene.
             Quavarel.UnregisterSingleton<IRepositoryExperienceTables>();
-            Setup.StaticComponents = staticComponents;
+            placePrefabs?.Invoke();
             var setup = new GameObject("GameSetup");
-            setup.AddComponent<Setup>();
+            setup.AddComponent<GameSetup>();
             PauseGame.Unpause();
             return setup;
         }

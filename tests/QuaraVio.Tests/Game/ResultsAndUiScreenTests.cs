@@ -21,6 +21,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static QuaraVio.Tests.Game.ResultsAndUiScene;
+using static QuaraVio.Tests.Game.StartAndDataScene;
 
 namespace QuaraVio.Tests.Game
 {
@@ -32,20 +33,20 @@ namespace QuaraVio.Tests.Game
 
         public DialogTests()
         {
-            ResultsAndUiScene.Start();
             // The confirm dialog prefab: the view on its root, the FSM panel that shows it below.
-            Prefab("ConfirmDialog", go =>
+            ResultsAndUiScene.Start(() => PlacedPrefab("StaticPrefabs/ConfirmDialog_v2_PREF", go =>
             {
-                dialog = go.AddComponent<DialogView>();
+                var view = go.AddComponent<DialogView>();
                 Prefab("Message", child =>
                 {
                     var integration = child.AddComponent<MessageDialogIntegration>();
-                    fsm = Fsm(child.transform);
-                    integration.mainFSM = fsm;
-                    integration.dialogView = dialog;
-                    dialog.messageDialogIntegration = integration;
+                    integration.mainFSM = Fsm(child.transform);
+                    integration.dialogView = view;
+                    view.messageDialogIntegration = integration;
                 }, go.transform);
-            });
+            }));
+            dialog = UnityEngine.Object.FindObjectOfType<DialogView>();
+            fsm = dialog.messageDialogIntegration.mainFSM;
             EngineLoop.Step();
         }
 
@@ -97,22 +98,20 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void G28_TheSettingsPanelShowsAndKeepsThePlayersChoices()
         {
-            ResultsAndUiScene.Start();
-            SettingsViewModel model = null;
-            SettingsIntegration integration = null;
-            PlayMakerFSM fsm = null;
-            var panel = Prefab("Settings", go =>
+            ResultsAndUiScene.Start(() => PlacedPrefab("StaticPrefabs/Settings_v2_PREF", go =>
             {
-                model = go.AddComponent<SettingsViewModel>();
+                var viewModel = go.AddComponent<SettingsViewModel>();
                 Prefab("Panel", child =>
                 {
-                    integration = child.AddComponent<SettingsIntegration>();
-                    fsm = Fsm(child.transform);
-                    integration.mainFSM = fsm;
-                    integration.settingsViewModel = model;
+                    var panel = child.AddComponent<SettingsIntegration>();
+                    panel.mainFSM = Fsm(child.transform);
+                    panel.settingsViewModel = viewModel;
                 }, go.transform);
                 go.AddComponent<SettingsView>();
-            });
+            }));
+            SettingsViewModel model = SettingsViewModel.Instance;
+            SettingsIntegration integration = model.GetComponentInChildren<SettingsIntegration>();
+            PlayMakerFSM fsm = integration.mainFSM;
             EngineLoop.Step();
 
             Quavarel.Resolve<SettingsView>().ShowPanel();
@@ -209,8 +208,7 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void ANewerPublishedVersionAsksForTheUpdateAndOpensTheStore()
         {
-            DialogView dialog = null;
-            Prefab("ConfirmDialog", go => dialog = go.AddComponent<DialogView>());
+            var dialog = UnityEngine.Object.FindObjectOfType<DialogView>();
             string file = System.IO.Path.Combine(Application.persistentDataPath, "version.android.txt");
             System.IO.File.WriteAllText(file, "1.2,https://play.example/store/nitro");
             int opened = Application.OpenedURLs.Count;
@@ -231,11 +229,6 @@ namespace QuaraVio.Tests.Game
     /// <summary>G21: view-model bindings and value converters.</summary>
     public class BindingTests
     {
-        public BindingTests()
-        {
-            ResultsAndUiScene.Start();
-        }
-
         static T Label<T>(Transform row, string name, out ViewModelPropertyBaseBinding binding, string path, float updateRate = 0f, ValueConverterBase converter = null)
             where T : Component
         {
@@ -261,6 +254,7 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void G21_AStoreRowShowsItsItemThroughBindingsAndConverters()
         {
+            ResultsAndUiScene.Start();
             var rocket = new SingleStoreItem { Id = "rocket", ItemName = "Rocket", Price = new Currency { Type = (int)CurrencyType.SoftCurrency, CurrencyUnits = 30 } };
             rocket.PurchasedTime = DateTime.Now;
             rocket.TimeToDeliverItem = DateTime.MinValue + TimeSpan.FromMinutes(60);
@@ -294,19 +288,18 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void AViewBindsItsLabelsToItsPropertiesAndHiddenOnesOnlyWhenAskedTo()
         {
-            UnityEngine.UI.Text title = null, message = null, ok = null;
-            ViewModelPropertyBaseBinding okBinding = null;
-            DialogView dialog = null;
-            Prefab("ConfirmDialog", go =>
+            ResultsAndUiScene.Start(() => PlacedPrefab("StaticPrefabs/ConfirmDialog_v2_PREF", go =>
             {
-                title = Label<UnityEngine.UI.Text>(go.transform, "Title", out _, "TitleLabel");
-                message = Label<UnityEngine.UI.Text>(go.transform, "Message", out _, "DialogLabel");
-                ok = Label<UnityEngine.UI.Text>(go.transform, "Ok", out okBinding, "OkLabel");
+                Label<UnityEngine.UI.Text>(go.transform, "Title", out _, "TitleLabel");
+                var message = Label<UnityEngine.UI.Text>(go.transform, "Message", out _, "DialogLabel");
+                var ok = Label<UnityEngine.UI.Text>(go.transform, "Ok", out ViewModelPropertyBaseBinding okBinding, "OkLabel");
                 message.gameObject.SetActive(false);
                 ok.gameObject.SetActive(false);
-                dialog = go.AddComponent<DialogView>();
-                Set(dialog, "updatableInvisibleBindings", new[] { okBinding });
-            });
+                Set(go.AddComponent<DialogView>(), "updatableInvisibleBindings", new[] { okBinding });
+            }));
+            var dialog = UnityEngine.Object.FindObjectOfType<DialogView>();
+            UnityEngine.UI.Text Shown(string label) => dialog.transform.Find(label).GetComponent<UnityEngine.UI.Text>();
+            UnityEngine.UI.Text title = Shown("Title"), message = Shown("Message"), ok = Shown("Ok");
 
             dialog.ShowDialog("Quit", "Leave the race?", "Yes", "No", true, null);
 
@@ -328,14 +321,14 @@ namespace QuaraVio.Tests.Game
 
         public MapScreenTests()
         {
-            ResultsAndUiScene.Start();
-            new RepositoryMapInfoList().DeleteById(string.Empty);
-            Prefab("LoadingScreen", go =>
+            ResultsAndUiScene.Start(() => PlacedPrefab("StaticPrefabs/LoadingScreen_v3_PREF", go =>
             {
                 var loading = go.AddComponent<LoadScreenController>();
                 loading.root = new GameObject("Root");
+                loading.root.transform.SetParent(go.transform);
                 loading.mainFSM = Fsm(go.transform);
-            });
+            }));
+            new RepositoryMapInfoList().DeleteById(string.Empty);
         }
 
         /// <summary>Three points in a row; the player races at the middle one; the last needs level 3 and 2 cups.</summary>
@@ -400,7 +393,7 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void OnTheMapTheBackKeyAsksToQuitAndOkQuits()
         {
-            var dialog = Prefab("ConfirmDialog", go => go.AddComponent<DialogView>()).GetComponent<DialogView>();
+            var dialog = UnityEngine.Object.FindObjectOfType<DialogView>();
             PlayMakerFSM hud = null;
             Prefab("MapHUD", go =>
             {

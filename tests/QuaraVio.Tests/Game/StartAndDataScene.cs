@@ -1,3 +1,4 @@
+using System;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.Core;
 using UnityEngine;
@@ -16,6 +17,20 @@ namespace QuaraVio.Tests.Game
             GameSetup setup = new GameObject("GameSetup").AddComponent<GameSetup>();
             EngineLoop.Run(2);
             return setup;
+        }
+
+        /// <summary>
+        /// A prefab asset at its Resources path, built inactive with its components and their
+        /// serialized fields; what loads it gets a copy that comes alive in the scene.
+        /// </summary>
+        public static GameObject PlacedPrefab(string path, Action<GameObject> build)
+        {
+            var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+            go.SetActive(false);
+            build(go);
+            Resources.PlaceForTests(path, go);
+            go.SetActive(true);
+            return go;
         }
 
         /// <summary>The profile service with a fresh default profile (the saved one deleted).</summary>

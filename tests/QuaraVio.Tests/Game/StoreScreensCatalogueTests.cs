@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Store;
-using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
 using QuaraVio.Store.Controllers;
@@ -24,10 +23,9 @@ namespace QuaraVio.Tests.Game
             profiles = Quavarel.Resolve<ProfileManager>();
         }
 
-        /// <summary>The map scene's discount manager and push service, with the given pushed deals.</summary>
+        /// <summary>The map scene's discount manager, with the given deals pushed to the game's push service.</summary>
         static DiscountManager Discounts(Dictionary<string, object> pushedDeals)
         {
-            new GameObject("OneSignal").AddComponent<OneSignalController>();
             EngineLoop.Step();
             OneSignal.ReceiveNotificationForTests("Deals", pushedDeals, true);
             var discounts = new GameObject("DiscountManager").AddComponent<DiscountManager>();
@@ -43,11 +41,13 @@ namespace QuaraVio.Tests.Game
             File.WriteAllText(path, "<Vehicle_Items><VERSION>1.0.0</VERSION>" + rows + "</Vehicle_Items>");
         }
 
+        /// <summary>The game's catalogue, reloaded with the balance data and deals now at hand.</summary>
         static StoreCatalogController Catalogue()
         {
-            new GameObject("StoreCatalogController").AddComponent<StoreCatalogController>();
+            var catalogue = Quavarel.Resolve<StoreCatalogController>();
+            catalogue.ReloadCatalog();
             EngineLoop.Run(10);
-            return Quavarel.Resolve<StoreCatalogController>();
+            return catalogue;
         }
 
         [Fact]
@@ -80,10 +80,8 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void APushedDealIsSavedAndStillGivenInTheNextSession()
         {
-            DiscountManager firstSession = Discounts(new Dictionary<string, object> { { "Desert Racer", 0.2f } });
-            UnityEngine.Object.Destroy(firstSession.gameObject);
-            UnityEngine.Object.Destroy(OneSignalController.Instance.gameObject);
-            EngineLoop.Step();
+            Discounts(new Dictionary<string, object> { { "Desert Racer", 0.2f } });
+            StoreScene.Restart();
 
             DiscountManager nextSession = Discounts(null);
 

@@ -4,10 +4,8 @@ using System.Linq;
 using Heyzap;
 using Prime31;
 using QuaraVio.Core;
-using QuaraVio.NitroChimpWT.Adapters.Components.Android;
 using QuaraVio.NitroChimpWT.Adapters.Repository;
 using QuaraVio.NitroChimpWT.Adapters.Store;
-using QuaraVio.NitroChimpWT.UI.Settings.ViewModels;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Model;
@@ -92,8 +90,6 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void TheBundlePreviewReportsAPaidPurchaseWithItsCardsAndAnUnpaidOneAsFailed()
         {
-            new GameObject("AppsFlyer").AddComponent<AppsFlyerAndroid>();
-            new GameObject("StoreCatalogController").AddComponent<StoreCatalogController>();
             QueuePurchase(bundle, "Starter bundle");
 
             // The IAP store panel with its bundle tab, one row and the bundle preview, as its prefab holds them.
@@ -152,28 +148,21 @@ namespace QuaraVio.Tests.Game
 
         public StoreScreensOutsideRewardTests()
         {
-            StoreScene.Start();
+            StoreScene.Start(() =>
+            {
+                StoreScene.PlaceAdsPrefabs();
+                StartAndDataScene.PlacedPrefab("StaticPrefabs/CustomRewardEffectController", go =>
+                    go.AddComponent<RewardEffectController>().customRewardFMS = go.AddComponent<PlayMakerFSM>());
+            });
             resources = Quavarel.Resolve<ProfileManager>().CurrentPlayerProfile.Resources;
-            // The static components GameSetup creates, from their prefabs.
-            new GameObject("OneSignal").AddComponent<OneSignalController>();
-            var rewardsObject = new GameObject("CustomRewardEffectController");
-            rewardsObject.SetActive(false);
-            rewardPanel = rewardsObject.AddComponent<PlayMakerFSM>();
-            rewardsObject.AddComponent<RewardEffectController>().customRewardFMS = rewardPanel;
-            rewardsObject.SetActive(true);
+            rewardPanel = RewardEffectController.Instance.customRewardFMS;
             EngineLoop.Step();
         }
 
         [Fact]
         public void AVideoPushRewardsOnceTheVideoIsWatchedAndALaterGemPushStillRewards()
         {
-            new GameObject("Settings").AddComponent<SettingsViewModel>();
-            var adsObject = new GameObject("IncentivicedAds");
-            adsObject.SetActive(false);
-            var ads = adsObject.AddComponent<AdsIntegration>();
-            ads.mainFSM = adsObject.AddComponent<PlayMakerFSM>();
-            ads.addOfferFSM = adsObject.AddComponent<PlayMakerFSM>();
-            adsObject.SetActive(true);
+            AdsIntegration ads = AdsIntegration.Instance;
             // On the map the ads integration loads its video.
             ads.StartAdOfferEvaluation();
             EngineLoop.Run(2);

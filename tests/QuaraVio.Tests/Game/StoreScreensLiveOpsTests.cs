@@ -133,25 +133,32 @@ namespace QuaraVio.Tests.Game
             Assert.Single(PendingDailyReminders().Except(earlierReminders));
         }
 
-        /// <summary>Serves the live-ops events file with the chili event ending at the time given; the game reads it on its start.</summary>
-        static UserEngagementEventsManager ServeChiliEvent(ServedWeb web, DateTime end)
+        /// <summary>Serves the live-ops events file with the chili event ending at the time given.</summary>
+        static void ServeChiliEvent(ServedWeb web, DateTime end)
         {
             web.Serve("https://config.example/files/EventsConfigFile.txt", string.Format(
                 "<events><extraChiliEvent multiplicator=\"2\" startDate=\"{0:s}\" endDate=\"{1:s}\"/></events>", DateTime.Now.AddHours(-1), end));
-            var events = new GameObject("UserEngagementController").AddComponent<UserEngagementEventsManager>();
+        }
+
+        /// <summary>The chili store on the map, once the game has read the events file on its start.</summary>
+        static (ConsumableItemInventoryIntegration chilies, StoreListItem row) ChiliStoreOnTheMap()
+        {
             EngineLoop.Run(3);
-            return events;
+            new GameObject("StoreViewModel").AddComponent<StoreViewModel>().LoadStoreItemsFilteredByCategory(StoreCategory.PowerUps);
+            var store = StoreScreensTests.ChiliStore();
+            store.row.SetItem(0);
+            return store;
         }
 
         [Fact]
         public void WhileTheServedChiliEventRunsAChiliPackRowBuysAsManyPacksAsItsMultiplier()
         {
             using var web = new ServedWeb();
-            UserEngagementEventsManager events = ServeChiliEvent(web, DateTime.Now.AddHours(1));
+            ServeChiliEvent(web, DateTime.Now.AddHours(1));
+            StoreScene.Start();
+            StoreScene.LevelOne();
             profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity = 100;
-            new GameObject("StoreViewModel").AddComponent<StoreViewModel>().LoadStoreItemsFilteredByCategory(StoreCategory.PowerUps);
-            var (chilies, row) = StoreScreensTests.ChiliStore();
-            row.SetItem(0);
+            var (chilies, row) = ChiliStoreOnTheMap();
 
             row.CompareItem();
             EngineLoop.Run(5);
@@ -159,9 +166,9 @@ namespace QuaraVio.Tests.Game
             Assert.Equal("6", chilies.badgeLabel.text);
 
             // The next launch reads an event that has ended.
-            UnityEngine.Object.Destroy(events.gameObject);
-            EngineLoop.Step();
             ServeChiliEvent(web, DateTime.Now.AddMinutes(-1));
+            StoreScene.Restart();
+            (chilies, row) = ChiliStoreOnTheMap();
             row.CompareItem();
             EngineLoop.Run(5);
             Assert.Equal(10f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DeltaDNA;
 using QuaraVio.Core;
-using QuaraVio.NitroChimpWT.Adapters.Components.Android;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.Tests.Core;
 using UnityEngine;
@@ -20,27 +19,28 @@ namespace QuaraVio.Tests.Game
 
         public StoreScreensPromotionTests()
         {
-            StoreScene.Start();
-            profiles = Quavarel.Resolve<ProfileManager>();
-            new GameObject("AppsFlyer").AddComponent<AppsFlyerAndroid>();
-
             // The promotion system prefab: the controller and its panel, the promotions with their rewards, an item of the hub.
-            var system = new GameObject("PromotionSystemParent");
-            system.SetActive(false);
-            var controller = system.AddComponent<PromotionsController>();
-            panel = system.AddComponent<PromotionsPanelIntegration>();
-            panel.mainFSM = system.AddComponent<PlayMakerFSM>();
-            panel.BadgeFMS = new GameObject("Badge").AddComponent<PlayMakerFSM>();
-            panel.promoItem = system.AddComponent<PromotionItem>();
-            likeUs = Promotion<LikeUsPromotion>(system, global::Promotion.PromotionType.LIKE_US, PromotionReward.PromotionRewardType.SOFT_CURRENCY, 50);
-            var rateUs = Promotion<RateUsPromotion>(system, global::Promotion.PromotionType.RATE_US, PromotionReward.PromotionRewardType.HARD_CURRENCY, 5);
-            Inspector.Set(rateUs, "androidUrl", "https://play.example/store/apps/details?id=quaravio");
-            controller.promotions = new List<Promotion> { likeUs, rateUs };
-            var item = new GameObject("LikeUsItem");
-            item.transform.parent = system.transform;
-            likeUsItem = item.AddComponent<PromotionItemIntegration>();
-            likeUsItem.itemFSM = item.AddComponent<PlayMakerFSM>();
-            system.SetActive(true);
+            StoreScene.Start(() => StartAndDataScene.PlacedPrefab("StaticPrefabs/PromotionSystemParent", system =>
+            {
+                var controller = system.AddComponent<PromotionsController>();
+                var hub = system.AddComponent<PromotionsPanelIntegration>();
+                hub.mainFSM = system.AddComponent<PlayMakerFSM>();
+                var badge = new GameObject("Badge");
+                badge.transform.parent = system.transform;
+                hub.BadgeFMS = badge.AddComponent<PlayMakerFSM>();
+                hub.promoItem = system.AddComponent<PromotionItem>();
+                var like = Promotion<LikeUsPromotion>(system, global::Promotion.PromotionType.LIKE_US, PromotionReward.PromotionRewardType.SOFT_CURRENCY, 50);
+                var rateUs = Promotion<RateUsPromotion>(system, global::Promotion.PromotionType.RATE_US, PromotionReward.PromotionRewardType.HARD_CURRENCY, 5);
+                Inspector.Set(rateUs, "androidUrl", "https://play.example/store/apps/details?id=quaravio");
+                controller.promotions = new List<Promotion> { like, rateUs };
+                var item = new GameObject("LikeUsItem");
+                item.transform.parent = system.transform;
+                item.AddComponent<PromotionItemIntegration>().itemFSM = item.AddComponent<PlayMakerFSM>();
+            }));
+            profiles = Quavarel.Resolve<ProfileManager>();
+            panel = UnityEngine.Object.FindObjectOfType<PromotionsPanelIntegration>();
+            likeUsItem = panel.GetComponentInChildren<PromotionItemIntegration>();
+            likeUs = panel.GetComponentInChildren<LikeUsPromotion>();
             EngineLoop.Step();
         }
 

@@ -2,9 +2,7 @@ using System.Linq;
 using DeltaDNA;
 using Heyzap;
 using QuaraVio.Core;
-using QuaraVio.NitroChimpWT.Adapters.Components.Android;
 using QuaraVio.NitroChimpWT.UI;
-using QuaraVio.NitroChimpWT.UI.Settings.ViewModels;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Model;
@@ -23,32 +21,26 @@ namespace QuaraVio.Tests.Game
 
         public StoreScreensRewardTests()
         {
-            StoreScene.Start();
+            // The static components GameSetup creates for the map, the rewarded video and the surprise box from their prefabs.
+            StoreScene.Start(() =>
+            {
+                StoreScene.PlaceAdsPrefabs();
+                StartAndDataScene.PlacedPrefab("StaticPrefabs/SurpriseBoxUI", go =>
+                {
+                    var surpriseBox = go.AddComponent<GatchaBoxIntegration>();
+                    surpriseBox.mainFSM = go.AddComponent<PlayMakerFSM>();
+                    surpriseBox.rewardFSM = go.AddComponent<PlayMakerFSM>();
+                });
+            });
             StoreScene.LevelOne();
             profiles = Quavarel.Resolve<ProfileManager>();
+            ads = AdsIntegration.Instance;
+            box = UnityEngine.Object.FindObjectOfType<GatchaBoxIntegration>();
+            dialog = UnityEngine.Object.FindObjectOfType<DialogView>();
 
             // A new process: no balance table is loaded until the map's balance data manager reads the shipped ones.
             GlobalBalanceDataManager.ClearData();
-
-            // The static components GameSetup creates for the map, from their prefabs.
             new GameObject("BalanceData").AddComponent<GlobalBalanceDataManager>();
-            new GameObject("AppsFlyer").AddComponent<AppsFlyerAndroid>();
-            new GameObject("LevelManager").AddComponent<LevelManager>();
-            new GameObject("Settings").AddComponent<SettingsViewModel>();
-            dialog = new GameObject("ConfirmDialog").AddComponent<DialogView>();
-            new GameObject("GatchaRewardController").AddComponent<GatchaRewardController>();
-            var adsObject = new GameObject("IncentivicedAds");
-            adsObject.SetActive(false);
-            ads = adsObject.AddComponent<AdsIntegration>();
-            ads.mainFSM = adsObject.AddComponent<PlayMakerFSM>();
-            ads.addOfferFSM = adsObject.AddComponent<PlayMakerFSM>();
-            adsObject.SetActive(true);
-            var boxObject = new GameObject("SurpriseBoxUI");
-            boxObject.SetActive(false);
-            box = boxObject.AddComponent<GatchaBoxIntegration>();
-            box.mainFSM = boxObject.AddComponent<PlayMakerFSM>();
-            box.rewardFSM = boxObject.AddComponent<PlayMakerFSM>();
-            boxObject.SetActive(true);
             EngineLoop.Run(5);
         }
 

@@ -1,8 +1,10 @@
-using System.Collections.Generic;
+using System;
 using System.IO;
 using QuaraVio.NitroChimpWT.Adapters.Legal;
 using QuaraVio.Contracts.Store;
 using QuaraVio.Core;
+using QuaraVio.NitroChimpWT.UI;
+using QuaraVio.NitroChimpWT.UI.Settings.ViewModels;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
@@ -12,21 +14,14 @@ using UnityEngine;
 namespace QuaraVio.Tests.Game
 {
     /// <summary>
-    /// The game's first scene for the store tests: GameSetup composes the services as it does on
-    /// a device (its static components are left out; each test builds the ones its screen needs),
-    /// on a fresh device (no saved preferences, a new player profile).
+    /// The game's first scene for the store tests: GameSetup composes the services and creates its
+    /// static components as on a device, each from its prefab where a test has placed one at its
+    /// Resources path (after the scene is cleared, before GameSetup starts), on a fresh device (no
+    /// saved preferences, a new player profile).
     /// </summary>
     internal static class StoreScene
     {
-        class StoreSetup : GameSetup
-        {
-            protected override List<SetupStaticPrefab> CreateStaticPrefabList()
-            {
-                return new List<SetupStaticPrefab>();
-            }
-        }
-
-        public static GameObject Start()
+        public static GameObject Start(Action placePrefabs = null)
         {
             EngineLoop.Reset();
             PlayerPrefs.DeleteAll();
@@ -43,13 +38,42 @@ namespace QuaraVio.Tests.Game
             new ProfileManager().CurrentPlayerProfile = null;
             Quavarel.UnregisterSingleton<ICurrencyBag>();
             Quavarel.UnregisterSingleton<IInventoryBag>();
+            return Launch(placePrefabs);
+        }
+
+        /// <summary>The player quits the game and launches it again on the same device, keeping what it saved.</summary>
+        public static GameObject Restart(Action placePrefabs = null)
+        {
+            EngineLoop.Broadcast("OnApplicationQuit");
+            EngineLoop.Reset();
+            return Launch(placePrefabs);
+        }
+
+        static GameObject Launch(Action placePrefabs)
+        {
             // A new process: the experience manager finds no table repository until GameSetup registers one.
             Quavarel.UnregisterSingleton<IRepositoryExperienceTables>();
-
+            placePrefabs?.Invoke();
             var setup = new GameObject("GameSetup");
-            setup.AddComponent<StoreSetup>();
+            setup.AddComponent<GameSetup>();
             Quavarel.Resolve<ProfileManager>().LoadCurrentPlayerProfile();
             return setup;
+        }
+
+        /// <summary>The rewarded-video prefab with its two FSMs, and the settings prefab whose view model mutes the game during a video.</summary>
+        public static void PlaceAdsPrefabs()
+        {
+            StartAndDataScene.PlacedPrefab("StaticPrefabs/IncentivicedAds_v2", go =>
+            {
+                var ads = go.AddComponent<AdsIntegration>();
+                ads.mainFSM = go.AddComponent<PlayMakerFSM>();
+                ads.addOfferFSM = go.AddComponent<PlayMakerFSM>();
+            });
+            StartAndDataScene.PlacedPrefab("StaticPrefabs/Settings_v2_PREF", go =>
+            {
+                go.AddComponent<SettingsViewModel>();
+                go.AddComponent<SettingsView>();
+            });
         }
 
         /// <summary>The map reads a new player's level (1) from the game's experience table.</summary>
