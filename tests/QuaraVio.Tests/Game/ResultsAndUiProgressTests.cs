@@ -125,7 +125,7 @@ namespace QuaraVio.Tests.Game
                 ui.changePositionOnOrientationChange = ui.speechBubbleFrame.gameObject.AddComponent<ChangePositionOnOrientationChange>();
             }));
             // The riders' prefabs in the game's Resources.
-            foreach (string rider in new[] { "Chimp", "Coach" })
+            foreach (string rider in new[] { "Rider", "Coach" })
             {
                 var prefab = new GameObject(rider);
                 prefab.AddComponent<Animator>();
@@ -139,8 +139,8 @@ namespace QuaraVio.Tests.Game
             var definition = Prefab("IntroDialog", go =>
             {
                 var sequence = go.AddComponent<DialogSequence>();
-                sequence.dialogText = new TextAsset("<dialog><line character=\"Chimp\" line=\"Ready?\"/><line character=\"Coach\" line=\"Go!\" side=\"R\"/></dialog>");
-                sequence.actors = new[] { Actor("Chimp"), Actor("Coach") };
+                sequence.dialogText = new TextAsset("<dialog><line character=\"Rider\" line=\"Ready?\"/><line character=\"Coach\" line=\"Go!\" side=\"R\"/></dialog>");
+                sequence.actors = new[] { Actor("Rider"), Actor("Coach") };
                 sequence.startOnSequenceLoaded = true;
                 sequence.AutoDestroy = true;
             });
@@ -150,7 +150,7 @@ namespace QuaraVio.Tests.Game
 
             Quavarel.Resolve<DialogSystem>().LoadDialog(definition.GetComponent<DialogSequence>());
 
-            Assert.Equal("Chimp", speaker.text);
+            Assert.Equal("Rider", speaker.text);
             Assert.Equal("Ready?", text.text);
             Assert.True(left.gameObject.activeSelf && !right.gameObject.activeSelf);
             Assert.Same(system.InstancedCharacters[0].rendertexture, left.texture);

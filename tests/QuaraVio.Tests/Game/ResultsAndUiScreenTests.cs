@@ -152,7 +152,7 @@ namespace QuaraVio.Tests.Game
         public void G36_TheNameIsEditedWithTheKeyboardWhilePausedAndSaved()
         {
             PlayerPrefs.SetInt("ShowUsername", 1);
-            Profiles.CurrentPlayerProfile.Name = "Nitro";
+            Profiles.CurrentPlayerProfile.Name = "Racer";
             UsernameViewModel model = null;
             TMPro.TextMeshProUGUI label = null;
             Prefab("UsernamePanel", go =>
@@ -165,10 +165,10 @@ namespace QuaraVio.Tests.Game
 
             model.Pause();
             Assert.True(PauseGame.IsGamePaused);
-            Assert.Equal("Nitro", label.text);
+            Assert.Equal("Racer", label.text);
 
             model.CallKeyboard();
-            Assert.Equal("Nitro", TouchScreenKeyboard.lastOpened.text);
+            Assert.Equal("Racer", TouchScreenKeyboard.lastOpened.text);
             TouchScreenKeyboard.lastOpened.text = "ValentinoRossi46";
             TouchScreenKeyboard.lastOpened.done = true;
             EngineLoop.Step();
@@ -210,7 +210,7 @@ namespace QuaraVio.Tests.Game
         {
             var dialog = UnityEngine.Object.FindObjectOfType<DialogView>();
             string file = System.IO.Path.Combine(Application.persistentDataPath, "version.android.txt");
-            System.IO.File.WriteAllText(file, "1.2,https://play.example/store/nitro");
+            System.IO.File.WriteAllText(file, "1.2,https://play.example/store/game");
             int opened = Application.OpenedURLs.Count;
 
             Prefab("ForceUpdate", go => go.AddComponent<ForceUpdateView>().urlAndroid = "file://" + file);
@@ -219,7 +219,7 @@ namespace QuaraVio.Tests.Game
             Assert.True(dialog.IsShowing);
             Assert.Equal("Version", dialog.TitleLabel);
             dialog.OkDialog();
-            Assert.Equal("https://play.example/store/nitro", Application.OpenedURLs[opened]);
+            Assert.Equal("https://play.example/store/game", Application.OpenedURLs[opened]);
         }
     }
 }
