@@ -1,5 +1,6 @@
 using QuaraVio.Core;
 using QuaraVio.Core.EventAggregator.Events;
+using QuaraVio.NitroChimpWTCore.ComponentAction.Movement;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Model;
@@ -17,7 +18,7 @@ namespace QuaraVio.Tests.Game
         public RaceCrashTests()
         {
             race = RaceRig.Race.Load();
-            bike = race.Player.Bike;
+            bike = race.Player;
         }
 
         [Fact]
@@ -77,7 +78,7 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void AfterThreeSecondsOfRacingABikeRunningIntoARivalBumpsItALaneOverAndWeakensIt()
         {
-            var rival = race.Rival.Bike;
+            var rival = race.Rival;
             BumpDetails bump = null;
             Quavarel.EventAggregator.GetEvent<VehicleBumpedDetailsEvent>().Subscribe(details => bump = details, true);
             race.Track.StartRace();
@@ -95,7 +96,7 @@ namespace QuaraVio.Tests.Game
             Assert.Same(bike, bump.vehicleDoingBump);
             // Equal strength and defence still weaken by the least amount, 0.1.
             Assert.Equal(0.1f, rival.BumpWeakness, 4);
-            Assert.Equal(NitroChimpWTCore.ComponentAction.Movement.LaneSwitch.LaneDown, race.Rival.Lanes.LaneSwitch);
+            Assert.Equal(LaneSwitch.LaneDown, RaceRig.Action<ChangeLaneSplineAction>(rival).LaneSwitch);
             Assert.True(rival.OnBumpCooldown);
         }
 

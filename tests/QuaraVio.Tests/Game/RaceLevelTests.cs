@@ -4,13 +4,15 @@ using QuaraVio.Core.EventAggregator.Events;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Interfaces;
+using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.NitroChimpWT.Map;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace QuaraVio.Tests.Game
 {
-    /// <summary>G10: the level and store scenes loaded by the static loaders of the first scene.</summary>
+    /// <summary>G10: the level and store scenes loaded by the static loaders of the first scene, from the map.</summary>
     public class RaceLevelTests
     {
         readonly List<int> sceneLoading = new List<int>();
@@ -24,27 +26,26 @@ namespace QuaraVio.Tests.Game
         }
 
         [Fact]
-        public void G10_AnEventIsPreparedInTheLoaderCacheAndItsTrackSceneReplacesTheCurrentOne()
+        public void G10_AnEventIsPreparedInTheLoaderCacheAndItsTrackSceneReplacesTheMap()
         {
-            var mapRoot = new GameObject("MapRoot");
-            var raceEvent = RaceRig.Event("Track01_SCN", 3, 3, "Rival1", "Rival2");
+            RaceEvent raceEvent = RaceRig.MapEvent();
 
             LevelManager.Instance.LoadEvent(raceEvent, false, true);
 
             var cache = Quavarel.Resolve<ILevelLoaderCache>();
             Assert.Same(raceEvent, cache.CurrentEvent);
-            Assert.Equal("Track01_SCN", cache.CurrentTrack.TrackSceneName);
-            // The event's laps and racers override the track's own.
-            Assert.Equal(3, cache.CurrentTrack.TotalLaps);
-            Assert.Equal(3, cache.CurrentTrack.TotalRacers);
-            Assert.Equal(new[] { "Rival1", "Rival2" }, System.Array.ConvertAll(cache.ComputerCharacters, c => c.Id));
-            Assert.Equal(2, cache.ComputerVehicles.Length);
+            Assert.Equal(raceEvent.EventTrack.Definition.TrackSceneName, cache.CurrentTrack.TrackSceneName);
+            // The event's laps override the track's own.
+            Assert.NotEqual(raceEvent.EventTrack.Definition.TotalLaps, raceEvent.TotalLaps);
+            Assert.Equal(raceEvent.TotalLaps, cache.CurrentTrack.TotalLaps);
+            Assert.Equal(new[] { raceEvent.EventCharacters[0].Definition.Id }, System.Array.ConvertAll(cache.ComputerCharacters, c => c.Id));
+            Assert.Single(cache.ComputerVehicles);
 
             // The loader clears the added scene roots, tag by tag, a frame or two each, first.
             EngineLoop.Run(40);
 
-            Assert.Equal("Track01_SCN", SceneManager.GetActiveScene().name);
-            Assert.True(mapRoot == null);
+            Assert.Equal(cache.CurrentTrack.TrackSceneName, SceneManager.GetActiveScene().name);
+            Assert.Null(Object.FindObjectOfType<NitroMapController>());
             Assert.NotNull(LevelManager.Instance);
             Assert.Contains(-1, sceneLoading);
             Assert.Equal(BackgroundProcessPhase.Init, phases[0]);

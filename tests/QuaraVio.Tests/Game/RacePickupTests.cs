@@ -3,6 +3,8 @@ using QuaraVio.Core.EventAggregator.Events;
 using QuaraVio.Core.PreAllocatedObjects;
 using QuaraVio.Core.SubActions;
 using QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions;
+using QuaraVio.NitroChimpWTCore.ComponentAction.Character;
+using QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Model;
@@ -17,11 +19,13 @@ namespace QuaraVio.Tests.Game
     {
         readonly RaceRig.Race race;
         readonly Motorcycle bike;
+        readonly PickupEffectsAction pickups;
 
         public RacePickupTests()
         {
-            race = RaceRig.Race.Load(null, PickupPool);
-            bike = race.Player.Bike;
+            race = RaceRig.Race.Load(PickupPool);
+            bike = race.Player;
+            pickups = RaceRig.Action<PickupEffectsAction>(bike);
             race.Go();
         }
 
@@ -85,15 +89,15 @@ namespace QuaraVio.Tests.Game
             Assert.False(box.GetComponent<BoxCollider>().enabled);
             Assert.Equal((int)PickupEffectType.SuperChilli, shown.ItemIndex);
             Assert.Equal(turbo + RaceActionRewards.ItemBoxPickupBoost, bike.TurboTimer, 3);
-            Assert.True(race.Player.Pickups.SelectedEffect);
-            Assert.Equal(1, race.Player.Pickups.CurrentSubActionActiveRemainingCount);
+            Assert.True(pickups.SelectedEffect);
+            Assert.Equal(1, pickups.CurrentSubActionActiveRemainingCount);
             Assert.False(bike.IsSuperChillOn);
 
             // The rider fires it: six seconds of super chilli, on the chilli layer.
             bike.ActionProcessor.ActionObjectEventAggregator.GetEvent<SubActionActivatedEvent>().Publish();
             Assert.True(bike.IsSuperChillOn);
             Assert.True(bike.ChilliTurboTimer >= 6f);
-            Assert.False(race.Player.Pickups.IsQueueWithActions);
+            Assert.False(pickups.IsQueueWithActions);
             EngineLoop.Step();
             Assert.Equal(14, bike.gameObject.layer);
 
@@ -111,7 +115,7 @@ namespace QuaraVio.Tests.Game
         {
             CrashDetail crash = null;
             Quavarel.EventAggregator.GetEvent<VehicleCrashedEvent>().Subscribe(detail => crash = detail, true);
-            var rival = race.Rival.Bike;
+            var rival = race.Rival;
             bike.transform.position = new Vector3(0f, 1f, 50f);
             rival.transform.position = new Vector3(1.5f, 1f, 60f);
 
@@ -134,8 +138,8 @@ namespace QuaraVio.Tests.Game
         {
             RunInto(Box(PickupEffectType.Chilli));
             RunInto(Box(PickupEffectType.SuperChilli));
-            Assert.Single(race.Player.Pickups.ActionFiredQueue);
-            Assert.Equal((int)PickupEffectType.Chilli, race.Player.Pickups.ActionFiredQueue.Peek().SubActionId);
+            Assert.Single(pickups.ActionFiredQueue);
+            Assert.Equal((int)PickupEffectType.Chilli, pickups.ActionFiredQueue.Peek().SubActionId);
 
             bike.ActionProcessor.ActionObjectEventAggregator.GetEvent<SubActionActivatedEvent>().Publish();
             Assert.True(bike.IsChilliTurboOn);

@@ -1,5 +1,6 @@
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Movement;
+using QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.GameInput;
@@ -9,26 +10,23 @@ using Xunit;
 
 namespace QuaraVio.Tests.Game
 {
-    /// <summary>G12: the player rides the bike through the race's input controls.</summary>
+    /// <summary>G12: the player rides the bike that LevelManager set up, through the race's input controls.</summary>
     public class RaceRidingTests
     {
         readonly RaceRig.Race race;
         readonly Motorcycle bike;
-        readonly GamepadInput gamepad;
-        readonly InputManager keyboard;
+        InputManager keyboard;
 
         public RaceRidingTests()
         {
-            race = RaceRig.Race.Load();
-            bike = race.Player.Bike;
-            // The race scene's keyboard and game pad receivers.
-            keyboard = new GameObject("Keyboard").AddComponent<InputManager>();
-            gamepad = new GameObject("Gamepad").AddComponent<GamepadInput>();
+            // The race scene's keyboard receiver.
+            race = RaceRig.Race.Load(() => keyboard = new GameObject("Keyboard").AddComponent<InputManager>());
+            bike = race.Player;
             race.Go();
         }
 
         [Fact]
-        public void G12_ThrottleBrakeLaneChangesAndBoostReachTheBikeThroughItsInputControl()
+        public void G12_TheKeyboardAndTouchControlsAccelerateBrakeChangeLaneWheelieAndBoost()
         {
             var config = (BikeConfig)bike.VehicleConfig;
 
@@ -39,19 +37,19 @@ namespace QuaraVio.Tests.Game
             Assert.True(config.BackWheels[0].motorTorque > 0f);
             Input.SetKey(KeyCode.D, false);
             // The keyboard receiver also sends "no lane change" on every frame, so it is taken
-            // away before the lane changes of the game pad and the touch controls.
-            Object.Destroy(keyboard.gameObject);
+            // away before the lane changes of the touch controls.
+            Object.DestroyImmediate(keyboard.gameObject);
 
-            // Braking cuts the drive and brakes both wheels with a quarter of the acceleration.
-            gamepad.Deaccelerate();
+            // Braking cuts the drive and brakes the front wheel (and the back) with a quarter of the acceleration.
+            TouchInput.Deaccelerate();
             Assert.Equal(0f, config.BackWheels[0].motorTorque);
             Assert.Equal(bike.Acceleration / 4f, config.FrontWheels[0].brakeTorque);
 
-            // A lane change moves the bike one sub lane to the right within the lane it rides (the
-            // one on whose spline it started), and its check point on the spline follows.
-            gamepad.ChangeLanesDown();
+            // A swipe moves the bike one sub lane to the right within the lane it rides (the one
+            // on whose spline it started), and its check point on the spline follows.
+            TouchInput.ChangeLanesDown();
             EngineLoop.Step();
-            gamepad.ChangeLanesNone();
+            TouchInput.ChangeLanesNone();
             EngineLoop.Run(2);
             Assert.Same(race.Track.TrackConfig.Lanes[0], bike.CurrentLane);
             Assert.Equal(RaceRig.SubLaneSeparation, bike.CurrentLaneOffset.x);
@@ -63,6 +61,18 @@ namespace QuaraVio.Tests.Game
             EngineLoop.Run(50);
             TouchInput.ChangeLanesNone();
             Assert.Equal(RaceRig.LaneRadius, bike.CurrentLaneOffset.x);
+
+            // A held wheelie lifts the front until it is let go. Wheel contact comes from the
+            // physics, which the stand-in does not run: the ground detector is taken off and the
+            // back wheel put on the road.
+            RaceRig.Action<ChangeSurfaceFrictionAction>(bike).IsActive = false;
+            bike.BackWheelGrounded = true;
+            TouchInput.DoWheelie();
+            EngineLoop.Run(20);
+            Assert.True(bike.IsDoingWheelie);
+            TouchInput.CancelWheelie();
+            EngineLoop.Step();
+            Assert.False(bike.IsDoingWheelie);
 
             // The boost spends the turbo the bike has gathered.
             bool boosted = false;
@@ -78,26 +88,28 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void ASurfaceHoldsWhileTheBikeIsOnItAndLeavingItReturnsToTheTracksOwnSurface()
         {
+            var surface = RaceRig.Action<ChangeSurfaceFrictionAction>(bike);
             var mud = new GameObject("MudPatch").AddComponent<SwitchSurfaceTrigger>();
             mud.SurfaceType = SurfaceType.Mud;
             var dirt = new GameObject("DirtPatch").AddComponent<SwitchSurfaceTrigger>();
             dirt.SurfaceType = SurfaceType.Dirt;
             var body = bike.GetComponent<BoxCollider>();
-            Assert.Equal(SurfaceType.Asphalt, race.Player.Surface.CurrentSurface);
+            Assert.Equal(SurfaceType.Asphalt, surface.CurrentSurface);
 
             mud.SendMessage("OnTriggerEnter", body);
-            Assert.Equal(SurfaceType.Mud, race.Player.Surface.CurrentSurface);
+            Assert.Equal(SurfaceType.Mud, surface.CurrentSurface);
             dirt.SendMessage("OnTriggerEnter", body);
             mud.SendMessage("OnTriggerExit", body);
 
             // Not back to the dirt it is still on: leaving any surface returns to the default.
-            Assert.Equal(SurfaceType.Asphalt, race.Player.Surface.CurrentSurface);
-            Assert.Equal(SurfaceType.Dirt, race.Player.Surface.PreviousSurface);
+            Assert.Equal(SurfaceType.Asphalt, surface.CurrentSurface);
+            Assert.Equal(SurfaceType.Dirt, surface.PreviousSurface);
         }
 
         [Fact]
         public void ACrashedBikeIgnoresThrottleAndLaneInputUntilItIsRestored()
         {
+            var lanes = RaceRig.Action<ChangeLaneSplineAction>(bike);
             var backWheel = bike.VehicleConfig.BackWheels[0];
             CrashTrigger.SendCrashMessage(bike, CrashResponsible.Track);
 
@@ -105,14 +117,14 @@ namespace QuaraVio.Tests.Game
             TouchInput.ChangeLanesDown();
             EngineLoop.Run(5);
             Assert.Equal(0f, backWheel.motorTorque);
-            Assert.Equal(LaneSwitch.None, race.Player.Lanes.LaneSwitch);
+            Assert.Equal(LaneSwitch.None, lanes.LaneSwitch);
 
             // The track controller restores the bike two seconds after the crash.
             EngineLoop.Run(100);
             TouchInput.Accelerate();
             TouchInput.ChangeLanesDown();
             Assert.True(backWheel.motorTorque > 0f);
-            Assert.Equal(LaneSwitch.LaneDown, race.Player.Lanes.LaneSwitch);
+            Assert.Equal(LaneSwitch.LaneDown, lanes.LaneSwitch);
         }
     }
 }

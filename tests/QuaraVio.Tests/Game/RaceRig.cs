@@ -1,192 +1,176 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using QuaraVio.ActionProcessing;
-using QuaraVio.Contracts.Trace;
 using QuaraVio.Core;
-using QuaraVio.Core.Trace;
+using QuaraVio.Core.Effects;
+using QuaraVio.Core.Map;
+using QuaraVio.Core.PreAllocatedObjects;
+using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWT.Adapters.Spline;
+using QuaraVio.NitroChimpWT.Map;
 using QuaraVio.NitroChimpWTCore;
-using QuaraVio.NitroChimpWTCore.ComponentAction.Character;
-using QuaraVio.NitroChimpWTCore.ComponentAction.Movement;
-using QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle;
 using QuaraVio.NitroChimpWTCore.Controllers;
-using QuaraVio.NitroChimpWTCore.Interfaces;
+using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.ObmeZaWTCore.Controllers;
 using QuaraVio.Tests.Core;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace QuaraVio.Tests.Game
 {
     /// <summary>
-    /// Builds what the race scenes hold, the way the scenes and prefabs would: the first scene's
-    /// setup with the race services GameSetup registers, a loop track whose lanes are MegaShape
-    /// splines, and bikes (built inactive, serialized fields set, then switched on).
+    /// The race as the game reaches it: the first scene's GameSetup on a fresh device, the bike
+    /// and rider prefabs at the Resources paths the shipped catalogue and events name, and the
+    /// map and track scenes' objects built when the engine reports each scene loaded. The race
+    /// itself is set up by LevelManager from an event of the shipped data.
     /// </summary>
     internal static class RaceRig
     {
         public const float TrackLength = 400f;
         public const float LaneRadius = 3f;
         public const float SubLaneSeparation = 1.5f;
+        /// <summary>The map point whose events the map scene holds.</summary>
+        public const string MapPoint = "MapPoints/Point1_1";
 
-        /// <summary>
-        /// The first scene: GameSetup composing the services, with the static components of the
-        /// race (the rest need prefabs that are not written) and a plain trace instead of the
-        /// analytics SDK.
-        /// </summary>
-        internal class RaceSetup : GameSetup
+        /// <summary>What else the track scene holds beyond the track, its camera and the HUD; set per test.</summary>
+        public static Action TrackScene;
+
+        /// <summary>Builds each scene's objects when the engine reports the scene loaded.</summary>
+        class SceneObjects : MonoBehaviour
         {
-            protected override ITrace CreateTraceProvider()
+            void OnLevelWasLoaded(int level)
             {
-                return new C2Trace();
-            }
-
-            protected override List<SetupStaticPrefab> CreateStaticPrefabList()
-            {
-                return new List<SetupStaticPrefab>
+                string scene = SceneManager.GetActiveScene().name;
+                if (scene == SyncLevelLoader.MapSceneName)
                 {
-                    new SetupStaticPrefab { ComponentType = typeof(AsyncStoreLoader), IsPersistent = true },
-                    new SetupStaticPrefab { ComponentType = typeof(QuaraVio.NitroChimpWT.Adapters.Animation.TweenAdapter) },
-                    new SetupStaticPrefab { ComponentType = typeof(AsyncLevelLoader) },
-                    new SetupStaticPrefab { ComponentType = typeof(PickupTransformCollector) },
-                    new SetupStaticPrefab { ComponentType = typeof(LevelManager), PrefabPath = "StaticPrefabs/LevelManager_v1_PREF", IsPersistent = true },
-                    new SetupStaticPrefab { ComponentType = typeof(TricksController), PrefabPath = "StaticPrefabs/TricksController_v1_PREF" },
-                };
+                    Map();
+                }
+                else if (LevelManager.Instance != null && LevelManager.Instance.CurrentTrack != null && scene == LevelManager.Instance.CurrentTrack.TrackSceneName)
+                {
+                    Track();
+                }
             }
         }
 
-        /// <summary>Starts the first scene offline, with fresh preferences and the game unpaused.</summary>
-        public static GameObject Start()
+        public static ProfileManager Profiles
+        {
+            get { return Quavarel.Resolve<ProfileManager>(); }
+        }
+
+        /// <summary>
+        /// The game's start on a fresh device, offline and unpaused: GameSetup composes it and
+        /// the level manager loads the map.
+        /// </summary>
+        public static void Start(bool newPlayer = true)
         {
             EngineLoop.Reset();
-            PlayerPrefs.DeleteAll();
             Application.internetReachability = NetworkReachability.NotReachable;
             PauseGame.Unpause();
-            var setup = new GameObject("GameSetup") { tag = "GameSetup" };
-            setup.AddComponent<RaceSetup>();
+            TrackScene = null;
+            if (newPlayer)
+            {
+                PlayerPrefs.DeleteAll();
+                // The profile manager keeps the profile it loaded for the whole process: a new player has none yet.
+                if (Quavarel.CanResolve<ProfileManager>())
+                {
+                    Profiles.CurrentPlayerProfile = null;
+                    Profiles.CurrentRaceEventProfile = null;
+                    Profiles.CurrentTournamentProfile = null;
+                }
+                new RepositoryMapInfoList().DeleteById(string.Empty);
+            }
+            // As in a new process, the experience manager GameSetup makes finds no table repository
+            // of an earlier start, the map no level info of an earlier map, and the balance tables
+            // are read again.
+            Quavarel.UnregisterSingleton<IRepositoryExperienceTables>();
+            Quavarel.UnregisterSingleton<MapLevelInfo>();
+            GlobalBalanceDataManager.ClearData();
+            foreach (string frame in new[] { "RustyBike_PREF", "DesertRacer_PREF", "DuneRunner_PREF" })
+            {
+                Place("Vehicles/" + frame, Bike(frame));
+            }
+            foreach (string rider in new[] { "Rookie", "Rosa" })
+            {
+                Place("Characters/" + rider, Rider(rider));
+            }
+            // The loading screen's static prefab: its root and its state machine.
+            var loadingScreen = new GameObject("LoadingScreen_v3_PREF");
+            loadingScreen.SetActive(false);
+            var loading = loadingScreen.AddComponent<LoadScreenController>();
+            loading.root = new GameObject("Root");
+            loading.root.transform.SetParent(loadingScreen.transform);
+            loading.mainFSM = new GameObject("FSM").AddComponent<PlayMakerFSM>();
+            loading.mainFSM.transform.SetParent(loadingScreen.transform);
+            Place("StaticPrefabs/LoadingScreen_v3_PREF", loadingScreen);
+            // The effects manager's static prefab, with its (empty) effect pool.
+            var effects = new GameObject("FxManager_v1_PREF");
+            effects.SetActive(false);
+            var pool = effects.AddComponent<PreAllocatedObjectManager>();
+            pool.objectPools = new ObjectPool[0];
+            effects.AddComponent<C2EffectsController>().effectPool = pool;
+            Place("StaticPrefabs/FxManager_v1_PREF", effects);
+            var scenes = new GameObject("SceneObjects");
+            scenes.AddComponent<SceneObjects>();
+            UnityEngine.Object.DontDestroyOnLoad(scenes);
+            new GameObject("GameSetup") { tag = "GameSetup" }.AddComponent<GameSetup>();
             EngineLoop.Step();
-            return setup;
+            LevelManager.Instance.LoadMap();
+            EngineLoop.Run(40);
+        }
+
+        /// <summary>The map point's first event, as the map holds it once the events table is read.</summary>
+        public static RaceEvent MapEvent()
+        {
+            return UnityEngine.Object.FindObjectOfType<MapPointTouch>().RaceEvents[0].Definition;
+        }
+
+        /// <summary>The action of the type that the game joined to the bike.</summary>
+        public static T Action<T>(Motorcycle bike)
+        {
+            return bike.ActionProcessor.FrameActions.OfType<T>().Concat(bike.ActionProcessor.FixedTimeActions.OfType<T>()).First();
+        }
+
+        // ---------------------------------------------------------------- prefabs
+
+        /// <summary>A prefab built inactive, placed at its Resources path, then switched on as a prefab asset is.</summary>
+        static void Place(string path, GameObject prefab)
+        {
+            Resources.PlaceForTests(path, prefab);
+            prefab.SetActive(true);
         }
 
         /// <summary>
-        /// A single race on a track scene, as the game data holds it: the track asset with its
-        /// scene and laps, the event's own laps and racers, and its rivals' riders and bikes.
+        /// Creates an inactive object, lets the caller add its components and set their saved
+        /// fields, then activates it, as a prefab instance comes alive in a scene.
         /// </summary>
-        public static RaceEvent Event(string trackScene, int laps, int racers, params string[] rivals)
+        public static GameObject Prefab(string name, Action<GameObject> build, Transform parent = null)
         {
-            var trackAsset = ScriptableObject.CreateInstance<TrackAsset>();
-            trackAsset.Definition = new Track
+            var go = new GameObject(name);
+            go.SetActive(false);
+            if (parent != null)
             {
-                Name = trackScene,
-                TrackSceneName = trackScene,
-                TotalLaps = 1,
-                TotalRacers = 1,
-                DefaultSurfaceType = SurfaceType.Asphalt,
-                PickupTypes = new[] { PickupEffectType.Chilli, PickupEffectType.SuperChilli, PickupEffectType.Shield },
-                RewardCaps = new[] { RewardCap.DefaultRewardCap(), RewardCap.DefaultRewardCap(), RewardCap.DefaultRewardCap() },
-            };
-            var characters = new List<CharacterAsset>();
-            foreach (string rival in rivals)
-            {
-                var character = ScriptableObject.CreateInstance<CharacterAsset>();
-                character.Definition = new CharacterBaseDefinition { Id = rival, Name = rival };
-                characters.Add(character);
+                go.transform.SetParent(parent);
             }
-            var bike = ScriptableObject.CreateInstance<MotorcycleAsset>();
-            bike.Definition = new MotorcyleBaseDefinition { Id = "RivalBike" };
-            return new RaceEvent
-            {
-                Name = trackScene + " cup",
-                EventType = TrackEventType.SpeedCup,
-                EventTrack = trackAsset,
-                TotalLaps = laps,
-                TotalRacers = racers,
-                EventCharacters = characters.ToArray(),
-                EventVehicles = new[] { bike },
-            };
+            build(go);
+            go.SetActive(true);
+            return go;
         }
 
-        /// <summary>A straight MegaShape spline along z, from z0 to z1 at lateral offset x.</summary>
-        public static MegaShape Spline(string name, Transform parent, float x, float z0, float z1)
+        /// <summary>A PlayMaker state machine on its own child object.</summary>
+        public static PlayMakerFSM Fsm(Transform parent, string name = "FSM")
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent);
-            var shape = go.AddComponent<MegaShape>();
-            var spline = new MegaSpline();
-            float third = (z1 - z0) / 3f;
-            spline.knots.Add(new MegaKnot { p = new Vector3(x, 0f, z0), invec = new Vector3(x, 0f, z0 - third), outvec = new Vector3(x, 0f, z0 + third) });
-            spline.knots.Add(new MegaKnot { p = new Vector3(x, 0f, z1), invec = new Vector3(x, 0f, z1 - third), outvec = new Vector3(x, 0f, z1 + third) });
-            shape.splines.Add(spline);
-            return shape;
-        }
-
-        public static TrackLane Lane(MegaShape spline)
-        {
-            return new TrackLane
-            {
-                Spline = spline,
-                ISplineTypeString = MegaShapeSplineProcessor.FULL_TYPE_NAME,
-                Radius = LaneRadius,
-                SubLaneSeparation = SubLaneSeparation,
-            };
+            return go.AddComponent<PlayMakerFSM>();
         }
 
         static Transform Point(string name, Transform parent, Vector3 position)
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent);
-            go.transform.position = position;
+            go.transform.localPosition = position;
             return go.transform;
-        }
-
-        /// <summary>
-        /// The track scene: the track section (its TrackConfig with two lanes side by side, the
-        /// bikes starting on the first, the distance lane, the start and finish line points), the
-        /// race camera and the loop track controller.
-        /// </summary>
-        public static TrackLoopController Track()
-        {
-            var section = new GameObject("Track_PREF");
-            section.SetActive(false);
-            var config = section.AddComponent<TrackConfig>();
-            config.Lanes = new List<TrackLane>
-            {
-                Lane(Spline("Lane0", section.transform, 0f, 0f, TrackLength)),
-                Lane(Spline("Lane1", section.transform, 8f, 0f, TrackLength)),
-            };
-            config.DistanceLanes = new List<TrackLaneBase> { Lane(Spline("DistanceLane", section.transform, 0f, 0f, TrackLength)) };
-            config.ReferencePoints = new[]
-            {
-                new ActionObjectReferencePoint { Id = "StartPosition", PointTransform = Point("Start", section.transform, new Vector3(0f, 0f, 10f)) },
-                new ActionObjectReferencePoint { Id = "FinishLinePosition", PointTransform = Point("FinishLine", section.transform, new Vector3(0f, 0f, 10f)) },
-            };
-            section.SetActive(true);
-
-            RaceCamera();
-
-            var controllerObject = new GameObject("TrackController");
-            controllerObject.SetActive(false);
-            var controller = controllerObject.AddComponent<TrackLoopController>();
-            Inspector.Set(controller, "trackPrefabInstance", section);
-            controllerObject.SetActive(true);
-            return controller;
-        }
-
-        /// <summary>The race camera rig, which flies the main camera along the track in the intro.</summary>
-        static void RaceCamera()
-        {
-            var rig = new GameObject("RaceCamera");
-            rig.SetActive(false);
-            var cameraObject = new GameObject("MainCamera") { tag = "MainCamera" };
-            cameraObject.transform.SetParent(rig.transform);
-            var toggler = rig.AddComponent<ToggleCameras>();
-            toggler.mainCamera = cameraObject.AddComponent<Camera>();
-            var preset = new GameObject("ChaseCamera");
-            preset.transform.SetParent(rig.transform);
-            toggler.cameras = new[] { preset.AddComponent<Camera>() };
-            var animator = rig.AddComponent<QuaraVio.NitroChimpWT.Cameras.RaceStartCameraAnimator>();
-            Inspector.Set(animator, "cameraToggler", toggler);
-            Inspector.Set(animator, "animationParent", new GameObject("CameraPath").transform);
-            rig.SetActive(true);
         }
 
         static WheelCollider Wheel(string name, Transform parent, float z)
@@ -216,166 +200,202 @@ namespace QuaraVio.Tests.Game
         }
 
         /// <summary>
-        /// A bike as its frame prefab holds it (body, collider, two wheels, three gears) on the
-        /// vehicle layer, with its rider and the rider's definition, and its parts loaded as
-        /// LevelManager loads them.
+        /// A bike frame prefab: body and collider on the vehicle layer, the mesh with its wheelie
+        /// pivot, the rider's and the bomb's points, two wheels, the player's enhancement props,
+        /// its parameters and three gears.
         /// </summary>
-        public static Motorcycle Bike(string name, bool player, AIProfile aiProfile = null)
+        static GameObject Bike(string name)
         {
             var go = new GameObject(name);
             go.SetActive(false);
             go.layer = Layers.Vehicle;
             go.AddComponent<Rigidbody>().mass = 200f;
             go.AddComponent<BoxCollider>();
-            // The frame's mesh turns about its pivot point in a wheelie.
             var mesh = new GameObject("Mesh");
             mesh.transform.SetParent(go.transform);
-            var pivot = new GameObject("PivotPoint");
-            pivot.transform.SetParent(mesh.transform);
             var moto = go.AddComponent<Motorcycle>();
-            // Bombs are dropped from a point behind the rider.
-            var bombPoint = Point("BombPosition", go.transform, Vector3.back * 1.5f);
             Inspector.Set(moto, "referencePoints", new[]
             {
-                new ActionObjectReferencePoint { Id = "PivotPoint", PointTransform = pivot.transform },
-                new ActionObjectReferencePoint { Id = "BombPosition", PointTransform = bombPoint },
+                new ActionObjectReferencePoint { Id = "PivotPoint", PointTransform = Point("PivotPoint", mesh.transform, Vector3.zero) },
+                new ActionObjectReferencePoint { Id = "CharacterPosition", PointTransform = Point("CharacterPosition", go.transform, Vector3.up) },
+                new ActionObjectReferencePoint { Id = "BombPosition", PointTransform = Point("BombPosition", go.transform, Vector3.back * 1.5f) },
             });
             Inspector.Set(moto, "vehicleConfig", new BikeConfig
             {
                 FrontWheels = new[] { Wheel("FrontWheel", go.transform, 1f) },
                 BackWheels = new[] { Wheel("BackWheel", go.transform, -1f) },
             });
-            // The frame prefab holds the player's enhancement props (the shield and the thrusters).
             moto.shieldEnhancementProp.propPrefab = new GameObject("ShieldEnhancement_PREF");
             moto.speedEnhancementProp.propPrefab = new GameObject("SpeedEnhancement_PREF");
             // Speed, acceleration, handling and turbo, each at its first level.
             moto.MotoParts.VehicleParameters = new[] { Parameter(1f, 1f), Parameter(1f, 1f), Parameter(1f, 0.5f), Parameter(1f, 1f) };
             Inspector.Set(moto, "bikeParams", new BikeParams { Gears = new[] { Gear(0f, 30f, 300f), Gear(25f, 60f, 200f), Gear(55f, 90f, 100f) } });
-            go.SetActive(true);
-
-            // The rider, as LoadCharacterAction puts it on the bike.
-            var riderObject = new GameObject(name + "Rider");
-            riderObject.transform.SetParent(go.transform);
-            moto.Character = riderObject.AddComponent<Character>();
-
-            moto.IsPlayer = player;
-            moto.CharacterDefinition = new CharacterBaseDefinition { CharacterAIProfile = aiProfile ?? new AIProfile() };
-            moto.LoadVehiclePartsAsync(new[] { new VehiclePart { Handling = 4f } }, false, null);
-            return moto;
+            return go;
         }
 
+        /// <summary>A rider prefab: the character with its animator and its ragdoll.</summary>
+        static GameObject Rider(string name)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.AddComponent<Animator>();
+            go.AddComponent<RagdollManager>();
+            go.AddComponent<Character>();
+            return go;
+        }
+
+        // ---------------------------------------------------------------- scenes
+
         /// <summary>
-        /// The actions the bike's prefab runs on it, joined as the prefab joins them: spline lane
-        /// changes, snapping to the track, gears, pickups, respawn, surface and ground detection,
-        /// wheelies, flips and the trick totals, and for the player the input action that drives
-        /// them.
+        /// The map scene: the balance data manager, the map with the one point whose events the
+        /// game ships, the rider's avatar on it, the map HUD's view model and the scene notifier.
         /// </summary>
-        public class Rider
+        static void Map()
         {
-            public Motorcycle Bike;
-            public ChangeLaneSplineAction Lanes;
-            public VehicleSnapTrackLaneAction Snap;
-            public ChangeGearAction Gears;
-            public PickupEffectsAction Pickups;
-            public VehicleRespawnAction Respawn;
-            public ChangeSurfaceFrictionAction Surface;
-            public WheelieAction Wheelie;
-            public FlipAction Flip;
-            public PlayerInputAction Input;
-            public TricksControllerAction Tricks;
-            public DetectEnviromentAction Detect;
-            public OvertakeAction Overtake;
-            public AIInputAction2 AI;
-        }
-
-        public static Rider Ride(Motorcycle bike)
-        {
-            var rider = new Rider
+            new GameObject("Balance").AddComponent<GlobalBalanceDataManager>();
+            Prefab("MapHUD", go =>
             {
-                Bike = bike,
-                Lanes = new ChangeLaneSplineAction(),
-                Gears = new ChangeGearAction(),
-                Pickups = new PickupEffectsAction(),
-                Respawn = new VehicleRespawnAction(),
-                Surface = new ChangeSurfaceFrictionAction(),
-                Wheelie = new WheelieAction(),
-                Flip = new FlipAction(),
-            };
-            rider.Snap = new VehicleSnapTrackLaneAction { ChangeLaneComponent = rider.Lanes };
-            bike.ChangeLaneComponent = rider.Lanes;
-            var processor = bike.ActionProcessor;
-            processor.AddAction(rider.Lanes);
-            processor.AddAction(rider.Snap);
-            processor.AddAction(rider.Gears);
-            processor.AddAction(rider.Pickups);
-            processor.AddAction(rider.Respawn);
-            processor.AddAction(rider.Surface);
-            processor.AddAction(rider.Wheelie);
-            processor.AddAction(rider.Flip);
-            rider.Tricks = new TricksControllerAction { TrickDispatcherEventAggregator = processor.ActionObjectEventAggregator, IsPlayerAction = bike.IsPlayer };
-            processor.AddAction(rider.Tricks);
-            if (bike.IsPlayer)
+                go.AddComponent<MapViewModel>();
+                go.AddComponent<EventViewModel>();
+            });
+            Prefab("Map", go =>
             {
-                rider.Input = new PlayerInputAction
+                var point = new GameObject("Point1").AddComponent<NitroMapPoint>();
+                point.transform.SetParent(go.transform);
+                point.pointId = "1-1";
+                point.state = MapPointState.Unlocked;
+                point.left = new MapPoint.MapPath();
+                point.right = new MapPoint.MapPath();
+                Prefab("Touch", touch =>
                 {
-                    ChangeLaneComponent = rider.Lanes,
-                    ChangeGearComponent = rider.Gears,
-                    SnapToTrackAction = rider.Snap,
-                    WheelieActionComponent = rider.Wheelie,
-                    FlipActionComponent = rider.Flip,
-                };
-                processor.AddAction(rider.Input);
-            }
-            return rider;
-        }
-
-        /// <summary>The rival's computer driver, joined to the bike's actions as its prefab joins it.</summary>
-        public static void Drive(Rider rider)
-        {
-            rider.Detect = new DetectEnviromentAction();
-            rider.Overtake = new OvertakeAction { DetectEnviromentComponent = rider.Detect };
-            rider.AI = new AIInputAction2
-            {
-                ChangeGearComponent = rider.Gears,
-                ChangeLaneComponent = rider.Lanes,
-                FlipActionComponent = rider.Flip,
-                WheelieActionComponent = rider.Wheelie,
-                DetectEnviromentComponent = rider.Detect,
-                OvertakeComponent = rider.Overtake,
-            };
-            rider.Bike.ActionProcessor.AddAction(rider.Detect);
-            rider.Bike.ActionProcessor.AddAction(rider.Overtake);
-            rider.Bike.ActionProcessor.AddAction(rider.AI);
+                    touch.AddComponent<MapGesturesTouch>();
+                    Inspector.Set(touch.AddComponent<MapPointTouch>(), "pointDefinition", Resources.Load<MapPointAsset>(MapPoint));
+                }, point.transform);
+                var map = go.AddComponent<NitroMapController>();
+                map.points = new MapPoint[] { point };
+                map.startingPoint = point;
+                go.AddComponent<MapAvatarController>();
+            });
+            new GameObject("SceneLoaded").AddComponent<SceneLoaderNotifier>();
         }
 
         /// <summary>
-        /// A race on the track scene of a two-lap event: the player and a rival (driven by the
-        /// computer when it has an AI profile) spawned and loaded on the track as LevelManager
-        /// does, ready for the start; trackScene builds what else the track scene holds.
+        /// The track scene: the track section (two lanes side by side, the bikes starting on the
+        /// first, the distance lane, the start and finish line points), the race camera, the HUD's
+        /// view model, the loop track controller, what the test adds, and the level notifier.
+        /// </summary>
+        static void Track()
+        {
+            var level = new GameObject("Level") { tag = "LevelRoot" }.transform;
+            var section = Prefab("Track_PREF", go =>
+            {
+                var config = go.AddComponent<TrackConfig>();
+                config.Lanes = new List<TrackLane> { Lane("Lane0", go.transform, 0f), Lane("Lane1", go.transform, 8f) };
+                config.DistanceLanes = new List<TrackLaneBase> { Lane("DistanceLane", go.transform, 0f) };
+                config.ReferencePoints = new[]
+                {
+                    new ActionObjectReferencePoint { Id = "StartPosition", PointTransform = Point("Start", go.transform, new Vector3(0f, 0f, 10f)) },
+                    new ActionObjectReferencePoint { Id = "FinishLinePosition", PointTransform = Point("FinishLine", go.transform, new Vector3(0f, 0f, 10f)) },
+                };
+            }, level);
+            RaceCamera();
+            Prefab("GameHud", go => go.AddComponent<GameHudViewModel>(), level);
+            Prefab("TrackController", go => Inspector.Set(go.AddComponent<TrackLoopController>(), "trackPrefabInstance", section), level);
+            if (TrackScene != null)
+            {
+                TrackScene();
+            }
+            new GameObject("LevelLoaded").AddComponent<LevelLoaderNotifier>();
+        }
+
+        /// <summary>A straight MegaShape spline along z, from z0 to z1 at lateral offset x.</summary>
+        public static MegaShape Spline(string name, Transform parent, float x, float z0, float z1)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent);
+            var shape = go.AddComponent<MegaShape>();
+            var spline = new MegaSpline();
+            float third = (z1 - z0) / 3f;
+            spline.knots.Add(new MegaKnot { p = new Vector3(x, 0f, z0), invec = new Vector3(x, 0f, z0 - third), outvec = new Vector3(x, 0f, z0 + third) });
+            spline.knots.Add(new MegaKnot { p = new Vector3(x, 0f, z1), invec = new Vector3(x, 0f, z1 - third), outvec = new Vector3(x, 0f, z1 + third) });
+            shape.splines.Add(spline);
+            return shape;
+        }
+
+        static TrackLane Lane(string name, Transform parent, float x)
+        {
+            return new TrackLane
+            {
+                Spline = Spline(name, parent, x, 0f, TrackLength),
+                ISplineTypeString = MegaShapeSplineProcessor.FULL_TYPE_NAME,
+                Radius = LaneRadius,
+                SubLaneSeparation = SubLaneSeparation,
+            };
+        }
+
+        /// <summary>
+        /// The race camera rig: the main camera under its shake parent, a chase preset, and the
+        /// intro animator that flies the camera along the track.
+        /// </summary>
+        static void RaceCamera()
+        {
+            Prefab("RaceCamera", rig =>
+            {
+                var shake = new GameObject("CameraShake").transform;
+                shake.SetParent(rig.transform);
+                var cameraObject = new GameObject("MainCamera") { tag = "MainCamera" };
+                cameraObject.transform.SetParent(shake);
+                var toggler = rig.AddComponent<ToggleCameras>();
+                toggler.mainCamera = cameraObject.AddComponent<Camera>();
+                var chase = new GameObject("ChaseCamera");
+                chase.transform.SetParent(rig.transform);
+                toggler.cameras = new[] { chase.AddComponent<Camera>() };
+                var path = new GameObject("CameraPath").transform;
+                path.SetParent(rig.transform);
+                var animator = rig.AddComponent<QuaraVio.NitroChimpWT.Cameras.RaceStartCameraAnimator>();
+                Inspector.Set(animator, "cameraToggler", toggler);
+                Inspector.Set(animator, "animationParent", path);
+                Inspector.Set(animator, "mainCameraParent", shake);
+            });
+        }
+
+        // ---------------------------------------------------------------- the race
+
+        /// <summary>
+        /// A race that LevelManager set up on the loaded track scene: the player's bike and the
+        /// rival's, spawned from their prefabs with the actions the game joined to them.
         /// </summary>
         public class Race
         {
             public TrackLoopController Track;
-            public Rider Player;
-            public Rider Rival;
+            public Motorcycle Player;
+            public Motorcycle Rival;
 
-            public static Race Load(AIProfile rivalProfile = null, System.Action trackScene = null)
+            /// <summary>
+            /// From the start, the map point's event loaded with its track scene, which holds what
+            /// trackScene builds, until the racers are on the track.
+            /// </summary>
+            public static Race Load(Action trackScene = null, bool newPlayer = true)
             {
-                Start();
-                LevelManager.Instance.LoadEvent(Event("Track01_SCN", 2, 2, "Rival1"), false, false);
-                var race = new Race { Track = RaceRig.Track() };
-                if (trackScene != null)
+                Start(newPlayer);
+                return Next(trackScene, MapEvent(), false);
+            }
+
+            /// <summary>
+            /// The event loaded with its track scene from where the game is (or the one the game
+            /// is loading, given none), until the racers are on the track.
+            /// </summary>
+            public static Race Next(Action trackScene, RaceEvent raceEvent, bool tournament)
+            {
+                TrackScene = trackScene;
+                if (raceEvent != null)
                 {
-                    trackScene();
+                    LevelManager.Instance.LoadEvent(raceEvent, tournament, true);
                 }
-                race.Player = Ride(Bike("Player", true));
-                race.Rival = Ride(Bike("Rival", false, rivalProfile));
-                if (rivalProfile != null)
-                {
-                    Drive(race.Rival);
-                }
-                EngineLoop.Step();
-                race.Track.LoadTrack(LevelManager.Instance.CurrentTrack, new List<IVehicleActionObject> { race.Player.Bike, race.Rival.Bike });
+                EngineLoop.Run(40);
+                var race = new Race { Track = UnityEngine.Object.FindObjectOfType<TrackLoopController>() };
+                race.Player = (Motorcycle)race.Track.PlayerVehicle;
+                race.Rival = race.Track.TrackVehiclesCache.Select(v => v.Vehicle).OfType<Motorcycle>().FirstOrDefault(v => !v.IsPlayer);
                 return race;
             }
 
@@ -386,9 +406,9 @@ namespace QuaraVio.Tests.Game
                 EngineLoop.Run(200);
             }
 
-            public TrackVehicle Entry(Rider rider)
+            public TrackVehicle Entry(Motorcycle bike)
             {
-                return Track.GetVehicleByID(rider.Bike.GetInstanceID());
+                return Track.GetVehicleByID(bike.GetInstanceID());
             }
         }
     }

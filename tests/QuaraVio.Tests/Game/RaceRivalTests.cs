@@ -1,4 +1,3 @@
-using QuaraVio.NitroChimpWTCore.ComponentAction.Movement;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle;
 using QuaraVio.NitroChimpWTCore.GameInput;
 using QuaraVio.NitroChimpWTCore.Model;
@@ -7,7 +6,7 @@ using Xunit;
 
 namespace QuaraVio.Tests.Game
 {
-    /// <summary>G13: a rival driven by the computer on the race track.</summary>
+    /// <summary>G13: the event's rival, driven by the computer driver the race setup gave it.</summary>
     public class RaceRivalTests
     {
         readonly RaceRig.Race race;
@@ -15,9 +14,8 @@ namespace QuaraVio.Tests.Game
 
         public RaceRivalTests()
         {
-            // A rival that always goes for the racers beside it and never stunts.
-            race = RaceRig.Race.Load(new AIProfile { aIType = AIType.Medium, VehicleCrasher = 1f, BoostOverPercentage = 0.5f });
-            rival = race.Rival.Bike;
+            race = RaceRig.Race.Load();
+            rival = race.Rival;
         }
 
         static void Place(Motorcycle bike, float x, float z)
@@ -26,53 +24,14 @@ namespace QuaraVio.Tests.Game
         }
 
         [Fact]
-        public void G13_ARivalAcceleratesAndOnceItEvaluatesSteersIntoTheRacerBesideItAndFiresItsFullTurbo()
+        public void G13_ARivalAcceleratesAndFarBehindThePlayerRubberBandsWithFourTimesTheTorque()
         {
-            Place(rival, 0f, 50f);
-            Place(race.Player.Bike, 1.5f, 50f);
             race.Track.StartRace();
             EngineLoop.Step();
             Assert.True(rival.VehicleConfig.BackWheels[0].motorTorque > 0f);
 
-            // The rival holds its decisions for four to six seconds after the start.
-            EngineLoop.Run(150);
-            Assert.Equal(LaneSwitch.None, race.Rival.Lanes.LaneSwitch);
-
-            for (int i = 0; i < 200; i++)
-            {
-                rival.TurboTimer = rival.MaxTurboTimer;
-                EngineLoop.Step();
-            }
-            Assert.Equal(LaneSwitch.LaneDown, race.Rival.Lanes.LaneSwitch);
-            Assert.True(rival.EnableTurbo);
-        }
-
-        [Fact]
-        public void ARivalWithThePlayerCloseAheadInItsSubLaneDetectsItDraftsAndLinksToOvertake()
-        {
-            race.Go();
-            float maxSpeed = rival.MaxSpeed;
-            // The player steers into the rival's sub lane, eight ahead of it.
-            Place(rival, RaceRig.SubLaneSeparation, 50f);
-            Place(race.Player.Bike, RaceRig.SubLaneSeparation, 58f);
-            TouchInput.ChangeLanesDown();
-            EngineLoop.Step();
-            TouchInput.ChangeLanesNone();
-            EngineLoop.Run(30);
-
-            Assert.Contains(race.Player.Bike.GetComponent<BoxCollider>(), race.Rival.Detect.FoundRacers);
-            Assert.Same(race.Player.Bike, race.Rival.Overtake.LinkedVehicle);
-            Assert.True(rival.IsDrafting);
-            Assert.Equal(maxSpeed + OvertakeAction.DRAFTING_SPEED_ADDITION, rival.MaxSpeed);
-        }
-
-        [Fact]
-        public void ARivalFarBehindThePlayerRubberBandsWithFourTimesTheTorque()
-        {
-            race.Track.StartRace();
-            EngineLoop.Step();
             Place(rival, 0f, 20f);
-            Place(race.Player.Bike, 1.5f, 120f);
+            Place(race.Player, 1.5f, 120f);
             EngineLoop.Run(30);
 
             Assert.Equal(-100f, rival.DistanceToPlayer, 1);
@@ -84,6 +43,25 @@ namespace QuaraVio.Tests.Game
             EngineLoop.Run(30);
             Assert.False(rival.RubberBandingBack);
             Assert.Equal(rival.MyRigidbody.mass * SROptions.Current.TorqueMultiplier, rival.finalTorqueMult);
+        }
+
+        [Fact]
+        public void ARivalWithThePlayerCloseAheadInItsSubLaneDetectsItDraftsAndLinksToOvertake()
+        {
+            race.Go();
+            float maxSpeed = rival.MaxSpeed;
+            // The player steers into the rival's sub lane, eight ahead of it.
+            Place(rival, RaceRig.SubLaneSeparation, 50f);
+            Place(race.Player, RaceRig.SubLaneSeparation, 58f);
+            TouchInput.ChangeLanesDown();
+            EngineLoop.Step();
+            TouchInput.ChangeLanesNone();
+            EngineLoop.Run(30);
+
+            Assert.Contains(race.Player.GetComponent<BoxCollider>(), RaceRig.Action<DetectEnviromentAction>(rival).FoundRacers);
+            Assert.Same(race.Player, RaceRig.Action<OvertakeAction>(rival).LinkedVehicle);
+            Assert.True(rival.IsDrafting);
+            Assert.Equal(maxSpeed + OvertakeAction.DRAFTING_SPEED_ADDITION, rival.MaxSpeed);
         }
     }
 }

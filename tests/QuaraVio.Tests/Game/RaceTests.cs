@@ -3,7 +3,6 @@ using QuaraVio.Core;
 using QuaraVio.Core.Audio;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
-using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.Tests.Core;
 using UnityEngine;
@@ -11,39 +10,34 @@ using Xunit;
 
 namespace QuaraVio.Tests.Game
 {
-    /// <summary>G11: the race on a loaded track, from the countdown to the finish line.</summary>
+    /// <summary>G11: the race LevelManager set up on the loaded track, from the countdown to the finish line.</summary>
     public class RaceTests
     {
+        readonly RaceRig.Race race;
         readonly TrackLoopController track;
-        readonly RaceRig.Rider player;
-        readonly RaceRig.Rider rival;
-        readonly FinishLineTrigger finishLine;
-        readonly AudioManager countdownSounds;
+        readonly Motorcycle player;
+        readonly Motorcycle rival;
+        FinishLineTrigger finishLine;
+        AudioManager countdownSounds;
         readonly List<string> raceEvents = new List<string>();
         readonly List<RaceFinishedEventArguments> finishes = new List<RaceFinishedEventArguments>();
 
         public RaceTests()
         {
-            RaceRig.Start();
-            LevelManager.Instance.LoadEvent(RaceRig.Event("Track01_SCN", 2, 2, "Rival1"), false, false);
-
-            // The track scene: its loading notifier, the track, the finish line, the HUD and the
-            // countdown.
-            new GameObject("LevelLoaded").AddComponent<LevelLoaderNotifier>();
-            track = RaceRig.Track();
-            finishLine = FinishLine();
-            new GameObject("Hud").AddComponent<QuaraVio.NitroChimpWT.GameHudViewModel>();
-            countdownSounds = Countdown();
-            EngineLoop.Step();
-
-            player = RaceRig.Ride(RaceRig.Bike("Player", true));
-            rival = RaceRig.Ride(RaceRig.Bike("Rival", false));
-            var events = Quavarel.EventAggregator;
-            events.GetEvent<RaceLoadedEvent>().Subscribe(() => raceEvents.Add("loaded"), true);
-            events.GetEvent<RaceStartCountdownEvent>().Subscribe(() => raceEvents.Add("countdown"), true);
-            events.GetEvent<RaceStartEvent>().Subscribe(() => raceEvents.Add("start"), true);
-            events.GetEvent<RaceFinishedEvent>().Subscribe(finishes.Add, true);
-            EngineLoop.Step();
+            // The track scene's finish line and countdown; the race's events from the scene's load on.
+            race = RaceRig.Race.Load(() =>
+            {
+                finishLine = FinishLine();
+                countdownSounds = Countdown();
+                var events = Quavarel.EventAggregator;
+                events.GetEvent<RaceLoadedEvent>().Subscribe(() => raceEvents.Add("loaded"), true);
+                events.GetEvent<RaceStartCountdownEvent>().Subscribe(() => raceEvents.Add("countdown"), true);
+                events.GetEvent<RaceStartEvent>().Subscribe(() => raceEvents.Add("start"), true);
+                events.GetEvent<RaceFinishedEvent>().Subscribe(finishes.Add, true);
+            });
+            track = race.Track;
+            player = race.Player;
+            rival = race.Rival;
         }
 
         static FinishLineTrigger FinishLine()
@@ -79,43 +73,42 @@ namespace QuaraVio.Tests.Game
             return sounds;
         }
 
-        void MoveTo(RaceRig.Rider rider, float z)
+        void MoveTo(Motorcycle bike, float z)
         {
-            rider.Bike.transform.position = new Vector3(rider.Bike.transform.position.x, 1f, z);
+            bike.transform.position = new Vector3(bike.transform.position.x, 1f, z);
         }
 
-        void CrossFinishLine(RaceRig.Rider rider)
+        void CrossFinishLine(Motorcycle bike)
         {
-            finishLine.SendMessage("OnTriggerEnter", rider.Bike.GetComponent<BoxCollider>());
+            finishLine.SendMessage("OnTriggerEnter", bike.GetComponent<BoxCollider>());
         }
 
-        TrackVehicle Entry(RaceRig.Rider rider)
+        TrackVehicle Entry(Motorcycle bike)
         {
-            return track.GetVehicleByID(rider.Bike.GetInstanceID());
+            return track.GetVehicleByID(bike.GetInstanceID());
         }
 
-        void LoadTrackAndCountDown()
+        static void CountDown()
         {
-            // As LevelManager does once the racers are spawned: the player first.
-            track.LoadTrack(LevelManager.Instance.CurrentTrack, new List<IVehicleActionObject> { player.Bike, rival.Bike });
+            // As the pre-race panel does once the racers are on the track.
             LevelManager.Instance.StartRaceCountDown();
         }
 
         [Fact]
         public void G11_TheCountdownStartsTheRaceAndLapsPositionsAndTheFinishFollowTheBikes()
         {
-            LoadTrackAndCountDown();
+            CountDown();
             EngineLoop.Step();
             Assert.True(countdownSounds.IsPlaying(0));
 
             // Three countdown steps one second apart, then the start.
             EngineLoop.Run(148);
             Assert.Equal(new[] { "loaded", "countdown", "countdown", "countdown" }, raceEvents);
-            Assert.False(player.Bike.IsRacing);
+            Assert.False(player.IsRacing);
             Assert.False(countdownSounds.IsPlaying(1));
             EngineLoop.Run(2);
             Assert.Equal("start", raceEvents[raceEvents.Count - 1]);
-            Assert.True(player.Bike.IsRacing && rival.Bike.IsRacing);
+            Assert.True(player.IsRacing && rival.IsRacing);
             Assert.True(countdownSounds.IsPlaying(1));
 
             // Positions follow the distance run along the track.
@@ -150,12 +143,12 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void PausingStopsTheRaceClockAndHoldsACrashedBikesRespawnUntilTheGameResumes()
         {
-            LoadTrackAndCountDown();
+            CountDown();
             EngineLoop.Run(160);
             bool restored = false;
-            rival.Bike.ActionProcessor.ActionObjectEventAggregator.GetEvent<VehicleRestoreCrashEvent>().Subscribe(racing => restored = true, true);
+            rival.ActionProcessor.ActionObjectEventAggregator.GetEvent<VehicleRestoreCrashEvent>().Subscribe(racing => restored = true, true);
 
-            CrashTrigger.SendCrashMessage(rival.Bike, CrashResponsible.Track);
+            CrashTrigger.SendCrashMessage(rival, CrashResponsible.Track);
             EngineLoop.Run(50);
             PauseGame.Pause();
             System.TimeSpan raceTime = track.RaceTimeTimeSpan;
@@ -174,7 +167,7 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void ARestartPutsTheBikesBackOnTheStartLineAndCountsDownAgain()
         {
-            LoadTrackAndCountDown();
+            CountDown();
             EngineLoop.Run(160);
             MoveTo(player, 200f);
             EngineLoop.Run(20);
@@ -183,12 +176,12 @@ namespace QuaraVio.Tests.Game
             LevelManager.Instance.Restart();
             EngineLoop.Step();
 
-            Assert.False(player.Bike.IsRacing);
-            Assert.Equal(10f, player.Bike.transform.position.z, 3);
+            Assert.False(player.IsRacing);
+            Assert.Equal(10f, player.transform.position.z, 3);
             Assert.Equal(0f, Entry(player).RunningDistance);
             EngineLoop.Run(150);
             Assert.Equal(new[] { "countdown", "countdown", "countdown", "start" }, raceEvents);
-            Assert.True(player.Bike.IsRacing);
+            Assert.True(player.IsRacing);
         }
     }
 }

@@ -86,9 +86,9 @@ namespace QuaraVio.Tests.Game
             CrashDetail crash = null;
             Quavarel.EventAggregator.GetEvent<VehicleCrashedEvent>().Subscribe(detail => crash = detail, true);
 
-            wall.SendMessage("OnTriggerEnter", race.Rival.Bike.GetComponent<BoxCollider>());
+            wall.SendMessage("OnTriggerEnter", race.Rival.GetComponent<BoxCollider>());
 
-            Assert.Equal(race.Rival.Bike.GetInstanceID(), crash.VehicleID);
+            Assert.Equal(race.Rival.GetInstanceID(), crash.VehicleID);
             Assert.Equal(CrashResponsible.Wall, crash.CrashResponsible);
         }
     }

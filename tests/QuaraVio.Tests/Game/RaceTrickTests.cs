@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using QuaraVio.Core;
+using QuaraVio.NitroChimpWTCore.ComponentAction.Character;
+using QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.GameInput;
@@ -17,12 +19,16 @@ namespace QuaraVio.Tests.Game
         readonly RaceRig.Race race;
         readonly Motorcycle bike;
         readonly TricksController tricks;
+        readonly FlipAction flip;
+        readonly TricksControllerAction stunts;
         readonly List<TrickType> completed = new List<TrickType>();
 
         public RaceTrickTests()
         {
             race = RaceRig.Race.Load();
-            bike = race.Player.Bike;
+            bike = race.Player;
+            flip = RaceRig.Action<FlipAction>(bike);
+            stunts = RaceRig.Action<TricksControllerAction>(bike);
             // The tricks table the TricksController prefab holds.
             tricks = (TricksController)Quavarel.Resolve<ITricksController>();
             Inspector.Set(tricks, "tricks", new[]
@@ -32,7 +38,7 @@ namespace QuaraVio.Tests.Game
             });
             // Wheel contact and height come from the physics, which the stand-in does not run:
             // the ground detector is taken off and each test sets them as the bike jumps and lands.
-            race.Player.Surface.IsActive = false;
+            RaceRig.Action<ChangeSurfaceFrictionAction>(bike).IsActive = false;
             race.Go();
             Quavarel.EventAggregator.GetEvent<TrickCompletedEvent>().Subscribe(args => completed.Add(args.CompletedTrick), true);
         }
@@ -74,24 +80,24 @@ namespace QuaraVio.Tests.Game
             // Nose up past the vertical starts the flip; upside down, nose down completes it;
             // upright again, nose down, ends it.
             Pitch(-60f);
-            Assert.True(race.Player.Flip.DoingBackFlip);
+            Assert.True(flip.DoingBackFlip);
             Pitch(-240f);
             Pitch(-300f);
-            Assert.False(race.Player.Flip.DoingBackFlip);
+            Assert.False(flip.DoingBackFlip);
             Pitch(-420f);
             Pitch(-600f);
             Assert.Equal(new[] { TrickType.BackFlip, TrickType.BackFlip }, completed);
-            Assert.Equal(200f, race.Player.Tricks.CurrentStuntScore);
-            Assert.Equal(0f, race.Player.Tricks.TotalStuntScore);
+            Assert.Equal(200f, stunts.CurrentStuntScore);
+            Assert.Equal(0f, stunts.TotalStuntScore);
 
             Land();
-            Assert.Equal(200f, race.Player.Tricks.TotalStuntScore);
-            Assert.Equal(0f, race.Player.Tricks.CurrentStuntScore);
+            Assert.Equal(200f, stunts.TotalStuntScore);
+            Assert.Equal(0f, stunts.CurrentStuntScore);
             Assert.Equal(1, finished);
             Assert.EndsWith(" x 2", tricks.PlayerComboString);
             // The turbo of each flip, minus what the boost spent over the landing frame.
             Assert.Equal(turbo + 2 * 0.5f, bike.TurboTimer, 1);
-            Assert.Equal(FlipType.None, race.Player.Flip.FlipType);
+            Assert.Equal(FlipType.None, flip.FlipType);
         }
 
         [Fact]
@@ -110,17 +116,17 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(new[] { TrickType.Wheelie }, completed);
             Assert.True(bike.TurboTimer > turbo);
             EngineLoop.Step();
-            Assert.Equal(20f, race.Player.Tricks.TotalStuntScore);
+            Assert.Equal(20f, stunts.TotalStuntScore);
 
             // A flip in the air is lost when the bike crashes before landing.
             Airborne();
             TouchInput.DoBackFlip();
             Pitch(-60f);
             Pitch(-240f);
-            Assert.Equal(100f, race.Player.Tricks.CurrentStuntScore);
+            Assert.Equal(100f, stunts.CurrentStuntScore);
             CrashTrigger.SendCrashMessage(bike, CrashResponsible.Track);
             Land();
-            Assert.Equal(20f, race.Player.Tricks.TotalStuntScore);
+            Assert.Equal(20f, stunts.TotalStuntScore);
         }
     }
 }

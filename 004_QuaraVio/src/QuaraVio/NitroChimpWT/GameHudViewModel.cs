@@ -1323,18 +1323,18 @@ namespace QuaraVio.NitroChimpWT
 		#region Private methods
 
 		/// <summary>
-		/// Order matters here. The level is updated and experience is cached before
-		/// CalculateRewardAdds changes the profile. The cached values then hold the pre-reward
-		/// state that the animation starts from.
+		/// Order matters here. Experience is cached (which reads the player's level row from the
+		/// experience table) and the level is updated before CalculateRewardAdds changes the
+		/// profile. The cached values then hold the pre-reward state that the animation starts from.
 		/// </summary>
 		private void CalculateResults()
 		{
+			CacheExperienceValues();
 			//update player level for new levels
 			RaceRewardsController.UpdatePlayerLevel(CurrentLevel);
 			// totalReward is read from FinalExperienceAdd before CalculateRewardAdds runs, so it
 			// holds whatever value the controller had at that moment.
 			totalReward = FinalExperienceAdd;
-			CacheExperienceValues();
 			
 			Quavarel.Log("Results are being calculated");
 			//calculate exp. rewards and update profile

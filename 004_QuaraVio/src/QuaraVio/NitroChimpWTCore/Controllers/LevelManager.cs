@@ -598,13 +598,14 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 					}
 				};
 
-				// The parts loader calls back only when it has parts to load.
+				// The parts loader calls back (and takes the gears) only when it has parts to load.
 				if (vehicleDefinition.Parts != null && vehicleDefinition.Parts.Length > 0)
 				{
 					vehicle.LoadVehiclePartsAsync(vehicleDefinition.Parts, false, loadRider);
 				}
 				else
 				{
+					vehicle.RefreshGears();
 					loadRider();
 				}
 			});
@@ -721,8 +722,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
 		/// <summary>
 		/// A copy of the event's track with the event's settings: type, laps, racers, time, surface,
-		/// pickups, reward caps and bike caps; the event's rewards when it overrides them. Null when
-		/// the event has no track.
+		/// pickups, reward caps, bike caps and hard currency reward; the event's other rewards when it
+		/// overrides them. Null when the event has no track.
 		/// </summary>
 		private static Track BuildEventTrack(RaceEvent raceEvent)
 		{
@@ -809,8 +810,10 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 				track.ExperienceReward = raceEvent.ExperienceReward;
 				track.ExpPercentageOnLoss = raceEvent.ExpPercentageOnLoss;
 				track.TicketReward = raceEvent.TicketReward;
-				track.HardCurrencyReward = raceEvent.HardCurrencyReward;
 			}
+
+			// The events table gives every event its hard currency reward, overriding or not.
+			track.HardCurrencyReward = raceEvent.HardCurrencyReward;
 
 			return track;
 		}
