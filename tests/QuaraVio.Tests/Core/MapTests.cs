@@ -20,7 +20,8 @@ namespace QuaraVio.Tests.Core
         public MapTests()
         {
             CoreScene.Start();
-            new RepositoryMapInfoList().DeleteById(string.Empty);
+            // Maps saved before, none of them this one.
+            new RepositoryMapInfoList().Save(new MapInfoList());
         }
 
         /// <summary>Three points in a row joined by two roads, with the player at the middle one.</summary>

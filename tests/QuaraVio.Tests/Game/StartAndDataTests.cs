@@ -104,7 +104,7 @@ namespace QuaraVio.Tests.Game
             }
 
             // The configuration asset keeps no definition, so the game does not ship it.
-            Assert.DoesNotContain(log.ToString().Split('\n'), line => line.StartsWith("Error:") || line.Contains("' was not found") && !line.Contains("'Configuration'"));
+            Assert.Empty(log.ToString().Split('\n').Where(line => line.StartsWith("Error:") || line.Contains("' was not found") && !line.Contains("'Configuration'")));
             Assert.NotEmpty(Quavarel.Resolve<StoreCatalogController>().RetrieveStoreItems(StoreCategory.PowerUps));
             Assert.NotEmpty(Quavarel.Resolve<EndgameTournamentManager>().CachedTournamentBalanceVersion);
             Assert.NotEmpty(Quavarel.Resolve<EndgameTournamentManager>().CachedAIBalanceVersion);

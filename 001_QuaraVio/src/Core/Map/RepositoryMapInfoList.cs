@@ -6,7 +6,7 @@ namespace QuaraVio.Core.Map
 {
     /// <summary>
     /// Keeps the single MapInfoList in the player preferences; every id reads and writes that one
-    /// entry. Nothing saved yet reads as an empty list.
+    /// entry. Nothing saved yet reads as null, so the game's map writes its first save.
     /// </summary>
     public class RepositoryMapInfoList : IRepositoryMapInfoList
     {
@@ -15,13 +15,13 @@ namespace QuaraVio.Core.Map
         public bool IsDisposed { get; private set; }
 
         /// <summary>
-        /// Null when the saved text cannot be read back.
+        /// Null when nothing is saved or the saved text cannot be read back.
         /// </summary>
         public IRepositoryEntityBase GetById(string id)
         {
             if (!PlayerPrefs.HasKey(MAP_INFO_KEY))
             {
-                return new MapInfoList();
+                return null;
             }
 
             try
