@@ -225,12 +225,20 @@ namespace QuaraVio.Tests.Game
                 FrontWheels = new[] { Wheel("FrontWheel", go.transform, 1f) },
                 BackWheels = new[] { Wheel("BackWheel", go.transform, -1f) },
             });
-            moto.shieldEnhancementProp.propPrefab = new GameObject("ShieldEnhancement_PREF");
-            moto.speedEnhancementProp.propPrefab = new GameObject("SpeedEnhancement_PREF");
+            moto.shieldEnhancementProp.propPrefab = Prop("ShieldEnhancement_PREF");
+            moto.speedEnhancementProp.propPrefab = Prop("SpeedEnhancement_PREF");
             // Speed, acceleration, handling and turbo, each at its first level.
             moto.MotoParts.VehicleParameters = new[] { Parameter(1f, 1f), Parameter(1f, 1f), Parameter(1f, 0.5f), Parameter(1f, 1f) };
             Inspector.Set(moto, "bikeParams", new BikeParams { Gears = new[] { Gear(0f, 30f, 300f), Gear(25f, 60f, 200f), Gear(55f, 90f, 100f) } });
             return go;
+        }
+
+        /// <summary>An enhancement prop's prefab asset, which the bike's prefab names.</summary>
+        static GameObject Prop(string name)
+        {
+            var prop = new GameObject(name);
+            Resources.PlaceForTests("Props/" + name, prop);
+            return prop;
         }
 
         /// <summary>A rider prefab: the character with its animator and its ragdoll.</summary>

@@ -95,6 +95,8 @@ namespace QuaraVio.Tests.Game
             Console.SetOut(log);
             try
             {
+                // A fresh device: no preferences left by an earlier run (such as another control group).
+                PlayerPrefs.DeleteAll();
                 StartAndDataScene.StartGame();
                 EngineLoop.Run(30);
             }

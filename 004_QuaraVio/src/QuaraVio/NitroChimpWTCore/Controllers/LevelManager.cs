@@ -545,7 +545,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 		/// Loads the bike frame, its parts and its rider: the display rider, or the racing rider for
 		/// a race vehicle. Always calls back once.
 		/// </summary>
-		private static void InstanceVehicleFromPrefabPathAsync(MotorcyleBaseDefinition vehicleDefinition, CharacterBaseDefinition characterDefinition, bool raceVehicle, Action<IVehicleActionObject> actionResult)
+		private static void InstanceVehicleFromPrefabPathAsync(MotorcyleBaseDefinition vehicleDefinition, CharacterBaseDefinition characterDefinition, bool raceVehicle, Action<IVehicleActionObject> actionResult, bool playerVehicle = false)
 		{
 			if (vehicleDefinition == null)
 			{
@@ -598,13 +598,16 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 					}
 				};
 
-				// The parts loader calls back (and takes the gears) only when it has parts to load.
+				// The parts loader sets up the player's props, and calls back (taking the gears) only
+				// when it has parts to load.
+				vehicle.IsPlayer = playerVehicle;
 				if (vehicleDefinition.Parts != null && vehicleDefinition.Parts.Length > 0)
 				{
 					vehicle.LoadVehiclePartsAsync(vehicleDefinition.Parts, false, loadRider);
 				}
 				else
 				{
+					vehicle.LoadVehiclePartsAsync(null, false, null);
 					vehicle.RefreshGears();
 					loadRider();
 				}
@@ -1429,7 +1432,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 				{
 					spawned[index] = vehicle;
 					pending--;
-				});
+				}, i == 0);
 			}
 
 			while (pending > 0)
