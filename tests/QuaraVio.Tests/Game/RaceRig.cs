@@ -110,6 +110,15 @@ namespace QuaraVio.Tests.Game
             pool.objectPools = new ObjectPool[0];
             effects.AddComponent<C2EffectsController>().effectPool = pool;
             Place("StaticPrefabs/FxManager_v1_PREF", effects);
+            // The tricks controller's static prefab, with its tricks table.
+            var tricks = new GameObject("TricksController_v1_PREF");
+            tricks.SetActive(false);
+            Inspector.Set(tricks.AddComponent<TricksController>(), "tricks", new[]
+            {
+                new Trick { Type = TrickType.BackFlip, BaseScore = 100f, BaseTurboAdd = 0.5f },
+                new Trick { Type = TrickType.Wheelie, BaseScore = 20f, BaseTurboAdd = 0.25f },
+            });
+            Place("StaticPrefabs/TricksController_v1_PREF", tricks);
             var scenes = new GameObject("SceneObjects");
             scenes.AddComponent<SceneObjects>();
             UnityEngine.Object.DontDestroyOnLoad(scenes);

@@ -29,13 +29,7 @@ namespace QuaraVio.Tests.Game
             bike = race.Player;
             flip = RaceRig.Action<FlipAction>(bike);
             stunts = RaceRig.Action<TricksControllerAction>(bike);
-            // The tricks table the TricksController prefab holds.
             tricks = (TricksController)Quavarel.Resolve<ITricksController>();
-            Inspector.Set(tricks, "tricks", new[]
-            {
-                new Trick { Type = TrickType.BackFlip, BaseScore = 100f, BaseTurboAdd = 0.5f },
-                new Trick { Type = TrickType.Wheelie, BaseScore = 20f, BaseTurboAdd = 0.25f },
-            });
             // Wheel contact and height come from the physics, which the stand-in does not run:
             // the ground detector is taken off and each test sets them as the bike jumps and lands.
             RaceRig.Action<ChangeSurfaceFrictionAction>(bike).IsActive = false;
