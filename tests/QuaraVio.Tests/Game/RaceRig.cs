@@ -95,30 +95,26 @@ namespace QuaraVio.Tests.Game
                 Place("Characters/" + rider, Rider(rider));
             }
             // The loading screen's static prefab: its root and its state machine.
-            var loadingScreen = new GameObject("LoadingScreen_v3_PREF");
-            loadingScreen.SetActive(false);
-            var loading = loadingScreen.AddComponent<LoadScreenController>();
-            loading.root = new GameObject("Root");
-            loading.root.transform.SetParent(loadingScreen.transform);
-            loading.mainFSM = new GameObject("FSM").AddComponent<PlayMakerFSM>();
-            loading.mainFSM.transform.SetParent(loadingScreen.transform);
-            Place("StaticPrefabs/LoadingScreen_v3_PREF", loadingScreen);
+            StartAndDataScene.PlacedPrefab("StaticPrefabs/LoadingScreen_v3_PREF", go =>
+            {
+                var loading = go.AddComponent<LoadScreenController>();
+                loading.root = new GameObject("Root");
+                loading.root.transform.SetParent(go.transform);
+                loading.mainFSM = ResultsAndUiScene.Fsm(go.transform);
+            });
             // The effects manager's static prefab, with its (empty) effect pool.
-            var effects = new GameObject("FxManager_v1_PREF");
-            effects.SetActive(false);
-            var pool = effects.AddComponent<PreAllocatedObjectManager>();
-            pool.objectPools = new ObjectPool[0];
-            effects.AddComponent<C2EffectsController>().effectPool = pool;
-            Place("StaticPrefabs/FxManager_v1_PREF", effects);
+            StartAndDataScene.PlacedPrefab("StaticPrefabs/FxManager_v1_PREF", go =>
+            {
+                var pool = go.AddComponent<PreAllocatedObjectManager>();
+                pool.objectPools = new ObjectPool[0];
+                go.AddComponent<C2EffectsController>().effectPool = pool;
+            });
             // The tricks controller's static prefab, with its tricks table.
-            var tricks = new GameObject("TricksController_v1_PREF");
-            tricks.SetActive(false);
-            Inspector.Set(tricks.AddComponent<TricksController>(), "tricks", new[]
+            StartAndDataScene.PlacedPrefab("StaticPrefabs/TricksController_v1_PREF", go => Inspector.Set(go.AddComponent<TricksController>(), "tricks", new[]
             {
                 new Trick { Type = TrickType.BackFlip, BaseScore = 100f, BaseTurboAdd = 0.5f },
                 new Trick { Type = TrickType.Wheelie, BaseScore = 20f, BaseTurboAdd = 0.25f },
-            });
-            Place("StaticPrefabs/TricksController_v1_PREF", tricks);
+            }));
             var scenes = new GameObject("SceneObjects");
             scenes.AddComponent<SceneObjects>();
             UnityEngine.Object.DontDestroyOnLoad(scenes);
@@ -147,31 +143,6 @@ namespace QuaraVio.Tests.Game
         {
             Resources.PlaceForTests(path, prefab);
             prefab.SetActive(true);
-        }
-
-        /// <summary>
-        /// Creates an inactive object, lets the caller add its components and set their saved
-        /// fields, then activates it, as a prefab instance comes alive in a scene.
-        /// </summary>
-        public static GameObject Prefab(string name, Action<GameObject> build, Transform parent = null)
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            if (parent != null)
-            {
-                go.transform.SetParent(parent);
-            }
-            build(go);
-            go.SetActive(true);
-            return go;
-        }
-
-        /// <summary>A PlayMaker state machine on its own child object.</summary>
-        public static PlayMakerFSM Fsm(Transform parent, string name = "FSM")
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent);
-            return go.AddComponent<PlayMakerFSM>();
         }
 
         static Transform Point(string name, Transform parent, Vector3 position)
@@ -270,12 +241,12 @@ namespace QuaraVio.Tests.Game
         static void Map()
         {
             new GameObject("Balance").AddComponent<GlobalBalanceDataManager>();
-            Prefab("MapHUD", go =>
+            ResultsAndUiScene.Prefab("MapHUD", go =>
             {
                 go.AddComponent<MapViewModel>();
                 go.AddComponent<EventViewModel>();
             });
-            Prefab("Map", go =>
+            ResultsAndUiScene.Prefab("Map", go =>
             {
                 var point = new GameObject("Point1").AddComponent<NitroMapPoint>();
                 point.transform.SetParent(go.transform);
@@ -283,7 +254,7 @@ namespace QuaraVio.Tests.Game
                 point.state = MapPointState.Unlocked;
                 point.left = new MapPoint.MapPath();
                 point.right = new MapPoint.MapPath();
-                Prefab("Touch", touch =>
+                ResultsAndUiScene.Prefab("Touch", touch =>
                 {
                     touch.AddComponent<MapGesturesTouch>();
                     Inspector.Set(touch.AddComponent<MapPointTouch>(), "pointDefinition", Resources.Load<MapPointAsset>(MapPoint));
@@ -304,7 +275,7 @@ namespace QuaraVio.Tests.Game
         static void Track()
         {
             var level = new GameObject("Level") { tag = "LevelRoot" }.transform;
-            var section = Prefab("Track_PREF", go =>
+            var section = ResultsAndUiScene.Prefab("Track_PREF", go =>
             {
                 var config = go.AddComponent<TrackConfig>();
                 config.Lanes = new List<TrackLane> { Lane("Lane0", go.transform, 0f), Lane("Lane1", go.transform, 8f) };
@@ -316,8 +287,8 @@ namespace QuaraVio.Tests.Game
                 };
             }, level);
             RaceCamera();
-            Prefab("GameHud", go => go.AddComponent<GameHudViewModel>(), level);
-            Prefab("TrackController", go => Inspector.Set(go.AddComponent<TrackLoopController>(), "trackPrefabInstance", section), level);
+            ResultsAndUiScene.Prefab("GameHud", go => go.AddComponent<GameHudViewModel>(), level);
+            ResultsAndUiScene.Prefab("TrackController", go => Inspector.Set(go.AddComponent<TrackLoopController>(), "trackPrefabInstance", section), level);
             if (TrackScene != null)
             {
                 TrackScene();
@@ -356,7 +327,7 @@ namespace QuaraVio.Tests.Game
         /// </summary>
         static void RaceCamera()
         {
-            Prefab("RaceCamera", rig =>
+            ResultsAndUiScene.Prefab("RaceCamera", rig =>
             {
                 var shake = new GameObject("CameraShake").transform;
                 shake.SetParent(rig.transform);

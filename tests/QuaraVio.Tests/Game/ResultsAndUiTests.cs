@@ -113,13 +113,13 @@ namespace QuaraVio.Tests.Game
             // The results board: one row per racer, in finish order.
             PlayMakerFSM boardFsm = null, listFsm = null;
             RaceResultList board = null;
-            var integration = Prefab("RaceResults", go =>
+            var integration = ResultsAndUiScene.Prefab("RaceResults", go =>
             {
                 go.AddComponent<RaceResultPicture>();
                 board = go.AddComponent<RaceResultList>();
                 var resultsIntegration = go.AddComponent<RaceResultsIntegration>();
-                resultsIntegration.mainFSM = boardFsm = Fsm(go.transform);
-                resultsIntegration.leaderBoardFSM = listFsm = Fsm(go.transform, "List");
+                resultsIntegration.mainFSM = boardFsm = ResultsAndUiScene.Fsm(go.transform);
+                resultsIntegration.leaderBoardFSM = listFsm = ResultsAndUiScene.Fsm(go.transform, "List");
                 resultsIntegration.leaderboard = board;
             }).GetComponent<RaceResultsIntegration>();
             EngineLoop.Step();
@@ -136,11 +136,11 @@ namespace QuaraVio.Tests.Game
         /// <summary>The track scene's rewards panel: its state machines and its cup messages.</summary>
         static RaceRewardsIntegration RewardsPanel()
         {
-            return Prefab("RaceRewards", go =>
+            return ResultsAndUiScene.Prefab("RaceRewards", go =>
             {
                 var rewards = go.AddComponent<RaceRewardsIntegration>();
-                rewards.mainFSM = Fsm(go.transform);
-                rewards.doubleRewardFSM = Fsm(go.transform, "DoubleReward");
+                rewards.mainFSM = ResultsAndUiScene.Fsm(go.transform);
+                rewards.doubleRewardFSM = ResultsAndUiScene.Fsm(go.transform, "DoubleReward");
                 rewards.doubleRewardButton = new GameObject("DoubleReward");
                 var message = new[] { new RaceRewardsIntegration.CupsMessageItem { key = string.Empty, sheet = string.Empty, testText = "Well done" } };
                 rewards.cupsMessageList3Cups = rewards.cupsMessageList2Cups = rewards.cupsMessageList1Cups = rewards.cupsMessageListNoCups = message;
@@ -309,12 +309,12 @@ namespace QuaraVio.Tests.Game
             PlayMakerFSM hudFsm = null;
             RaceHudIntegration hud = null;
             // The track scene's race HUD, on the HUD's view model.
-            var race = ResultsRace.Load(start: false, trackScene: () => Prefab("RaceHud", go =>
+            var race = ResultsRace.Load(start: false, trackScene: () => ResultsAndUiScene.Prefab("RaceHud", go =>
             {
                 go.AddComponent<GameHudView>().viewModel = UnityEngine.Object.FindObjectOfType<GameHudViewModel>();
                 hud = go.AddComponent<RaceHudIntegration>();
-                hud.mainFSM = hudFsm = Fsm(go.transform);
-                hud.StyleCupPositionsFSM = Fsm(go.transform, "StyleCup");
+                hud.mainFSM = hudFsm = ResultsAndUiScene.Fsm(go.transform);
+                hud.StyleCupPositionsFSM = ResultsAndUiScene.Fsm(go.transform, "StyleCup");
             }));
             race.Track.StartRace();
             EngineLoop.Run(60);

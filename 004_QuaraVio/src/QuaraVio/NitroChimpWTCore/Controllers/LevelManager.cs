@@ -21,9 +21,6 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
 	using UnityEngine;
 
-	using LoadBasicCharacterAction = QuaraVio.NitroChimpWTCore.ComponentAction.Character.LoadBasicCharacterAction;
-	using LoadCharacterAction = QuaraVio.NitroChimpWTCore.ComponentAction.Character.LoadCharacterAction;
-
 	/// <summary>
 	/// Runs the levels of the game. It prepares an event in the loader cache (the event, the track
 	/// with the event's settings, the player's and the rivals' bikes and characters), loads the
@@ -1391,9 +1388,9 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 		}
 
 		/// <summary>
-		/// Spawns the player and the rivals from the loader cache, waits for every bike, sets them
-		/// up for the race (player flag, place in the racer list, the event's bike caps, player or
-		/// AI control) and loads them on the track, the player first.
+		/// Spawns the player (marked as such) and the rivals from the loader cache, waits for every
+		/// bike, sets them up for the race (place in the racer list, the event's bike caps, their
+		/// race actions) and loads them on the track, the player first.
 		/// </summary>
 		private IEnumerator SetupRaceRoutine()
 		{
@@ -1458,7 +1455,6 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 					continue;
 				}
 
-				vehicle.IsPlayer = i == 0;
 				vehicle.IndexInVehicleArray = raceVehicles.Count;
 				vehicle.CalculateCaps(caps);
 				if (vehicle.ActionProcessor != null)
