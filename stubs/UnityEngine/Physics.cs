@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's physics: colliders and rigidbodies are plain holders of the
 // values the code sets and reads. There is no simulation: nothing moves by forces, and
 // collision/trigger messages are sent only when something calls them. Rays, sphere casts and
-// sphere overlaps answer from the enabled colliders of active objects, each taken as its bounds.
+// sphere overlaps answer from the enabled colliders of active objects, each taken as its bounds,
+// and a wheel is grounded where such a ray down from it meets the ground.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,7 +62,7 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>A wheel with no ground under it: nothing is simulated, so it is never grounded.</summary>
+    /// <summary>A wheel: nothing is simulated, but it touches what its suspension reaches.</summary>
     public class WheelCollider : Collider
     {
         public Vector3 center { get; set; }
@@ -73,9 +74,19 @@ namespace UnityEngine
         public float motorTorque { get; set; }
         public float brakeTorque { get; set; }
 
+        /// <summary>
+        /// While enabled, whether a ray straight down from the wheel's centre, of its radius plus
+        /// its suspension travel, hits a solid collider of another body.
+        /// </summary>
         public bool isGrounded
         {
-            get { return false; }
+            get
+            {
+                Rigidbody body = attachedRigidbody;
+                RaycastHit hit;
+                return enabled && Physics.Cast(transform.TransformPoint(center), 0f, Vector3.down, out hit, radius + suspensionDistance,
+                    Physics.Colliders(Physics.DefaultRaycastLayers).Where(other => other != this && !other.isTrigger && (body == null || other.attachedRigidbody != body)));
+            }
         }
     }
 
@@ -268,7 +279,7 @@ namespace UnityEngine
     public static class Physics
     {
         /// <summary>Every layer but Ignore Raycast (2), as Unity's default ray mask.</summary>
-        const int DefaultRaycastLayers = ~(1 << 2);
+        internal const int DefaultRaycastLayers = ~(1 << 2);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
         {
@@ -288,6 +299,11 @@ namespace UnityEngine
         /// <summary>The nearest hit within maxDistance; the point is where the sphere touches the box.</summary>
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
+            return Cast(origin, radius, direction, out hitInfo, maxDistance, Colliders(layerMask));
+        }
+
+        internal static bool Cast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, IEnumerable<Collider> colliders)
+        {
             hitInfo = default(RaycastHit);
             direction = direction.normalized;
             if (direction == Vector3.zero)
@@ -295,7 +311,7 @@ namespace UnityEngine
                 return false;
             }
             bool found = false;
-            foreach (Collider collider in Colliders(layerMask))
+            foreach (Collider collider in colliders)
             {
                 Bounds box = collider.bounds;
                 box.extents += Vector3.one * radius;
@@ -329,7 +345,7 @@ namespace UnityEngine
             return count;
         }
 
-        static IEnumerable<Collider> Colliders(int layerMask)
+        internal static IEnumerable<Collider> Colliders(int layerMask)
         {
             return Object.FindObjectsOfType<Collider>().Where(collider => collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0);
         }

@@ -37,7 +37,7 @@ namespace QuaraVio.Tests.Game
             bool restored = false;
             bike.ActionProcessor.ActionObjectEventAggregator.GetEvent<VehicleRestoreCrashEvent>().Subscribe(racing => restored = true, true);
 
-            bike.transform.position = new Vector3(6f, 3f, 121f);
+            bike.transform.position = new Vector3(6f, 1f, 121f);
             crashTrigger.SendMessage("OnTriggerEnter", wall);
 
             Assert.Equal(bike.GetInstanceID(), crash.VehicleID);
@@ -48,31 +48,13 @@ namespace QuaraVio.Tests.Game
             Assert.False(restored);
             EngineLoop.Run(10);
             Assert.True(restored);
-            // Back on its lane's spline beside the crash, facing along the track.
+            // Back on its lane beside the crash, lifted 1.75 above the road its ray finds, facing
+            // along the track.
             Assert.Equal(0f, bike.transform.position.x, 2);
-            Assert.Equal(0f, bike.transform.position.y, 2);
+            Assert.Equal(1.75f, bike.transform.position.y, 2);
             Assert.Equal(121f, bike.transform.position.z, 0);
             Assert.Equal(Vector3.zero, bike.MyRigidbody.velocity);
             Assert.Equal(0f, bike.transform.eulerAngles.y, 1);
-        }
-
-        [Fact]
-        public void ACrashedBikeRespawnsAboveTheRoadItsRayFindsUnderItsLane()
-        {
-            race.Go();
-            // The track's road collider, its surface two above the lane splines.
-            var road = new GameObject("Road") { layer = (int)LayerUsage.Floor };
-            road.transform.position = new Vector3(0f, 1.5f, 200f);
-            road.AddComponent<BoxCollider>().size = new Vector3(20f, 1f, 400f);
-            bike.transform.position = new Vector3(6f, 3f, 121f);
-
-            CrashTrigger.SendCrashMessage(bike, CrashResponsible.Track);
-            EngineLoop.Run(110);
-
-            // On its lane beside the crash, lifted 1.75 above the road's surface.
-            Assert.Equal(0f, bike.transform.position.x, 2);
-            Assert.Equal(3.75f, bike.transform.position.y, 2);
-            Assert.Equal(121f, bike.transform.position.z, 0);
         }
 
         [Fact]

@@ -62,11 +62,7 @@ namespace QuaraVio.Tests.Game
             TouchInput.ChangeLanesNone();
             Assert.Equal(RaceRig.LaneRadius, bike.CurrentLaneOffset.x);
 
-            // A held wheelie lifts the front until it is let go. Wheel contact comes from the
-            // physics, which the stand-in does not run: the ground detector is taken off and the
-            // back wheel put on the road.
-            RaceRig.Action<ChangeSurfaceFrictionAction>(bike).IsActive = false;
-            bike.BackWheelGrounded = true;
+            // A held wheelie lifts the front until it is let go.
             TouchInput.DoWheelie();
             EngineLoop.Run(20);
             Assert.True(bike.IsDoingWheelie);

@@ -130,6 +130,41 @@ namespace QuaraVio.Tests.Game
             return UnityEngine.Object.FindObjectOfType<MapPointTouch>().RaceEvents[0].Definition;
         }
 
+        /// <summary>A finger on the right of the screen drags from one point to another and lets go.</summary>
+        public static void Swipe(Vector2 from, Vector2 to)
+        {
+            Input.SetTouches(new Touch { fingerId = 1, position = from, phase = TouchPhase.Began });
+            EngineLoop.Step();
+            Input.SetTouches(new Touch { fingerId = 1, position = to, deltaPosition = to - from, phase = TouchPhase.Moved });
+            EngineLoop.Step();
+            Input.SetTouches(new Touch { fingerId = 1, position = to, phase = TouchPhase.Ended });
+            EngineLoop.Step();
+            Input.SetTouches();
+            EngineLoop.Step();
+        }
+
+        /// <summary>The bike thrown eight above where it rides, as off a ramp.</summary>
+        public static void Jump(Motorcycle bike)
+        {
+            bike.transform.position += Vector3.up * 8f;
+            EngineLoop.Step();
+        }
+
+        /// <summary>Turns the bike about its right axis, as the flip torque does: negative pitches the nose up.</summary>
+        public static void Pitch(Motorcycle bike, float degrees)
+        {
+            bike.transform.rotation = Quaternion.Euler(degrees, 0f, 0f);
+            EngineLoop.Step();
+        }
+
+        /// <summary>The bike back on the road, upright.</summary>
+        public static void Land(Motorcycle bike)
+        {
+            bike.transform.rotation = Quaternion.identity;
+            bike.transform.position = new Vector3(bike.transform.position.x, 1f, bike.transform.position.z);
+            EngineLoop.Step();
+        }
+
         /// <summary>The action of the type that the game joined to the bike.</summary>
         public static T Action<T>(Motorcycle bike)
         {
@@ -269,8 +304,9 @@ namespace QuaraVio.Tests.Game
 
         /// <summary>
         /// The track scene: the track section (two lanes side by side, the bikes starting on the
-        /// first, the distance lane, the start and finish line points), the race camera, the HUD's
-        /// view model, the loop track controller, what the test adds, and the level notifier.
+        /// first, the distance lane, the start and finish line points, the road's collider under
+        /// them, its surface level with the splines), the race camera, the HUD's view model, the
+        /// loop track controller, what the test adds, and the level notifier.
         /// </summary>
         static void Track()
         {
@@ -285,6 +321,9 @@ namespace QuaraVio.Tests.Game
                     new ActionObjectReferencePoint { Id = "StartPosition", PointTransform = Point("Start", go.transform, new Vector3(0f, 0f, 10f)) },
                     new ActionObjectReferencePoint { Id = "FinishLinePosition", PointTransform = Point("FinishLine", go.transform, new Vector3(0f, 0f, 10f)) },
                 };
+                var road = Point("Road", go.transform, new Vector3(4f, -0.5f, TrackLength / 2f)).gameObject;
+                road.layer = (int)LayerUsage.Floor;
+                road.AddComponent<BoxCollider>().size = new Vector3(20f, 1f, TrackLength);
             }, level);
             RaceCamera();
             ResultsAndUiScene.Prefab("GameHud", go => go.AddComponent<GameHudViewModel>(), level);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using QuaraVio.Core;
+using QuaraVio.NitroChimpWT.Adapters.Input;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Character;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle;
 using QuaraVio.NitroChimpWTCore.Controllers;
@@ -25,66 +26,45 @@ namespace QuaraVio.Tests.Game
 
         public RaceTrickTests()
         {
-            race = RaceRig.Race.Load();
+            // The track scene's touch controls.
+            race = RaceRig.Race.Load(() => new GameObject("TouchControls").AddComponent<UnityTouchInputAdapter>());
             bike = race.Player;
             flip = RaceRig.Action<FlipAction>(bike);
             stunts = RaceRig.Action<TricksControllerAction>(bike);
             tricks = (TricksController)Quavarel.Resolve<ITricksController>();
-            // Wheel contact and height come from the physics, which the stand-in does not run:
-            // the ground detector is taken off and each test sets them as the bike jumps and lands.
-            RaceRig.Action<ChangeSurfaceFrictionAction>(bike).IsActive = false;
             race.Go();
-            Quavarel.EventAggregator.GetEvent<TrickCompletedEvent>().Subscribe(args => completed.Add(args.CompletedTrick), true);
-        }
-
-        void Airborne()
-        {
-            bike.BackWheelGrounded = false;
-            bike.FrontWheelGrounded = false;
-            bike.DistanceToGround = 10f;
-            bike.IsFalling = true;
-        }
-
-        void Land()
-        {
-            bike.BackWheelGrounded = true;
-            bike.FrontWheelGrounded = true;
-            bike.DistanceToGround = 0f;
-            bike.IsFalling = false;
-            bike.transform.rotation = Quaternion.identity;
-            EngineLoop.Step();
-        }
-
-        /// <summary>Turns the bike about its right axis, as the flip torque does: negative pitches the nose up.</summary>
-        void Pitch(float degrees)
-        {
-            bike.transform.rotation = Quaternion.Euler(degrees, 0f, 0f);
-            EngineLoop.Step();
+            // The player's own tricks: the rival does its own on the same road.
+            bike.ActionProcessor.ActionObjectEventAggregator.GetEvent<TrickCompletedEvent>().Subscribe(args => completed.Add(args.CompletedTrick), true);
         }
 
         [Fact]
-        public void G16_TwoBackFlipsInOneJumpMakeAComboScoredWithTurboWhenTheBikeLands()
+        public void G16_ABikeThrownAboveTheRoadFlipsTwiceAndScoresTheComboWithTurboWhenItLands()
         {
             int finished = 0;
             tricks.OnNotifyComboFinished = () => finished++;
             float turbo = bike.TurboTimer;
-            Airborne();
+            RaceRig.Jump(bike);
+            Assert.False(bike.BackWheelGrounded || bike.FrontWheelGrounded);
+            Assert.True(bike.IsFalling);
+            Assert.Equal(9f, bike.DistanceToGround, 3);
 
             TouchInput.DoBackFlip();
             // Nose up past the vertical starts the flip; upside down, nose down completes it;
             // upright again, nose down, ends it.
-            Pitch(-60f);
+            RaceRig.Pitch(bike, -60f);
             Assert.True(flip.DoingBackFlip);
-            Pitch(-240f);
-            Pitch(-300f);
+            RaceRig.Pitch(bike, -240f);
+            RaceRig.Pitch(bike, -300f);
             Assert.False(flip.DoingBackFlip);
-            Pitch(-420f);
-            Pitch(-600f);
+            RaceRig.Pitch(bike, -420f);
+            RaceRig.Pitch(bike, -600f);
             Assert.Equal(new[] { TrickType.BackFlip, TrickType.BackFlip }, completed);
             Assert.Equal(200f, stunts.CurrentStuntScore);
             Assert.Equal(0f, stunts.TotalStuntScore);
 
-            Land();
+            RaceRig.Land(bike);
+            Assert.True(bike.BackWheelGrounded && bike.FrontWheelGrounded);
+            Assert.False(bike.IsFalling);
             Assert.Equal(200f, stunts.TotalStuntScore);
             Assert.Equal(0f, stunts.CurrentStuntScore);
             Assert.Equal(1, finished);
@@ -95,31 +75,28 @@ namespace QuaraVio.Tests.Game
         }
 
         [Fact]
-        public void AWheeliePaysItsTurboAtOnceAndACrashThrowsAwayTheComboInTheAir()
+        public void ASidewaysSwipeWheeliesForItsTimeAndPaysAtOnceAndACrashThrowsAwayTheComboInTheAir()
         {
-            Land();
             float turbo = bike.TurboTimer;
 
-            // A wheelie on the ground, held and then let go.
-            TouchInput.DoWheelie();
-            EngineLoop.Run(20);
+            // A swipe to the left on the right of the screen lifts the front for the wheelie's time.
+            RaceRig.Swipe(new Vector2(1000f, 360f), new Vector2(800f, 370f));
             Assert.True(bike.IsDoingWheelie);
             Assert.Empty(completed);
-            TouchInput.CancelWheelie();
-            EngineLoop.Step();
+            EngineLoop.Run(50);
+            Assert.False(bike.IsDoingWheelie);
             Assert.Equal(new[] { TrickType.Wheelie }, completed);
             Assert.True(bike.TurboTimer > turbo);
-            EngineLoop.Step();
             Assert.Equal(20f, stunts.TotalStuntScore);
 
             // A flip in the air is lost when the bike crashes before landing.
-            Airborne();
+            RaceRig.Jump(bike);
             TouchInput.DoBackFlip();
-            Pitch(-60f);
-            Pitch(-240f);
+            RaceRig.Pitch(bike, -60f);
+            RaceRig.Pitch(bike, -240f);
             Assert.Equal(100f, stunts.CurrentStuntScore);
             CrashTrigger.SendCrashMessage(bike, CrashResponsible.Track);
-            Land();
+            RaceRig.Land(bike);
             Assert.Equal(20f, stunts.TotalStuntScore);
         }
     }

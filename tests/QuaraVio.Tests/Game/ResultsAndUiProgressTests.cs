@@ -196,6 +196,7 @@ namespace QuaraVio.Tests.Game
     /// <summary>G27: the tutorial's instructions, completed by the gesture they teach.</summary>
     public class TutorialTests
     {
+        readonly RaceRig.Race race;
         TutorialDemoIntegration tutorial;
         PlayMakerFSM fsm;
         TMPro.TextMeshProUGUI label;
@@ -203,8 +204,14 @@ namespace QuaraVio.Tests.Game
 
         public TutorialTests()
         {
-            ResultsAndUiScene.Start();
-            // The race HUD of the tutorial track.
+            // A new player's race, its track's HUD holding the tutorial.
+            race = RaceRig.Race.Load(TutorialHud);
+            race.Go();
+        }
+
+        /// <summary>The race HUD of the tutorial track.</summary>
+        void TutorialHud()
+        {
             Prefab("TutorialHUD", go =>
             {
                 go.AddComponent<TutorialInputSimulator>();
@@ -215,20 +222,6 @@ namespace QuaraVio.Tests.Game
                 Set(tutorial, "instructionLabelField", label);
                 Set(tutorial, "tutorialInstructionLocalizationKeys", new[] { "TUT_ACCEL", "TUT_LANES", "TUT_FLIPS", "TUT_WHEELIE", "TUT_ITEMS", "TUT_BOOST", "TUT_STUNTS" });
             });
-            EngineLoop.Step();
-        }
-
-        /// <summary>A finger on the right of the screen drags from one point to another.</summary>
-        static void Swipe(Vector2 from, Vector2 to)
-        {
-            Input.SetTouches(new Touch { fingerId = 1, position = from, phase = TouchPhase.Began });
-            EngineLoop.Step();
-            Input.SetTouches(new Touch { fingerId = 1, position = to, deltaPosition = to - from, phase = TouchPhase.Moved });
-            EngineLoop.Step();
-            Input.SetTouches(new Touch { fingerId = 1, position = to, phase = TouchPhase.Ended });
-            EngineLoop.Step();
-            Input.SetTouches();
-            EngineLoop.Step();
         }
 
         [Fact]
@@ -242,13 +235,28 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(Quavarel.Language.Get("TUT_BOOST", "Tutorial"), label.text);
             Assert.Equal(new[] { true }, closed);
 
-            Swipe(new Vector2(900, 500), new Vector2(900, 200));
+            RaceRig.Swipe(new Vector2(900, 500), new Vector2(900, 200));
             Assert.True(PauseGame.IsGamePaused);
             Assert.Equal(new[] { "BringIn" }, fsm.Fsm.ReceivedEvents);
 
-            Swipe(new Vector2(900, 200), new Vector2(900, 500));
+            RaceRig.Swipe(new Vector2(900, 200), new Vector2(900, 500));
             Assert.False(PauseGame.IsGamePaused);
             Assert.Equal(new[] { "BringIn", "Dismiss" }, fsm.Fsm.ReceivedEvents);
+        }
+
+        [Fact]
+        public void ASwipeWithANewPlayersSettingsClosesTheLaneStepAndMovesTheBikeALane()
+        {
+            tutorial.TogglePause(true, TutorialDemoIntegration.TutorialStep.ChangeLanes, closed.Add);
+            Assert.True(PauseGame.IsGamePaused);
+
+            // Down the screen: a lane to the right.
+            RaceRig.Swipe(new Vector2(900, 500), new Vector2(900, 300));
+            EngineLoop.Run(2);
+
+            Assert.False(PauseGame.IsGamePaused);
+            Assert.Equal(new[] { "BringIn", "Dismiss" }, fsm.Fsm.ReceivedEvents);
+            Assert.Equal(RaceRig.SubLaneSeparation, race.Player.CurrentLaneOffset.x);
         }
 
         [Fact]

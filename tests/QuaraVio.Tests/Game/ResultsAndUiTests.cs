@@ -5,7 +5,9 @@ using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.ComponentAction.Character;
 using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Controllers.RaceEvents;
 using QuaraVio.NitroChimpWTCore.Events;
+using QuaraVio.NitroChimpWTCore.GameInput;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.ObmeZaWTCore.Controllers;
@@ -222,8 +224,23 @@ namespace QuaraVio.Tests.Game
     /// <summary>G18: the tournaments the game ships.</summary>
     public class TournamentTests
     {
+        /// <summary>The bike thrown above the road turns back flips one after another and lands.</summary>
+        static void BackFlips(Motorcycle bike, int flips)
+        {
+            Jump(bike);
+            TouchInput.DoBackFlip();
+            for (int i = 0; i < flips; i++)
+            {
+                // Nose up past the vertical, upside down, upright again.
+                Pitch(bike, -60f - 360f * i);
+                Pitch(bike, -240f - 360f * i);
+                Pitch(bike, -300f - 360f * i);
+            }
+            Land(bike);
+        }
+
         [Fact]
-        public void G18_EachStageOfTheShippedTournamentAddsItsPointsKeepsItsProgressAndTheLastOnePaysTheWinner()
+        public void G18_EachStyleStageOfTheShippedTournamentScoresItsTricksKeepsItsProgressAndTheLastOnePaysTheWinner()
         {
             // The map's tournament list: the tournaments the game ships, built by the endgame manager at the start.
             RaceRig.Start();
@@ -231,7 +248,11 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(2, tournament.TournamentEventDefinitions.Length);
 
             var first = ResultsRace.Of(RaceRig.Race.Next(null, tournament, true));
-            first.PlayerStunts.TotalStuntScore = 150;
+            // A style stage, ranked by the stunts done. The player rides it alone: nothing in the
+            // game picks an endgame tournament's rival riders.
+            Assert.IsType<StyleRaceResultsController>(Quavarel.Resolve<IRaceRewardsController>());
+            Assert.Single(first.Track.TrackVehiclesCache);
+            BackFlips(first.Player, 2);
             first.Finish(first.Player, 100);
             EngineLoop.Step();
             first.Hud.UpdateRaceResults();
@@ -239,11 +260,11 @@ namespace QuaraVio.Tests.Game
             var results = LevelManager.Instance.TournamentResultsController;
             Assert.Equal(1, results.CurrentEventIndex);
             Assert.False(results.IsTournamentFinished);
-            Assert.Equal(150f, results.PlayerTournamentScore);
+            Assert.Equal(200f, results.PlayerTournamentScore);
             var saved = Profiles.CurrentPlayerProfile.Tournament;
             Assert.True(Quavarel.Resolve<EndgameTournamentManager>().IsTournamentAlreadyStarted(tournament.ProfileId, false));
             Assert.Equal(1, saved.currEvtIndex);
-            Assert.Equal(150, saved.scorePlayer.score);
+            Assert.Equal(200, saved.scorePlayer.score);
             var profile = Profiles.CurrentPlayerProfile;
             float gems = profile.Resources.HardCurrency.Quantity, coins = profile.Resources.SoftCurrency.Quantity;
 
@@ -252,7 +273,7 @@ namespace QuaraVio.Tests.Game
             LoadScreenController.Instance.SendLoadScreenFadeInCompleteEvent();
             var last = ResultsRace.Of(RaceRig.Race.Next(null, null, true));
             Assert.Same(tournament.TournamentEventDefinitions[1], LevelManager.Instance.CurrentEvent);
-            last.PlayerStunts.TotalStuntScore = 300;
+            BackFlips(last.Player, 3);
             last.Finish(last.Player, 100);
             EngineLoop.Step();
             last.Hud.UpdateRaceResults();
@@ -263,13 +284,13 @@ namespace QuaraVio.Tests.Game
 
             results = LevelManager.Instance.TournamentResultsController;
             Assert.True(results.IsTournamentFinished);
-            Assert.Equal(450f, results.PlayerTournamentScore);
+            Assert.Equal(500f, results.PlayerTournamentScore);
             Assert.True(results.WonTournament);
             Assert.True(results.IsSilverCup);
             Assert.False(results.IsGoldCup);
             Assert.Equal(gems + tournament.HardCurrencyReward + prizeGems, profile.Resources.HardCurrency.Quantity);
             Assert.Equal(coins + tournament.CashReward + prizeCoins, profile.Resources.SoftCurrency.Quantity);
-            Assert.Equal("150 + 300", last.Hud.TournamentResults[0].TotalScore);
+            Assert.Equal("200 + 300", last.Hud.TournamentResults[0].TotalScore);
         }
     }
 }

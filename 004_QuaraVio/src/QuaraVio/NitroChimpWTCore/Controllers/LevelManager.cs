@@ -645,19 +645,20 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 		}
 
 		/// <summary>
-		/// A results controller for the event type of the current track, or null without a track.
+		/// A results controller for the event type of the event's track (else the track scene's),
+		/// or null without a track.
 		/// Each controller registers itself as the IRaceRewardsController when created.
 		/// </summary>
 		private static IRaceRewardsController CreateResultsController()
 		{
 			Track track = null;
-			if (instance != null && instance.TrackController != null && instance.TrackController.TrackInfo != null)
-			{
-				track = instance.TrackController.TrackInfo;
-			}
-			else if (instance != null)
+			if (instance != null && instance.CurrentTrack != null)
 			{
 				track = instance.CurrentTrack;
+			}
+			else if (instance != null && instance.TrackController != null)
+			{
+				track = instance.TrackController.TrackInfo;
 			}
 
 			if (track == null)
@@ -1473,8 +1474,9 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
 		/// <summary>
 		/// Gives a race bike the actions it rides with: lane changes and the lane snap, gears,
-		/// pickups, respawn, surface friction, wheelie, flip and tricks, joined into the player's
-		/// input action, or into the computer driver with its environment detection and overtaking.
+		/// pickups, respawn, ground detection, surface friction, wheelie, flip and tricks, joined
+		/// into the player's input action, or into the computer driver with its environment
+		/// detection and overtaking.
 		/// </summary>
 		private static void AddRaceActions(IVehicleActionObject vehicle)
 		{
@@ -1490,6 +1492,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 			processor.AddAction(gears);
 			processor.AddAction(new PickupEffectsAction());
 			processor.AddAction(new VehicleRespawnAction());
+			processor.AddAction(new GroundDetectorAction());
 			processor.AddAction(new ChangeSurfaceFrictionAction());
 			processor.AddAction(wheelie);
 			processor.AddAction(flip);

@@ -12,8 +12,8 @@ namespace QuaraVio.NitroChimpWTCore.GameInput
     public static class TouchInput
     {
         /// <summary>
-        /// A swipe whose vertical part is below this counts as straight up or down, as for the
-        /// game pad.
+        /// A swipe whose vertical part is below this counts as sideways, one whose horizontal part
+        /// is below it as straight up or down; any other is a diagonal.
         /// </summary>
         private const float DiagonalRange = 0.3f;
 
@@ -105,7 +105,7 @@ namespace QuaraVio.NitroChimpWTCore.GameInput
         }
 
         /// <summary>
-        /// A swipe: its direction picks the stunt (up, down, or a diagonal), as for the game pad.
+        /// A swipe: its direction picks the stunt (left, right, up, down, or a diagonal).
         /// </summary>
         public static void DoStunt(Vector2 direction, float magnitude, float pressure)
         {
@@ -114,21 +114,24 @@ namespace QuaraVio.NitroChimpWTCore.GameInput
                 return;
             }
 
-            float xAxisMag = Mathf.Abs(direction.x);
-            float yAxisMag = Mathf.Abs(direction.y);
             bool up = direction.y > 0f;
+            bool left = direction.x < 0f;
 
-            if (yAxisMag < DiagonalRange)
+            if (Mathf.Abs(direction.y) < DiagonalRange)
+            {
+                InputCtrl.DoStunt(left ? StuntDirection.Left : StuntDirection.Right);
+            }
+            else if (Mathf.Abs(direction.x) < DiagonalRange)
             {
                 InputCtrl.DoStunt(up ? StuntDirection.Up : StuntDirection.Down);
             }
-            else if (xAxisMag < DiagonalRange && direction.x < 0f)
+            else if (up)
             {
-                InputCtrl.DoStunt(up ? StuntDirection.ULeft : StuntDirection.DLeft);
+                InputCtrl.DoStunt(left ? StuntDirection.ULeft : StuntDirection.URight);
             }
-            else if (xAxisMag > DiagonalRange && direction.x > 0f)
+            else
             {
-                InputCtrl.DoStunt(up ? StuntDirection.URight : StuntDirection.DRight);
+                InputCtrl.DoStunt(left ? StuntDirection.DLeft : StuntDirection.DRight);
             }
         }
     }

@@ -19,7 +19,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
         [SerializeField]
         private bool autoAccelerate;
         [SerializeField]
-        private SteerOption steerOption = SteerOption.Buttons;
+        private SteerOption steerOption = SteerOption.Screen;
         [SerializeField]
         private LanguageOption language = LanguageOption.EN;
 
