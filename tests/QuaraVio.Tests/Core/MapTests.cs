@@ -20,8 +20,8 @@ namespace QuaraVio.Tests.Core
         public MapTests()
         {
             CoreScene.Start();
-            // Maps saved before, none of them this one.
-            new RepositoryMapInfoList().Save(new MapInfoList());
+            // A fresh device: no map saved yet.
+            new RepositoryMapInfoList().DeleteById(string.Empty);
         }
 
         /// <summary>Three points in a row joined by two roads, with the player at the middle one.</summary>

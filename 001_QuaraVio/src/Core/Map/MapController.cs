@@ -324,8 +324,9 @@ namespace QuaraVio.Core.Map
 		{	
 			// Always reads the single entry stored under an empty id; all maps share one
 			// MapInfoList.
-			mapInfoList = RepMapInfoList.GetById("") as MapInfoList;
-			if (mapInfoList != null){
+			MapInfoList savedMapInfoList = RepMapInfoList.GetById("") as MapInfoList;
+			if (savedMapInfoList != null){
+				mapInfoList = savedMapInfoList;
 				mapInfoList.LoadMapInfo(Application.loadedLevelName, this);
 			}else{
 				Quavarel.Trace.Log( string.Format("Error LoadMap {0}",Application.loadedLevelName));				
