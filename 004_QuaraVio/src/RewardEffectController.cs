@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using HutongGames.PlayMaker;
 using QuaraVio.Core;
@@ -110,7 +111,7 @@ public class RewardEffectController : MonoBehaviour
             if (OneSignalController.Instance.openVideo)
             {
                 Quavarel.Log("-->> open video on push");
-                OpenVideoAfterPush();
+                StartCoroutine(OpenVideoAfterPush());
             }
             else if(OneSignalController.Instance.hasPlainReward)
             {
@@ -129,14 +130,35 @@ public class RewardEffectController : MonoBehaviour
         customRewardFMS.SendEvent("BringInInfo");
     }
 
-    private void OpenVideoAfterPush()
+    /// <summary>
+    /// Right after a push opens the game no map video is loaded yet: one is fetched, and the video
+    /// is shown once it is available. The push's flag is cleared only when the video is shown, so
+    /// a check made while waiting shows nothing more.
+    /// </summary>
+    private IEnumerator OpenVideoAfterPush()
     {
-        // The push's reward is kept now, so a later push cannot change what this video gives.
-        int rewardType = OneSignalController.Instance.RewardType;
-        int rewardAmount = OneSignalController.Instance.videoReward;
-        OneSignalController.Instance.openVideo = false;
-        if (AdsIntegration.Instance != null)
+        if (AdsIntegration.Instance == null)
         {
+            yield break;
+        }
+
+        string videoTag = AdsIntegration.Instance.HEYZAP_MAP_VIDEO_TAG;
+        if (!Heyzap.HZIncentivizedAd.IsAvailable(videoTag))
+        {
+            Heyzap.HZIncentivizedAd.Fetch(videoTag);
+        }
+
+        while (!Heyzap.HZIncentivizedAd.IsAvailable(videoTag))
+        {
+            yield return null;
+        }
+
+        if (AdsIntegration.Instance != null && OneSignalController.Instance.openVideo)
+        {
+            // The push's reward is kept now, so a later push cannot change what this video gives.
+            int rewardType = OneSignalController.Instance.RewardType;
+            int rewardAmount = OneSignalController.Instance.videoReward;
+            OneSignalController.Instance.openVideo = false;
             AdsIntegration.Instance.ShowRewardedVideo(() => GiveCustomReward(rewardType, rewardAmount));
         }
     }

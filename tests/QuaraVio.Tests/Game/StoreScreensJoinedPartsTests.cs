@@ -160,14 +160,13 @@ namespace QuaraVio.Tests.Game
         }
 
         [Fact]
-        public void AVideoPushRewardsOnceTheVideoIsWatchedAndALaterGemPushStillRewards()
+        public void AVideoPushBeforeAnyVideoIsLoadedRewardsOnceTheVideoIsWatchedAndALaterGemPushStillRewards()
         {
             AdsIntegration ads = AdsIntegration.Instance;
-            // On the map the ads integration loads its video.
-            ads.StartAdOfferEvaluation();
-            EngineLoop.Run(2);
 
+            // The push opens the game, which gains focus twice, before the ads integration has loaded any video.
             OneSignal.ReceiveNotificationForTests("Watch and win", new Dictionary<string, object> { { "OpenVideoGems", 20 } }, false);
+            EngineLoop.Broadcast("OnApplicationFocus", true);
             EngineLoop.Broadcast("OnApplicationFocus", true);
             EngineLoop.Run(60);
             Assert.Equal(new[] { ads.HEYZAP_MAP_VIDEO_TAG }, HZIncentivizedAd.ShownTags);
@@ -179,7 +178,7 @@ namespace QuaraVio.Tests.Game
             EngineLoop.Run(60);
             Assert.Equal(25f, resources.HardCurrency.Quantity);
             Assert.Equal(new[] { "BringInInfo", "BringInInfo" }, rewardPanel.Fsm.ReceivedEvents);
-            Assert.Equal(new[] { "EvaluateIncentivicedAds" }, ads.mainFSM.Fsm.ReceivedEvents);
+            Assert.Empty(ads.mainFSM.Fsm.ReceivedEvents);
         }
 
         [Fact]
