@@ -22,7 +22,7 @@ namespace QuaraVio.Tests.Game
         public StoreScreensLiveOpsTests()
         {
             StoreScene.Start();
-            StoreScene.LevelOne();
+            StoreScene.Map();
             profiles = Quavarel.Resolve<ProfileManager>();
         }
 
@@ -156,7 +156,7 @@ namespace QuaraVio.Tests.Game
             using var web = new ServedWeb();
             ServeChiliEvent(web, DateTime.Now.AddHours(1));
             StoreScene.Start();
-            StoreScene.LevelOne();
+            StoreScene.Map();
             profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity = 100;
             var (chilies, row) = ChiliStoreOnTheMap();
 

@@ -32,7 +32,7 @@ namespace QuaraVio.Tests.Game
                     surpriseBox.rewardFSM = go.AddComponent<PlayMakerFSM>();
                 });
             });
-            StoreScene.LevelOne();
+            StoreScene.Map();
             profiles = Quavarel.Resolve<ProfileManager>();
             ads = AdsIntegration.Instance;
             box = UnityEngine.Object.FindObjectOfType<GatchaBoxIntegration>();

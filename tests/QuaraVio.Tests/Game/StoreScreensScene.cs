@@ -3,12 +3,12 @@ using System.IO;
 using QuaraVio.NitroChimpWT.Adapters.Legal;
 using QuaraVio.Contracts.Store;
 using QuaraVio.Core;
+using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWT.UI;
 using QuaraVio.NitroChimpWT.UI.Settings.ViewModels;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
-using QuaraVio.ObmeZaWTCore.Controllers;
 using UnityEngine;
 
 namespace QuaraVio.Tests.Game
@@ -76,10 +76,10 @@ namespace QuaraVio.Tests.Game
             });
         }
 
-        /// <summary>The map reads a new player's level (1) from the game's experience table.</summary>
-        public static void LevelOne()
+        /// <summary>The map scene's HUD, whose view model reads the player's level from the game's experience table as the map starts.</summary>
+        public static void Map()
         {
-            Quavarel.Resolve<ProfileExperienceManager>().ReloadProfileExperienceTable(0f);
+            ResultsAndUiScene.Prefab("MapHUD", go => go.AddComponent<MapViewModel>());
         }
     }
 }

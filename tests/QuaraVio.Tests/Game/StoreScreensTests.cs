@@ -26,7 +26,7 @@ namespace QuaraVio.Tests.Game
         public StoreScreensTests()
         {
             StoreScene.Start();
-            StoreScene.LevelOne();
+            StoreScene.Map();
             profiles = Quavarel.Resolve<ProfileManager>();
             profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity = 100;
             viewModel = new GameObject("StoreViewModel").AddComponent<StoreViewModel>();
@@ -139,6 +139,38 @@ namespace QuaraVio.Tests.Game
             EngineLoop.Run(10);
             Assert.Equal("IAPPurchaseFail", iapStore.IAPStoreFSM.Fsm.ReceivedEvents.Last());
             Assert.Equal(100f, profiles.CurrentPlayerProfile.Resources.HardCurrency.Quantity);
+        }
+    }
+}
+
+namespace QuaraVio.Tests.Game
+{
+    /// <summary>G23: a store section's list, built right after the start, before any race.</summary>
+    public class StoreSectionTests
+    {
+        [Fact]
+        public void RightAfterTheStartTheRiderSectionListsTheShippedRidersAndLocksThoseAboveTheNewPlayersLevel()
+        {
+            RaceRig.Start();
+            // The store scene's view model and its rider section, with the section's FSM and item list.
+            NitroStoreSectionIntegration section = null;
+            ResultsAndUiScene.Prefab("Store", go =>
+            {
+                go.AddComponent<StoreViewModel>();
+                section = go.AddComponent<NitroStoreSectionIntegration>();
+                section.storeSectionFSM = go.AddComponent<PlayMakerFSM>();
+                section.sourceList = go.AddComponent<StoreItemListCollection>();
+                section.category = StoreCategory.Character;
+            });
+            EngineLoop.Step();
+
+            section.LoadStoreSection();
+            EngineLoop.Run(5);
+
+            Assert.Equal(new[] { "Rookie", "Rosa" }, section.sourceList.list.Select(item => item.itemName));
+            // The shipped table puts a new player at level 1; the second rider needs level 2.
+            Assert.Equal(new[] { false, true }, section.sourceList.list.Select(item => item.locked));
+            Assert.Equal("ItemListLoaded", section.storeSectionFSM.Fsm.ReceivedEvents.Last());
         }
     }
 }

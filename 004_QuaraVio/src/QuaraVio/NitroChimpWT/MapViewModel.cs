@@ -575,6 +575,9 @@ namespace QuaraVio.NitroChimpWT
 
             instance = this;
             Quavarel.RegisterSingleton<MapViewModel>(this);
+            // The map's panels read the player's level rows, which otherwise only a race's results
+            // load; no level-up is reported here.
+            ProfileExperienceManager.ReloadProfileExperienceTable(ProfileManager.CurrentPlayerProfile.Resources.Experience.Quantity, false);
         }
 
         protected override void OnDestroy()
