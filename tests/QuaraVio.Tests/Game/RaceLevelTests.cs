@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using QuaraVio.Core;
 using QuaraVio.Core.EventAggregator.Events;
+using QuaraVio.NitroChimpWT;
+using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Interfaces;
@@ -72,6 +74,60 @@ namespace QuaraVio.Tests.Game
 
             Assert.True(gameRoot.activeSelf);
             Assert.True(storeRoot == null);
+        }
+
+        [Fact]
+        public void BackFromTheStoreOverTheKeptMapTheEventsGoLoadsTheRace()
+        {
+            // The map scene's root is the game root the store is added over; its event select
+            // panel works on the map HUD's event view model.
+            Object.FindObjectOfType<NitroMapController>().gameObject.tag = "GameRoot";
+            EventSelectIntegration eventSelect = null;
+            ResultsAndUiScene.Prefab("EventSelect", go =>
+            {
+                eventSelect = go.AddComponent<EventSelectIntegration>();
+                eventSelect.eventSelectMainFSM = ResultsAndUiScene.Fsm(go.transform);
+                eventSelect.selectedEventControllerFSM = ResultsAndUiScene.Fsm(go.transform, "SelectedEvent");
+                eventSelect.cupsRequirementsFSM = ResultsAndUiScene.Fsm(go.transform, "Cups");
+                eventSelect.leaderboardViewModel = go.AddComponent<LeaderboardViewModel>();
+                eventSelect.eventSelectViewModel = Object.FindObjectOfType<EventViewModel>();
+            });
+            // The player taps the map's point, which selects its event.
+            Object.FindObjectOfType<MapGesturesTouch>().OnFingerTap();
+            EngineLoop.Run(10);
+            string trackScene = eventSelect.eventSelectViewModel.RaceEvent.EventTrack.Definition.TrackSceneName;
+
+            // Map → store, then the store's back button, the load screen fading in.
+            MapViewModel.Instance.LoadStore();
+            EngineLoop.Run(10);
+            Quavarel.Resolve<IStoreLoader>().LoadMap();
+            LoadScreenController.Instance.SendLoadScreenFadeInCompleteEvent();
+            EngineLoop.Run(10);
+            Assert.False(LoadScreenController.Instance.IsLoading);
+
+            // Event select's Go opens the event's bike upgrade in the store, whose Go starts the race.
+            eventSelect.GoForward();
+            EngineLoop.Run(10);
+            BikeUpgradeIntegration bikeUpgrade = null;
+            ResultsAndUiScene.Prefab("Store", go =>
+            {
+                go.tag = "StoreRoot";
+                go.AddComponent<StoreViewModel>();
+                bikeUpgrade = go.AddComponent<BikeUpgradeIntegration>();
+                bikeUpgrade.mainFSM = ResultsAndUiScene.Fsm(go.transform);
+                bikeUpgrade.speedParamFSM = ResultsAndUiScene.Fsm(go.transform, "Speed");
+                bikeUpgrade.accelParamFSM = ResultsAndUiScene.Fsm(go.transform, "Acceleration");
+                bikeUpgrade.steerParamFSM = ResultsAndUiScene.Fsm(go.transform, "Handling");
+                bikeUpgrade.turboParamFSM = ResultsAndUiScene.Fsm(go.transform, "Turbo");
+                bikeUpgrade.upgradeStatsPanelObject = new GameObject("Stats");
+            });
+            EngineLoop.Step();
+            bikeUpgrade.GoForward();
+            LoadScreenController.Instance.SendLoadScreenFadeInCompleteEvent();
+            EngineLoop.Run(40);
+
+            Assert.Equal(trackScene, SceneManager.GetActiveScene().name);
+            Assert.NotNull(Object.FindObjectOfType<TrackLoopController>().PlayerVehicle);
         }
 
         [Fact]

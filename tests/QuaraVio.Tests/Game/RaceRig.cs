@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using QuaraVio.ActionProcessing;
 using QuaraVio.Core;
 using QuaraVio.Core.Effects;
@@ -41,6 +42,11 @@ namespace QuaraVio.Tests.Game
         {
             void OnLevelWasLoaded(int level)
             {
+                // A scene added over the active one (the store over a kept map) holds none of these.
+                if (level != Application.loadedLevel)
+                {
+                    return;
+                }
                 string scene = SceneManager.GetActiveScene().name;
                 if (scene == SyncLevelLoader.MapSceneName)
                 {
@@ -81,10 +87,11 @@ namespace QuaraVio.Tests.Game
                 new RepositoryMapInfoList().DeleteById(string.Empty);
             }
             // As in a new process, the experience manager GameSetup makes finds no table repository
-            // of an earlier start, the map no level info of an earlier map, and the balance tables
-            // are read again.
+            // of an earlier start, the map no level info of an earlier map (neither registered nor
+            // held by the map controllers), and the balance tables are read again.
             Quavarel.UnregisterSingleton<IRepositoryExperienceTables>();
             Quavarel.UnregisterSingleton<MapLevelInfo>();
+            typeof(MapController).GetField("mapLevel", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             GlobalBalanceDataManager.ClearData();
             foreach (string frame in new[] { "RustyBike_PREF", "DesertRacer_PREF", "DuneRunner_PREF" })
             {

@@ -281,6 +281,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
             else
 			{
                 this.GameRoot.SetActive(true);
+                LoadScreenController.Instance.CloseLoadscreen();
 				// progress -1 signals that no load is running.
 				this.progress = -1;
             }
