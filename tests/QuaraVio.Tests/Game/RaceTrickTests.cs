@@ -8,7 +8,6 @@ using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.GameInput;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;
-using QuaraVio.Tests.Core;
 using UnityEngine;
 using Xunit;
 
