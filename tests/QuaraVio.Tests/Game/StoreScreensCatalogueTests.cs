@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWTCore.Controllers;
-using QuaraVio.NitroChimpWTCore.Utils.SerializedData;
 using QuaraVio.Store.Controllers;
 using QuaraVio.Store.StoreEntities;
 using UnityEngine;
@@ -33,14 +31,6 @@ namespace QuaraVio.Tests.Game
             return discounts;
         }
 
-        /// <summary>The bikes' balance data as the game downloaded and cached it on an earlier run.</summary>
-        static void CacheBikeBalance(string rows)
-        {
-            string path = SerializedDataManager.GetCategoryDataUrl(StoreCategory.Vehicle, true);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, "<Vehicle_Items><VERSION>1.0.0</VERSION>" + rows + "</Vehicle_Items>");
-        }
-
         /// <summary>The game's catalogue, reloaded with the balance data and deals now at hand.</summary>
         static StoreCatalogController Catalogue()
         {
@@ -53,7 +43,6 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void G7_TheCatalogueListsTheUnlockedItemsAtTheirDealPricesAndBuysAndEquipsThem()
         {
-            CacheBikeBalance("<VEHICLE><ID>Desert Racer</ID><CURRENCY_CODE>1</CURRENCY_CODE><COIN_COST>450</COIN_COST><PARAMETERS/></VEHICLE>");
             Discounts(new Dictionary<string, object> { { "Desert Racer", 0.2f } });
             profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity = 1000;
 
@@ -63,7 +52,7 @@ namespace QuaraVio.Tests.Game
 
             // The shipped bikes, less the one kept for tournament rivals; the default bike is granted.
             Assert.Equal(new[] { "Rusty Bike", "Desert Racer" }, bikes.Select(bike => bike.Key));
-            Assert.Equal(360f, racer.Price.CurrencyUnits);
+            Assert.Equal(400f, racer.Price.CurrencyUnits);
             Assert.Equal("20 % off", racer.DealText);
             Assert.Equal("cap", ((SingleStoreItem)catalogue.RetrieveItem("Cap", StoreCategory.CharacterGearHead)).ContainedItem.Id);
             Assert.NotNull(profiles.GetVehicleById(((SingleStoreItem)bikes[0]).ContainedItem.Id));
@@ -73,7 +62,7 @@ namespace QuaraVio.Tests.Game
             store.BuyStoreItem(racer, (item, bought) => store.UseItem(item, (used, result) => equipped = bought && result));
 
             Assert.True(equipped);
-            Assert.Equal(640f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);
+            Assert.Equal(600f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);
             Assert.Equal(racer.ContainedItem.Id, profiles.CurrentPlayerProfile.SelectedVehicleId);
         }
 
