@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Store;
+using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.Store.Controllers;
 using QuaraVio.Store.StoreEntities;
@@ -64,6 +65,21 @@ namespace QuaraVio.Tests.Game
             Assert.True(equipped);
             Assert.Equal(600f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);
             Assert.Equal(racer.ContainedItem.Id, profiles.CurrentPlayerProfile.SelectedVehicleId);
+        }
+
+        [Fact]
+        public void TwoListingsInARowShowTheDealsOnABikeARiderAndAGearItemCutOnceWithTheirText()
+        {
+            Discounts(new Dictionary<string, object> { { "Desert Racer", 0.2f }, { "Rosa", 0.5f }, { "Cap", 0.2f } });
+            var viewModel = new GameObject("StoreViewModel").AddComponent<StoreViewModel>();
+
+            // The map and the store screens list the catalogue each time they open.
+            viewModel.LoadStoreInventory();
+            viewModel.LoadStoreInventory();
+
+            StoreItem[] dealt = { viewModel.VehicleCollection["Desert Racer"], viewModel.CharacterCollection["Rosa"], viewModel.HelmetCollection["Cap"] };
+            Assert.Equal(new[] { 400f, 10f, 120f }, dealt.Select(item => item.Price.CurrencyUnits));
+            Assert.Equal(new[] { "20 % off", "50 % off", "20 % off" }, dealt.Select(item => item.DealText));
         }
 
         [Fact]

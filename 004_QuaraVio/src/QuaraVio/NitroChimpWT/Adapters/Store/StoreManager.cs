@@ -465,11 +465,6 @@ namespace QuaraVio.NitroChimpWT.Adapters.Store
                                     {
                                         characterPart = currentItem.ContainedItems[index2] as CharacterPart;
 
-                                        // The deal is reset and reapplied here, before this loader
-                                        // sets the price from the data file below.
-                                        ResetDiscount(currentItem);
-                                        ApplyDiscounts(currentItem);
-
                                         if (characterPart != null)
                                         {
                                             // Accessories of the given character, or all of them with the any-character filter
@@ -558,6 +553,9 @@ namespace QuaraVio.NitroChimpWT.Adapters.Store
                                                         }
                                                     }
                                                 }
+
+                                                ResetDiscount(currentItem);
+                                                ApplyDiscounts(currentItem);
 
                                                 if (goAhead)
                                                     sortableItems.Add(new SortableStoreItem { Index = index, Item = currentItem });
