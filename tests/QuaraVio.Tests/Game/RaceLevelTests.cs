@@ -1,11 +1,15 @@
 using System.Collections.Generic;
+using System.Linq;
 using QuaraVio.Core;
 using QuaraVio.Core.EventAggregator.Events;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Interfaces;
 using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWT.Map;
+using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -81,6 +85,91 @@ namespace QuaraVio.Tests.Game
             EngineLoop.Run(10);
 
             Assert.Equal("Store_v2_SCN", SceneManager.GetActiveScene().name);
+        }
+
+        /// <summary>A stat row of the bike upgrade screen, its bars built from their prefab.</summary>
+        static BikeUpgradeParameterUI StatRow(Transform screen, string name)
+        {
+            var bar = new GameObject("Bar").AddComponent<StatBarIndicator>();
+            bar.toggledOnObject = ResultsAndUiScene.Prefab("On", go => { }, bar.transform);
+            bar.emptySlot = ResultsAndUiScene.Prefab("Slot", go => { }, bar.transform);
+            bar.specialIndicator = ResultsAndUiScene.Prefab("Special", go => { }, bar.transform);
+            return ResultsAndUiScene.Prefab(name, go =>
+            {
+                var row = go.AddComponent<BikeUpgradeParameterUI>();
+                row.statBarsParent = go.transform;
+                row.barPrefab = bar.gameObject;
+                row.maxCapacity = 5;
+                row.upgradeCostLabel = go.AddComponent<TextMeshProUGUI>();
+                row.upgradeButtonGroup = new GameObject("Upgrade");
+                row.maxLevelGroup = new GameObject("MaxLevel");
+            }, screen).GetComponent<BikeUpgradeParameterUI>();
+        }
+
+        /// <summary>The store scene's view model, new-item counter and bike upgrade screen, as the scene holds them.</summary>
+        static BikeUpgradeIntegration BikeUpgradeScreen()
+        {
+            new GameObject("StoreViewModel").AddComponent<StoreViewModel>();
+            new GameObject("StoreNotifications").AddComponent<StoreNotificationManager>();
+            return ResultsAndUiScene.Prefab("BikeUpgrade", go =>
+            {
+                var screen = go.AddComponent<BikeUpgradeIntegration>();
+                screen.mainFSM = ResultsAndUiScene.Fsm(go.transform);
+                screen.speedParamFSM = ResultsAndUiScene.Fsm(go.transform, "Speed");
+                screen.accelParamFSM = ResultsAndUiScene.Fsm(go.transform, "Acceleration");
+                screen.steerParamFSM = ResultsAndUiScene.Fsm(go.transform, "Steering");
+                screen.turboParamFSM = ResultsAndUiScene.Fsm(go.transform, "Turbo");
+                screen.upgradeStatsPanelObject = new GameObject("Stats");
+                screen.speedParamController = StatRow(go.transform, "SpeedRow");
+                screen.accelerationParamController = StatRow(go.transform, "AccelerationRow");
+                screen.turboParamController = StatRow(go.transform, "TurboRow");
+                screen.chimpWareBadge = new GameObject("GearBadge");
+                screen.chimpWareBadgeLabel = screen.chimpWareBadge.AddComponent<TextMeshProUGUI>();
+                screen.bikeWareBadge = new GameObject("BikeBadge");
+                screen.bikeWareBadgeLabel = screen.bikeWareBadge.AddComponent<TextMeshProUGUI>();
+            }).GetComponent<BikeUpgradeIntegration>();
+        }
+
+        [Fact]
+        public void FromEventSelectTheBikeUpgradeScreenShowsTheEventsBikeCapAndTheBikesStats()
+        {
+            // The map's root, kept hidden under the store; the map HUD's event select panel.
+            new GameObject("Map") { tag = "GameRoot" };
+            var eventSelect = ResultsAndUiScene.Prefab("EventSelect", go =>
+            {
+                var panel = go.AddComponent<EventSelectIntegration>();
+                panel.eventSelectMainFSM = ResultsAndUiScene.Fsm(go.transform);
+                panel.selectedEventControllerFSM = ResultsAndUiScene.Fsm(go.transform, "SelectedEvent");
+                panel.cupsRequirementsFSM = ResultsAndUiScene.Fsm(go.transform, "CupsRequirements");
+                panel.leaderboardViewModel = go.AddComponent<LeaderboardViewModel>();
+                panel.eventSelectViewModel = Quavarel.Resolve<EventViewModel>();
+            }).GetComponent<EventSelectIntegration>();
+            EngineLoop.Step();
+
+            // The player taps the map point, then Go on its event.
+            Object.FindObjectOfType<MapGesturesTouch>().SendMessage("OnFingerTap");
+            EngineLoop.Run(5);
+            eventSelect.GoForward();
+            EngineLoop.Run(20);
+            Assert.Equal("OkToGoToBikeUpgrade", eventSelect.eventSelectMainFSM.Fsm.ReceivedEvents.Last());
+
+            BikeUpgradeIntegration upgrade = BikeUpgradeScreen();
+            EngineLoop.Step();
+            upgrade.ShowUI();
+            EngineLoop.Run(5);
+
+            var shown = upgrade.mainFSM.FsmVariables;
+            Assert.Equal("50cc", shown.GetFsmString("eventCCcap").Value);
+            Assert.Equal("50cc", shown.GetFsmString("currentCC").Value);
+            Assert.False(shown.GetFsmBool("isMotoNerf").Value);
+            // Speed, acceleration and boost at level 1 of 4, the first upgrade free while its tutorial runs.
+            foreach (BikeUpgradeParameterUI row in new[] { upgrade.speedParamController, upgrade.accelerationParamController, upgrade.turboParamController })
+            {
+                StatBarIndicator[] bars = row.GetComponentsInChildren<StatBarIndicator>();
+                Assert.Equal(1, bars.Count(bar => bar.Toggled));
+                Assert.Equal(4, bars.Count(bar => bar.emptySlot.activeSelf));
+                Assert.Equal("Free", row.upgradeCostLabel.text);
+            }
         }
     }
 }

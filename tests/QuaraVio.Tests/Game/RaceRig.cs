@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using QuaraVio.ActionProcessing;
 using QuaraVio.Core;
 using QuaraVio.Core.Effects;
@@ -42,7 +43,8 @@ namespace QuaraVio.Tests.Game
             void OnLevelWasLoaded(int level)
             {
                 string scene = SceneManager.GetActiveScene().name;
-                if (scene == SyncLevelLoader.MapSceneName)
+                // A scene added over the map (the store) leaves the map scene as it is.
+                if (scene == SyncLevelLoader.MapSceneName && FindObjectOfType<NitroMapController>() == null)
                 {
                     Map();
                 }
@@ -81,10 +83,11 @@ namespace QuaraVio.Tests.Game
                 new RepositoryMapInfoList().DeleteById(string.Empty);
             }
             // As in a new process, the experience manager GameSetup makes finds no table repository
-            // of an earlier start, the map no level info of an earlier map, and the balance tables
-            // are read again.
+            // of an earlier start, the map no level info of an earlier map (neither registered nor
+            // in the static the map controllers share), and the balance tables are read again.
             Quavarel.UnregisterSingleton<IRepositoryExperienceTables>();
             Quavarel.UnregisterSingleton<MapLevelInfo>();
+            typeof(MapController).GetField("mapLevel", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             GlobalBalanceDataManager.ClearData();
             foreach (string frame in new[] { "RustyBike_PREF", "DesertRacer_PREF", "DuneRunner_PREF" })
             {
