@@ -138,6 +138,26 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(new[] { "IAPPurchaseRequestStarted", "IAPPurchaseRequestStarted", "IAPPurchaseFail" }, purchaseEvents);
             Assert.Equal(500f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);
         }
+
+        [Fact]
+        public void ABundleHoldingAnItemThePlayerOwnsPaysThatItemsPriceInItsCurrency()
+        {
+            QueuePurchase(bundle, "Starter bundle");
+            // The IAP store lists its packs as it opens.
+            viewModel.LoadStoreItemsFilteredByCategory(StoreCategory.InAppPurchase);
+            EngineLoop.Run(10);
+            // The player bought the bundle's cap with coins from the store.
+            profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity = 150;
+            StoreItem cap = Quavarel.Resolve<StoreCatalogController>().RetrieveItem("Cap", StoreCategory.CharacterGearHead);
+            Quavarel.Resolve<StoreManagerBase>().BuyStoreItem(cap, (item, bought) => { });
+            Assert.Equal(0f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);
+
+            viewModel.BuyStoreItem(bundle);
+            EngineLoop.Run(10);
+
+            // The bundle's 500 coins and the cap's 150.
+            Assert.Equal(650f, profiles.CurrentPlayerProfile.Resources.SoftCurrency.Quantity);
+        }
     }
 
     /// <summary>G30 and G29: rewards that reach the player from outside the game, by push and by the offer wall.</summary>

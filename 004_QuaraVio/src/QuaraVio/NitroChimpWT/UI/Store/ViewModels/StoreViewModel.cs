@@ -1364,8 +1364,9 @@ namespace QuaraVio.NitroChimpWT.UI.Store.ViewModels
 
         /// <summary>
         /// Hands out what a paid pack holds: its currencies (when includeCurrencies) and the
-        /// bundled catalogue items the player does not own yet. A non-consumable pack counts as
-        /// bought from now on.
+        /// bundled catalogue items the player does not own yet, an owned one's price (when
+        /// includeCurrencies) in its currency instead. A non-consumable pack counts as bought from
+        /// now on.
         /// </summary>
         private void DeliverInAppPurchaseItem(StoreItem item, VirtualStoreItem virtualStoreItem, bool includeCurrencies)
         {
@@ -1402,6 +1403,14 @@ namespace QuaraVio.NitroChimpWT.UI.Store.ViewModels
                         if (bundledItem != null && !bundledItem.IsItemPurchased)
                         {
                             StoreManager.BuyStoreItem(bundledItem, 1, true, null);
+                        }
+                        else if (bundledItem != null && includeCurrencies && ProfileManager != null && ProfileManager.CurrentPlayerProfile != null)
+                        {
+                            // An owned item is paid as its price, in gems for a gem price and in coins
+                            // for any other, as the bundle preview counts it.
+                            PlayerResources resources = ProfileManager.CurrentPlayerProfile.Resources;
+                            Resource currency = bundledItem.Price.Type == (int)CurrencyType.HardCurrency ? resources.HardCurrency : resources.SoftCurrency;
+                            currency.Quantity += bundledItem.Price.CurrencyUnits;
                         }
                     }
                 }
