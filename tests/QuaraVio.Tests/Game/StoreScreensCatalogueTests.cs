@@ -70,7 +70,7 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void TwoListingsInARowShowTheDealsOnABikeARiderAndAGearItemCutOnceWithTheirText()
         {
-            Discounts(new Dictionary<string, object> { { "Desert Racer", 0.2f }, { "Rosa", 0.5f }, { "Cap", 0.2f } });
+            Discounts(new Dictionary<string, object> { { "Desert Racer", 0.2f }, { "Rosa", 0.5f }, { "Cap", 0.15f } });
             var viewModel = new GameObject("StoreViewModel").AddComponent<StoreViewModel>();
 
             // The map and the store screens list the catalogue each time they open.
@@ -78,8 +78,8 @@ namespace QuaraVio.Tests.Game
             viewModel.LoadStoreInventory();
 
             StoreItem[] dealt = { viewModel.VehicleCollection["Desert Racer"], viewModel.CharacterCollection["Rosa"], viewModel.HelmetCollection["Cap"] };
-            Assert.Equal(new[] { 400f, 10f, 120f }, dealt.Select(item => item.Price.CurrencyUnits));
-            Assert.Equal(new[] { "20 % off", "50 % off", "20 % off" }, dealt.Select(item => item.DealText));
+            Assert.Equal(new[] { 400f, 10f, 127f }, dealt.Select(item => item.Price.CurrencyUnits));
+            Assert.Equal(new[] { "20 % off", "50 % off", "15 % off" }, dealt.Select(item => item.DealText));
         }
 
         [Fact]

@@ -1373,7 +1373,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Store
                     {
                         currentItem.Price.CurrencyUnits = DiscountManager.SetDealNewValue(currentItem.Price.CurrencyUnits, itemDiscount.Value);
                         // A value of 0.25 gives the text "25 % off".
-                        currentItem.DealText = (itemDiscount.Value * 100.0f).ToString() + " % off";
+                        currentItem.DealText = (itemDiscount.Value * 100.0f).ToString("G7") + " % off";
                         currentItem.DealValue = itemDiscount.Value;
                     }
                     else if (!DiscountManager.itemsDiscounts.ContainsKey(currentItem.Key))
@@ -1389,7 +1389,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Store
                     if (currentItem.ItemCategory == catDiscount.Key && catDiscount.Value > 0 && currentItem.DealValue < catDiscount.Value)
                     {
                         currentItem.Price.CurrencyUnits = DiscountManager.SetDealNewValue(currentItem.Price.CurrencyUnits, catDiscount.Value);
-                        currentItem.DealText = (catDiscount.Value * 100.0f).ToString() + " % off";
+                        currentItem.DealText = (catDiscount.Value * 100.0f).ToString("G7") + " % off";
 
                         currentItem.DealValue = catDiscount.Value;
                     }
@@ -1409,7 +1409,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Store
                 {
                     if (string.Equals(itemDiscount.Key, containedVirtualStoreItem.IapItemId) && itemDiscount.Value > 0)
                     {
-                        currentStoreItem.DealText = "+ " + (itemDiscount.Value * 100.0f).ToString() + "%";
+                        currentStoreItem.DealText = "+ " + (itemDiscount.Value * 100.0f).ToString("G7") + "%";
                         currentStoreItem.DealValue = itemDiscount.Value;
 
                         // Example: a quantity of 100 with a value of 0.2 gives a bonus of 20, the
