@@ -1,5 +1,7 @@
 using System;
 using QuaraVio.Core;
+using QuaraVio.NitroChimpWT.UI;
+using QuaraVio.NitroChimpWT.UI.Settings.ViewModels;
 using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Interfaces.Repository;
 using QuaraVio.Tests.Core;
@@ -79,6 +81,22 @@ namespace QuaraVio.Tests.Game
             build(go);
             go.SetActive(true);
             return go;
+        }
+
+        /// <summary>The settings prefab: its view model, the panel with its state machine, and the view.</summary>
+        public static void PlaceSettingsPrefab()
+        {
+            StartAndDataScene.PlacedPrefab("StaticPrefabs/Settings_v2_PREF", go =>
+            {
+                var viewModel = go.AddComponent<SettingsViewModel>();
+                Prefab("Panel", child =>
+                {
+                    var panel = child.AddComponent<SettingsIntegration>();
+                    panel.mainFSM = Fsm(child.transform);
+                    panel.settingsViewModel = viewModel;
+                }, go.transform);
+                go.AddComponent<SettingsView>();
+            });
         }
 
         /// <summary>A PlayMaker state machine on its own child object.</summary>

@@ -98,17 +98,7 @@ namespace QuaraVio.Tests.Game
         [Fact]
         public void G28_TheSettingsPanelShowsAndKeepsThePlayersChoices()
         {
-            ResultsAndUiScene.Start(() => PlacedPrefab("StaticPrefabs/Settings_v2_PREF", go =>
-            {
-                var viewModel = go.AddComponent<SettingsViewModel>();
-                Prefab("Panel", child =>
-                {
-                    var panel = child.AddComponent<SettingsIntegration>();
-                    panel.mainFSM = Fsm(child.transform);
-                    panel.settingsViewModel = viewModel;
-                }, go.transform);
-                go.AddComponent<SettingsView>();
-            }));
+            ResultsAndUiScene.Start(PlaceSettingsPrefab);
             SettingsViewModel model = SettingsViewModel.Instance;
             SettingsIntegration integration = model.GetComponentInChildren<SettingsIntegration>();
             PlayMakerFSM fsm = integration.mainFSM;

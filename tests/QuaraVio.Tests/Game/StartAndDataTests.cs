@@ -6,6 +6,7 @@ using QuaraVio.Core;
 using QuaraVio.NitroChimpWT.Adapters.Components.Android;
 using QuaraVio.NitroChimpWT.Adapters.Legal;
 using QuaraVio.NitroChimpWT.Adapters.Store;
+using QuaraVio.NitroChimpWT.UI.Settings.ViewModels;
 using QuaraVio.NitroChimpWT.XMLUtils.XMLDeserialize.Containers;
 using QuaraVio.NitroChimpWTCore;
 using QuaraVio.NitroChimpWTCore.Controllers;
@@ -113,21 +114,22 @@ namespace QuaraVio.Tests.Game
         }
     }
 
-    /// <summary>G2: labels show the sheets' text in the current language and follow a language switch.</summary>
+    /// <summary>G2: labels show the sheets' text in the language chosen in the settings, which is kept.</summary>
     public class LocalisationTests : IDisposable
     {
         public LocalisationTests()
         {
-            StartAndDataScene.StartGame();
+            ResultsAndUiScene.Start(ResultsAndUiScene.PlaceSettingsPrefab);
+            EngineLoop.Step();
         }
 
         public void Dispose()
         {
+            PlayerPrefs.DeleteAll();
             Quavarel.Language.SwitchLanguage("en");
         }
 
-        [Fact]
-        public void G2_LabelsShowTheSheetsTextAndFollowALanguageSwitch()
+        static Text PriceLabel()
         {
             var priceObject = new GameObject("Price");
             priceObject.SetActive(false);
@@ -138,6 +140,13 @@ namespace QuaraVio.Tests.Game
             Inspector.Set(priceBinding, "sheetTitle", "General");
             Inspector.Set(priceBinding, "useUppercase", true);
             priceObject.SetActive(true);
+            return price;
+        }
+
+        [Fact]
+        public void G2_LabelsFollowTheLanguageChosenInTheSettingsAndTheChoiceIsKept()
+        {
+            Text price = PriceLabel();
             var lockObject = new GameObject("Lock");
             lockObject.SetActive(false);
             var lockText = lockObject.AddComponent<TextMeshProUGUI>();
@@ -152,13 +161,25 @@ namespace QuaraVio.Tests.Game
             Assert.Equal("FREE", price.text);
             Assert.Equal("Unlocks at level 5", lockText.text);
 
-            Assert.True(Quavarel.Language.SwitchLanguage("es"));
-            Quavarel.EventAggregator.GetEvent<SwitchLanguageEvent>().Publish();
+            SettingsViewModel.Instance.Language = LanguageOption.ES;
+            SettingsIntegration panel = SettingsViewModel.Instance.GetComponentInChildren<SettingsIntegration>();
+            panel.Refresh();
+
             Assert.Equal("GRATIS", price.text);
             Assert.Equal("Se desbloquea en el nivel 5", lockText.text);
+            Assert.True(panel.mainFSM.FsmVariables.GetFsmBool("lenguageLabel_Spanish").Value);
+            Assert.False(panel.mainFSM.FsmVariables.GetFsmBool("lenguageLabel_English").Value);
 
-            Assert.False(Quavarel.Language.SwitchLanguage("xx"));
-            Assert.Equal("Gratis", Quavarel.Language.Get("FREE", "General"));
+            // A new start on the same device, whose localisation begins in English as a new process's does.
+            Quavarel.Language.SwitchLanguage("en");
+            ResultsAndUiScene.Restart(ResultsAndUiScene.PlaceSettingsPrefab);
+            EngineLoop.Step();
+            Text nextPrice = PriceLabel();
+            EngineLoop.Step();
+            Assert.Equal("GRATIS", nextPrice.text);
+
+            SettingsViewModel.Instance.Language = LanguageOption.PT;
+            Assert.Equal("GRÁTIS", nextPrice.text);
         }
     }
 

@@ -2,16 +2,18 @@ using QuaraVio.Core;
 using QuaraVio.Core.Audio.Events;
 using QuaraVio.Core.Interfaces;
 using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Model;
 using UnityEngine;
 
 namespace QuaraVio.NitroChimpWT.UI.Settings.ViewModels
 {
     /// <summary>
-    /// View model of the settings panel: music and sound effects on or off, the Facebook
-    /// connection and the profile's game settings. The music and sound choices are kept (sound in
-    /// the profile's settings, music in the preferences) and applied to every audio manager;
-    /// while an ad plays all audio can be silenced and then given back as the player chose.
+    /// View model of the settings panel: music and sound effects on or off, the language, the
+    /// Facebook connection and the profile's game settings. The choices are kept (sound and
+    /// language in the profile's settings, music in the preferences); music and sound are applied
+    /// to every audio manager, and while an ad plays all audio can be silenced and then given
+    /// back as the player chose.
     /// </summary>
     [AddComponentMenu("NitroChimpWT/UI/Settings View Model")]
     public class SettingsViewModel : BaseBehaviour
@@ -91,6 +93,34 @@ namespace QuaraVio.NitroChimpWT.UI.Settings.ViewModels
 
                 ApplyAudioSettings();
                 OnPropertyChanged("SoundState");
+            }
+        }
+
+        /// <summary>
+        /// The language of the game's texts; English while there is no profile. A choice is kept
+        /// only when the localisation switches to it, and the labels on screen then follow.
+        /// </summary>
+        public LanguageOption Language
+        {
+            get
+            {
+                return GameSettings != null ? GameSettings.Language : LanguageOption.EN;
+            }
+            set
+            {
+                if (!SwitchLanguage(value))
+                {
+                    return;
+                }
+
+                if (GameSettings != null)
+                {
+                    GameSettings.Language = value;
+                    ProfileManager.SaveCurrentPlayerProfile();
+                }
+
+                Quavarel.EventAggregator.GetEvent<SwitchLanguageEvent>().Publish();
+                OnPropertyChanged("Language");
             }
         }
 
@@ -183,6 +213,7 @@ namespace QuaraVio.NitroChimpWT.UI.Settings.ViewModels
         {
             base.Start();
             ApplyAudioSettings();
+            SwitchLanguage(Language);
         }
 
         protected override void OnDestroy()
@@ -205,6 +236,14 @@ namespace QuaraVio.NitroChimpWT.UI.Settings.ViewModels
 
             Quavarel.EventAggregator.GetEvent<MasterMuteSFXEvent>().Publish(!SoundState);
             Quavarel.EventAggregator.GetEvent<MasterMuteBGMEvent>().Publish(!MusicState);
+        }
+
+        /// <summary>
+        /// Switches the localisation to the option's code ("en", "es", "pt"); true when it did.
+        /// </summary>
+        private static bool SwitchLanguage(LanguageOption option)
+        {
+            return Quavarel.Language.SwitchLanguage(option.ToString().ToLowerInvariant());
         }
 
         #endregion
