@@ -132,7 +132,7 @@ namespace QuaraVio.ActionProcessing
 
         public virtual void Update()
         {            
-            for (int i = 0; i < FrameActions.Count; i++)
+            for (int i = 0; !this.disposed && i < FrameActions.Count; i++)
             {
                 // Checked on every pass because a frame action may dispose the entity or its
                 // action object mid-loop.
@@ -173,7 +173,7 @@ namespace QuaraVio.ActionProcessing
 
         public virtual void FixedUpdate()
         {
-            for (int i = 0; i < FixedTimeActions.Count; i++)
+            for (int i = 0; !this.disposed && i < FixedTimeActions.Count; i++)
             {
                 if (!this.disposed && !this.ActionObject.IsDisposed)
                 {
