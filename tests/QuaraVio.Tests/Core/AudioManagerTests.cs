@@ -42,8 +42,8 @@ namespace QuaraVio.Tests.Core
         {
             sfx.Play("horn");
             Assert.True(sfx.IsPlaying(0));
-            // Start applies the SFX master as the event argument, on top of the master itself.
-            Assert.Equal(0.6f * 0.5f * 0.5f, Source(sfx).volume, 4);
+            // Start applies the SFX master once.
+            Assert.Equal(0.6f * 0.5f, Source(sfx).volume, 4);
             Assert.Equal(0.5f * 0.8f, Source(music).volume, 4);
 
             Quavarel.EventAggregator.GetEvent<MasterVolumeSFXEvent>().Publish(new MasterVolumeSFXArgument { SFXVolume = 1f, IgnoreLayerEvaluation = true });

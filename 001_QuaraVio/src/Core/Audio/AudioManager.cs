@@ -145,7 +145,7 @@ namespace QuaraVio.Core.Audio
                 // Iterates sources but indexes audioClip too, so both must have the same length.
                 for (int i = 0; i < audioSource.Length; i++)
                 {
-                    if (audioClip[i] != null)
+                    if (audioClip[i] != null && audioSource[i] != null)
                     {
                         if (audioClip[i].DelayTime > 0)
                         {
@@ -367,7 +367,10 @@ namespace QuaraVio.Core.Audio
                 {
                     for (int i = 0; i < audioSource.Length; i++)
                     {
-                        audioSource[i].mute = mute;
+                        if (audioSource[i] != null)
+                        {
+                            audioSource[i].mute = mute;
+                        }
                     }
                 }
             }
@@ -381,7 +384,10 @@ namespace QuaraVio.Core.Audio
                 {
                     for (int i = 0; i < audioSource.Length; i++)
                     {
-                        audioSource[i].mute = mute;
+                        if (audioSource[i] != null)
+                        {
+                            audioSource[i].mute = mute;
+                        }
                     }
                 }
             }
@@ -408,6 +414,11 @@ namespace QuaraVio.Core.Audio
         {
             for (int i = 0; i < audioSource.Length; i++)
             {
+                if (audioSource[i] == null)
+                {
+                    continue;
+                }
+
                 if (fixedValue)
                 {
                     SetPitch(i, val);
@@ -427,6 +438,11 @@ namespace QuaraVio.Core.Audio
             {
                 for (int i = 0; i < audioSource.Length; i++)
                 {
+                    if (audioSource[i] == null)
+                    {
+                        continue;
+                    }
+
                     if (isPausing)
                     {
                         audioSource[i].Pause();
@@ -446,7 +462,10 @@ namespace QuaraVio.Core.Audio
             {
                 // Adds the factor to each volume; a negative factor fades out. Unity clamps volume
                 // to 0..1.
-                audioSource[i].volume += fadeFactor;
+                if (audioSource[i] != null)
+                {
+                    audioSource[i].volume += fadeFactor;
+                }
             }
         }
 
@@ -498,6 +517,8 @@ namespace QuaraVio.Core.Audio
                 // into.
                 SetAudioSourceArray(length);
                 CreateObject(c2AudioClip, length - 1);
+                System.Array.Resize(ref defaultAudioSourceVolume, length);
+                defaultAudioSourceVolume[length - 1] = c2AudioClip.volume;
                 audioIndexDictionary.Add(c2AudioClip.name, length - 1);
             }
             else
@@ -532,9 +553,17 @@ namespace QuaraVio.Core.Audio
             {
                 if (c2AudioClip.DependenciesCount <= 0)
                 {
+                    audioSource[index].transform.parent = null;
                     Destroy(audioSource[index].gameObject);
                     audioClip.Remove(c2AudioClip);
                     audioIndexDictionary.Remove(c2AudioClip.name);
+                    foreach (string key in new List<string>(audioIndexDictionary.Keys))
+                    {
+                        if (audioIndexDictionary[key] > index)
+                        {
+                            audioIndexDictionary[key] -= 1;
+                        }
+                    }
                     // Later child objects are renumbered so names stay equal to their indices.
                     RenameObjects(index);
                 }
@@ -647,7 +676,7 @@ namespace QuaraVio.Core.Audio
                 if (isSoundFX)
                 {
                     var changedArg = new MasterVolumeSFXArgument();
-                    changedArg.SFXVolume = AudioMaster.VolumeSFX;
+                    changedArg.SFXVolume = 1;
                     changedArg.IgnoreLayerEvaluation = true;
                     MasterVolumeSFX(changedArg);
                 }
@@ -710,7 +739,7 @@ namespace QuaraVio.Core.Audio
                     nonAudioClips--;
                 }
             }
-            audioSource = new AudioSource[nonAudioClips];
+            audioSource = new AudioSource[audioClip.Count];
             for (int i = 0; i < audioClip.Count; i++)
             {
                 // Indices already having a child object are skipped so sources are not duplicated.
