@@ -561,6 +561,9 @@ namespace QuaraVio.Core.Effects
 
 			IntroAnimations = GetComponentsInChildren<Animation>(true);
 			IntroParticleSystems = GetComponentsInChildren<ParticleSystem>(true);
+
+			AnimationsClipNames = new string[Animations.Length];
+			IntroAnimationsClipNames = new string[IntroAnimations.Length];
 		}
 		
 		void UpdateAnimationStatesCollections()
@@ -576,9 +579,12 @@ namespace QuaraVio.Core.Effects
 				for(int i=0; i<IntroAnimations.Length; i++)
 				{
 					List<string> states = new List<string>();
-					foreach(AnimationState anim in IntroAnimations[i])
+					if (IntroAnimations[i] != null)
 					{
-						states.Add(anim.name);
+						foreach(AnimationState anim in IntroAnimations[i])
+						{
+							states.Add(anim.name);
+						}
 					}
 					introAnimationStates.Add(states);
 				}
@@ -593,9 +599,12 @@ namespace QuaraVio.Core.Effects
 				for(int i=0; i<Animations.Length; i++)
 				{
 					List<string> states = new List<string>();
-					foreach(AnimationState anim in Animations[i])
+					if (Animations[i] != null)
 					{
-						states.Add(anim.name);
+						foreach(AnimationState anim in Animations[i])
+						{
+							states.Add(anim.name);
+						}
 					}
 					animationStates.Add(states);
 				}
