@@ -128,9 +128,9 @@ namespace QuaraVio.Core.Map
 				return;
 			}
 			
-			// Matches entries to points by position, not pointId; a saved list shorter than points
-			// throws.
-			for (int i= 0; i < mapController.points.Length; i++){	
+			// Matches entries to points by position, not pointId; points beyond a shorter saved list
+			// keep their current state.
+			for (int i= 0; i < mapController.points.Length && i < maps[mapIndex].pointsInfo.Length; i++){	
 				
 				MapInfo.PointsInfo _mapPoint = maps[mapIndex].pointsInfo[i];
 				
