@@ -180,6 +180,11 @@ namespace QuaraVio.Core.PreAllocatedObjects
                 // handed back.
                 ObjecyRecycle();
 
+                if (sendStateMessages)
+                {
+                    BroadcastMessage("ObjectRecycleMessage", SendMessageOptions.DontRequireReceiver);
+                }
+
                 if (deactivateOnRecycle)
                 {
                     myGameObject.SetActive(false);
@@ -189,6 +194,7 @@ namespace QuaraVio.Core.PreAllocatedObjects
 
                 // Set only after the manager has taken the object back.
                 recycled = true;
+                pendingRecycle = false;
 
                 // Needs SetOwnerPoolTransform to have been called, since its position is read on
                 // the next line.
@@ -198,11 +204,6 @@ namespace QuaraVio.Core.PreAllocatedObjects
                 if (OnObjectRecycled != null)
                 {
                     OnObjectRecycled();
-                }
-
-                if (sendStateMessages)
-                {
-                    BroadcastMessage("ObjectRecycleMessage", SendMessageOptions.DontRequireReceiver);
                 }
             }
         }
