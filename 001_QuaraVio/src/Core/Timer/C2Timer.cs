@@ -11,6 +11,7 @@ namespace QuaraVio.Core.Timer
     public class C2Timer : MonoBehaviour
     {
         private List<TimeEvent> timeEvents = new List<TimeEvent>();
+        private readonly object timeEventsLock = new object();
 
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
         float deltaTime;
@@ -35,24 +36,41 @@ namespace QuaraVio.Core.Timer
         public TimeEvent ScheduleTimeEvent(Action timeEventDelegate, float time, bool repeat)
         {
             TimeEvent timeEvent = new TimeEvent(timeEventDelegate, time, repeat);
-            timeEvents.Add(timeEvent);
+            lock (timeEventsLock)
+            {
+                timeEvents.Add(timeEvent);
+            }
             return timeEvent;
         }
 
         public void StopTimeEvent(TimeEvent timeEvent)
         {
-            if (timeEvent != null && timeEvents != null && timeEvents.Contains(timeEvent))
+            lock (timeEventsLock)
             {
-                timeEvents.Remove(timeEvent);
+                if (timeEvent != null && timeEvents != null && timeEvents.Contains(timeEvent))
+                {
+                    timeEvents.Remove(timeEvent);
+                }
+            }
+        }
+
+        private bool IsScheduled(TimeEvent timeEvent)
+        {
+            lock (timeEventsLock)
+            {
+                return timeEvents != null && timeEvents.Contains(timeEvent);
             }
         }
 
         void OnDestroy()
         {
-            if (timeEvents != null)
+            lock (timeEventsLock)
             {
-                timeEvents.Clear();
-                timeEvents = null;
+                if (timeEvents != null)
+                {
+                    timeEvents.Clear();
+                    timeEvents = null;
+                }
             }
         }
 
@@ -66,16 +84,21 @@ namespace QuaraVio.Core.Timer
             DeltaTime = Time.realtimeSinceStartup - lastFrameTime;
             lastFrameTime = Time.realtimeSinceStartup;
 
-            if (timeEvents == null)
+            TimeEvent[] snapshot;
+            lock (timeEventsLock)
             {
-                timeEvents = new List<TimeEvent>();
+                if (timeEvents == null)
+                {
+                    timeEvents = new List<TimeEvent>();
+                }
+                snapshot = timeEvents.ToArray();
             }
 
-            // Iterates backwards so removing an event does not skip the next one.
-            for (int i = timeEvents.Count - 1; i >= 0; i--)
+            // Iterates a copy so adding or removing events does not disturb the loop.
+            for (int i = snapshot.Length - 1; i >= 0; i--)
             {
-                TimeEvent timeEvent = timeEvents[i];
-                if (!timeEvent.Paused)
+                TimeEvent timeEvent = snapshot[i];
+                if (!timeEvent.Paused && IsScheduled(timeEvent))
                 {
                     // Paused events keep their accumulated time and resume from it.
                     timeEvent.Time += DeltaTime;
@@ -84,8 +107,7 @@ namespace QuaraVio.Core.Timer
                     {
                         if (timeEvent.TimeEventDelegate != null)
                         {
-                            // A callback that removes other events can shift the indices this loop
-                            // still walks.
+                            // A callback may remove other events; they are skipped once removed.
                             timeEvent.TimeEventDelegate();
                         }
 
@@ -97,7 +119,7 @@ namespace QuaraVio.Core.Timer
                         }
                         else
                         {
-                            timeEvents.Remove(timeEvent);
+                            StopTimeEvent(timeEvent);
                         }
                     }
                 }
