@@ -321,13 +321,14 @@ namespace QuaraVio.DynamicAudio
             }
 
 
-            if ( Source.enabled )
+            if ( sampleTypeActive )
             {
                 // Effects run first so that SampleVolume and SamplePitch hold this frame's values.
                 // Example: 0.8 sample × 0.5 layer × 1 processor gives volume 0.4.
                 ApplyModulationEffects();
                 Source.volume = SampleVolume * Layer.MasterVolume * AudioProcessor.masterVolume;
                 Source.pitch = SamplePitch * Layer.MasterPitch * AudioProcessor.masterPitch;
+                Source.enabled = Source.volume > 0.0f;
             }
         }
 
