@@ -155,8 +155,8 @@ public class AICharacterInstanceTester : MonoBehaviour
             }
             else
             {
-                // These lists collect across all profiles, so vehicles[0] is always the first
-                // profile's first vehicle, not the current one's.
+                // These lists are cleared for each profile, so vehicles[0] is the current
+                // profile's first vehicle.
                 List<MotorcyleBaseDefinition> vehicles = new List<MotorcyleBaseDefinition>();
                 List<CharacterBaseDefinition> characters = new List<CharacterBaseDefinition>();
 
@@ -169,6 +169,7 @@ public class AICharacterInstanceTester : MonoBehaviour
                         // Vehicles is stored as a JSON string that is parsed into VehicleProfile
                         // objects before mapping.
                         var vehiclesList = JSON.Instance.ToObject(profile.Vehicles, typeof(List<VehicleProfile>), new JSONParameters()) as List<VehicleProfile>;
+                        vehicles.Clear();
                         for (int j = 0; j < vehiclesList.Count; j++)
                         {
                             vehicles.Add(profileMapper.RetrieveVehicleDefinitionFromProfile(vehiclesList[j]));
@@ -182,6 +183,7 @@ public class AICharacterInstanceTester : MonoBehaviour
                         // Characters are stored as JSON too and mapped into character definitions
                         // the same way.
                         var charactersList = JSON.Instance.ToObject(profile.Characters, typeof(List<CharacterProfile>), new JSONParameters()) as List<CharacterProfile>;
+                        characters.Clear();
                         for (int j = 0; j < charactersList.Count; j++)
                         {
                             characters.Add(profileMapper.RetrieveCharacterDefinitionFromProfile(charactersList[j]));
