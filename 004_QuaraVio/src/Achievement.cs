@@ -35,9 +35,10 @@ public class Achievement : BaseBehaviour
             if (missions != null)
             {
                 currentLevel = 0;
-                for (int i = 0; i < missions.Length; i++)
+                IList<Mission> list = missionList != null ? (IList<Mission>)missionList : missions;
+                for (int i = 0; i < list.Count; i++)
                 {
-                    if (missions[i].IsComplete)
+                    if (list[i].IsComplete)
                     {
                         currentLevel++;
                     }
