@@ -261,11 +261,12 @@ public class AchivmentsPanelIntegration : MonoBehaviour {
 									reward = achivmentsList[i].MissionList[j].reward.rewardAmount.ToString();
 									break;
 
-								// The store-item flag is left unchanged here, so it can carry over
+								// The store-item flag is cleared here, so it does not carry over
 								// from an earlier row.
 								case MissionReward.MissionRewardType.SOFT_CURRENCY:
 									rewardIsSoftCurrency = true;
 									rewardIsHardCurrency = false;
+									rewardIsStoreItem = false;
 
 									reward = achivmentsList[i].MissionList[j].reward.rewardAmount.ToString();
 									break;
