@@ -321,6 +321,12 @@ public class AdsIntegration : MonoBehaviour
             Heyzap.HZIncentivizedAd.Fetch(tag);
             QuaraVio.NitroChimpWT.UI.Settings.ViewModels.SettingsViewModel.Instance.TurnOffSoundAndMusic();
         }
+        else if (onWatched == null)
+        {
+            Quavarel.Log ("-->> HZ video not available at show time");
+            PauseGame.Unpause();
+            this.mainFSM.SendEvent("NO");
+        }
 
         // The listeners are replaced on every call, so only the latest delegates receive Heyzap
         // callbacks.
