@@ -392,6 +392,7 @@ public class BikeUpgradeIntegration : MonoBehaviour
 
 	void OnDestroy()
 	{
+		OrientationCheck.OnOrientationChange -= CheckScreenOrientation;
 		AndroidSoftkeyController.onStateChange -= OnBackStateChange;
 		StoreViewModel.onGoToIAPConfirmationClosed -= this.GoToAIPConfirmationResult;
 		
@@ -443,7 +444,10 @@ public class BikeUpgradeIntegration : MonoBehaviour
         competitorsLoaded = true;
         loadingOnlineCompetitors = false;
         if (loadOverlayOpened)
+        {
+            loadOverlayOpened = false;
             GoToRace();
+        }
     }
 
     public void PlayEffect()
