@@ -81,6 +81,10 @@ public class DeltaDNATest : MonoBehaviour
 
             // iOS registration happens only after the SDK has started, whereas the Android
             // registration in Awake runs regardless.
+            DDNA.Instance.IosNotifications.OnDidReceivePushNotification += OnNotificationReception;
+            DDNA.Instance.IosNotifications.OnDidRegisterForPushNotifications += OnNotificationRegistrationSuccess;
+            DDNA.Instance.IosNotifications.OnDidFailToRegisterForPushNotifications += OnNotificationRegistrationFail;
+            DDNA.Instance.IosNotifications.OnDidLaunchWithPushNotification += OnLaunchWithNotification;
             DDNA.Instance.IosNotifications.RegisterForPushNotifications();
 
 
