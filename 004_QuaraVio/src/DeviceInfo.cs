@@ -13,9 +13,8 @@ public class DeviceInfo
         get
         {
             string deviceId = string.Empty;
-            // The hardware model name, not a unique id: devices of the same model return the same
-            // value.
-            deviceId = SystemInfo.deviceModel;
+            // A unique id for this device, so devices of the same model return different values.
+            deviceId = SystemInfo.deviceUniqueIdentifier;
             return deviceId;
         }
     }

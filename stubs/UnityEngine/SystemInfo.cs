@@ -7,5 +7,11 @@ namespace UnityEngine
         {
             get { return "Generic Android Phone"; }
         }
+
+        /// <summary>This machine's name, which tells it from other machines.</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get { return System.Environment.MachineName; }
+        }
     }
 }
