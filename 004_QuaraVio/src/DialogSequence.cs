@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using QuaraVio.Contracts.AssetBundle;
@@ -381,7 +382,7 @@ public class DialogSequence : BaseBehaviour
 	private Vector3 StringToVector3(string vectorString)
 	{
 		string[] array = vectorString.Split(',');
-		return new Vector3((float)Convert.ToDecimal(array[0]), (float)Convert.ToDecimal(array[1]), (float)Convert.ToDecimal(array[2]));
+		return new Vector3((float)Convert.ToDecimal(array[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(array[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(array[2], CultureInfo.InvariantCulture));
 	}
 
 	/// <summary>
@@ -775,8 +776,8 @@ public class DialogSequence : BaseBehaviour
 	}
 
 	/// <summary>
-	/// Called from OrientationCheck when the device turns. It reads currentLine, so it expects
-	/// UpdateDialog to have run at least once.
+	/// Called from OrientationCheck when the device turns. It reframes the speaker from currentLine
+	/// only once UpdateDialog has run.
 	/// </summary>
 	private void UpdateCurrentOrientation(DeviceOrientation orientation)
 	{
@@ -789,6 +790,10 @@ public class DialogSequence : BaseBehaviour
 		currentOrientation = orientation;
 		for (int i = 0; i < instancedCharacters.Length; i++)
 		{
+			if (instancedCharacters[i] == null)
+			{
+				continue;
+			}
 			// Detach the texture from the camera before destroying it so the camera never renders
 			// into a destroyed target.
 			instancedCharacters[i].characterCamera.targetTexture = null;
@@ -800,6 +805,10 @@ public class DialogSequence : BaseBehaviour
 			renderTexture.antiAliasing = 2;
 			instancedCharacters[i].characterCamera.targetTexture = renderTexture;
 			instancedCharacters[i].rendertexture = renderTexture;
+			if (currentLine == null)
+			{
+				continue;
+			}
 			switch (currentLine.characterSide)
 			{
 			case CHARACTER_SIDE.LEFT_SIDE:
