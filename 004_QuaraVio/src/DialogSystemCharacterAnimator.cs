@@ -135,8 +135,8 @@ public class DialogSystemCharacterAnimator : MonoBehaviour {
   public void SetAnimation(string animationState)
   {
     int stateHash = Animator.StringToHash(animationState);
-    // Only positive hashes are played; a name whose hash is zero or negative is silently ignored.
-    if (stateHash > 0)
+    // Any non-zero hash is played; a name whose hash is zero is silently ignored.
+    if (stateHash != 0)
     {
       CharacterComponent.AnimationController.CrossFade(stateHash, 0.1f);
     }
