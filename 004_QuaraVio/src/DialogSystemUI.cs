@@ -114,7 +114,7 @@ public class DialogSystemUI : MonoBehaviour
     Quavarel.EventAggregator.GetEvent<CharacterDialogStart>().Subscribe(OnCharacterDialogStart);
     Quavarel.EventAggregator.GetEvent<CharacterDialogAdvance>().Subscribe(OnCharacterDialogAdvance);
     Quavarel.EventAggregator.GetEvent<CharacterDialogEnd>().Subscribe(OnCharacterDialogEnd);
-    // Unsubscribed in OnDestroy; the aggregator subscriptions above are not removed there.
+    // Unsubscribed in OnDestroy together with the aggregator subscriptions above.
     OrientationCheck.OnOrientationChange += RefreshDialogPosition;	
 
     // Portrait is only taken when portrait support is on; face up, face down or unknown
@@ -369,5 +369,9 @@ public class DialogSystemUI : MonoBehaviour
   void OnDestroy()
   {
     OrientationCheck.OnOrientationChange -= RefreshDialogPosition;
+    Quavarel.EventAggregator.GetEvent<CharacterDialogLoaded>().Unsubscribe(OnCharacterDialogLoaded);
+    Quavarel.EventAggregator.GetEvent<CharacterDialogStart>().Unsubscribe(OnCharacterDialogStart);
+    Quavarel.EventAggregator.GetEvent<CharacterDialogAdvance>().Unsubscribe(OnCharacterDialogAdvance);
+    Quavarel.EventAggregator.GetEvent<CharacterDialogEnd>().Unsubscribe(OnCharacterDialogEnd);
   }
 }
