@@ -56,7 +56,7 @@ public class DiscountManager : MonoBehaviour
                 if (reader.NodeType == XmlNodeType.Element && reader.Name == "info") {
                     C2gs.Log("-->> reading xml");
                     string _storeItemName = reader.GetAttribute("storeItemName");
-                    float _discountPercentage = Convert.ToSingle(reader.GetAttribute("discountPercentage"));
+                    float _discountPercentage = Convert.ToSingle(reader.GetAttribute("discountPercentage"), System.Globalization.CultureInfo.InvariantCulture);
 
                     if (!string.IsNullOrEmpty(_storeItemName) && _discountPercentage > 0) {
                         C2gs.Log("-->> agregando al diccionario");
@@ -70,7 +70,7 @@ public class DiscountManager : MonoBehaviour
                 if (reader.NodeType == XmlNodeType.Element && reader.Name == "categoryDiscount") {
                     C2gs.Log("-->> reading xml");
                     int _storeCategory = Convert.ToInt32(reader.GetAttribute("storeCategory"));
-                    float _discountPercentage = Convert.ToSingle(reader.GetAttribute("discountPercentage"));
+                    float _discountPercentage = Convert.ToSingle(reader.GetAttribute("discountPercentage"), System.Globalization.CultureInfo.InvariantCulture);
 
                     // Omitting the storeCategory attribute converts to 0, not -1, so it is still
                     // added as category 0.
@@ -80,7 +80,7 @@ public class DiscountManager : MonoBehaviour
                 }
 
                 if (reader.NodeType == XmlNodeType.Element && reader.Name == "bikeUpgradeDiscount") {
-                    float _discountPercentage = Convert.ToSingle(reader.GetAttribute("discountPercentage"));
+                    float _discountPercentage = Convert.ToSingle(reader.GetAttribute("discountPercentage"), System.Globalization.CultureInfo.InvariantCulture);
 
                     bikeUpgradeDiscountPercentage = _discountPercentage;
 
@@ -89,7 +89,7 @@ public class DiscountManager : MonoBehaviour
                 // Only whether each of Minutes, Hours and Days is nonzero matters. Their values
                 // are ignored, and DiscountTimer alone sets the length in the chosen unit.
                 if (reader.NodeType == XmlNodeType.Element && reader.Name == "PromoTime") {
-                    double _discountTimer = Convert.ToDouble(reader.GetAttribute("DiscountTimer"));
+                    double _discountTimer = Convert.ToDouble(reader.GetAttribute("DiscountTimer"), System.Globalization.CultureInfo.InvariantCulture);
                     int _minutes = Convert.ToInt32(reader.GetAttribute("Minutes"));
                     int _hours = Convert.ToInt32(reader.GetAttribute("Hours"));
                     int _days = Convert.ToInt32(reader.GetAttribute("Days"));
