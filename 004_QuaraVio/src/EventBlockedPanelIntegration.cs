@@ -64,6 +64,12 @@ public class EventBlockedPanelIntegration : MonoBehaviour {
 	{
 		//Enable playmaker fsm
 		mainFSM.enabled = true;
+		StartCoroutine( BringInCR() );
+	}
+	
+	private IEnumerator BringInCR()
+	{
+		yield return null ;//always wait after enable playmaker.enable = true only works on next frame
 		mainFSM.SendEvent("BringIn");
 		
 		AndroidSoftkeyController.State = AndroidSoftkeyController.UIState.EventBlocked;
