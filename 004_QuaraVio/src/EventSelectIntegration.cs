@@ -732,7 +732,7 @@ public class EventSelectIntegration : MonoBehaviour
 
     /// <summary>
     /// Returns the localized rule text for the event type. Tournaments take priority over the event
-    /// type. Types not listed keep "RULE_RACE", and EnduroCross looks up an empty key.
+    /// type. Types not listed keep "RULE_RACE".
     /// </summary>
     public string GetWinCondition(RaceEvent raceEvent)
     {
@@ -776,7 +776,7 @@ public class EventSelectIntegration : MonoBehaviour
 
                     case TrackEventType.EnduroCross:
                         {
-                            conditionCategory = String.Empty;
+                            conditionCategory = enduroCrossText;
                         }
                         break;
 
@@ -989,12 +989,12 @@ public class EventSelectIntegration : MonoBehaviour
             selectedEventUI = 2;
         }
 
-        currentSelectedEventIndex = index;
+        currentSelectedEventIndex = selectedEventList;
 
         FsmBool eventEnabledVariable = eventFSM[selectedEventUI].FsmVariables.GetFsmBool("eventEnabled");
 
         // Locked slots do not change the selection; they show the blocked panel for the touched
-        // event instead. The event is looked up by the raw index, not the remapped one.
+        // event instead. The event is looked up by the list index, like the selection.
         if (eventEnabledVariable.Value == true)
         {
             selectedRaceEventVariable.Value = selectedEventUI;
@@ -1003,7 +1003,7 @@ public class EventSelectIntegration : MonoBehaviour
         }
         else
         {
-            eventSelectViewModel.touchedRaceEvent = eventSelectViewModel.GetRaceEvent(index);
+            eventSelectViewModel.touchedRaceEvent = eventSelectViewModel.GetRaceEvent(selectedEventList);
             EventBlockedPanelIntegration.Instance.ShowBlockeLevelPanel();
         }
 
