@@ -299,7 +299,7 @@ public class GameSetup: SetupBaseBehaviour
         }
 
         QualityLevelManager.Instance.QualityLevelSettings = QualityElements.All;
-        QualityLevelManager.Instance.QualityLevelSettings = QualityElements.UseShieldParticles;
+        QualityLevelManager.Instance.QualityLevelSettings |= QualityElements.UseShieldParticles;
     }
 
     /// <summary>

@@ -45,7 +45,7 @@ namespace QuaraVio.Tests.Game
 
             Assert.IsType<DeltaDNAAndroid>(Quavarel.Trace);
             Assert.Same(Quavarel.Resolve<StoreManagerBase>(), Quavarel.Resolve<IStoreProfileUpdater>());
-            Assert.Equal(QualityElements.UseShieldParticles, QualityLevelManager.Instance.QualityLevelSettings);
+            Assert.Equal(QualityElements.All, QualityLevelManager.Instance.QualityLevelSettings);
             Assert.NotNull(Object.FindObjectOfType<TimeEventsManager>());
 
             SceneManager.LoadScene("Map");
