@@ -172,11 +172,13 @@ public class ItemListUI : UIBehaviour {
             }                       
         }
 
-        // This runs for either orientation, so a vertical list also gets its width set to spacing
-        // times count.
+        // Only a horizontal list gets its width set to spacing times count here.
         if (layoutGroup != null)
         {
-            MyRectTransform.sizeDelta = new Vector2(layoutGroup.spacing * (items.Count), MyRectTransform.sizeDelta.y);
+            if (listOrientation == LIST_ORIENTATION.HORIZONTAL)
+            {
+                MyRectTransform.sizeDelta = new Vector2(layoutGroup.spacing * (items.Count), MyRectTransform.sizeDelta.y);
+            }
         }
         else
         {
