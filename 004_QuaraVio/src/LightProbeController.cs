@@ -184,9 +184,11 @@ public class LightProbeController : MonoBehaviour
 
             var ray = new Ray(start , destination);
             RaycastHit hit;
-            Physics.Raycast(ray ,out hit, float.PositiveInfinity, testTrackColliderLayers);
-            // Lifts the probe off the hit surface along its normal.
-            pos = hit.point + hit.normal * lightHeightStartOffset;
+            if (Physics.Raycast(ray ,out hit, float.PositiveInfinity, testTrackColliderLayers))
+            {
+                // Lifts the probe off the hit surface along its normal.
+                pos = hit.point + hit.normal * lightHeightStartOffset;
+            }
         }
         // Each call adds a pair: one near the surface and one heightProbeOffset above it.
         proveList.Add(pos);
