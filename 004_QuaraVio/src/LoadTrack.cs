@@ -128,9 +128,11 @@ public class LoadTrack : MonoBehaviour
         {
             if (this.LevelManagerIntance != null)
             {
-                // Accessed without a null check, so a missing loader cache throws here even though
-                // it is checked on the next lines.
-                LevelLoaderCache.RacePickups = RacePickups;
+                // Set only when a loader cache is registered.
+                if (this.LevelLoaderCache != null)
+                {
+                    LevelLoaderCache.RacePickups = RacePickups;
+                }
 
                 var characters = new List<CharacterBaseDefinition>();
                 var aICharacters = new List<CharacterBaseDefinition>();
