@@ -259,7 +259,7 @@ public class MapFlowIntegration : MonoBehaviour
 
 		// A player who is past the first map point or has more than 3 event cups is treated as
 		// having finished the tutorial, even without the saved flag.
-		if (NitroMapController.Instance.MapLevel.CurrentPointIndex > 0 || CurrentPlayerResources.EventsCups.Quantity > 3)
+		if (NitroMapController.Instance.MapLevel.CurrentPointIndex > 0 || (CurrentPlayerResources != null && CurrentPlayerResources.EventsCups.Quantity > 3))
 		{
 			PlayerPrefs.SetInt("TutorialComplete", 1);
 		}
