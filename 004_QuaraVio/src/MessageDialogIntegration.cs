@@ -120,6 +120,8 @@ public class MessageDialogIntegration : MonoBehaviour
 		// The OK button wins if both are set.
 		if (dialogView.JustOneButton)
 		{
+			soloOKVariable.Value = false;
+			soloCancelVariable.Value = false;
 			if (dialogView.OkButton)
 			{
 				soloOKVariable.Value = true;
@@ -129,8 +131,8 @@ public class MessageDialogIntegration : MonoBehaviour
 				soloCancelVariable.Value = true;
 			}
 			
-			// This overwrites the values assigned above. In one-button mode the solo flags that
-			// are not set here keep their earlier values.
+			// This overwrites the values assigned above. In one-button mode both solo flags are
+			// cleared first, so only the chosen one is set.
 			okButtonVariable.Value = false;
 			cancelButtonVariable.Value = false;
 		}
