@@ -179,7 +179,7 @@ public class MessageOfTheDayIntegration : MonoBehaviour
 
 					// A missing attribute gives 0, which keeps the earlier discount because only
 					// positive values are stored.
-					float _discountPercentage = Convert.ToSingle (reader.GetAttribute ("discountPercentage"));
+					float _discountPercentage = Convert.ToSingle (reader.GetAttribute ("discountPercentage"), System.Globalization.CultureInfo.InvariantCulture);
 
 					storeCategory = _storeCategory;
 
@@ -262,10 +262,14 @@ public class MessageOfTheDayIntegration : MonoBehaviour
             }
 
             // The pop-up appears only when both the config text and a texture arrived; otherwise
-            // nothing more happens here.
+            // the map HUD is loaded directly.
             if (!string.IsNullOrEmpty(xmlString) && imageOfTheDay != null)
             {
                 BringIn();
+            }
+            else
+            {
+                PlayMakerFSM.BroadcastEvent("LoadMapHUD");
             }
         }
     }
@@ -356,13 +360,16 @@ public class MessageOfTheDayIntegration : MonoBehaviour
         // message shows only if checkTimeValue is 0 or less.
         lastMessageTime = Convert.ToDateTime(PlayerPrefs.GetString("LastMessageViewTime", now.ToString()));
 
-        // The timestamp is written on every evaluation, not only when the message is shown, so
-        // each check restarts the interval.
-        PlayerPrefs.SetString("LastMessageViewTime", now.ToString());
+        // The timestamp is written on the first evaluation and whenever the message is shown.
+        if (!PlayerPrefs.HasKey("LastMessageViewTime"))
+        {
+            PlayerPrefs.SetString("LastMessageViewTime", now.ToString());
+        }
 
         if (GetTimeDifference(now,lastMessageTime) >= checkTimeValue)
         {
             canShowMessage = true;
+            PlayerPrefs.SetString("LastMessageViewTime", now.ToString());
             Quavarel.Log("-->> omg!!! funciono a la primera!!!");
         }
         else
