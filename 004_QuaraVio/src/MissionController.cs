@@ -236,6 +236,10 @@ public class MissionController : BaseBehaviour
                 rewardClaimedArray = ProfileManager.CurrentPlayerProfile.Achievements.rewardClaimed;
             }
         }
+        else
+        {
+            rewardClaimedArray = new int[achievements.Length];
+        }
     }
 
     void OnDestroy()
@@ -286,17 +290,17 @@ public class MissionController : BaseBehaviour
         {
             if (ProfileManager.CurrentPlayerProfile.MissionProfiles != null)
             {
+                ClearMissions();
                 for (int i = 0; i < ProfileManager.CurrentPlayerProfile.MissionProfiles.Length; i++)
                 {
-                    // Each non-count entry clears the list and re-adds one mission, so after the
-                    // loop only the last matching profile entry remains.
+                    // The list is cleared once before the loop and each non-count entry re-adds
+                    // one mission, so every matching profile entry remains.
                     if (ProfileManager.CurrentPlayerProfile.MissionProfiles[i].key != MISSION_SLOT_COUNT)
                     {
-                        ClearMissions();
                         AddMission(ProfileManager.CurrentPlayerProfile.MissionProfiles[i].value);
-                        Save();
                     }
                 }
+                Save();
             }
             else
             {
