@@ -21,13 +21,18 @@ public class MotorcycleEngineSettingsAsset : ScriptableObject
     [ContextMenu("Copy gears")]
     public void CopyGears()
     {
-        // The array is shared by reference, so after a paste both assets hold the same gear array.
-        MotorcyleBaseDefinition.bikeGearsClipboard = gears;
+        // The clipboard holds its own copy of the gears, so each asset keeps its own gear array.
+        MotorcyleBaseDefinition.bikeGearsClipboard = CloneGears(gears);
     }
 
     [ContextMenu("Paste gears")]
     public void PasteGears()
     {
-        gears = MotorcyleBaseDefinition.bikeGearsClipboard;
+        gears = CloneGears(MotorcyleBaseDefinition.bikeGearsClipboard);
+    }
+
+    private static VehicleGear[] CloneGears(VehicleGear[] source)
+    {
+        return source == null ? null : System.Array.ConvertAll(source, g => JsonUtility.FromJson<VehicleGear>(JsonUtility.ToJson(g)));
     }
 }
