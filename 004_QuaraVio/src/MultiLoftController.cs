@@ -216,13 +216,13 @@ public class MultiLoftLayerCloneSpline : MultiLoftLayerBase
 			MegaShapeLoft newSegment = MultiLoftControllerInstance.CreateLoft(LayerName + i, transform);
 			MegaLoftLayerCloneSpline newSegmentLayer = newSegment.gameObject.AddComponent<MegaLoftLayerCloneSpline>();
 
-			newSegmentLayer.start = i * percentageIncrement;
+			newSegmentLayer.start = start + i * percentageIncrement;
 			// The last segment takes whatever is left of Length instead of a full increment. With
 			// Length 0.5 and an increment of 0.15 over 4 segments, it starts at 0.45 and gets
 			// 0.05.
 			if (i == segmentCount - 1)
 			{
-				newSegmentLayer.Length = Length - newSegmentLayer.start;
+				newSegmentLayer.Length = Length - i * percentageIncrement;
 			}
 			else
 			{
@@ -245,10 +245,10 @@ public class MultiLoftLayerCloneSpline : MultiLoftLayerBase
 
 		for (int i = 0; i < SubLayers.Count; i++)
 		{
-			SubLayers[i].start =  i * pInc;
+			SubLayers[i].start = start + i * pInc;
 			if (i == SubLayers.Count - 1)
 			{
-				SubLayers[i].Length = Length - subLayers[i].start;
+				SubLayers[i].Length = Length - i * pInc;
 			}
 			else
 			{
@@ -336,8 +336,7 @@ public class MultiLoftLayerCloneSpline : MultiLoftLayerBase
 			subLayers[i].GlobalScale = GlobalScale;
 
 			// Only the first segment gets the start piece and only the last gets the end piece, so
-			// they appear once at the path ends. With a single segment, i == 0 wins and the end
-			// settings are never copied.
+			// they appear once at the path ends. With a single segment, it gets both pieces.
 			if (i == 0)
 			{
 				subLayers[i].StartEnabled = StartEnabled;
@@ -346,7 +345,7 @@ public class MultiLoftLayerCloneSpline : MultiLoftLayerBase
 				subLayers[i].StartScale = StartScale;
 				subLayers[i].StartGap = StartGap;
 			}
-			else if (i == subLayers.Count - 1)
+			if (i == subLayers.Count - 1)
 			{
 				subLayers[i].EndEnabled = EndEnabled;
 				subLayers[i].endObj = endObj;
@@ -354,7 +353,7 @@ public class MultiLoftLayerCloneSpline : MultiLoftLayerBase
 				subLayers[i].EndScale = EndScale;
 				subLayers[i].EndGap = EndGap;
 			}
-			else
+			else if (i != 0)
 			{
 				// Middle segments must not place start or end pieces, or they would repeat at
 				// every segment joint.
@@ -520,9 +519,12 @@ public class MultiLoftController : MonoBehaviour
 			{
 				if (Lofts[i] != null)
 				{
-					// Destroy is deferred until the end of the frame, while the control loft below
-					// uses DestroyImmediate.
-					Destroy(Lofts[i].gameObject);
+					// In play mode Destroy is deferred until the end of the frame; outside play mode
+					// DestroyImmediate is used, as for the control loft below.
+					if (Application.isPlaying)
+						Destroy(Lofts[i].gameObject);
+					else
+						DestroyImmediate(Lofts[i].gameObject);
 				}
 			}
 		}
