@@ -214,9 +214,9 @@ public class PersistentVariables : MonoBehaviour
         }
         else
         {
-            // A tournament race counts as a tournament event only when the tournament was won; any
-            // other outcome is recorded as a plain race.
-            if (TournamentRaceResultsController.LevelManager.CurrentTournamentEvent != null && TournamentRaceResultsController.WonTournament)
+            // A race run within a current tournament event counts as a tournament event; any other
+            // race is recorded as a plain race.
+            if (TournamentRaceResultsController.LevelManager.CurrentTournamentEvent != null)
             {
                 lastCompletedEvent = LAST_COMPLETED_EVENT.TOURNAMENT_EVENT;
             }
@@ -277,7 +277,7 @@ public class PersistentVariables : MonoBehaviour
     {
         // && binds tighter than ||, so a lost plain race alone passes this check, as does a lost
         // tournament outside the tutorial.
-        if (TutorialResultsControllerInstance == null && TournamentRaceResultsController.LevelManager.CurrentTournamentEvent != null && !TournamentRaceResultsController.WonTournament || !RaceResultsController.IsVictory)
+        if (TutorialResultsControllerInstance == null && TournamentRaceResultsController.LevelManager.CurrentTournamentEvent != null && !TournamentRaceResultsController.WonTournament || (RaceResultsController != null && !RaceResultsController.IsVictory))
         {
 
             // The offer shows after the first loss until a player accepts one offer, which sets
