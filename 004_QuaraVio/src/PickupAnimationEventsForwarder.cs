@@ -6,6 +6,8 @@ public class PickupAnimationEventsForwarder : MonoBehaviour {
 
     public TrackObjectBaseTrigger target;
 
+    private bool forwarding;
+
     void Reset() {
 		target = GetComponentInParent<TrackObjectBaseTrigger>();
 	}
@@ -17,8 +19,13 @@ public class PickupAnimationEventsForwarder : MonoBehaviour {
 	public void SpawnCompleted(){
 		if(target != null){
 			target.SpawnCompleted();
-		} else {
-			SendMessageUpwards("SpawnCompleted");
+		} else if(!forwarding){
+			forwarding = true;
+			try {
+				SendMessageUpwards("SpawnCompleted");
+			} finally {
+				forwarding = false;
+			}
 		}
 	}
 }
