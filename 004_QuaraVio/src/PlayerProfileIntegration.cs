@@ -392,7 +392,7 @@ public class PlayerProfileIntegration : MonoBehaviour
 			float final = start + EXPincr;
 			
 			// Overflow carries into the next level only; a single step cannot cross two levels.
-			if(final > 1f) // check for additional level up level up
+			if(final > 1f && curLevelIndex + 1 < ProfileExperienceManager.ExperienceTableCache.Count) // check for additional level up level up
 			{
 				int nextLevel = curLevelIndex + 1;
 				
@@ -419,6 +419,7 @@ public class PlayerProfileIntegration : MonoBehaviour
 				
 				Debug.Log("Level up!, remaining exp = " + rem);
 			}
+			final = Mathf.Min(final, 1f);
 			
 			// The bar moves per particle from its own value, not from real experience, so it can
 			// drift from the profile total shown in the log below.
