@@ -30,6 +30,7 @@ public class PointsLabelController : PreAllocatedObject
     protected override void ObjectSpawned()
     {
         scaleDone = false;
+        label.CrossFadeColor(Color.white, 0f, true, true);
         // Scales up from zero over 0.25 s; the fade starts in SpawnScaleDone when this finishes.
         iTween.ScaleFrom(gameObject, iTween.Hash("scale", Vector3.zero, "time", 0.25f, "easetype", "spring", "oncomplete", "SpawnScaleDone", "oncompletetarget", gameObject));
 
