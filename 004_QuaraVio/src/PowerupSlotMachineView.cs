@@ -366,9 +366,8 @@ public class PowerupSlotMachineView : MonoBehaviour
     /// </summary>
     private void ScaleStartPowerup()
     {
-        // Assigns the world position of finalPositionHud to localPosition. The other paths use
-        // localPosition.
-        scrollingItems.MyTransform.localPosition = finalPositionHud.position;
+        // Assigns the local position of finalPositionHud to localPosition, as the other paths do.
+        scrollingItems.MyTransform.localPosition = finalPositionHud.localPosition;
         AnimateScale.Do(scrollingItems.gameObject, EZAnimation.ANIM_MODE.FromTo, Vector3.zero, new Vector3(1, 1, 1), EZAnimation.linear, 0.5f, 0, null, ScaleStartPowerupComplete);
     }
 
