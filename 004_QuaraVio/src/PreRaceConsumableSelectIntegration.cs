@@ -252,6 +252,7 @@ public class PreRaceConsumableSelectIntegration : MonoBehaviour {
 	/// fetches in Start.
 	/// </summary>
 	private void OnEnable() {
+		TapjoyUnity.TJPlacement.OnContentDismiss += TJPlacement_OnContentDismiss;
 		CheckUnityAds ();
 	}
 
@@ -784,10 +785,10 @@ public class PreRaceConsumableSelectIntegration : MonoBehaviour {
 				mainConsumablePanelFSM.SendEvent("OpenConsumableStoreButtonPressed");
 			}else {	
 				// Reassigns only when the powerup differs from the current selection and has a
-				// positive type. Otherwise the selection falls back to the sentinel.
+				// positive type. Otherwise, unless it is already selected, the selection falls back to the sentinel.
 				if(LevelLoaderCache != null && powerup != null && powerup.PowerupType > 0 && LevelLoaderCache.SelectedPowerup != powerup) {
 					LevelLoaderCache.SelectedPowerup = powerup;
-				}else{
+				}else if(powerup == null || LevelLoaderCache.SelectedPowerup != powerup){
 					Quavarel.Log("-->> levelloadercache es null");
 					Quavarel.LogWarning("Omega: Selected item does not contain a powerup.");
 					LevelLoaderCache.SelectedPowerup = powerupCleaner;
