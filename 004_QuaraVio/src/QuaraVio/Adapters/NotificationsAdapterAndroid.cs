@@ -19,9 +19,9 @@ namespace QuaraVio.Adapters
 			// The returned platform id is what CancelNotification later needs.
 			notificationID = EtceteraAndroid.scheduleNotification(secondsFromNow, title, subtitle, tickerText, extraData, requestCode);
 			
-			// Only the first scheduled id per key is stored; rescheduling under the same notifID
-			// keeps the older id, and an id of 0 is never stored.
-			if(PlayerPrefs.GetInt(notifID,0) == 0)
+			// The latest scheduled id per key is stored; rescheduling under the same notifID
+			// replaces the older id.
+			if(PlayerPrefs.GetInt(notifID,0) != notificationID)
 				PlayerPrefs.SetInt(notifID,notificationID);
         }
 				
