@@ -84,7 +84,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Components.Android
                         }
                     }
 
-                    if (statusText != null)
+                    if (statusText != null && string.IsNullOrEmpty(expPath))
                     {
                         statusText.text = "Can't download expansion files";
                     }
