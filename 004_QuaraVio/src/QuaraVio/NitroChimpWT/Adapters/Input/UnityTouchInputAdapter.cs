@@ -479,7 +479,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Input
 							this.Invoke("SwipeGestureTimeout", 0.5f);
 
 							// create widget
-							if (this.TouchTrail != null  && !ProfileManager.CurrentPlayerProfile.Settings.UseSteeringButtons)
+							if (this.TouchTrail != null  && (ProfileManager == null || ProfileManager.CurrentPlayerProfile == null || !ProfileManager.CurrentPlayerProfile.Settings.UseSteeringButtons))
 							{
 								idTouchTrailLeft = this.TouchTrail.BeginTrail();
 							}
@@ -583,7 +583,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Input
 							EndLeftTouch();
 
 							// end trail
-							if (this.TouchTrail != null && ! ProfileManager.CurrentPlayerProfile.Settings.UseSteeringButtons)
+							if (this.TouchTrail != null && (ProfileManager == null || ProfileManager.CurrentPlayerProfile == null || ! ProfileManager.CurrentPlayerProfile.Settings.UseSteeringButtons))
 							{
 								this.TouchTrail.StopTrail(idTouchTrailLeft);
 							}
@@ -600,7 +600,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Input
 								}
 
 								// update widget
-								if (this.TouchTrail != null && !ProfileManager.CurrentPlayerProfile.Settings.UseSteeringButtons)
+								if (this.TouchTrail != null && (ProfileManager == null || ProfileManager.CurrentPlayerProfile == null || !ProfileManager.CurrentPlayerProfile.Settings.UseSteeringButtons))
 								{
 									this.TouchTrail.UpdateTrailPosition(this.idTouchTrailLeft, t.position);
 								}
