@@ -119,9 +119,8 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                     Quavarel.Timer.ScheduleTimeEvent(
                         () =>
                         {
-                            // Any non-null response counts as success. The response's Error field
-                            // is not checked here.
-                            bool result = response != null;
+                            // A non-null response with no Error counts as success.
+                            bool result = response != null && string.IsNullOrEmpty(response.Error);
 
                             if (!result)
                             {
