@@ -67,9 +67,8 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                     Quavarel.Timer.ScheduleTimeEvent(
                         () =>
                         {
-                            // Success only means a response object came back; its Error is not
-                            // checked.
-                            bool result = response != null;
+                            // Success means a response object came back with no Error.
+                            bool result = response != null && string.IsNullOrEmpty(response.Error);
 
                             if (!result)
                             {
@@ -109,7 +108,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                     Quavarel.Timer.ScheduleTimeEvent(
                         () =>
                         {
-                            bool result = response != null;
+                            bool result = response != null && string.IsNullOrEmpty(response.Error);
 
                             if (!result)
                             {
@@ -147,7 +146,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                     Quavarel.Timer.ScheduleTimeEvent(
                         () =>
                         {
-                            bool result = response != null;
+                            bool result = response != null && string.IsNullOrEmpty(response.Error);
 
                             if (!result)
                             {
@@ -175,7 +174,8 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
         }
 
         /// <summary>
-        /// Sends the whole item to the update API; the result is true for any non-null response.
+        /// Sends the whole item to the update API; the result is true for a non-null response
+        /// without an error.
         /// </summary>
         public void MenStuUpdateAsync(MentorStudentItem request, Action<bool> actionResult)
         {
@@ -187,7 +187,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                     Quavarel.Timer.ScheduleTimeEvent(
                         () =>
                         {
-                            bool result = response != null;
+                            bool result = response != null && string.IsNullOrEmpty(response.Error);
 
                             if (!result)
                             {
@@ -374,8 +374,8 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                         () =>
                         {
                             // result is overwritten by the branches below whenever the response is
-                            // not null.
-                            bool result = response != null;
+                            // not null and carries no error.
+                            bool result = response != null && string.IsNullOrEmpty(response.Error);
 
                             if (!result)
                             {
@@ -422,7 +422,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                     Quavarel.Timer.ScheduleTimeEvent(
                         () =>
                         {
-                            bool result = response != null;
+                            bool result = response != null && string.IsNullOrEmpty(response.Error);
 
                             if (!result)
                             {
