@@ -44,17 +44,15 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                     QuaraVio.Core.Quavarel.Timer.ScheduleTimeEvent(
                         () =>
                         {
-                            // The callback runs only on a clean answer with at least one profile.
-                            // An error or an empty list never calls actionResult, so callers
-                            // waiting on it may need their own timeout.
+                            // The callback always runs; an error answers with an empty list.
                             if (string.IsNullOrEmpty(response.Error))
                             {
                                 profileList = response.ResponseData;
+                            }
 
-                                if (profileList.Count > 0 && actionResult != null)
-                                {
-                                    actionResult.Invoke(profileList);
-                                }
+                            if (actionResult != null)
+                            {
+                                actionResult.Invoke(profileList);
                             }
                         }, 0f);
                 });
