@@ -57,9 +57,8 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 					// main thread.
 					Quavarel.Timer.ScheduleTimeEvent(delegate
 					{
-						// Success means only that a response object arrived; an error carried
-						// inside the response still reports true.
-						bool flag = response != null;
+						// Success means a response object arrived and carries no error.
+						bool flag = response != null && string.IsNullOrEmpty(response.Error);
 						if (!flag)
 						{
 							Quavarel.LogError("The data was not updated.");
@@ -136,7 +135,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 				{
 					Quavarel.Timer.ScheduleTimeEvent(delegate
 					{
-						bool flag = response != null;
+						bool flag = response != null && string.IsNullOrEmpty(response.Error);
 						if (!flag)
 						{
 							Quavarel.LogError("The data was not updated.");
