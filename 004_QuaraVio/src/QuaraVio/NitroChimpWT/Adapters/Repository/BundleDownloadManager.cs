@@ -446,7 +446,11 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                         
                         // Waits until Unity reports the scene as loadable from the bundle just
                         // fetched, before continueRoutine is started.
-                        while(!Application.CanStreamedLevelBeLoaded(sceneName))
+                        int sceneVersion;
+                        uint sceneCrc;
+                        GetBundleUrl(entry, out sceneVersion, out sceneCrc);
+                        bool sceneBundleLoaded = AssetBundleSceneCache.ContainsKey(entry.name + sceneVersion.ToString());
+                        while(sceneBundleLoaded && !Application.CanStreamedLevelBeLoaded(sceneName))
                         {
                             QuaraVio.Core.Quavarel.LogError(string.Format("<color=green>Waiting to load level  '{0}' progress {1}.</color>", sceneName, Application.GetStreamProgressForLevel(sceneName)));
                             yield return null;
@@ -509,7 +513,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                 QuaraVio.Core.Quavarel.LogError("Bundle index null");
             }
 
-            AssetBundleIndexEntry entry = BundleIndex.FindAssetBundleByName(BUNDLE_COMMON_NAME);
+            AssetBundleIndexEntry entry = BundleIndex != null ? BundleIndex.FindAssetBundleByName(BUNDLE_COMMON_NAME) : null;
             if (entry != null)
             {
                 int version = entry.version;
@@ -1289,7 +1293,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 
             if (!url.Contains("://"))
             {
-                url = "jar:file://" + url;
+                url = "file://" + url;
             }
 
             if (string.IsNullOrEmpty(url))
