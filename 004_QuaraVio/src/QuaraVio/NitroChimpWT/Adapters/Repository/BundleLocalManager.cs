@@ -47,7 +47,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
         public override void InstanceIndexedAssetAsync(string bundleKey, string assetKey, Action<BundleInstanceResult> instanceCreatedAction)
         {
             // check if there is a common bundle (in case we are geting a prefab)
-            if (BundleCommon == null)
+            if (BundleCommon == null && BundleDownloadManager.BundleIndex != null)
             {
                 this.LoadCommonBundle();
             }
@@ -197,10 +197,11 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                                     }
                                 }
 
-                                if (!this.UseBundleCache)
-                                {
-                                    freezeBundle.Unload(false);
-                                }
+                            }
+
+                            if (!this.UseBundleCache)
+                            {
+                                freezeBundle.Unload(false);
                             }
                         }
                         else
@@ -212,12 +213,12 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                     {
                         Quavarel.LogError(string.Format("Bundle key '{0}' was not found in the index.", request.BundleKey, request.AssetKey));
                     }
+                }
 
-                    if (request.InstanceCreatedAction != null)
-                    {
-                        Quavarel.Log(string.Format("<color=green>Instance returned bundle {0}, asset {1}, instance null {2}</color>", request.BundleKey, request.AssetKey, resultInstance.Instance == null));
-                        request.InstanceCreatedAction(resultInstance);
-                    }
+                if (request.InstanceCreatedAction != null)
+                {
+                    Quavarel.Log(string.Format("<color=green>Instance returned bundle {0}, asset {1}, instance null {2}</color>", request.BundleKey, request.AssetKey, resultInstance.Instance == null));
+                    request.InstanceCreatedAction(resultInstance);
                 }
             }
             else
