@@ -9,9 +9,9 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 	public class ConfigurationAssetCollection : ScriptableObject
     {
         /// <summary>
-        /// Not marked for serialization here, so this field is only filled if the base types or the
-        /// asset pipeline do it; Definition may be null.
+        /// Marked for serialization so the asset pipeline fills this field from the stored asset.
         /// </summary>
+        [SerializeField]
         private ConfigurationAsset definition;
 
         public ConfigurationAsset Definition
