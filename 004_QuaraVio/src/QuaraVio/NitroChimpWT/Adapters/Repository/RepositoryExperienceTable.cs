@@ -149,9 +149,15 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                 this.experienceRowCache = this.expAssetRepository.GetExperienceItems();
             }
 
-            // The cache is a List<ExperienceRow>, so the 'as' cast to IList<IRepositoryEntityBase>
-            // yields null, because generic lists are not covariant.
-            return this.experienceRowCache as IList<IRepositoryEntityBase>;
+            // The cache is a List<ExperienceRow>, so its rows are copied into a new
+            // IList<IRepositoryEntityBase>, because generic lists are not covariant.
+            List<IRepositoryEntityBase> collection = new List<IRepositoryEntityBase>(this.experienceRowCache.Count);
+            foreach (ExperienceRow row in this.experienceRowCache)
+            {
+                collection.Add(row);
+            }
+
+            return collection;
         }
 
         /// <summary>
