@@ -154,8 +154,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 								}
 								else
 								{
-									// The Item of each definition is dereferenced without a null
-									// check, so a definition with a null Item throws here.
+									// Definitions with a null Item are skipped.
 									if (packsAssetCollection.Definition != null)
 									{
 										ResultCache = new List<IRepositoryEntityBase> ();
@@ -164,6 +163,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 											// Keeps only items whose control group includes the
 											// player's group.
 											if(packsAssetCollection.Definition[i] !=  null
+												&& packsAssetCollection.Definition[i].Item != null
 												&& packsAssetCollection.Definition[i].Item.ControlGroup.IncludesControlGroup((ControlGroup)ControlGroup))
 											{
 												ResultCache.Add(packsAssetCollection.Definition[i]);
@@ -199,6 +199,10 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 								if (packsAssetCollection == null)
 								{
 									Quavarel.LogWarning(string.Format("In the repository the partition '{0}' was not found", RepositoryPartitionName));
+									if (actionResult != null)
+									{
+										actionResult(ResultCache);
+									}
 								}
 								else
 								{
@@ -210,6 +214,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 										for(int i = 0; i < packsAssetCollection.Definition.Length; i++)
 										{
 											if(packsAssetCollection.Definition[i] !=  null
+												&& packsAssetCollection.Definition[i].Item != null
 												&& packsAssetCollection.Definition[i].Item.ControlGroup.IncludesControlGroup((ControlGroup)ControlGroup))
 											{
 												ResultCache.Add(packsAssetCollection.Definition[i]);
@@ -226,6 +231,10 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 							else
 							{
 								Quavarel.LogWarning(string.Format("In the repository the partition '{0}' was not found in the bundle", RepositoryPartitionName));
+								if (actionResult != null)
+								{
+									actionResult(ResultCache);
+								}
 							}
 						}
 					);
