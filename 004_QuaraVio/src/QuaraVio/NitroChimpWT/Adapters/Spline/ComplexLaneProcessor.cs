@@ -41,7 +41,8 @@ namespace QuaraVio.NitroChimpWT.Adapters.Spline
 		public override float MapPointToLaneDistance(MonoBehaviour spline, Vector3 position)
 		{
 			// Distance along the lane in world units, e.g. 0.25 of a 200-unit curve gives 50.
-			return GetClosestWayPoint(spline, position).DistanceSpline;
+			ComplexLane complexLane = spline as ComplexLane;
+			return GetClosestWayPoint(complexLane != null ? complexLane.LaneSpline : spline, position).DistanceSpline;
 		}
 
 		public Vector3 SplineDistanceToMapPoint(MonoBehaviour spline, float distance)
