@@ -693,9 +693,9 @@ namespace QuaraVio.NitroChimpWT.Cameras
         
         private void SetCameraPortraitOffset(DeviceOrientation deviceOrientation)
         {
-            // When portrait is enabled, orientation changes are ignored here and the limits are
+            // When portrait is disabled, orientation changes are ignored here and the limits are
             // chosen at race start instead.
-            if (OrientationCheck.IsPortraitEnabled)
+            if (!OrientationCheck.IsPortraitEnabled)
                 return;
 
             if (deviceOrientation == DeviceOrientation.Portrait)
