@@ -93,10 +93,13 @@ namespace QuaraVio.NitroChimpWT
             bool responsibleIsPlayer= false;
             bool playerWasHit = false;            
             
-            // A crash takes the direct path only when no bump by the player is pending and the
-            // cause is a rival rather than the environment. Every other case, environmental deaths
-            // included, goes through the delayed bump path, which ignores the cause.
-            if (!doBump && (crashDetails.CrashResponsible != CrashResponsible.Offroad
+            // A crash takes the direct path only when no bump by the player is pending on the
+            // crashed vehicle and the cause is a rival rather than the environment. Every other
+            // case, environmental deaths included, goes through the delayed bump path, which
+            // ignores the cause.
+            if ((!doBump || !TrackController.CheckVehicleByID(crashDetails.VehicleID)
+                       || TrackController.GetVehicleByID(crashDetails.VehicleID).Vehicle != bumpDetailsTemp.affectedVehicle)
+                       && (crashDetails.CrashResponsible != CrashResponsible.Offroad
                        && crashDetails.CrashResponsible != CrashResponsible.Ramp
                        && crashDetails.CrashResponsible != CrashResponsible.Spikes
                        && crashDetails.CrashResponsible != CrashResponsible.Stuck
@@ -113,7 +116,10 @@ namespace QuaraVio.NitroChimpWT
                     responsibleIsPlayer = TrackController.GetVehicleByID(crashDetails.VehicleResponsibleID).Vehicle.IsPlayer;
                 }
                 
+                bool bumpPending = doBump;
+                doBump = false;
                 ShowInfo(crashDetails, playerWasHit, responsibleIsPlayer);
+                doBump = bumpPending;
 
             }
             else
@@ -132,18 +138,18 @@ namespace QuaraVio.NitroChimpWT
                     IVehicleActionObject vehicleDestroyed = TrackController.GetVehicleByID(crashDetails.VehicleID).Vehicle;
 
                     // Only a crash of the very vehicle the player bumped counts as a bump kill.
-                    // Any other crash still starts the delayed coroutine, but ShowInfoWithDelay
-                    // then does nothing for it.
-                    if (vehicleDestroyed != null && vehicleDestroyed == bumpDetailsTemp.affectedVehicle)
+                    // Any other crash starts no delayed coroutine and leaves a pending kill as it is.
+                    bool targetKilled = vehicleDestroyed != null && vehicleDestroyed == bumpDetailsTemp.affectedVehicle;
+                    if (targetKilled)
                     {
                         bumpTargetWasKilled = true;
                     }
                     else
                     { 
-                        bumpTargetWasKilled = false;
+                        // A bump kill still waiting for its delayed notice keeps its flag.
                     }                    
 
-                    if (bumpTargetWasKilled)
+                    if (targetKilled)
                     {
                         if (!responsibleIsPlayer)
                         {                            
@@ -154,7 +160,10 @@ namespace QuaraVio.NitroChimpWT
                     // The notice waits bumpKillCooldown seconds so that the ordering of a bump
                     // event against the crash it caused does not matter; when the wait ends, both
                     // flags are checked again.
-                    StartCoroutine(ShowInfoWithDelay(crashDetails, playerWasHit, responsibleIsPlayer));
+                    if (targetKilled)
+                    {
+                        StartCoroutine(ShowInfoWithDelay(crashDetails, playerWasHit, responsibleIsPlayer));
+                    }
                 }
 
             }
@@ -259,11 +268,14 @@ namespace QuaraVio.NitroChimpWT
 
                         // This runs for any rival-caused kill that involves the player, including
                         // the player being killed, so the rival who did it also gets points and
-                        // boost. There is no existence check on the responsible vehicle here.
-                        TrackVehicle vehicle = TrackController.GetVehicleByID(crashDetails.VehicleResponsibleID);
-                        vehicle.Vehicle.ActionProcessor.ActionObjectEventAggregator.GetEvent<PointsAwardedEvent>().Publish(new PointsAwardedEventArguments(Vector3.zero, RaceActionRewards.RacerKilledPoints));
+                        // boost. The award is skipped when the responsible vehicle is not on the track.
+                        if (TrackController.CheckVehicleByID(crashDetails.VehicleResponsibleID))
+                        {
+                            TrackVehicle vehicle = TrackController.GetVehicleByID(crashDetails.VehicleResponsibleID);
+                            vehicle.Vehicle.ActionProcessor.ActionObjectEventAggregator.GetEvent<PointsAwardedEvent>().Publish(new PointsAwardedEventArguments(Vector3.zero, RaceActionRewards.RacerKilledPoints));
 
-                        vehicle.Vehicle.TurboTimer += RaceActionRewards.RacerKilledBoost;
+                            vehicle.Vehicle.TurboTimer += RaceActionRewards.RacerKilledBoost;
+                        }
 
                     }
                     
