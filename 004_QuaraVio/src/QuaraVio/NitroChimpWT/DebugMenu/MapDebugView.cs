@@ -56,6 +56,16 @@ namespace QuaraVio.NitroChimpWT.DebugMenu
             this.NotifyPropertyChanged();
         }
 
+        protected override void OnDestroy()
+        {
+            if (!IsDisposed)
+            {
+                Quavarel.EventAggregator.GetEvent<SceneLoadedEvent>().Unsubscribe(OnSceneLoaded);
+            }
+
+            base.OnDestroy();
+        }
+
         private void OnSceneLoaded(int obj)
         {
             GameObject gameRoot = GameObject.FindGameObjectWithTag("GameRoot");
