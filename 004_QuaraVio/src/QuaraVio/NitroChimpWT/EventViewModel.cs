@@ -1662,7 +1662,7 @@ namespace QuaraVio.NitroChimpWT
             // touch check.
             CurrentTouchPoint = CurrentAvatarMapPoint;
             QuaraVio.Core.Quavarel.EventAggregator.GetEvent<MapCameraMoveFinishedEvent>().Subscribe(MovementCameraFinished);
-            QuaraVio.Core.Quavarel.EventAggregator.GetEvent<MapCameraRestorePositionFinishedEvent>().Subscribe(MovementCameraFinished);
+            QuaraVio.Core.Quavarel.EventAggregator.GetEvent<MapCameraRestorePositionFinishedEvent>().Subscribe(MovementCameraRestoreFinished);
             for (int i = 0; i < eventSelection.Length; i++)
             {
                 if (eventSelection[i].button)
@@ -1680,7 +1680,7 @@ namespace QuaraVio.NitroChimpWT
             if (!base.IsDisposed)
             {
                 QuaraVio.Core.Quavarel.EventAggregator.GetEvent<MapCameraMoveFinishedEvent>().Unsubscribe(MovementCameraFinished);
-                QuaraVio.Core.Quavarel.EventAggregator.GetEvent<MapCameraRestorePositionFinishedEvent>().Unsubscribe(MovementCameraFinished);
+                QuaraVio.Core.Quavarel.EventAggregator.GetEvent<MapCameraRestorePositionFinishedEvent>().Unsubscribe(MovementCameraRestoreFinished);
                 QuaraVio.Core.Quavarel.EventAggregator.GetEvent<MapPointArrivalEvent>().Unsubscribe(OnMapPointArrivalEvent);
                 QuaraVio.Core.Quavarel.EventAggregator.GetEvent<TouchPointEvent>().Unsubscribe(OnMapPointTouch);
                 QuaraVio.Core.Quavarel.UnregisterSingleton<EventViewModel>();
