@@ -669,6 +669,9 @@ namespace QuaraVio.NitroChimpWT
             {
                 if (trackHudPanel != null)
                     trackHudPanel.BringIn();
+
+                if (boostBarPanel != null)
+                    boostBarPanel.BringIn();
             }
 			
 			if(isInvincible)
