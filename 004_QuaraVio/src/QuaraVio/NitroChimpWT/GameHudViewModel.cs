@@ -805,7 +805,7 @@ namespace QuaraVio.NitroChimpWT
 				{
 					expProgress = 1f;
 				}
-				else if (CachedCurrentExperienceRow != null && ProfileExperienceManager != null && ProfileExperienceManager.PreviousExperienceRow != null)
+				else if (CachedCurrentExperienceRow != null && cachedPreviousExperienceRow != null && ProfileExperienceManager != null && ProfileExperienceManager.PreviousExperienceRow != null)
 				{
 					// Progress is measured inside the current level's band. Example: previous max
 					// 1000, current max 1500, value 1250 gives (1250-1000)/(1500-1000) = 0.5.
@@ -1616,7 +1616,7 @@ namespace QuaraVio.NitroChimpWT
 						if (eventResultsList.Count > TrackController.TrackVehiclesCache.Count)
 						{
 							//EventFinishPositionTournamentTable results contains player results as well
-							index = i - 1;
+							index = Mathf.Max(i - 1, 0);
 						}
 						else
 						{
@@ -1707,7 +1707,7 @@ namespace QuaraVio.NitroChimpWT
 					tmpRacerResult.RaceTeamName = characterDefinition.RaceTeamName;
 					tmpRacerResult.RacePosition = racerResult.EventPosition;
 					tmpRacerResult.IsPlayerVehicle = racerResult.RacerId == LevelManager.TournamentResultsController.PlayerId || 
-						ProfileManager.CurrentPlayerProfile.FacebookId == LevelManager.TournamentResultsController.PlayerId;
+						racerResult.RacerId == ProfileManager.CurrentPlayerProfile.FacebookId;
 
 					if (IsScoreBasedEvent)
 					{
