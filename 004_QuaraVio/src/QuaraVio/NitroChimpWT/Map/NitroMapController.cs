@@ -330,10 +330,10 @@ namespace QuaraVio.NitroChimpWT.Map
 		{
 			Debug.Log ("*********Unlocking path " + point.name + " -> " + mapPath.point.name);
 			NitroMapPoint casteadPoint = point as NitroMapPoint;
-			NitroMapPoint leftPoint   = point.left.point as NitroMapPoint;
-			NitroMapPoint rightPoint  = point.right.point as NitroMapPoint;
-			NitroMapPoint upPoint     = point.up.point as NitroMapPoint;
-			NitroMapPoint downPoint   = point.down.point as NitroMapPoint;
+			NitroMapPoint leftPoint   = mapPath.point.left.point as NitroMapPoint;
+			NitroMapPoint rightPoint  = mapPath.point.right.point as NitroMapPoint;
+			NitroMapPoint upPoint     = mapPath.point.up.point as NitroMapPoint;
+			NitroMapPoint downPoint   = mapPath.point.down.point as NitroMapPoint;
 
 			Debug.Log ("*********" + point.name + " entered UnlockPath in state = " + mapPath.point.state);
 			if(mapPath.point.state == MapPointState.Locked)
