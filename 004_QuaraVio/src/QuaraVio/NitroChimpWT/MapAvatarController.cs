@@ -614,15 +614,16 @@ namespace QuaraVio.NitroChimpWT
 
         private void OnIntegratedStoreItemEquipmentChange(IntegratedStoreEquipmentChangeArgument argument)
         {
-            bool changeVehicle = argument.Character != equipedCharacterDefinition || argument.Vehicle != equipedVehicleDefinition;
-            // These comparisons dereference argument, its Character and Vehicle and the equipped
-            // definitions before the null checks below, so all must be non-null by the time this
-            // handler runs.
-            bool changeMotoParts = argument.Vehicle.Parts != equipedVehicleDefinition.Parts;
-            bool changeAccesories =  argument.Character.Accesories != equipedCharacterDefinition.Accesories ||
+            bool changeVehicle = argument != null && (argument.Character != equipedCharacterDefinition || argument.Vehicle != equipedVehicleDefinition);
+            // Parts and accessories are compared only when both sides are present; a missing
+            // equipped definition already counts as a vehicle change above.
+            bool changeMotoParts = argument != null && argument.Vehicle != null && equipedVehicleDefinition != null &&
+                                                 argument.Vehicle.Parts != equipedVehicleDefinition.Parts;
+            bool changeAccesories = argument != null && argument.Character != null && equipedCharacterDefinition != null &&
+                                                (argument.Character.Accesories != equipedCharacterDefinition.Accesories ||
                                                  argument.Character.CompareChangedBodyAcccessory(EquipedBodyAccessoryId) ||
                                                  argument.Character.CompareChangedHeadAcccessory(EquipedHeadAccessoryId) ||
-                                                 argument.Character.CompareChangedNeckAcccessory(EquipedNeckAccessoryId);
+                                                 argument.Character.CompareChangedNeckAcccessory(EquipedNeckAccessoryId));
 
             // ForceReload reloads even when nothing differs; otherwise a reload happens only when
             // the rider, bike, parts or accessories have changed.
