@@ -188,8 +188,9 @@ namespace QuaraVio.NitroChimpWT
             // One base scale is taken from the gray marker and used for all three markers when
             // hovering.
             originalScale = pointGrayTrans.localScale;
-            // The blue marker is not hidden here. RefreshPoint hides whichever marker was
+            // All three markers start hidden. RefreshPoint hides whichever marker was
             // previously current.
+            pointBlue.SetActive(false);
             pointGray.SetActive(false);
             pointRed.SetActive(false);
             nextMapPointArrowIndicator.SetActive(false);
