@@ -112,7 +112,7 @@ namespace QuaraVio.NitroChimpWT
                     }
                     else
                     {
-                        itemFSM.SendEvent("OnRequestError");
+                        C2gs.LogWarning("Omega: Request completed but item FSM is not assigned");
                     }
                 });
             }
