@@ -238,7 +238,6 @@ namespace QuaraVio.NitroChimpWT
 			if (!totalTournamentResultsSeen)
 			{
 				Quavarel.Log("-->> AdvanceInTournament");
-				viewModel.LoadNextTournamentEvent();
 		
 				totalTournamentResultsSeen = true;
 				ShowCalculatedTournamentResults();
