@@ -91,12 +91,14 @@ namespace QuaraVio.NitroChimpWT.SocialScoring
 			bool success = false ;
 			string authenticateResult = "Failure";
 
-			// Each handler unsubscribes both events first, so only one result is delivered per
-			// request; calling again before a reply replaces the stored handlers.
-			OnPlayerAuthenticatedSuccess = (operationResult) =>
+			// Each handler unsubscribes its own pair from both events first, so only one result is
+			// delivered per request, also when a second request is made before the first reply.
+			Action<string> authenticatedSuccessHandler = null;
+			Action<string> authenticatedFailureHandler = null;
+			OnPlayerAuthenticatedSuccess = authenticatedSuccessHandler = (operationResult) =>
 			{
-				GPGManager.authenticationSucceededEvent -= OnPlayerAuthenticatedSuccess;
-				GPGManager.authenticationFailedEvent -= OnPlayerAuthenticatedFailure;
+				GPGManager.authenticationSucceededEvent -= authenticatedSuccessHandler;
+				GPGManager.authenticationFailedEvent -= authenticatedFailureHandler;
 
 				success = true;
 				authenticateResult = operationResult;
@@ -107,10 +109,10 @@ namespace QuaraVio.NitroChimpWT.SocialScoring
 				result?.Invoke(success, authenticateResult);
 			};
 
-			OnPlayerAuthenticatedFailure = (operationResult) =>
+			OnPlayerAuthenticatedFailure = authenticatedFailureHandler = (operationResult) =>
 			{
-				GPGManager.authenticationSucceededEvent -= OnPlayerAuthenticatedSuccess;
-				GPGManager.authenticationFailedEvent -= OnPlayerAuthenticatedFailure;
+				GPGManager.authenticationSucceededEvent -= authenticatedSuccessHandler;
+				GPGManager.authenticationFailedEvent -= authenticatedFailureHandler;
 
 				success = false;
 				authenticateResult = operationResult;
@@ -141,10 +143,12 @@ namespace QuaraVio.NitroChimpWT.SocialScoring
 			bool success = false;
 			string operationResult = "Failure";
 
-			OnPlayerScoreReportFinished = (succeededLeaderboardID, retrievedScoreSubmitData) =>
+			Action<string, Dictionary<string, object>> scoreFinishedHandler = null;
+			Action<string, string> scoreFailureHandler = null;
+			OnPlayerScoreReportFinished = scoreFinishedHandler = (succeededLeaderboardID, retrievedScoreSubmitData) =>
 			{
-				GPGManager.submitScoreSucceededEvent -= OnPlayerScoreReportFinished;
-				GPGManager.submitScoreFailedEvent -= OnPlayerScoreReportFailure;
+				GPGManager.submitScoreSucceededEvent -= scoreFinishedHandler;
+				GPGManager.submitScoreFailedEvent -= scoreFailureHandler;
 
 				Quavarel.Log($"Printing retireved data from score submit success");
 
@@ -160,10 +164,10 @@ namespace QuaraVio.NitroChimpWT.SocialScoring
 				result?.Invoke(success, operationResult);
 			};
 
-			OnPlayerScoreReportFailure = (failedLeaderboardID, errorMsg) =>
+			OnPlayerScoreReportFailure = scoreFailureHandler = (failedLeaderboardID, errorMsg) =>
 			{
-				GPGManager.submitScoreSucceededEvent -= OnPlayerScoreReportFinished;
-				GPGManager.submitScoreFailedEvent -= OnPlayerScoreReportFailure;
+				GPGManager.submitScoreSucceededEvent -= scoreFinishedHandler;
+				GPGManager.submitScoreFailedEvent -= scoreFailureHandler;
 
 			success = false;
 			operationResult = $"Leaderboard w/ ID [{failedLeaderboardID}], error [{errorMsg}]";
@@ -199,20 +203,22 @@ namespace QuaraVio.NitroChimpWT.SocialScoring
 
 			if (value > 0)
 			{
-				OnAchievementReportFail = (achievement, errorMessage) =>
+				Action<string, string> achievementFailHandler = null;
+				Action<string, bool> achievementSuccessHandler = null;
+				OnAchievementReportFail = achievementFailHandler = (achievement, errorMessage) =>
 				{
-					GPGManager.incrementAchievementFailedEvent -= OnAchievementReportFail;
-					GPGManager.incrementAchievementSucceededEvent -= OnAchievementReportSuccess;
+					GPGManager.incrementAchievementFailedEvent -= achievementFailHandler;
+					GPGManager.incrementAchievementSucceededEvent -= achievementSuccessHandler;
 
 					message = errorMessage;
 					Quavarel.Log($"Failed reporting achievement [{achievement}]: {message}");
 					result?.Invoke(completed, message);
 				};
 
-				OnAchievementReportSuccess = (achievement, success) =>
+				OnAchievementReportSuccess = achievementSuccessHandler = (achievement, success) =>
 				{
-					GPGManager.incrementAchievementFailedEvent -= OnAchievementReportFail;
-					GPGManager.incrementAchievementSucceededEvent -= OnAchievementReportSuccess;
+					GPGManager.incrementAchievementFailedEvent -= achievementFailHandler;
+					GPGManager.incrementAchievementSucceededEvent -= achievementSuccessHandler;
                     
 					Quavarel.Log($"Succeeded reporting achievement [{achievement}]");
 					// The flag from the service event decides the reported outcome; the message
