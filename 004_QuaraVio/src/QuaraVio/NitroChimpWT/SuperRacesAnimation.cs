@@ -45,6 +45,7 @@ namespace QuaraVio.NitroChimpWT
 			{
 			}
 
+			gameObject.SetActive(true);
 			backgroundAnimator.gameObject.SetActive(true);
 			anim.Play("SuperRacesShowButton");
 
