@@ -97,10 +97,10 @@ public class TournamentInfoViewModel : BaseBehaviour
 									ServerInfo.DateProEnd.ToString ()));
 
 								tournIdText.text = ServerInfo.TournamentIdPro;
-								// Dates are shown as MM/dd/yyyy, which SaveTournamentInfo parses
-								// back with the current culture.
-								dateStartText.text = ServerInfo.DateProStart.ToString ("MM/dd/yyyy");
-								dateEndText.text = ServerInfo.DateProEnd.ToString ("MM/dd/yyyy");
+								// Dates are shown in the current culture's short date format, which
+								// SaveTournamentInfo parses back with the current culture.
+								dateStartText.text = ServerInfo.DateProStart.ToString ("d");
+								dateEndText.text = ServerInfo.DateProEnd.ToString ("d");
 							}
 							if (actionResult != null) {
 								actionResult ();
