@@ -69,6 +69,8 @@ namespace QuaraVio.NitroChimpWT.UI
                 this.background.SetActive(false);
             }
 
+            isShowing = false;
+
             // The callback gets false on cancel and true on OK. It is not cleared here; the next
             // ShowDialog replaces it.
             if (confirmAction != null)
@@ -93,6 +95,8 @@ namespace QuaraVio.NitroChimpWT.UI
             {
                 this.background.SetActive(false);
             }
+
+            isShowing = false;
 
             if (confirmAction != null)
             {
