@@ -49,6 +49,7 @@ namespace QuaraVio.NitroChimpWT.UI
 		private UIPanel itemDetailPanel;
 		[SerializeField]
 		private GameObject itemDetailPrefab;
+		private GameObject itemDetailInstance;
 
 		[SerializeField]
 		private UIPanelManager panelManager;
@@ -303,9 +304,8 @@ namespace QuaraVio.NitroChimpWT.UI
 			{
 				if (this.eventViewModel == null || (this.eventViewModel != null && this.eventViewModel.IsDisposed))
 				{
-					// Resolvability is checked for MapViewModel, but the instance resolved below
-					// is EventViewModel.
-					if (C2gs.CanResolve<MapViewModel>())
+					// Resolvability is checked for EventViewModel, the same type resolved below.
+					if (C2gs.CanResolve<EventViewModel>())
 					{
 						this.eventViewModel = C2gs.Resolve<EventViewModel>();
 						if (this.eventViewModel != null && this.eventViewModel.IsDisposed)
@@ -645,9 +645,11 @@ namespace QuaraVio.NitroChimpWT.UI
 			if (ViewModel != null)
 			{
                 ViewModel.StoreMenuEnabled = false;
-                // Assumes StoreLoader resolves whenever ViewModel does; there is no null check
-                // here.
-                StoreLoader.CleanStoreSection();
+                // StoreLoader may be missing even when ViewModel resolves.
+                if (StoreLoader != null)
+                {
+                    StoreLoader.CleanStoreSection();
+                }
 				// The upgrade view is dismissed only when the upgrades section is active.
 				if (IsShowingUpgrades)
 				{
@@ -704,9 +706,14 @@ namespace QuaraVio.NitroChimpWT.UI
 		{
 			if (itemDetailPrefab != null && itemDetailPanel != null)
 			{
-				// Each call creates a new detail instance under itemDetailPanel, and the binding
-				// and stack-panel lists are replaced to point at that newest one.
+				// Each call replaces the detail instance under itemDetailPanel with a new one, and
+				// the binding and stack-panel lists are replaced to point at that newest one.
+				if (itemDetailInstance != null)
+				{
+					Destroy(itemDetailInstance);
+				}
 				GameObject newDetailGameObject = Instantiate(itemDetailPrefab) as GameObject;
+				itemDetailInstance = newDetailGameObject;
 				if (newDetailGameObject != null)
 				{
 					newDetailGameObject.transform.parent = itemDetailPanel.transform;
