@@ -132,13 +132,13 @@ namespace QuaraVio.NitroChimpWT.UI
                     {
                         if (preEventViewModel != null && preEventViewModel.CanShowPanel)
                         {
-                            if (LevelInfo.LoadMapFromSceneType == MapLevelInfo.LoadMapFrom.DailyMapNodes || LevelInfo.LoadMapFromSceneType == MapLevelInfo.LoadMapFrom.Map)
+                            if (LevelInfo != null && (LevelInfo.LoadMapFromSceneType == MapLevelInfo.LoadMapFrom.DailyMapNodes || LevelInfo.LoadMapFromSceneType == MapLevelInfo.LoadMapFrom.Map))
                             {
                                 RaceEventChanged();
                             }
                         }
 
-                        if (ViewModel != null && ViewModel.CurrentAvatarMapPoint != ViewModel.CurrentTouchPoint && LevelInfo.LoadMapFromSceneType != MapLevelInfo.LoadMapFrom.DailyMapNodes)
+                        if (ViewModel != null && ViewModel.CurrentAvatarMapPoint != ViewModel.CurrentTouchPoint && LevelInfo != null && LevelInfo.LoadMapFromSceneType != MapLevelInfo.LoadMapFrom.DailyMapNodes)
                         {
                         }
                     }
