@@ -50,9 +50,9 @@ namespace QuaraVio.NitroChimpWT.UI
                 // frame, e.g. speed 1 at 60 fps closes about 1/60 of the gap per frame.
                 this.MyTransform.position = Vector3.Lerp(MyTransform.position, targetCameraPosition, positionSpeed * Time.deltaTime);
                 MyTransform.rotation = Quaternion.Slerp(MyTransform.rotation, targetRotation, rotationSpeed * Time.deltaTime);
-                // Movement stops once the rotations compare equal, which Quaternion equality
-                // allows within a small tolerance.
-                if (targetRotation == this.MyTransform.rotation)
+                // Movement stops once the rotations and the positions compare equal, which Quaternion
+                // and Vector3 equality allow within a small tolerance.
+                if (targetRotation == this.MyTransform.rotation && targetCameraPosition == this.MyTransform.position)
                     enableRotation = false;
 
             }        
