@@ -266,7 +266,7 @@ namespace QuaraVio.NitroChimpWT.UI
 					// The placeholder is hidden after the same delay as the queued destroy, so
 					// both go together.
 					this.hideTimedEvents.Enqueue(Quavarel.Timer.ScheduleTimeEvent(
-						() => DisableTransform(characterTransform), this.delayHideElement));
+						() => { if (this.characterPrefabInstance == null) DisableTransform(characterTransform); }, this.delayHideElement));
 				} // if
 				else
 				{
@@ -291,7 +291,7 @@ namespace QuaraVio.NitroChimpWT.UI
 					} // if
 
 					this.hideTimedEvents.Enqueue(Quavarel.Timer.ScheduleTimeEvent(
-						() => DisableTransform(vehicleTransform), this.delayHideElement));
+						() => { if (this.vehiclePrefabInstance == null) DisableTransform(vehicleTransform); }, this.delayHideElement));
 				} // if
 				else
 				{
@@ -305,8 +305,8 @@ namespace QuaraVio.NitroChimpWT.UI
 
 				yield return 0;
 
-				// Path and part share objectPrefabInstance and prefabTransform, so a request with
-				// only a path has its object hidden again by the part step below.
+				// Path and part share objectPrefabInstance and prefabTransform; the part step below
+				// leaves an object loaded from a path alone when no part is given.
 				if (string.IsNullOrEmpty(displayArguments.PrefabAbsolutePath) || this.cancelOperation)
 				{
 					if (this.objectPrefabInstance != null)
@@ -325,7 +325,7 @@ namespace QuaraVio.NitroChimpWT.UI
 
 				yield return 0;
 
-				if (displayArguments.Part == null || cancelOperation)
+				if ((displayArguments.Part == null && string.IsNullOrEmpty(displayArguments.PrefabAbsolutePath)) || cancelOperation)
 				{
 					if (objectPrefabInstance != null)
 					{
@@ -337,7 +337,7 @@ namespace QuaraVio.NitroChimpWT.UI
 						() => DisableTransform(prefabTransform), this.delayHideElement));
 
 				} // if
-				else
+				else if (displayArguments.Part != null)
 				{
 					ShowPrefab(displayArguments.Part.PartPrefabAbsolutePath);
 				} // else
@@ -383,12 +383,18 @@ namespace QuaraVio.NitroChimpWT.UI
 			{
 				// The load completes later; the callback checks IsDisposed because the view may be
 				// gone by then.
+				var loadId = ++this.characterLoadId;
 				LevelManager.InstanceBasicCharacterFromPrefabPathAsync(characterDefinition, prefabTemporalTransform, false, characterPrefab => {
 					if (!IsDisposed)
 					{
 
 						if (characterPrefab)
 						{
+							if (loadId != this.characterLoadId)
+							{
+								QueueDestroy(characterPrefab.MyGameObject);
+								return;
+							} // if
 							characterPrefabInstance = characterPrefab.MyGameObject;
 							Quavarel.Log("<color=cyan>Character loaded.</color>");
 
@@ -497,6 +503,7 @@ namespace QuaraVio.NitroChimpWT.UI
 			{
 				// No null check is made on the definition here; callers pass a non-null vehicle.
 				var assetRelativePath = motorcyleBaseDefinition.FramePrefabRelativePath;
+				var loadId = ++this.vehicleLoadId;
 
 				AssetBundleManager.LoadFromResourcePathAsync(
 					assetRelativePath,
@@ -506,6 +513,11 @@ namespace QuaraVio.NitroChimpWT.UI
 					{
 						if (vehiclePrefab!=null)
 						{
+							if (loadId != this.vehicleLoadId)
+							{
+								QueueDestroy((UnityEngine.GameObject) vehiclePrefab);
+								return;
+							} // if
 							this.vehiclePrefabInstance = (UnityEngine.GameObject) vehiclePrefab;
 							var vehicle = vehiclePrefabInstance.GetComponent<NitroChimpWTCore.Model.Motorcycle>();
 							if (vehicle!=null && !vehicle.IsDisposed)
@@ -562,6 +574,8 @@ namespace QuaraVio.NitroChimpWT.UI
 		
 		private UnityEngine.GameObject characterPrefabInstance;
 
+		private int characterLoadId;
+
 		[UnityEngine.SerializeField] 
 		private UnityEngine.Transform characterTransform;
 		
@@ -609,6 +623,8 @@ namespace QuaraVio.NitroChimpWT.UI
 		private UnityEngine.Transform showroomPlatformTransform;
 
 		private UnityEngine.GameObject vehiclePrefabInstance;
+
+		private int vehicleLoadId;
 		
 		[UnityEngine.SerializeField] 
 		private UnityEngine.Transform vehicleTransform;
