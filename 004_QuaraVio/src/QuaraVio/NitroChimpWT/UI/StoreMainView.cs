@@ -95,6 +95,8 @@ namespace QuaraVio.NitroChimpWT.UI
 
         private ViewModelPropertyBaseBinding[] storeItemDetailBindings;
 
+        private GameObject storeItemDetailInstance;
+
         private IStoreLoader storeLoader;
 
         [SerializeField]
@@ -802,7 +804,10 @@ namespace QuaraVio.NitroChimpWT.UI
                 ViewModel.StoreMenuEnabled = false;
 
                 //Clean resources
-                StoreLoader.CleanStoreSection();
+                if (StoreLoader != null)
+                {
+                    StoreLoader.CleanStoreSection();
+                }
             }
 
             if (togglableUIParent)
@@ -864,7 +869,13 @@ namespace QuaraVio.NitroChimpWT.UI
         {
             if (itemDetailPrefab != null && itemDetailPanel != null)
             {
+                if (storeItemDetailInstance != null)
+                {
+                    Destroy(storeItemDetailInstance);
+                }
+
                 GameObject detailItem = Instantiate(itemDetailPrefab);
+                storeItemDetailInstance = detailItem;
 
                 if (detailItem != null)
                 {
