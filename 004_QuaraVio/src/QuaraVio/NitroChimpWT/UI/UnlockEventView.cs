@@ -360,12 +360,13 @@ namespace QuaraVio.NitroChimpWT.UI
                 // -20.
                 if(this.ProfileManager.CurrentPlayerProfile.Resources.HardCurrency.Quantity >= SelectedMapPoint.CoinsToUnlock || makeAllMPP )
                 {
-                    ProfileManager.CurrentPlayerProfile.Resources.HardCurrency.Quantity -=  SelectedMapPoint.CoinsToUnlock;
-                    // Coins are taken and saved before the map point is unlocked.
-                    ProfileManager.SaveCurrentPlayerProfile();
-                    if(MapController != null)
+                    NitroMapController controller = MapController;
+                    if(controller != null)
                     {
-                        MapController.UnlockMapPoint(SelectedMapPoint);
+                        ProfileManager.CurrentPlayerProfile.Resources.HardCurrency.Quantity -=  SelectedMapPoint.CoinsToUnlock;
+                        // Coins are taken and saved before the map point is unlocked.
+                        ProfileManager.SaveCurrentPlayerProfile();
+                        controller.UnlockMapPoint(SelectedMapPoint);
                         // The purchase event is sent at once; the unlock sequence is reported
                         // complete two seconds later.
                         StartCoroutine(SendBuyPointUnlockCR(SelectedMapPoint));
@@ -469,7 +470,7 @@ namespace QuaraVio.NitroChimpWT.UI
 
         void ShowConfirmationCompleted(bool confirmed)
         {
-            if (confirmed)
+            if (confirmed && unlockIntegration != null)
             {
                 // Only a confirmed dialog opens the store; cancelling does nothing further.
                 unlockIntegration.LoadIAPStore();
