@@ -76,7 +76,10 @@ namespace QuaraVio.NitroChimpWT.UI
 
             // The game is resumed only when the caller asked for it in ShowDialog.
             if (unpauseGameOnHide)
+            {
+                CancelInvoke("PauseGameAfterTime");
                 PauseGame.Unpause();
+            }
 
             disableOtherTouch = false;
             TouchEventManager(disableOtherTouch);
@@ -95,7 +98,10 @@ namespace QuaraVio.NitroChimpWT.UI
             }
 
             if (unpauseGameOnHide)
+            {
+                CancelInvoke("PauseGameAfterTime");
                 PauseGame.Unpause();
+            }
 
             disableOtherTouch = false;
             // Confirming records the welcome as shown; cancelling does not.
@@ -148,6 +154,7 @@ namespace QuaraVio.NitroChimpWT.UI
             }
 
             PlayerPrefs.SetInt("ShowWelcome", 1);
+            CancelInvoke("PauseGameAfterTime");
             // Unlike Ok and Cancel, this always unpauses, whatever unpauseOnHide was.
             PauseGame.Unpause();
         }
