@@ -73,8 +73,8 @@ namespace QuaraVio.NitroChimpWT.ValueConverters
                         }
                         case TrackEventType.EnduroCross:
                         {
-                            // EnduroCross looks up an empty key here instead of enduroCrossText.
-                            localizationKey = string.Empty;
+                            // EnduroCross looks up enduroCrossText here.
+                            localizationKey = enduroCrossText;
                             break;
                         }
                         case TrackEventType.StyleCup:
