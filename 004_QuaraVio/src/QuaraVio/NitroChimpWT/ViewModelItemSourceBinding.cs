@@ -46,6 +46,8 @@ namespace QuaraVio.NitroChimpWT
 
         private TimeEvent delayCustomScrollTimeEvent;
 
+        private Coroutine bindCoroutine;
+
         /// <summary>
         /// The list component that will receive the items generated
         /// </summary>
@@ -238,7 +240,12 @@ namespace QuaraVio.NitroChimpWT
                     
                     if (useCoroutineBinding)
                     {
-                        StartCoroutine(AsyncBind());
+                        if (bindCoroutine != null)
+                        {
+                            StopCoroutine(bindCoroutine);
+                            startedBinding = false;
+                        }
+                        bindCoroutine = StartCoroutine(AsyncBind());
                     }
                     else
                     {
@@ -529,18 +536,18 @@ namespace QuaraVio.NitroChimpWT
             {
                 // The custom scroll waits until the last intro effect has started, plus 0.1
                 // seconds, so it runs after the items have settled.
-                Quavarel.Timer.ScheduleTimeEvent(() => DelayedCustomScroll(), itemDelay + SCROLL_DEADZONE, false);
+                delayCustomScrollTimeEvent = Quavarel.Timer.ScheduleTimeEvent(() => DelayedCustomScroll(), itemDelay + SCROLL_DEADZONE, false);
             }
 
             if (reportBackgroundProgress)
             {
                 Quavarel.EventAggregator.GetEvent<BackgroundProcessEvent>().Publish(new BackgroundProcessArguments("BindingList", BackgroundProcessPhase.End));
-                // The collider is re-enabled only when progress reporting is on. When reporting is
-                // off, it stays disabled after the bind.
-                if (listCollider != null)
-                {
-                    listCollider.enabled = true;
-                }
+            }
+
+            // The collider is re-enabled once the bind is complete.
+            if (listCollider != null)
+            {
+                listCollider.enabled = true;
             }
         }
 
