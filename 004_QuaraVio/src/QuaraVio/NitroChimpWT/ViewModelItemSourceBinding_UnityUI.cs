@@ -55,6 +55,8 @@ namespace QuaraVio.NitroChimpWT
 
         private TimeEvent delayCustomScrollTimeEvent;
 
+        private Coroutine bindCoroutine;
+
         [SerializeField]
         private ItemListUI displayList;
 
@@ -187,6 +189,8 @@ namespace QuaraVio.NitroChimpWT
 
         protected override void AssignValue(object result)
         {
+            StopAsyncBind();
+
             // Stored before the IsUpdateable check, so a later rebuild or DelayedCustomScroll sees
             // the newest value even when this call builds nothing.
             bindableList = result as IList;
@@ -211,8 +215,7 @@ namespace QuaraVio.NitroChimpWT
 
                 if (listCollider != null)
                 {
-                    // Turned back on in FinishBind only when reportBackgroundProgress is set;
-                    // otherwise it stays off after the build.
+                    // Turned back on in FinishBind once the build ends.
                     listCollider.enabled = false;
                 }
 
@@ -221,7 +224,7 @@ namespace QuaraVio.NitroChimpWT
                 PreBindScrollPosition = DisplayList.ScrollPosition;
                 if (useCoroutineBinding == true)
                 {
-                    StartCoroutine(this.AsyncBind());
+                    bindCoroutine = StartCoroutine(this.AsyncBind());
                 }
                 else
                 {
@@ -297,6 +300,7 @@ namespace QuaraVio.NitroChimpWT
                 this.indexBinding++;
             }
 
+            bindCoroutine = null;
             this.FinishBind();
 
             yield return 0;
@@ -473,7 +477,7 @@ namespace QuaraVio.NitroChimpWT
             if (Mathf.Abs(DisplayList.ScrollPosition - PreBindScrollPosition) < SCROLL_DEADZONE)
             {
                 // This Needs to happen a little while after the list has been build.
-                Quavarel.Timer.ScheduleTimeEvent(DelayedCustomScroll, this.itemDelay + SCROLL_DEADZONE, false);
+                delayCustomScrollTimeEvent = Quavarel.Timer.ScheduleTimeEvent(DelayedCustomScroll, this.itemDelay + SCROLL_DEADZONE, false);
             }
 
             if (reportBackgroundProgress == true)
@@ -481,11 +485,11 @@ namespace QuaraVio.NitroChimpWT
                 Quavarel.EventAggregator
                     .GetEvent<BackgroundProcessEvent>()
                     .Publish(new BackgroundProcessArguments("BindingList", BackgroundProcessPhase.Finishing));
+            }
 
-                if (listCollider != null)
-                {
-                    listCollider.enabled = true;
-                }
+            if (listCollider != null)
+            {
+                listCollider.enabled = true;
             }
         }
 
@@ -560,12 +564,36 @@ namespace QuaraVio.NitroChimpWT
             CustomScrollPositionItem(bindableList);
         }
 
+        private void StopAsyncBind()
+        {
+            if (bindCoroutine != null)
+            {
+                StopCoroutine(bindCoroutine);
+                bindCoroutine = null;
+                startedBinding = false;
+                previousIndexBinding = -1;
+
+                if (reportBackgroundProgress == true)
+                {
+                    Quavarel.EventAggregator
+                        .GetEvent<BackgroundProcessEvent>()
+                        .Publish(new BackgroundProcessArguments("BindingList", BackgroundProcessPhase.Finishing));
+                }
+
+                if (listCollider != null)
+                {
+                    listCollider.enabled = true;
+                }
+            }
+        }
+
         private void InvokeMethod(object argument)
         {
             MethodInfo mi = null;
+            object target = scriptWithMethodToInvoke;
 
             // Selected-property mode is used only when method invoke is off; the property's setter
-            // is later invoked on scriptWithMethodToInvoke.
+            // is later invoked on the data context.
             if (useSelectedPropertyPath && this.DataContext != null && useMethodInvoke == false)
             {
                 if (string.IsNullOrEmpty(selectedPropertyPath))
@@ -583,6 +611,7 @@ namespace QuaraVio.NitroChimpWT
                         if (pi != null)
                         {
                             mi = pi.GetSetMethod();
+                            target = this.DataContext;
                         }
                         else
                         {
@@ -605,7 +634,7 @@ namespace QuaraVio.NitroChimpWT
             {
                 // Takes exactly one argument, so the method or setter found must accept a single
                 // parameter.
-                mi.Invoke(scriptWithMethodToInvoke, new object[] { argument });
+                mi.Invoke(target, new object[] { argument });
             }
             else
             {
