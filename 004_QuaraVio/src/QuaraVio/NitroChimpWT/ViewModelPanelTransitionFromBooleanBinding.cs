@@ -26,6 +26,8 @@ namespace QuaraVio.NitroChimpWT
         [SerializeField]
         private bool inverse;
 
+        private Coroutine transitionRoutine;
+
         #endregion FieldsNotSerialized
 
         #region Properties
@@ -65,10 +67,9 @@ namespace QuaraVio.NitroChimpWT
                     {
                         Quavarel.Log("Panel Transition From Boolean Binding bring in");
                         PanelBroughtIn = true;
-                        // StopCoroutine is given a new enumerator, so an earlier run of the same
-                        // coroutine may still finish.
-                        StopCoroutine(BringInPanelDelayed());
-                        StartCoroutine(BringInPanelDelayed());
+                        // Any pending transition is stopped before the new one starts.
+                        if (transitionRoutine != null) StopCoroutine(transitionRoutine);
+                        transitionRoutine = StartCoroutine(BringInPanelDelayed());
                     }
                 }
                 else
@@ -77,8 +78,8 @@ namespace QuaraVio.NitroChimpWT
                     {
                         Quavarel.Log("Panel Transition From Boolean Binding dismiss");
                         PanelBroughtIn = false;
-                        StopCoroutine(DismissPanelDelayed());
-                        StartCoroutine(DismissPanelDelayed());
+                        if (transitionRoutine != null) StopCoroutine(transitionRoutine);
+                        transitionRoutine = StartCoroutine(DismissPanelDelayed());
                     }
                 }
             }
