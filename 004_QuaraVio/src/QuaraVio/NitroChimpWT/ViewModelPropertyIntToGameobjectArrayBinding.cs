@@ -38,8 +38,9 @@ namespace QuaraVio.NitroChimpWT
         protected override void AssignValue(object result)
         {
             int n = 0;
-            // Unboxing requires an int; null or any other type throws here.
-            n = (int)result;
+            // Unboxing requires an int; null or any other type keeps the default index.
+            if (result is int)
+                n = (int)result;
 
             if (objects != null && objects.Length > 0)
             {
