@@ -129,6 +129,10 @@ namespace QuaraVio.NitroChimpWT
                     visualeffect.PlayIntro();
                     // With an effect, the method runs invokeDelay seconds after the intro starts.
                     // Without one it runs at once, and invokeDelay has no effect.
+                    if (invokeMethodEvent != null)
+                    {
+                        Quavarel.Timer.StopTimeEvent(invokeMethodEvent);
+                    }
                     invokeMethodEvent = Quavarel.Timer.ScheduleTimeEvent(InvokeMethodDelayed, invokeDelay);
                 }
                 else
@@ -143,6 +147,10 @@ namespace QuaraVio.NitroChimpWT
         protected override void OnDestroy()
         {
 
+            if (invokeMethodEvent != null)
+            {
+                Quavarel.Timer.StopTimeEvent(invokeMethodEvent);
+            }
             invokeMethodEvent = null;
 
         }
