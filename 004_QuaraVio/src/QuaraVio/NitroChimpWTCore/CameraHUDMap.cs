@@ -275,7 +275,8 @@ namespace QuaraVio.NitroChimpWTCore
 						 {
 							 Transform head = GetHeadTransform(character.CharacterType);
 							 // A character type not listed in GetHeadTransform returns null, and
-							 // this line then throws.
+							 // that racer then keeps its marker without a head.
+							 if(head == null) { continue; }
 							 head.parent = avatar[i].transform;
 							 head.localPosition = Vector3.zero;
 							 head.localRotation = Quaternion.identity;
@@ -296,6 +297,7 @@ namespace QuaraVio.NitroChimpWTCore
 						 if(character!=null)
 						 {
 							Transform head = GetHeadTransform(character.CharacterType);
+							if(head == null) { continue; }
 							head.parent = avatar[i].transform;
 							head.localPosition = Vector3.zero;
 							head.localRotation = Quaternion.identity;
@@ -459,6 +461,7 @@ namespace QuaraVio.NitroChimpWTCore
 			} else {
 				// Restoring the default projection before MapRotation stops rotations from
 				// compounding across orientation changes.
+				cameraHudMap.orthographicSize = cameraSize;
 				cameraHudMap.ResetProjectionMatrix();
 				MapRotation();
 			}										
