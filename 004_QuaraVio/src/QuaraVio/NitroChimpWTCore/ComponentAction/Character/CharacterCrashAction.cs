@@ -87,7 +87,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Character
         /// </summary>
         public override void Dispose()
         {
-            if (!this.Disposed)
+            if (!this.Disposed && CrashDispatcherEventAggregator != null)
             {
                 CrashDispatcherEventAggregator.GetEvent<VehicleCrashedEvent>().Unsubscribe(VehicleCrashed);
                 CrashDispatcherEventAggregator.GetEvent<VehicleRestoreCrashEvent>().Unsubscribe(RestoreVehicle);
