@@ -180,7 +180,8 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Character
                             transformComponent.parent = characterPoint;
                             // The offset comes from the Character component on the prefab itself;
                             // it is read before any Character is added.
-                            transformComponent.localPosition = characterComponent.bikePivotOffset;
+                            if (characterComponent != null)
+                                transformComponent.localPosition = characterComponent.bikePivotOffset;
                         }
 
                         characterInstance = characterGameObject.GetComponent<Character>();
@@ -242,7 +243,8 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Character
                         if (transformComponent != null)
                         {
                             transformComponent.parent = characterPoint;
-                            transformComponent.localPosition = characterComponent.bikePivotOffset;
+                            if (characterComponent != null)
+                                transformComponent.localPosition = characterComponent.bikePivotOffset;
                         }
 
                         characterInstance = characterGameObject.GetComponent<Character>();
