@@ -196,6 +196,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Character
                                 for (int j = 0; j < suitPart.SuitComponents.Length; j++)
                                 {
                                     var currentSuitComponent = suitPart.SuitComponents[j];
+                                    int componentIndex = j;
                                     if (currentSuitComponent != null)
                                     {
                                         string suitComponentPath = currentSuitComponent.PrefabResourceAbsolutePath.GetResourcesRelativePath();
@@ -218,7 +219,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Character
                                                     // Completion is judged from the last component index
                                                     // and the shared counter, so it depends on the order
                                                     // in which callbacks arrive.
-                                                    if (j == suitPart.SuitComponents.Length - 1 && sumControl == 0 && !characterForAccesories.IsDisposed && actionResult != null)
+                                                    if (componentIndex == suitPart.SuitComponents.Length - 1 && sumControl == 0 && !characterForAccesories.IsDisposed && actionResult != null)
                                                         actionResult();
                                                 }
                                             });
@@ -263,6 +264,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Character
                                 for (int j = 0; j < suitPart.SuitComponents.Length; j++)
                                 {
                                     var currentSuitComponent = suitPart.SuitComponents[j];
+                                    int componentIndex = j;
                                     if (currentSuitComponent != null)
                                     {
                                         string suitComponentPath = currentSuitComponent.PrefabResourceAbsolutePath.GetResourcesRelativePath();
@@ -286,7 +288,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Character
                                                     else
                                                         Quavarel.LogError("No material accessory.");
 
-                                                    if (j == suitPart.SuitComponents.Length - 1 && sumControl == 0 && !characterForAccesories.IsDisposed && actionResult != null)
+                                                    if (componentIndex == suitPart.SuitComponents.Length - 1 && sumControl == 0 && !characterForAccesories.IsDisposed && actionResult != null)
                                                         actionResult();
                                                 }
                                             });
