@@ -175,6 +175,12 @@ namespace UnityEngine
             return new AnimatorStateInfo { nameHash = currentState };
         }
 
+        /// <summary>No transition is ever under way, so there is no next state.</summary>
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo();
+        }
+
         public bool IsInTransition(int layerIndex)
         {
             return false;

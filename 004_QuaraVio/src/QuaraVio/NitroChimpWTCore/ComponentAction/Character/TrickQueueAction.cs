@@ -109,7 +109,8 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Character
             if (this.IsInAirAnimation)
             {
                 var currentState = this.EntityTarget.AnimationController.GetCurrentAnimatorStateInfo(0);
-                bool isDoingTrck = this.stuntHashCache.Contains(currentState.nameHash);
+                var nextState = this.EntityTarget.AnimationController.GetNextAnimatorStateInfo(0);
+                bool isDoingTrck = this.stuntHashCache.Contains(currentState.nameHash) || this.stuntHashCache.Contains(nextState.nameHash);
                 // BackFlip, FrontFlip and Wheelie never block the next dequeue, even while their
                 // stunt state is playing.
                 bool isReadyToTrick = isDoingTrck && this.currentTrick != TrickType.None && this.currentTrick != TrickType.BackFlip && this.currentTrick != TrickType.FrontFlip && this.currentTrick != TrickType.Wheelie;
