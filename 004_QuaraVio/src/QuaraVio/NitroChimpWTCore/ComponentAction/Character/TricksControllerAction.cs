@@ -194,6 +194,9 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Character
         private void ClearTotalScore()
         {
             TotalStuntScore = 0f;
+            TotalExpAdd = 0f;
+            TotalApAdd = 0f;
+            TotalCashAdd = 0f;
             if (ProfileManager != null && ProfileManager.CurrentPlayerProfile != null && ProfileManager.CurrentPlayerProfile.PlayerStats != null && ProfileManager.CurrentPlayerProfile.PlayerStats.Stunts != null)
             {
                 ProfileManager.CurrentPlayerProfile.PlayerStats.Stunts.ClearTotals();
@@ -231,8 +234,8 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Character
 
                 if (IsPlayerAction)
                 {
-                    // The total score passed here already includes this combo.
-                    string TrickCombo = TricksController.UpdateComboString(trickComboList, TotalStuntScore);
+                    // The score passed here is this combo's score only.
+                    string TrickCombo = TricksController.UpdateComboString(trickComboList, stuntScore);
                     ReportRaceAnalyticsAction.ReportCompleteCombo(TrickCombo, trickComboList.Count);
 
                     UpdatePlayerStuntStats(trickComboList);
