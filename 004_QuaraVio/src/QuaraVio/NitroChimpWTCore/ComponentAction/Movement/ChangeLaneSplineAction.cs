@@ -109,7 +109,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Movement
         {
             if (this.EntityTarget.IsRacing)
             {
-                if (this.currentSectionsLanes == null)
+                if (this.currentSectionsLanes == null && this.TrackController != null)
                 {
                     this.currentSectionsLanes = this.TrackController.GetLanesVehicle(this.EntityTarget);
                 }
