@@ -237,6 +237,12 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
         {
             batTransform = EntityTarget.Character.GetReferencePointTransform("BatPosition");
 
+            if (batPrealocatedObject != null)
+            {
+                batPrealocatedObject.BroadcastMessage("StopEffect", SendMessageOptions.DontRequireReceiver);
+                batPrealocatedObject.RecycleObject();
+            }
+
             //Get bat item:
             batPrealocatedObject = new PreAllocatedObject();
             // The new PreAllocatedObject is replaced at once by the factory item.
