@@ -100,12 +100,13 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
             {
                 for (int bombIndex = 0; bombIndex < bombs.Count; bombIndex++)
                 {
-                    if (bombs[bombIndex] != null && !bombs[bombIndex].Emiting)
+                    if (bombs[bombIndex] != null && !bombs[bombIndex].Emiting && bombsPrealocatedObject != null && bombsPrealocatedObject[bombIndex] != null)
                     {
                         bombs[bombIndex].StopEffect(true);
 						// Recycles by the same index as the bomb list, which relies on both lists
 						// being filled in step by LoadBombClip.
 						bombsPrealocatedObject[bombIndex].RecycleObject();
+						bombsPrealocatedObject[bombIndex] = null;
                     }
                 }
             }
@@ -157,7 +158,10 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
                 {
                     for (int i = 0; i < bombsPrealocatedObject.Length; i++)
                     {
-                        bombsPrealocatedObject[i].RecycleObject();
+                        if (bombsPrealocatedObject[i] != null)
+                        {
+                            bombsPrealocatedObject[i].RecycleObject();
+                        }
                     }
 
                     bombsPrealocatedObject = null;
@@ -217,6 +221,19 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
 
             if (bombTransform != null && PickupItemFactory != null)
             {
+                if (bombsPrealocatedObject != null)
+                {
+                    for (int bombIndex = 0; bombIndex < bombs.Count; bombIndex++)
+                    {
+                        if (bombs[bombIndex] != null && !bombs[bombIndex].Emiting && bombsPrealocatedObject[bombIndex] != null)
+                        {
+                            bombs[bombIndex].StopEffect(true);
+                            bombsPrealocatedObject[bombIndex].RecycleObject();
+                            bombsPrealocatedObject[bombIndex] = null;
+                        }
+                    }
+                }
+
                 // The array is sized by the remaining count at load time, so a drop that happens
                 // before the delayed load changes how many bombs get created.
                 bombsPrealocatedObject = new PreAllocatedObject[ActivationRemainingCount];
