@@ -121,6 +121,8 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
                 if (missileLane == EntityTarget.CurrentLane)
                 {
                     EntityTarget.AlertMissile = true;
+                    currentMissileLane = missileLane;
+                    missileWarningSet = true;
                 }
             }
         }
