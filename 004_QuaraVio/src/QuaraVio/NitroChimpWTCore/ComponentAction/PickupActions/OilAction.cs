@@ -91,10 +91,11 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
                 {
                     // Only slicks that are not emitting are stopped and recycled; the array index
                     // must line up with the list index.
-                    if (oils[oilIndex] != null && !oils[oilIndex].Emiting)
+                    if (oils[oilIndex] != null && !oils[oilIndex].Emiting && oilPrealocatedObject != null && oilPrealocatedObject[oilIndex] != null)
                     {
                         oils[oilIndex].StopEffect(true);
                         oilPrealocatedObject[oilIndex].RecycleObject();
+                        oilPrealocatedObject[oilIndex] = null;
                     }
                 }
             }
@@ -142,7 +143,10 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
                 {
                     for (int i = 0; i < oilPrealocatedObject.Length; i++)
                     {
-                        oilPrealocatedObject[i].RecycleObject();
+                        if (oilPrealocatedObject[i] != null)
+                        {
+                            oilPrealocatedObject[i].RecycleObject();
+                        }
                     }
 
                     oilPrealocatedObject = null;
@@ -189,6 +193,19 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
             // parent.
             if (PickupItemFactory != null)
             {
+                if (oilPrealocatedObject != null)
+                {
+                    for (int oilIndex = 0; oilIndex < oils.Count; oilIndex++)
+                    {
+                        if (oils[oilIndex] != null && !oils[oilIndex].Emiting && oilPrealocatedObject[oilIndex] != null)
+                        {
+                            oils[oilIndex].StopEffect(true);
+                            oilPrealocatedObject[oilIndex].RecycleObject();
+                            oilPrealocatedObject[oilIndex] = null;
+                        }
+                    }
+                }
+
                 oilPrealocatedObject = new PreAllocatedObject[ActivationRemainingCount];
                 oils.Clear();
 
