@@ -136,6 +136,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
                 if (trackWatch.Elapsed.TotalSeconds > TIME_AUTO_SPAWN)
                 {
                     trackWatch.Stop();
+                    SpawnPowerup();
                 }
             }
         }
