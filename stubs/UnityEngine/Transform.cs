@@ -238,6 +238,14 @@ namespace UnityEngine
             return Quaternion.Inverse(rotation) * direction;
         }
 
+        /// <summary>A world vector in this transform's space: rotation and scale, no position.</summary>
+        public Vector3 InverseTransformVector(Vector3 vector)
+        {
+            Vector3 v = parentValue == null ? vector : parentValue.InverseTransformVector(vector);
+            v = Quaternion.Inverse(localRotationValue) * v;
+            return new Vector3(Divide(v.x, localScaleValue.x), Divide(v.y, localScaleValue.y), Divide(v.z, localScaleValue.z));
+        }
+
         static float Divide(float value, float by)
         {
             return by == 0f ? 0f : value / by;

@@ -296,7 +296,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
                         }
                         else if (currentTrick == TrickType.FrontFlip)
                         {
-                            FlipActionComponent.FlipType = FlipType.Back;
+                            FlipActionComponent.FlipType = FlipType.Front;
                         }
                         else if (currentTrick != TrickType.None && !trickStarted && EntityTarget.DistanceToGround > 4.5f)
                         {
@@ -433,7 +433,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
         protected Vector3 GetRelativeColliderBoundsExtent(Bounds bounds)
         {
             Vector3 point = Vector3.zero;
-            point = EntityTarget.MyTransform.InverseTransformPoint(bounds.extents);
+            point = EntityTarget.MyTransform.InverseTransformVector(bounds.extents);
             return point;
         }
 
@@ -844,7 +844,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
                     // The hazard extends more than DISTANCE_TO_PICKUP beyond the look-ahead point
                     // on one side. The score steers toward the side the rider is already on
                     // relative to the hazard centre.
-                    if (leftSide.x > SphereOrigin.x + DISTANCE_TO_PICKUP)
+                    if (leftSide.x > EntityTarget.MyTransform.InverseTransformPoint(SphereOrigin).x + DISTANCE_TO_PICKUP)
                     {
                         if (MyTransformRelativePosition.x < center.x)
                         {
@@ -855,7 +855,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
                             DecisionMatrix[(int)DecisionIndex.Right] += CalculateDecisionValue(PlayerProfile.ObsticleDodger);
                         }
                     }
-                    else if (rightSide.x < SphereOrigin.x - DISTANCE_TO_PICKUP)
+                    else if (rightSide.x < EntityTarget.MyTransform.InverseTransformPoint(SphereOrigin).x - DISTANCE_TO_PICKUP)
                     {
                         if (MyTransformRelativePosition.x > center.x)
                         {
