@@ -215,9 +215,6 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
                         newSidewaysFriction = 0.018f;
                         break;
                 }
-
-                newForwardFriction = 5f;
-                newSidewaysFriction = 5f;
                 
                 this.UpdateFriction(newForwardFriction, newSidewaysFriction);
             }
