@@ -18,9 +18,8 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
         public const float SPHERE_RADIUS = 10f;
         
         /// <summary>
-        /// The sphere centre is offset along world forward (Vector3.forward), not along the
-        /// vehicle's heading. Example: a vehicle at z=0 scans a 10-unit sphere around z=15
-        /// whichever way it faces.
+        /// The sphere centre is offset along the vehicle's heading (its transform forward).
+        /// Example: a vehicle at z=0 facing world forward scans a 10-unit sphere around z=15.
         /// </summary>
         public const float SPHERE_FORWARE_DIRECTION = 15f;
 
@@ -165,7 +164,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
         {
             get
             {
-                Vector3 forward = Vector3.forward;
+                Vector3 forward = this.EntityTarget.MyTransform.forward;
                 Vector3 position = this.EntityTarget.MyTransform.position + forward * SPHERE_FORWARE_DIRECTION;
                 return position;
             }
