@@ -309,11 +309,13 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
         /// <param name="isInvincible">TRUE the vehicle is back to normal if FALSE, the vehicle crashes.</param>
         private void RestoreVehicle(bool isInvincible)
         {
-            // Restoring resets every surface field to the default. Next frame the default effects
-            // are stopped once through PreviousSurface and may start again by the usual rules.
-            this.PreviousSurface = this.DefaultSurface;
-            this.surfaceCrashed = this.DefaultSurface;
-            this.CurrentSurface = this.DefaultSurface;            
+            // Restoring returns every surface field to the surface saved at the crash, or to the
+            // default when none was saved. Next frame that surface's effects are stopped once
+            // through PreviousSurface and may start again by the usual rules.
+            SurfaceType restoredSurface = this.surfaceCrashed != SurfaceType.None ? this.surfaceCrashed : this.DefaultSurface;
+            this.PreviousSurface = restoredSurface;
+            this.surfaceCrashed = restoredSurface;
+            this.CurrentSurface = restoredSurface;            
         }
 
         /// <summary>
