@@ -159,6 +159,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
             else
             {
                 FlipType = FlipType.None;
+                torque = 0;
 
                 DoingBackFlip = false;
                 DoingFrontFlip = false;
