@@ -414,7 +414,10 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
         /// </summary>
         private void ResetWheelie()
         {
-            DoWheelie(false);
+            if (WheelieActionComponent != null)
+            {
+                WheelieActionComponent.DoWheelie = false;
+            }
             DoWheelieEvent = false;
             canWheelieTimeEvent = Quavarel.Timer.ScheduleTimeEvent(ResetCanWheelie, WHEELIE_WAIT_TIME);
         }
