@@ -70,7 +70,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers {
                 this.stuntParticles[i].Stop();
             }
 
-            for (int i = 0; i < this.followTransform.Length; i++) {
+            for (int i = 0; this.followTransform != null && i < this.followTransform.Length; i++) {
                 this.followTransform[i].TransformFollow = null;
             }
         }
