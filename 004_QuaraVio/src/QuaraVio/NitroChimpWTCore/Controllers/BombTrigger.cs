@@ -407,7 +407,11 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 				else if (triggerGameObject.layer == 15 || triggerGameObject.layer == 8)
 				{
 					MyRigidbody.isKinematic = true;
-					MyTransform.position = collisionPoint + Vector3.up * (MyRigidbody.GetComponent<Collider>().bounds.size.y / 2);
+
+					if (collisionPoint != Vector3.zero)
+					{
+						MyTransform.position = collisionPoint + Vector3.up * (MyRigidbody.GetComponent<Collider>().bounds.size.y / 2);
+					}
 
 					if (bombVisualEffects != null)
 					{
@@ -453,9 +457,9 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 						if (shieldObj != null && shieldObj.Owner != this.bombOwner)
 						{
 							shieldObj.ExplodeItem();
-							// The scan ends at the first rival shield that explodes, so vehicles
-							// listed after it in the buffer are not crashed by this blast.
-							break;
+							// The scan goes on after a rival shield explodes, so vehicles listed
+							// after it in the buffer are still crashed by this blast.
+							continue;
 						}
 					}
 					else if (targetObject.layer == 9)
@@ -628,6 +632,11 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 		{
 			if (BombPreAllocatedObject != null)
 			{
+				this.CancelInvoke();
+				this.StopCoroutine("PlaceBombCor");
+				this.isBombActive = false;
+				this.applyExtraBoost = false;
+				bombCollider.enabled = false;
 				MyTransform.parent = BombPreAllocatedObject.MyTransform;
 				ClearScale();
 				bombCollider.radius = 0.8f;
