@@ -115,7 +115,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
 		private void OnTriggerEnter(Collider collider)
 		{
-			if (!collider.isTrigger)
+			if (!collider.isTrigger && (this.myCollider == null || this.myCollider.enabled))
 			{
 				GameObject triggerObject = collider is WheelCollider ?
 					collider.attachedRigidbody.gameObject :
