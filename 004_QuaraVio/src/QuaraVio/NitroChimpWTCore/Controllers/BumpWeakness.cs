@@ -85,8 +85,12 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         private void Awake()
         {
             followTransform = GetComponent<C2FollowTransform>();
-            // Reads playerPortrait before Start can fall back to this gameObject, so
-            // playerPortrait must be assigned in the inspector or Awake throws.
+            // Reads playerPortrait before Start runs, so the fallback to this gameObject
+            // is applied here as well.
+            if (!playerPortrait)
+            {
+                playerPortrait = gameObject;
+            }
             originalScale = playerPortrait.transform.localScale;
         }
 
@@ -134,8 +138,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
             }
 
             // Runs even when the TrackController branch above found it null, so this line
-            // dereferences TrackController without a null check.
-            if (disablePlayerTopPortrait && TrackController.TrackInfo.EventType == TrackEventType.StyleCup)
+            // checks TrackController again before reading it.
+            if (disablePlayerTopPortrait && TrackController != null && TrackController.TrackInfo.EventType == TrackEventType.StyleCup)
             {
                 gameObject.SetActive(false);
             }
@@ -211,7 +215,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                         followTransform.PositionOffset = pos;
                     }
                 }
-                else if(this.TrackController.PlayerVehicle!=null)
+                else if(this.TrackController != null && this.TrackController.PlayerVehicle!=null)
                 {
                     moto = (Motorcycle)this.TrackController.PlayerVehicle;
                     currentWeakness = moto.BumpWeakness;
