@@ -66,8 +66,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         [ContextMenu("Copy bike leveling params")]
         public void CopyBikeLevelingParams()
         {
-            // The clipboard holds a reference, not a copy, so a later edit on either asset shows
-            // up in the other. Paste also does not re-serialise.
+            // The clipboard holds a reference, not a copy. Paste re-serialises and reloads the
+            // target definition, so the target keeps its own copy.
             MotorcyleBaseDefinition.bikeParamsClipboard = Definition.VehicleParameters;
         }
 
@@ -75,6 +75,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         public void PasteBikeLevelingParams()
         {
             Definition.VehicleParameters = MotorcyleBaseDefinition.bikeParamsClipboard;
+            UpdateSerializedData();
+            definitionCache = null;
         }
     }
 }
