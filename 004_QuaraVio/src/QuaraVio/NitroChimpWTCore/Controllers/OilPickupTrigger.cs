@@ -92,7 +92,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         public void StopEffect(bool includeSound)
         {
             CancelInvoke("ActivateOil");
-            CancelInvoke("StopEffect");
+            CancelInvoke("PretouchTimeout");
             CancelInvoke("ActivateCollider");
 
             isOilActive = false;
@@ -200,7 +200,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
             GameObject collider = triggerCollider.gameObject;
             if (collider.layer == (int)LayerUsage.Floor || collider.layer == (int)LayerUsage.Terrain)
             {
-                CancelInvoke("StopEffect");
+                CancelInvoke("PretouchTimeout");
 
                 TouchedFloor = true;
                 MyRigidbody.isKinematic = true;
@@ -326,7 +326,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
             // Removed automatically after oilPretouchLifeTime unless the floor contact cancels
             // this.
-            Invoke("StopEffect", oilPretouchLifeTime);
+            Invoke("PretouchTimeout", oilPretouchLifeTime);
         }
 
         [AddComponentMenu("Reposition oil")]
@@ -338,6 +338,11 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         private void ActivateOil()
         {
             isOilActive = true;
+        }
+
+        private void PretouchTimeout()
+        {
+            StopEffect(true);
         }
 
         private void ActivateCollider()
@@ -404,6 +409,12 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         {
             if (OilPreAllocatedObject != null)
             {
+                CancelInvoke();
+                isOilActive = false;
+                if (HazardCollider != null)
+                {
+                    HazardCollider.enabled = false;
+                }
                 MyTransform.parent = OilPreAllocatedObject.MyTransform;
                 OilPreAllocatedObject.RecycleObject();
             }
