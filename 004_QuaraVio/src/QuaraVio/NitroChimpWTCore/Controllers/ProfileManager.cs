@@ -446,7 +446,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 		{
 			List<RaceEventProfile> eventFount = null;
 
-			if (this.CurrentRaceEventProfile != null)
+			if (this.CurrentPlayerProfile != null)
 			{
 				eventFount = this.CurrentPlayerProfile.RaceEventProfilesList;
 			}
