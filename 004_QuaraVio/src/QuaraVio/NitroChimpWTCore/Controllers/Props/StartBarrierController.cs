@@ -48,7 +48,9 @@ namespace QuaraVio.NitroChimpWTCore.Controllers.Props
 
 		protected override void Start ()
 		{
-			barrierTransform = GetComponent<Transform> ();
+			if (barrierTransform == null) {
+				barrierTransform = GetComponent<Transform> ();
+			}
 			// Captured once so that a restart can put a hinged barrier back exactly where it
 			// stood.
 			startingRotation = barrierTransform.localRotation;
