@@ -102,7 +102,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                     {
                         ShieldTrigger shieldTrigger = colliderParentGameObject.GetComponent(typeof(ShieldTrigger)) as ShieldTrigger;                   
                         // A shield owned by the puncher is left intact.
-                        if (shieldTrigger != null && shieldTrigger.Owner != punchEffectsTrigger.PunchOwner)
+                        if (shieldTrigger != null && punchEffectsTrigger != null
+                            && shieldTrigger.Owner != punchEffectsTrigger.PunchOwner)
                         {
                             excludeIds.Add(shieldTrigger.IdVehicleActivatedEffect);
                             shieldTrigger.ExplodeItem();
