@@ -200,8 +200,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers.RaceEvents
             float stuntScoreVehicle1 = TricksController.GetTrickActionForVehicle(trackVehicle1.Vehicle.GetInstanceID()).TotalStuntScore;
             float stuntScoreVehicle2 = TricksController.GetTrickActionForVehicle(trackVehicle2.Vehicle.GetInstanceID()).TotalStuntScore;
             // Adding 1 only breaks the tie: equal scores of 250 become 251 for the farther
-            // vehicle. With equal distances the second vehicle always wins, so the result depends
-            // on argument order.
+            // vehicle. With equal distances the scores stay equal and the vehicles compare as
+            // equal.
             if (stuntScoreVehicle1 == stuntScoreVehicle2)
             {
                 // Setting generating some difference for the ranking
@@ -209,7 +209,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers.RaceEvents
                 {
                     stuntScoreVehicle1++;
                 }
-                else
+                else if (trackVehicle2.RunningDistance > trackVehicle1.RunningDistance)
                 {
                     stuntScoreVehicle2++;
                 }
