@@ -428,8 +428,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers.RaceEvents
         private int CompareTrackVehicleTime(TrackVehicle trackVehicle1, TrackVehicle trackVehicle2)
         {
             // Argument order is reversed for a descending sort: more time left ranks first.
-            int comparer = trackVehicle2.RaceTime.CompareTo(trackVehicle1.RaceTime);
-            if (comparer == 0)
+            int comparer = trackVehicle2.RaceCountdownTime.CompareTo(trackVehicle1.RaceCountdownTime);
+            if (comparer == 0 && trackVehicle1 != trackVehicle2)
             {
                 // On a tie the player is placed after the other vehicle.
                 if (trackVehicle1 == TrackController.PlayerTrackVehicle)
