@@ -833,9 +833,9 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
             // Rival progress as a fraction of the whole race, e.g. 0.5 of a lap on lap 2 of 3
             // gives 1/3.
             var rivalMissingAmount = (trackVehicle.RunningPercentage * trackVehicle.LapCount) / totalLaps;
-            // Remaining time is per-lap time times the missing fraction, e.g. 30 * (1 - 1/3) = 20
-            // seconds added.
-            var timeExtrapolation = playerTimePerSec * (1.0f - rivalMissingAmount);
+            // Remaining time is the player's race time times the missing fraction, e.g.
+            // 90 * (1 - 1/3) = 60 seconds added.
+            var timeExtrapolation = playerRaceSeconds * (1.0f - rivalMissingAmount);
 
             if (TrackController.TrackInfo.EventType == TrackEventType.TimeAttack)
             {
@@ -845,9 +845,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 // and floored at zero.
                 var extrapolationCountdown = countdownTotalTicks - timeExtrapolation;
                 if (extrapolationCountdown < 0) extrapolationCountdown = 0;
-                // The seconds value is passed straight to the DateTime constructor, which takes
-                // ticks.
-                extrapolatedTime = new DateTime(Convert.ToInt64(extrapolationCountdown));
+                // The seconds value is added as a duration from DateTime.MinValue.
+                extrapolatedTime = DateTime.MinValue.AddSeconds(extrapolationCountdown);
             }
             else
             {
@@ -912,11 +911,10 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
                 var playerRaceTimeTicks = playerRaceTime.Ticks;
 
-                // The difference in seconds is added as raw ticks here, unlike AddSeconds in the
-                // other branch.
-                var timeDifferenceTicks = System.Convert.ToInt64(timeDifference); //convertir el double a long
+                // The difference in seconds is converted to ticks and the result floored at zero.
+                var timeDifferenceTicks = System.Convert.ToInt64((double)timeDifference * TimeSpan.TicksPerSecond); //convertir el double a long
 
-                playerRaceTimeTicks += timeDifferenceTicks;
+                playerRaceTimeTicks = System.Math.Max(0L, playerRaceTimeTicks + timeDifferenceTicks);
 
                 extrapolatedTime = new DateTime(playerRaceTimeTicks);
             }
@@ -997,8 +995,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 && LevelManager != null && LevelManager.CurrentEvent != null && LevelManager.CurrentEvent.ProfileId != null)
             {
                 // Each medal adds one cup only once per event, since the stored flag blocks
-                // repeats; eventProfile is assumed to exist here.
-                var eventProfile = ProfileManager.GetEventProfileById(LevelManager.CurrentEvent.ProfileId, false);
+                // repeats; eventProfile is created here when missing.
+                var eventProfile = LoadEventProfile(LevelManager.CurrentEvent.ProfileId);
 
                 if (HasBronceMedal && !eventProfile.HasBronceMedal)
                 {
