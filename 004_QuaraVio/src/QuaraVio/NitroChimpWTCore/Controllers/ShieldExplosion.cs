@@ -166,6 +166,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 }
             }
             changeColor = false;
+            fragmentColor.a = 0.9098039f;
             fragmentMaterial.SetColor("_Color", fragmentColor);
             for (int k = 0; k < fragmentsRenderes.Length; k++)
             {
