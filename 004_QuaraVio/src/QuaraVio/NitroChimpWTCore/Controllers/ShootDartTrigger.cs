@@ -98,11 +98,24 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 		}
   
         /// <summary>
-        /// Decrements on every exit without the filtering OnTriggerEnter applies, so the count can
-        /// fall below zero; the check uses &lt;= 0 and StopDarts resets it to 0.
+        /// Decrements only for colliders that pass the same filtering OnTriggerEnter applies;
+        /// the check uses &lt;= 0 and StopDarts resets it to 0.
         /// </summary>
         void OnTriggerExit(Collider collider)
         {
+            if (collider.isTrigger)
+            {
+                return;
+            }
+            GameObject otherGameObject = collider is WheelCollider ? collider.attachedRigidbody.gameObject : collider.gameObject;
+            if (otherGameObject.layer != 9 && otherGameObject.layer != 14 && otherGameObject.layer != 17)
+            {
+                return;
+            }
+            if ((collider.gameObject.GetComponent(typeof(IVehicleActionObject)) as IVehicleActionObject) == null)
+            {
+                return;
+            }
             countEnemies --;
 			
             if (countEnemies <= 0)
