@@ -240,10 +240,10 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                             case StoreCategory.CharacterGearBody:
                                 if (currentItem.ContainedItems != null && currentItem.ContainedItems.Length > 0)
                                 {
-                                    // An accessory is listed only when its first contained item is
-                                    // a CharacterPart.
+                                    // An accessory is listed only when it belongs to the requested
+                                    // slot and its first contained item is a CharacterPart.
                                     CharacterPart containedItem = currentItem.ContainedItems[0] as CharacterPart;
-                                    if (containedItem != null)
+                                    if (containedItem != null && currentItem.ItemCategory == (int)category)
                                     {
                                         if (hideLockedItems && currentPlayerLevel >= currentItem.RequiredLevel && currentPlayerZone >= currentItem.RequiredZone)
                                         {
@@ -501,12 +501,12 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                     {
                         if (filterByCharacter)
                         {
-                            // Expects at least one contained item and a current player profile
-                            // whenever filterByCharacter is true.
-                            CharacterPart containedItem = currentItem.ContainedItems[0] as CharacterPart;
+                            // Items without contained items, or with no current player profile,
+                            // are not matched when filterByCharacter is true.
+                            CharacterPart containedItem = (currentItem.ContainedItems != null && currentItem.ContainedItems.Length > 0) ? currentItem.ContainedItems[0] as CharacterPart : null;
                             if (containedItem != null)
                             {
-                                if (containedItem.CharacterId == this.ProfileManager.CurrentPlayerProfile.SelectedCharacterId)
+                                if (this.ProfileManager != null && this.ProfileManager.CurrentPlayerProfile != null && containedItem.CharacterId == this.ProfileManager.CurrentPlayerProfile.SelectedCharacterId)
                                 {
                                     returnObj.Add(currentItem);
                                 }
