@@ -121,7 +121,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 				objectEnabled = false;
 			}
 			else if((!isRandom) ||
-			   (LevelCache.CurrentTrack.EventType == TrackEventType.Tutorial &&
+			   (LevelCache != null &&
+			     LevelCache.CurrentTrack.EventType == TrackEventType.Tutorial &&
 			     LevelCache.CurrentTrack.TutorialStage == TutorialStageType.Items))
 			{
                 objectEnabled = pickupTypes.Contains(pickupEffectType);
@@ -208,7 +209,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
 		private void OnTriggerEnter(Collider collider)
 		{
-			if (!collider.isTrigger)
+			if (!collider.isTrigger && (myCollider == null || myCollider.enabled))
 			{
 				GameObject o = null;
 				// A wheel collider sits on a child object, so the vehicle is reached through its
