@@ -149,9 +149,9 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                         });
                     }
                 }
-				// The refill time is recorded using device-local DateTime.Now, while elapsed time
-				// is measured against server time.
-				this.ProfileManager.CurrentPlayerProfile.SetLastEnergyRefillTime(DateTime.Now);
+				// The refill time is recorded using the same system time that elapsed time
+				// is measured against.
+				this.ProfileManager.CurrentPlayerProfile.SetLastEnergyRefillTime(this.ServerTime.CurrentSystemTime);
             }
         }
 
@@ -185,7 +185,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 this.ProfileManager.CurrentPlayerProfile.Resources.Energy.Quantity += Mathf.Clamp(1, 0,
                                      this.ProfileManager.CurrentPlayerProfile.Resources.Energy.MaxQuantity);
 
-                this.ProfileManager.CurrentPlayerProfile.SetLastEnergyRefillTime(DateTime.Now);
+                this.ProfileManager.CurrentPlayerProfile.SetLastEnergyRefillTime(currentServerTime);
             }
 		}
 		
