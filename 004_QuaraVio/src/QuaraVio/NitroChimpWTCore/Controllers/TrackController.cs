@@ -1030,10 +1030,13 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 			// z is reset to 0 so sections always start from the same origin, whatever a previous
 			// race left.
 			this.trackTransform.position = new Vector3(this.trackTransform.position.x, this.trackTransform.position.y, 0);
-			this.bridgeTransform.position = new Vector3(this.bridgeTransform.position.x, this.bridgeTransform.position.y, 0);
+			if (this.bridgeTransform != null)
+			{
+				this.bridgeTransform.position = new Vector3(this.bridgeTransform.position.x, this.bridgeTransform.position.y, 0);
 
-			// On load the bridge goes first and the track follows it.
-			this.PositionSections(bridgeTransform, this.BridgeLength, this.trackTransform, this.TrackLength);
+				// On load the bridge goes first and the track follows it.
+				this.PositionSections(bridgeTransform, this.BridgeLength, this.trackTransform, this.TrackLength);
+			}
 		}
 
         protected override void OnDestroy()
@@ -1054,7 +1057,10 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
                     trackVehiclesCache.Clear();
                     // Clears the list passed to LoadTrack, which the caller also holds.
-                    trackVehicles.Clear();
+                    if (trackVehicles != null)
+                    {
+                        trackVehicles.Clear();
+                    }
                 }
 
                 C2gs.EventAggregator.GetEvent<CrossFinishLineEvent>().Unsubscribe(VehicleCrossesFinishLine);
@@ -1496,10 +1502,9 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
                         if (distanceSpline < 0)
                         {
-                            // A negative spline distance is mapped past the lap end: TrackLength
-                            // 1000 and -20 give 1020, so the subtraction adds the magnitude
-                            // instead of wrapping back to 980.
-                            distanceSpline = TrackLength - distanceSpline;
+                            // A negative spline distance wraps back from the lap end: TrackLength
+                            // 1000 and -20 give 980.
+                            distanceSpline = TrackLength + distanceSpline;
                         }
 
                         trackVehicle.LapDistance = distanceSpline;
