@@ -585,7 +585,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
             powerupUseCount = 0;
             laneChangeCount = 0;
             stuntCount = 0;
-            powerupUseCount = 0;
+            startBoostUseCount = 0;
             wheelieCount = 0;
             stageCount= 0;
             flipCount = 0;
