@@ -252,7 +252,7 @@ namespace QuaraVio.NitroChimpWTCore
                     // Each tournament whose profile entry has a badge is pulled out and reinserted
                     // at index 0. The inner loop stops at the first matching entry for that
                     // tournament.
-                    if (ProfileManager.CurrentPlayerProfile.TournamentItems != null && ProfileManager.CurrentPlayerProfile.TournamentItems.items != null && ProfileManager.CurrentPlayerProfile.TournamentItems.items.Length > 0)
+                    if (ProfileManager != null && ProfileManager.CurrentPlayerProfile != null && ProfileManager.CurrentPlayerProfile.TournamentItems != null && ProfileManager.CurrentPlayerProfile.TournamentItems.items != null && ProfileManager.CurrentPlayerProfile.TournamentItems.items.Length > 0)
                     {
 
                         for (int i = 0; i < listofTournament.Count; i++)
@@ -586,7 +586,7 @@ namespace QuaraVio.NitroChimpWTCore
             if (ProfileManager != null && ProfileManager.CurrentPlayerProfile != null)
             {
                 TournamentTrimProfile playerTrimProfile = !isSpecialTournament ? ProfileManager.CurrentPlayerProfile.Tournament : ProfileManager.CurrentPlayerProfile.TournamentPro;
-                didAlreadyStart = playerTrimProfile.tournamentId.Equals(tournamentId);
+                didAlreadyStart = playerTrimProfile != null && playerTrimProfile.tournamentId != null && playerTrimProfile.tournamentId.Equals(tournamentId);
             }
             return didAlreadyStart;
         }
@@ -599,13 +599,13 @@ namespace QuaraVio.NitroChimpWTCore
         {
             if (ProfileManager != null && ProfileManager.CurrentPlayerProfile != null)
             {
-                if (!string.IsNullOrEmpty(ProfileManager.CurrentPlayerProfile.Tournament.tournamentId))
+                if (ProfileManager.CurrentPlayerProfile.Tournament != null && !string.IsNullOrEmpty(ProfileManager.CurrentPlayerProfile.Tournament.tournamentId))
                 {
                     RebuildTournamentFromTrimmedProfile(ProfileManager.CurrentPlayerProfile.Tournament);
 
                 }
 
-                if (!string.IsNullOrEmpty(ProfileManager.CurrentPlayerProfile.TournamentPro.tournamentId))
+                if (ProfileManager.CurrentPlayerProfile.TournamentPro != null && !string.IsNullOrEmpty(ProfileManager.CurrentPlayerProfile.TournamentPro.tournamentId))
                 {
                     RebuildTournamentFromTrimmedProfile(ProfileManager.CurrentPlayerProfile.TournamentPro);
 
