@@ -101,16 +101,16 @@ namespace QuaraVio.NitroChimpWTCore.GameInput
             // A y component of exactly 0 falls through to the down branch.
             if (ysign > 0f)
             {
-                // A vertical part below 0.3 gives a straight Up; for example (0.5, 0.2) gives Up.
-                if (yAxisMag < this.diagonalRange)
+                // A horizontal part below 0.3 gives a straight Up; for example (0.2, 0.5) gives Up.
+                if (xAxisMag < this.diagonalRange)
                 {
                     this.InputCtrl.DoStunt(StuntDirection.Up);
                 }
                 else
                 {
-                    // Left diagonal needs a small negative x; for example (-0.2, 0.5) gives ULeft,
-                    // while (-0.5, 0.5) sends nothing.
-                    if (xAxisMag < this.diagonalRange && sign < 0f)
+                    // Left diagonal needs a negative x beyond the threshold; for example (-0.5, 0.5)
+                    // gives ULeft.
+                    if (xAxisMag > this.diagonalRange && sign < 0f)
                     {
                         this.InputCtrl.DoStunt(StuntDirection.ULeft);
                     }
@@ -124,13 +124,13 @@ namespace QuaraVio.NitroChimpWTCore.GameInput
             {
                 // The downward branch mirrors the upward one, using the same threshold on each
                 // axis.
-                if (yAxisMag < this.diagonalRange)
+                if (xAxisMag < this.diagonalRange)
                 {
                     this.InputCtrl.DoStunt(StuntDirection.Down);
                 }
                 else
                 {
-                    if (xAxisMag < this.diagonalRange && sign < 0f)
+                    if (xAxisMag > this.diagonalRange && sign < 0f)
                     {
                         this.InputCtrl.DoStunt(StuntDirection.DLeft);
                     }
