@@ -624,6 +624,11 @@ namespace QuaraVio.NitroChimpWTCore
 				StartCoroutine(RetrieveCoinRewardsContainer());
 			}
 			
+			if (forceReload || DailyRewardTableContainer == null || DailyRewardTableContainer.ItemList == null || DailyRewardTableContainer.ItemList.Length < 1)
+			{
+				StartCoroutine(RetrieveDailyDataContainer());
+			}
+			
 			if (forceReload || GatchaTableContainer == null || GatchaTableContainer.ItemList == null || GatchaTableContainer.ItemList.Length < 1)
 			{
 				StartCoroutine(RetrieveGatchaContainer());
