@@ -1618,7 +1618,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
             {
                 // During chilli turbo, manual boost is refused unless the debug cheat is on.
                 // EnableTurbo latches true until the timer runs out or a crash clears it.
-                if (!IsChilliTurboOn || SROptions.Current.EnableTurboCheat)
+                if (!IsChilliTurboOn || (SROptions.Current != null && SROptions.Current.EnableTurboCheat))
                     // Don't allow manual boosting during chilli mode... unless you're a cheater.
                 {
                     EnableTurbo = true;
