@@ -157,7 +157,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
 		{
 			get
 			{
-				return frameBundleAbsolutePath.GetResourcesRelativePath();
+				return (frameBundleAbsolutePath ?? string.Empty).GetResourcesRelativePath();
 			}
 		}
 		
