@@ -246,7 +246,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
 			get {
 
 				T props = null;
-				for (int i=0; i<EventProfilesList.Count; i++) {
+				for (int i=0; EventProfilesList != null && i<EventProfilesList.Count; i++) {
 					T prop = EventProfilesList [i];
 					if (prop.EventId == eventId) {
 						props = EventProfilesList[i];
