@@ -91,7 +91,7 @@ public class RadarTargetController : MonoBehaviour
 		Quavarel.EventAggregator.GetEvent<PauseGameEvent>().Subscribe(OnPauseGame);
 		Quavarel.EventAggregator.GetEvent<RaceFinishedEvent>().Subscribe(OnRaceFinish);
 
-		if (TrackController.PlayerVehicle != null)
+		if (TrackController != null && TrackController.PlayerVehicle != null)
 		{
 			TrackController.PlayerVehicle.ActionProcessor.ActionObjectEventAggregator.GetEvent<VehicleCrashedEvent>().Subscribe(OnVehicleCrashed);
 			TrackController.PlayerVehicle.ActionProcessor.ActionObjectEventAggregator.GetEvent<VehicleRestoreCrashEvent>().Subscribe(OnVehicleCrashRestore);
