@@ -228,7 +228,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
             {
 				float curveGrowthFactor = 0f;
 
-				curveGrowthFactor = Mathf.Lerp(FirstParameterValue, LastParameterValue, NormalizedCurrentLevel);
+				curveGrowthFactor = NormalizedCurrentLevel;
 
                 return curveGrowthFactor;
 			}
@@ -258,6 +258,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
                     if(ParameterLevel <= 0)
                     {
                         ParameterLevel = InitialLevel;
+                        upgradeCostIndex = Mathf.Max(ParameterLevel, MIN_PARAMETER_LEVEL);
                     }
                     else if(ParameterLevel >= MaxLevel)
                     {
