@@ -120,7 +120,8 @@ namespace QuaraVio.NitroChimpWTCore.Model
 				// With alwaysNew, restart and drop emission so the steps below start a fresh run.
 				if (this.localParticleSystem.isPlaying && this.alwaysNew)
 				{
-					this.localParticleSystem.Play();
+					this.localParticleSystem.Stop();
+					this.localParticleSystem.Clear();
 				}
 
 				if (this.localParticleSystem.enableEmission && this.alwaysNew)
