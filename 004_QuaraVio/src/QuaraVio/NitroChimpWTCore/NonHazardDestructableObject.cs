@@ -14,6 +14,7 @@ namespace QuaraVio.NitroChimpWTCore
         public Vector3 OriginalPosition { get; set; }
         [SerializeField]
         private bool resetPosition;
+        private Quaternion originalRotation;
 
         /// <summary>
         /// Does not call base.Start, so the base start-up logic never runs for this prop; only the
@@ -22,6 +23,7 @@ namespace QuaraVio.NitroChimpWTCore
         protected override void Start()
         {
             OriginalPosition = MyTransform.localPosition;
+            originalRotation = MyTransform.localRotation;
         }
 
         private void ResetPosition()
@@ -34,6 +36,9 @@ namespace QuaraVio.NitroChimpWTCore
                 // falling again.
                 MyRigidbody.useGravity = false;
                 MyTransform.localPosition = OriginalPosition;
+                MyTransform.localRotation = originalRotation;
+                MyRigidbody.velocity = Vector3.zero;
+                MyRigidbody.angularVelocity = Vector3.zero;
 
                 if (respawnEffect != null)
                 {
