@@ -36,6 +36,8 @@ namespace QuaraVio.NitroChimpWTCore
         float goldCap;
         float silverCap;
         GameHudViewModel gameHudViewModel;
+        Color defaultColorTP;
+        Color defaultColor;
 
         #endregion Private Fields
 
@@ -86,6 +88,14 @@ namespace QuaraVio.NitroChimpWTCore
         {
             // Only the load event is subscribed here; the race, pause and crash events are added
             // in OnRaceLoaded once the track type is known.
+            if (progressBarTP != null)
+            {
+                defaultColorTP = progressBarTP.color;
+            }
+            if (progressBar != null)
+            {
+                defaultColor = progressBar.Color;
+            }
             Quavarel.EventAggregator.GetEvent<RaceLoadedEvent>().Subscribe(OnRaceLoaded);
         }
 
@@ -157,10 +167,15 @@ namespace QuaraVio.NitroChimpWTCore
 
                     // Showing the bar at load is needed because the object may have been hidden by
                     // a previous non-StyleCup race or a finish.
+                    ResetProgress();
                     ShowBar();
                 }
                 else
                 {
+                    Quavarel.EventAggregator.GetEvent<RaceStartEvent>().Unsubscribe(OnRaceStart);
+                    Quavarel.EventAggregator.GetEvent<RaceRestartEvent>().Unsubscribe(OnRaceRestart);
+                    Quavarel.EventAggregator.GetEvent<PauseGameEvent>().Unsubscribe(OnPauseGame);
+                    Quavarel.EventAggregator.GetEvent<RaceFinishedEvent>().Unsubscribe(OnRaceFinish);
                     HideBar();
                 }
             }
@@ -173,6 +188,7 @@ namespace QuaraVio.NitroChimpWTCore
 
         void OnRaceRestart()
         {
+            ResetProgress();
             HideBar();
         }
 
@@ -211,6 +227,22 @@ namespace QuaraVio.NitroChimpWTCore
         void HideBar()
         {
             this.gameObject.SetActive(false);
+        }
+
+        void ResetProgress()
+        {
+            currentScore = 0;
+            goldenStar.SetActive(false);
+            if (progressBarTP != null)
+            {
+                progressBarTP.fillAmount = 0;
+                progressBarTP.color = defaultColorTP;
+            }
+            if (progressBar != null)
+            {
+                progressBar.Value = 0;
+                progressBar.Color = defaultColor;
+            }
         }
 
         /// <summary>
