@@ -334,7 +334,7 @@ namespace QuaraVio.ObmeZaWT
 				// A different point opens its details; the point the avatar already stands on only
 				// recentres the camera.
 				if (OwnerPoint != CurrentAvatarPoint) {
-					EventViewModel.PreEventPanelPointOwner = OwnerPoint;
+					if (EventViewModel != null) EventViewModel.PreEventPanelPointOwner = OwnerPoint;
                     Quavarel.EventAggregator.GetEvent<EventDetailsEvent>().Publish(OwnerPoint); 
 				} else {
 					MoveCameraToPoint ();
@@ -343,7 +343,7 @@ namespace QuaraVio.ObmeZaWT
                   // after the publish.
                   Quavarel.EventAggregator.GetEvent<DismissPreEventPanelsEVents>().Publish();
 				//Remove pre event data
-				EventViewModel.RemoveEvent ();
+				if (EventViewModel != null) EventViewModel.RemoveEvent ();
 			}
 		}
 
