@@ -33,8 +33,8 @@ public class ForceUpdateView : MonoBehaviour {
     {
         string urlPlatform = string.Empty;
 
-        // The Android URL is always used, on every platform.
-        urlPlatform = urlAndroid;
+        // The iPhone URL is used on iOS; the Android URL on every other platform.
+        urlPlatform = Application.platform == RuntimePlatform.IPhonePlayer ? urlIPhone : urlAndroid;
 
         WWW version = new WWW(urlPlatform);
 
