@@ -222,10 +222,10 @@ namespace QuaraVio.ObmeZaWTCore.Controllers
                         }
                         
 						System.DateTime currentTime = System.DateTime.Now;
-                        PlayerExperienceHistoryRow lastLevelChangeEntry = this.ProfileManager.LastLevelChangeData;
+                        PlayerExperienceHistoryRow lastLevelChangeEntry = this.ProfileManager != null ? this.ProfileManager.LastLevelChangeData : null;
 						
                         // add current experience to experience history
-                        if (this.ProfileManager.ExperienceHistory != null)
+                        if (this.ProfileManager != null && this.ProfileManager.ExperienceHistory != null)
                         {
                             this.ProfileManager.ExperienceHistory.Add(new PlayerExperienceHistoryRow()
                             {
