@@ -357,7 +357,7 @@ public class StackPanelContainer : MonoBehaviour {
 		float targetDistance = targetPos.x - topLeftOffset.x;
 		
 		// move this control some distance so its perfecly centered
-		MyTransform.localPosition = SavedLocalPosition + (Vector3.right * targetDistance);
+		MyTransform.localPosition = SavedLocalPosition + (MyTransform.parent != null ? MyTransform.parent.InverseTransformVector(Vector3.right * targetDistance) : (Vector3.right * targetDistance));
 	}
 	
 	// places the contol vertical
@@ -392,7 +392,7 @@ public class StackPanelContainer : MonoBehaviour {
 		float targetDistance = targetPos.y - topLeftOffset.y;
 		
 		// move this control some distance so its perfecly centered
-		MyTransform.localPosition = SavedLocalPosition + (Vector3.up * targetDistance);
+		MyTransform.localPosition = SavedLocalPosition + (MyTransform.parent != null ? MyTransform.parent.InverseTransformVector(Vector3.up * targetDistance) : (Vector3.up * targetDistance));
 	}
 	
 	// reset sets the control up
