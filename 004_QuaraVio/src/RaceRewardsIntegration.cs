@@ -566,8 +566,8 @@ public class RaceRewardsIntegration : MonoBehaviour {
                 isPositionUnderThirdVariable.Value = GameHudViewModel.GotTournamentUnderThird;
                 isPositionUnderThirdTextVariable.Value = GameHudViewModel.TournamentPosition.ToString();
 				// In tournaments, isLose and isWin are both set from the bronze cup result, so
-				// they are always equal here.
-				isLoseVariable.Value = GameHudViewModel.GotTournamentBronzeCup;
+				// exactly one of them is true here.
+				isLoseVariable.Value = !GameHudViewModel.GotTournamentBronzeCup;
 				isWinVariable.Value = GameHudViewModel.GotTournamentBronzeCup;
 				racePositionVariable.Value = GameHudViewModel.TournamentPosition;
 				cashRewardVariable.Value = GameHudViewModel.TournamentCashReward.ToString();
@@ -1074,8 +1074,7 @@ public class RaceRewardsIntegration : MonoBehaviour {
                         input = eliminationText;
                         break;
                     case TrackEventType.EnduroCross:
-                        // EnduroCross looks up an empty key, not the enduroCrossText field.
-                        input = string.Empty;
+                        input = enduroCrossText;
                         break;
                     case TrackEventType.StyleCup:
                         input = styleCupText;
