@@ -42,7 +42,7 @@ public class TrackBoundaryCollision : MonoBehaviour
 
         if (collision == null)
         {
-            collision = gameObject.AddComponent<Collider>();
+            collision = gameObject.AddComponent<MeshCollider>();
         }
 
         // The collider is made solid, so contacts arrive through OnCollisionEnter.
