@@ -313,7 +313,7 @@ public class SettingsIntegration : MonoBehaviour
 
     IEnumerator OpenDialog()
     {
-        yield return new WaitForSeconds(1f);
+        yield return StartCoroutine(GetServerUrl());
 
         Quavarel.Log("-->> open rate us");
 
@@ -344,8 +344,6 @@ public class SettingsIntegration : MonoBehaviour
     {
         if (CheckForInternetConnection())
         {
-            StartCoroutine(GetServerUrl());
-
             StartCoroutine(OpenDialog());
 
             return;
