@@ -170,11 +170,11 @@ public class SpecialTournamentSelectionIntegration : MonoBehaviour
             tournamentList = TournamentManager.BuiltTournamentDefintions;
             tournamentDataVersionVariable.Value = TournamentManager.CachedTournamentBalanceVersion;
         }
-        // Only logs; the code below still reads tournamentList.Length, so a null list stops the
-        // refresh with an exception.
+        // A null list is logged and treated as empty, so the refresh continues and polling starts.
         if (tournamentList == null)
         {
             Debug.Log("-->> la lista de torneos esta vacia");
+            tournamentList = new EndgameTournamentEvent[0];
         }
 
         if (ProfileManager.CurrentPlayerProfile.TournamentItems != null) {
