@@ -690,7 +690,7 @@ public class StoreListItem : ListItemUI
 			if(MyTransform != null && Item != null)
 			{
 				//notify upper level e.g. to animate				
-				VirtualStoreItem vsi = Item.ContainedItems [0] as VirtualStoreItem;
+				VirtualStoreItem vsi = (Item.ContainedItems != null && Item.ContainedItems.Length > 0) ? Item.ContainedItems [0] as VirtualStoreItem : null;
 				if (vsi != null && vsi.BundledItems != null && vsi.BundledItems.Length > 0) {
 					SendMessageUpwards ("ItemPurchaseComplete", true, SendMessageOptions.DontRequireReceiver);
 				} else {
