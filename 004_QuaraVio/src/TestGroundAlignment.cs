@@ -16,12 +16,12 @@ public class TestGroundAlignment : MonoBehaviour
     // Update is called once per frame
     void Update () {
 
-        // Each frame tilts the object about its own right axis, toward the ground normal straight
+        // Each frame tilts the object, by the shortest rotation, toward the ground normal straight
         // below it.
         RaycastHit hit;
         if(Physics.Raycast(transform.position, -Vector3.up, out hit)) {
             anglesToAlign = Vector3.Angle(hit.normal, transform.up);
-            Quaternion newRotation = Quaternion.AngleAxis(anglesToAlign, transform.right) * transform.rotation;
+            Quaternion newRotation = Quaternion.FromToRotation(transform.up, hit.normal) * transform.rotation;
 
             // A factor of deltaTime times 10 closes about a sixth of the gap per frame at 60 fps.
             transform.rotation = Quaternion.Slerp(transform.rotation, newRotation, Time.deltaTime * 10);
