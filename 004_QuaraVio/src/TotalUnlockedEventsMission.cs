@@ -30,9 +30,9 @@ public class TotalUnlockedEventsMission : Mission
 	protected override bool Evaluate()
     {
         Progress = PlayerStats.GetUnlockedEventsCount(zone);
-        // Requires an exact match: with amount 5, unlocking a sixth event before evaluation stops
-        // it from completing.
-        var result = Progress == amount;
+        // Completes once the unlocked count reaches amount, even if more events were unlocked
+        // before evaluation.
+        var result = Progress >= amount;
         return result;
     }
     #endregion Evaluation
