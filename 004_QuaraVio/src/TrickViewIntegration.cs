@@ -205,6 +205,7 @@ public class TrickViewIntegration : MonoBehaviour {
     /// </summary>
     private void ShowTrickInfo()
     {
+            base.CancelInvoke("HideAll");
             HideValorationLabel();
             HideFinalScoreLabel();
             HideComboLabel();
@@ -280,6 +281,7 @@ public class TrickViewIntegration : MonoBehaviour {
     /// </summary>
     private void ShowTrickValoration()
     {
+        base.CancelInvoke("HideAll");
         HideAll();
 
 		if (this.stuntComboLabelTP != null)
