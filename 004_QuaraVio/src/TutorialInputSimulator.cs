@@ -390,7 +390,7 @@ public class TutorialInputSimulator : MonoBehaviour
                         inputType = InputType.SwipeDown;
                     }
                 }
-                else if (tcacheInitialPressDelta.x <= -0.5f && tcacheInitialPressDelta.y >= -0.5f && tcacheInitialPressDelta.y < 0.5f)
+                else if (tcacheInitialPressDelta.x <= -0.5f)
                 {
                     // think of the way about the 180 degree axis to visualize this
                     inputType = InputType.SwipeLeft;
@@ -680,9 +680,7 @@ public class TutorialInputSimulator : MonoBehaviour
                         // new touch on either side restarts the timer for both.
                         Invoke("SwipeGestureTimeout", .5f);
 
-                        // ProfileManager.CurrentPlayerProfile is dereferenced here without a null
-                        // check, whenever a touch trail exists.
-                        if (TouchTrail != null && ProfileManager.CurrentPlayerProfile.Settings.UseSteeringButtons == false)
+                        if (TouchTrail != null && ProfileManager != null && ProfileManager.CurrentPlayerProfile != null && ProfileManager.CurrentPlayerProfile.Settings.UseSteeringButtons == false)
                         {
                             idTouchTrailLeft = TouchTrail.BeginTrail();
                         }
@@ -777,7 +775,7 @@ public class TutorialInputSimulator : MonoBehaviour
                         }
                         EndLeftTouch();
 
-                        if (TouchTrail != null && ProfileManager.CurrentPlayerProfile.Settings.UseSteeringButtons == false)
+                        if (TouchTrail != null && ProfileManager != null && ProfileManager.CurrentPlayerProfile != null && ProfileManager.CurrentPlayerProfile.Settings.UseSteeringButtons == false)
                         {
                             TouchTrail.StopTrail(idTouchTrailLeft);
                         }
@@ -791,7 +789,7 @@ public class TutorialInputSimulator : MonoBehaviour
                             LeftTouch.MaxPressureApplied = Mathf.Max(t.pressure, LeftTouch.MaxPressureApplied);
                         }
 
-                        if (TouchTrail != null && ProfileManager.CurrentPlayerProfile.Settings.UseSteeringButtons == false)
+                        if (TouchTrail != null && ProfileManager != null && ProfileManager.CurrentPlayerProfile != null && ProfileManager.CurrentPlayerProfile.Settings.UseSteeringButtons == false)
                         {
                             TouchTrail.UpdateTrailPosition(idTouchTrailLeft, t.position);
                         }
@@ -886,7 +884,7 @@ public class TutorialInputSimulator : MonoBehaviour
             {
                 // In analog mode, lane changes are evaluated every frame while a touch is held,
                 // not only when it ends.
-                if (analogControlMode)
+                if (analogControlMode && CurrentStep == TutorialDemoIntegration.TutorialStep.ChangeLanes)
                 {
                     if (LeftTouch != null)
                     {
