@@ -222,8 +222,7 @@ public class VehicleParameterLevelView : QuaraVio.NitroChimpWT.UI.BaseView
             {
                 // The bar spacing is three quarters of the frame sprite width; a 100-unit frame
                 // places bars 75 units apart. spriteWidthFactor is not used here. If OnEnable
-                // builds the bars before Start runs, spriteWidth is still 0 and all the bars stack
-                // at one position.
+                // builds the bars before Start runs, the same width is computed there first.
                 spriteWidth = levelBarFrameSprite.width * 0.75f;
             }
             else
@@ -330,6 +329,16 @@ public class VehicleParameterLevelView : QuaraVio.NitroChimpWT.UI.BaseView
         if (levelBarBaseObject != null)
         {
             GameObject levelBarGameObject = null;
+
+            if (levelBarFrameSprite == null)
+            {
+                levelBarFrameSprite = levelBarBaseObject.GetComponent<SpriteRoot>();
+
+                if (levelBarFrameSprite != null)
+                {
+                    spriteWidth = levelBarFrameSprite.width * 0.75f;
+                }
+            }
 
             for (int i = 0; i < maxParameterLevel; i++)
             {
