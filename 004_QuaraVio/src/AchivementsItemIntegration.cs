@@ -251,14 +251,14 @@ public class AchivementsItemIntegration : MonoBehaviour
 						case MissionReward.MissionRewardType.SOFT_CURRENCY:	
 							isSoftCurrencyVariable.Value = true;
 							isHardCurrencyVariable.Value = false;
+							isStoreItemVariable.Value = false;
 							achivementRewardAmountVariable.Value = MissionController.achievementInstances [achievementIndexVariable.Value].MissionList [i].reward.rewardAmount.ToString();
 							break;
 							
 						case MissionReward.MissionRewardType.HARD_CURRENCY:	
 							isHardCurrencyVariable.Value = true;
 							isSoftCurrencyVariable.Value = false;
-							// Soft currency leaves isStoreItem untouched, while the other two
-							// types reset both other flags.
+							// Each type resets both other flags.
 							isStoreItemVariable.Value = false;
 							achivementRewardAmountVariable.Value = MissionController.achievementInstances [achievementIndexVariable.Value].MissionList [i].reward.rewardAmount.ToString();
 							break;
