@@ -77,6 +77,11 @@ namespace QuaraVio.Tests.Core
             Assert.Equal(2, sfx.GetComponentsInChildren<AudioSource>().Length);
             sfx.Play("boost");
             Assert.True(sfx.IsPlaying(1));
+
+            // A track's music replaces every clip a manager brought, the last one first.
+            sfx.ClearList();
+            EngineLoop.Step();
+            Assert.Empty(sfx.GetComponentsInChildren<AudioSource>());
         }
     }
 }
