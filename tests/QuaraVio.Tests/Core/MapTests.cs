@@ -24,12 +24,12 @@ namespace QuaraVio.Tests.Core
             new RepositoryMapInfoList().DeleteById(string.Empty);
         }
 
-        /// <summary>Three points in a row joined by two roads, with the player at the middle one.</summary>
-        void OpenMap(bool levelComplete)
+        /// <summary>Three points in a row joined by two roads (further points unjoined), with the player at the middle one.</summary>
+        void OpenMap(bool levelComplete, int pointCount = 3)
         {
             var roads = new GameObject("Roads");
             Road firstRoad = roads.AddComponent<Road>(), secondRoad = new GameObject("Road2").AddComponent<Road>();
-            points = new MapPoint[3];
+            points = new MapPoint[pointCount];
             for (int i = 0; i < points.Length; i++)
             {
                 points[i] = new GameObject("Point" + i).AddComponent<MapPoint>();
@@ -75,6 +75,24 @@ namespace QuaraVio.Tests.Core
             OpenMap(false);
             Assert.Equal(MapPointState.Unlocked, points[2].state);
             Assert.Equal(MapPathState.Enabled, points[2].left.state);
+        }
+
+        [Fact]
+        public void AMapThatGainedAPointSinceItWasSavedStillLoadsAndAdvances()
+        {
+            var succeeded = new List<MapPoint>();
+            Quavarel.EventAggregator.GetEvent<MapPointSuccessEvent>().Subscribe(succeeded.Add, true);
+            OpenMap(false);
+            map.SaveMap();
+            Object.DestroyImmediate(map.gameObject);
+
+            // An update adds a fourth point; the player comes back from winning the middle point's race.
+            OpenMap(true, 4);
+            EngineLoop.Run(30);
+
+            Assert.Equal(new[] { points[1] }, succeeded);
+            Assert.Equal(MapPointState.Unlocked, points[2].state);
+            Assert.Equal(MapPointState.Locked, points[3].state);
         }
 
         [Fact]
