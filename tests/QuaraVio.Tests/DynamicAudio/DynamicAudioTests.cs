@@ -75,6 +75,14 @@ namespace QuaraVio.Tests.DynamicAudio
 
             Assert.True(low.Source.enabled);
             Assert.False(high.Source.enabled);
+
+            // Silenced for a frame by the processor's master volume, the sample sounds again after it.
+            processor.masterVolume = 0f;
+            EngineLoop.Step();
+            processor.masterVolume = 0.5f;
+            EngineLoop.Step();
+            Assert.True(low.Source.enabled);
+            Assert.Equal(0.8f * 1f * 0.5f, low.Volume, 4);
         }
 
         [Fact]
