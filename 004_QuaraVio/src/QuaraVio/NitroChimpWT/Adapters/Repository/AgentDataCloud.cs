@@ -669,9 +669,8 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                         Quavarel.Timer.ScheduleTimeEvent(
                             () =>
                             {
-                                // Any non-null response counts as success; its contents are not
-                                // checked.
-                                bool isSuccess = response != null;
+                                // A non-null response with no Error counts as success.
+                                bool isSuccess = response != null && string.IsNullOrEmpty(response.Error);
                                 if (!isSuccess)
                                 {
                                     QuaraVio.Core.Quavarel.LogError("The data was not updated.");
@@ -758,7 +757,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
                     Quavarel.Timer.ScheduleTimeEvent(
                         () =>
                         {
-                            bool isSuccess = response != null;
+                            bool isSuccess = response != null && string.IsNullOrEmpty(response.Error);
                             if (!isSuccess)
                             {
                                 QuaraVio.Core.Quavarel.LogError("The data was not updated.");
