@@ -42,7 +42,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 
 			if (!url.Contains("://"))
 			{
-				url = "jar:file://"+url;
+				url = "file://"+url;
 			}
 
 			if (string.IsNullOrEmpty(url))
