@@ -201,11 +201,13 @@ namespace QuaraVio.Tests.Game
                 rows.ForEach(row => results.Add(row.RacerName + " " + row.RowKey + " " + row.TotalTime.ToString("m:ss.ff"))));
             Quavarel.Resolve<ITournament>().GetTournamentAsync(rows => rows.ForEach(row => results.Add(row.TournamentIdDaily)));
             Quavarel.Resolve<IMentorStudent>().GetMyInfoAsync(rows => rows.ForEach(row => results.Add(row.PartitionKey + " status " + row.Status)));
+            // No other player is on the server to ride as a rival: the race still gets its answer.
+            Quavarel.Resolve<IAgentPlayerProfileAsync>().GetAIProfiles("fb-100", new List<string>(), 3, rivals => results.Add("rivals " + rivals.Count));
             EngineLoop.Run(3);
 
             // The answers of one frame come back in no set order.
             results.Sort(StringComparer.Ordinal);
-            Assert.Equal(new[] { "Ana fb-100 1:23.45", "cup-1", "fb-200 status 2", "gift True", "offline False", "saved True", "tournament True" }, results);
+            Assert.Equal(new[] { "Ana fb-100 1:23.45", "cup-1", "fb-200 status 2", "gift True", "offline False", "rivals 0", "saved True", "tournament True" }, results);
         }
     }
 
