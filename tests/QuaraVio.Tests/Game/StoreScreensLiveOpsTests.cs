@@ -198,7 +198,13 @@ namespace QuaraVio.Tests.Game
             EngineLoop.Run(3);
             Assert.Equal("LoadMapHUD", PlayMakerFSM.BroadcastEvents.Last());
 
+            // Online, with no message to download, the map's HUD follows too.
             using var web = new ServedWeb();
+            int sent = PlayMakerFSM.BroadcastEvents.Count;
+            message.GetMessageFromServerCourutine();
+            EngineLoop.Run(3);
+            Assert.Equal(new[] { "LoadMapHUD" }, PlayMakerFSM.BroadcastEvents.Skip(sent));
+
             web.Serve("https://cdn.example/files/MessageOfTheDayConfigFile.txt",
                 "<config><info message=\"Chilies at a quarter off\" buyDeal=\"1\" discountPercentage=\"0.25\" storeItemName=\"chili_pack\"/></config>");
             message.GetMessageFromServerCourutine();
