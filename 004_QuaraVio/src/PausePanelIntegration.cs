@@ -534,8 +534,7 @@ public class PausePanelIntegration : MonoBehaviour
 
     /// <summary>
     /// Returns an empty string when raceEvent is null. Tournaments are checked before EventType, so
-    /// a tournament always gets the tournament rule. Any unlisted type keeps "RULE_RACE", and
-    /// EnduroCross looks up an empty key.
+    /// a tournament always gets the tournament rule. Any unlisted type keeps "RULE_RACE".
     /// </summary>
     public string GetWinCondition(RaceEvent raceEvent)
     {
@@ -566,7 +565,7 @@ public class PausePanelIntegration : MonoBehaviour
                         ruleKey = eliminationText;
                         break;
                     case TrackEventType.EnduroCross:
-                        ruleKey = "";
+                        ruleKey = enduroCrossText;
                         break;
                     case TrackEventType.StyleCup:
                         ruleKey = styleCupText;
