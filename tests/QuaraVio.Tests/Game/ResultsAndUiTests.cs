@@ -360,5 +360,40 @@ namespace QuaraVio.Tests.Game
             EngineLoop.Broadcast("OnApplicationFocus", false);
             Assert.False(PauseGame.IsGamePaused);
         }
+
+        [Fact]
+        public void ThePlayersCrashHidesTheHudAndItsRespawnBringsItBack()
+        {
+            UIPanel trackHud = null, boostBar = null;
+            // The track scene's race HUD, with its track panel and its boost bar panel.
+            var race = ResultsRace.Load(start: false, trackScene: () => ResultsAndUiScene.Prefab("RaceHud", go =>
+            {
+                var view = go.AddComponent<GameHudView>();
+                view.viewModel = UnityEngine.Object.FindObjectOfType<GameHudViewModel>();
+                trackHud = ResultsAndUiScene.Prefab("TrackHud", panel => panel.AddComponent<UIPanel>(), go.transform).GetComponent<UIPanel>();
+                boostBar = ResultsAndUiScene.Prefab("BoostBar", panel => panel.AddComponent<UIPanel>(), go.transform).GetComponent<UIPanel>();
+                ResultsAndUiScene.Set(view, "trackHudPanel", trackHud);
+                ResultsAndUiScene.Set(view, "boostBarPanel", boostBar);
+            }));
+            race.Race.Go();
+            // The bike prefab's crash trigger, and a wall beside the track.
+            var triggerObject = new GameObject("CrashTrigger");
+            triggerObject.transform.SetParent(race.Player.transform);
+            triggerObject.AddComponent<BoxCollider>().isTrigger = true;
+            var crashTrigger = triggerObject.AddComponent<CrashTrigger>();
+            var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+            EngineLoop.Step();
+            Assert.True(trackHud.gameObject.activeSelf);
+
+            crashTrigger.SendMessage("OnTriggerEnter", wall);
+
+            Assert.False(trackHud.gameObject.activeSelf);
+            Assert.False(boostBar.gameObject.activeSelf);
+
+            EngineLoop.Run(105);
+
+            Assert.True(trackHud.gameObject.activeSelf);
+            Assert.True(boostBar.gameObject.activeSelf);
+        }
     }
 }
