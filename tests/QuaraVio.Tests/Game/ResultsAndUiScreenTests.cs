@@ -276,6 +276,22 @@ namespace QuaraVio.Tests.Game
         }
 
         [Fact]
+        public void AnEnduroCrossEventRowShowsTheRaceRuleFromTheHudSheet()
+        {
+            ResultsAndUiScene.Start();
+            var enduro = new RaceEvent { EventType = TrackEventType.EnduroCross };
+            UnityEngine.UI.Text rule = null;
+            Prefab("EventRow", row =>
+            {
+                row.AddComponent<ListItemUI>().Data = enduro;
+                rule = Label<UnityEngine.UI.Text>(row.transform, "Rule", out _, "", 0f, row.AddComponent<TrackEventTypeToRuleStringValueConverter>());
+            });
+            EngineLoop.Step();
+
+            Assert.Equal(Quavarel.Language.Get("RULE_RACE", "HUD"), rule.text);
+        }
+
+        [Fact]
         public void AViewBindsItsLabelsToItsPropertiesAndHiddenOnesOnlyWhenAskedTo()
         {
             ResultsAndUiScene.Start(() => PlacedPrefab("StaticPrefabs/ConfirmDialog_v2_PREF", go =>
