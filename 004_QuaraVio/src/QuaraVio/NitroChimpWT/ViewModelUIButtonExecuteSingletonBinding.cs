@@ -127,13 +127,27 @@ namespace QuaraVio.NitroChimpWT
                 else
                 {
                     visualEffect.PlayIntro();
-                    // The method runs invokeMethodDelay seconds after the intro starts. The
-                    // returned time event is not kept.
-                    Quavarel.Timer.ScheduleTimeEvent(InvokeMethodDelayed, invokeMethodDelay);
+                    // The method runs invokeMethodDelay seconds after the intro starts.
+                    if (invokeMethodEvent != null)
+                    {
+                        Quavarel.Timer.StopTimeEvent(invokeMethodEvent);
+                    }
+                    invokeMethodEvent = Quavarel.Timer.ScheduleTimeEvent(InvokeMethodDelayed, invokeMethodDelay);
                 }
 
             }
 
+        }
+
+        protected override void OnDestroy()
+        {
+            if (invokeMethodEvent != null)
+            {
+                Quavarel.Timer.StopTimeEvent(invokeMethodEvent);
+            }
+            invokeMethodEvent = null;
+
+            base.OnDestroy();
         }
 
         private void InvokeMethodDelayed()
