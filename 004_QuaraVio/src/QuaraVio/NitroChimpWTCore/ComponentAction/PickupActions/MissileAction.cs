@@ -119,12 +119,13 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
             {
                 for (int missileIndex = 0; missileIndex < missiles.Count; missileIndex++)
                 {
-                    if (missiles[missileIndex] != null && !missiles[missileIndex].Emiting)
+                    if (missiles[missileIndex] != null && !missiles[missileIndex].Emiting && missilesPrealocatedObject != null && missilesPrealocatedObject[missileIndex] != null)
                     {
                         missiles[missileIndex].StopEffect(true);
 
 
                         missilesPrealocatedObject[missileIndex].RecycleObject();
+                        missilesPrealocatedObject[missileIndex] = null;
                     }
                 }
             }
@@ -181,7 +182,10 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
                 {
                     for (int i = 0; i < missilesPrealocatedObject.Length; i++)
                     {
-                        missilesPrealocatedObject[i].RecycleObject();
+                        if (missilesPrealocatedObject[i] != null)
+                        {
+                            missilesPrealocatedObject[i].RecycleObject();
+                        }
                     }
 
                     missilesPrealocatedObject = null;
