@@ -286,6 +286,19 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
         {
             if (missileTransform != null && PickupItemFactory != null)
             {
+                if (missilesPrealocatedObject != null && missiles != null)
+                {
+                    for (int missileIndex = 0; missileIndex < missiles.Count; missileIndex++)
+                    {
+                        if (missiles[missileIndex] != null && !missiles[missileIndex].Emiting && missilesPrealocatedObject[missileIndex] != null)
+                        {
+                            missiles[missileIndex].StopEffect(true);
+                            missilesPrealocatedObject[missileIndex].RecycleObject();
+                            missilesPrealocatedObject[missileIndex] = null;
+                        }
+                    }
+                }
+
                 missilesPrealocatedObject = new PreAllocatedObject[ActivationRemainingCount];
                 if (missiles == null)
                 {
