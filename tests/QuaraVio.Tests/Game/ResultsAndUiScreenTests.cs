@@ -313,6 +313,37 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(string.Empty, message.text);
             Assert.Equal("Yes", ok.text);
         }
+
+        class Shelf
+        {
+            public List<string> Rows { get; set; }
+        }
+
+        [Fact]
+        public void AListBindingBuildsARowPerItemAndTakesInputAgainOnceTheyAreBuilt()
+        {
+            ResultsAndUiScene.Start();
+            var rowTemplate = new GameObject("RowTemplate");
+            rowTemplate.AddComponent<RectTransform>();
+            ItemListUI list = null;
+            BoxCollider listCollider = null;
+            Prefab("Shelf", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<ListItemUI>().Data = new Shelf { Rows = new List<string> { "Rocket", "Shield" } };
+                list = go.AddComponent<ItemListUI>();
+                listCollider = go.AddComponent<BoxCollider>();
+                var binding = go.AddComponent<ViewModelItemSourceBinding_UnityUI>();
+                Set(binding, "propertyPath", "Rows");
+                Set(binding, "displayList", list);
+                Set(binding, "defaultItemTemplatePrefab", rowTemplate);
+                Set(binding, "listCollider", listCollider);
+            });
+            EngineLoop.Step();
+
+            Assert.Equal(2, list.Count);
+            Assert.True(listCollider.enabled);
+        }
     }
 
     /// <summary>G22: the map screen.</summary>
