@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using QuaraVio.Core;
 using QuaraVio.Core.Binding;
+using QuaraVio.Core.Effects;
 using QuaraVio.Core.Map;
 using QuaraVio.Core.Map.Events;
 using QuaraVio.NitroChimpWT;
@@ -343,6 +344,45 @@ namespace QuaraVio.Tests.Game
 
             Assert.Equal(2, list.Count);
             Assert.True(listCollider.enabled);
+        }
+
+        public class PausePanel : MonoBehaviour
+        {
+            public int Closed;
+
+            public void Close()
+            {
+                Closed++;
+            }
+        }
+
+        [Fact]
+        public void AButtonWithAnEffectRunsItsMethodOnceAfterItsDelayWhenPressedAgainWithinIt()
+        {
+            ResultsAndUiScene.Start();
+            PausePanel panel = null;
+            Prefab("PausePanel", go =>
+            {
+                panel = go.AddComponent<PausePanel>();
+                var close = go.AddComponent<ViewModelUIButtonExecute>();
+                Set(close, "scriptWithMethodToInvoke", panel);
+                Set(close, "methodToInvoke", "Close");
+                Set(close, "visualeffect", go.AddComponent<VisualEffectBase>());
+                Set(close, "invokeDelay", 0.5f);
+                Set(go.AddComponent<BackKeyBinding>(), "buttonExecuteBinding", close);
+            });
+            EngineLoop.Step();
+
+            // The back key presses the button three times within its delay.
+            for (int press = 0; press < 3; press++)
+            {
+                Input.SetKey(KeyCode.Escape, false);
+                Input.SetKey(KeyCode.Escape, true);
+                EngineLoop.Run(2);
+            }
+            EngineLoop.Run(60);
+
+            Assert.Equal(1, panel.Closed);
         }
     }
 
