@@ -94,6 +94,10 @@ namespace QuaraVio.Tests.Game
 
             mud.SendMessage("OnTriggerEnter", body);
             Assert.Equal(SurfaceType.Mud, surface.CurrentSurface);
+            // Mud's wheel grip: next to none forward, more than the road's sideways.
+            var backWheel = bike.VehicleConfig.BackWheels[0];
+            Assert.Equal(1e-05f, backWheel.forwardFriction.stiffness);
+            Assert.Equal(0.1f, backWheel.sidewaysFriction.stiffness);
             dirt.SendMessage("OnTriggerEnter", body);
             mud.SendMessage("OnTriggerExit", body);
 
