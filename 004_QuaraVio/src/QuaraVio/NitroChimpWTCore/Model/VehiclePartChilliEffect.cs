@@ -115,7 +115,8 @@ namespace QuaraVio.NitroChimpWTCore.Model
 				// With alwaysNew set, a running system is restarted and its emission reset.
 				if (localParticleSystem.isPlaying && alwaysNew)
 				{
-					localParticleSystem.Play();
+					localParticleSystem.Stop();
+					localParticleSystem.Clear();
 				}
 
 				if (localParticleSystem.enableEmission && alwaysNew)
