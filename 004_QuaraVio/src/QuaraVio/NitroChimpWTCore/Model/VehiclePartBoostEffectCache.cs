@@ -128,7 +128,8 @@ namespace QuaraVio.NitroChimpWTCore.Model
 				// effect begins again from the start.
 				if (localParticleSystem.isPlaying && alwaysNew)
 				{
-					localParticleSystem.Play();
+					localParticleSystem.Stop();
+					localParticleSystem.Clear();
 				}
 
 				if (localParticleSystem.enableEmission && alwaysNew)
