@@ -129,7 +129,8 @@ namespace QuaraVio.NitroChimpWTCore.Model
 				// enable steps below begin a fresh run.
 				if (this.localParticleSystem.isPlaying && this.alwaysNew)
 				{
-					this.localParticleSystem.Play();
+					this.localParticleSystem.Stop();
+					this.localParticleSystem.Clear();
 				}
 
 				if (this.localParticleSystem.enableEmission && this.alwaysNew)
