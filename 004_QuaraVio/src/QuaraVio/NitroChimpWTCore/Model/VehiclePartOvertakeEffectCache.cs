@@ -97,7 +97,8 @@ namespace QuaraVio.NitroChimpWTCore.Model
 				// depends on alwaysNew.
 				if (this.localParticleSystem.isPlaying)
 				{
-					this.localParticleSystem.Play();
+					this.localParticleSystem.Stop();
+					this.localParticleSystem.Clear();
 				}
 
 				// Emission is switched off then back on below, so every play starts from a fresh
