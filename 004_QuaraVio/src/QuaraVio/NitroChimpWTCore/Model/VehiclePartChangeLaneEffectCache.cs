@@ -112,7 +112,8 @@ namespace QuaraVio.NitroChimpWTCore.Model
                 // alwaysNew option.
                 if (localParticleSystem.isPlaying)
                 {
-                    localParticleSystem.Play();
+                    localParticleSystem.Stop();
+                    localParticleSystem.Clear();
                 }
 
 				if (localParticleSystem.enableEmission)
