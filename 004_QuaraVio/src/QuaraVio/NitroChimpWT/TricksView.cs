@@ -215,6 +215,7 @@ namespace QuaraVio.NitroChimpWT
 		/// </summary>
 		private void ShowTrickInfo()
 		{	
+			CancelInvoke("HideAll");
 			HideValorationLabel();
 			HideFinalScoreLabel();
 			HideComboLabel();
@@ -306,6 +307,7 @@ namespace QuaraVio.NitroChimpWT
 		/// </summary>
 		private void ShowTrickValoration()
 		{
+			CancelInvoke("HideAll");
 			HideAll();
 			
 			if(stuntComboLabel != null)
