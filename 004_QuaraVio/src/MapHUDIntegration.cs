@@ -315,9 +315,6 @@ public IDialogBox DialogBox
 				PlayerPrefs.SetInt("CancelRateUsCount", 0);
 			}
 
-			// Both coroutines run together. If the URL fetch is slower than the dialog's
-			// one-second delay and the player confirms, nothing opens.
-			StartCoroutine(GetServerUrl());
 			StartCoroutine(OpenDialog());
 		}
 
@@ -345,7 +342,7 @@ public IDialogBox DialogBox
 
 	IEnumerator OpenDialog()
 	{
-		yield return new WaitForSeconds(1.0f);
+		yield return StartCoroutine(GetServerUrl());
 		
 		Quavarel.Log("-->> open rate us");
 
