@@ -136,7 +136,7 @@ namespace QuaraVio.Tests.Game
         }
 
         /// <summary>The track scene's rewards panel: its state machines and its cup messages.</summary>
-        static RaceRewardsIntegration RewardsPanel()
+        internal static RaceRewardsIntegration RewardsPanel()
         {
             return ResultsAndUiScene.Prefab("RaceRewards", go =>
             {
@@ -271,7 +271,8 @@ namespace QuaraVio.Tests.Game
             // The results panel loads the next stage behind the load screen.
             first.Hud.LoadNextTournamentEvent();
             LoadScreenController.Instance.SendLoadScreenFadeInCompleteEvent();
-            var last = ResultsRace.Of(RaceRig.Race.Next(null, null, true));
+            RaceRewardsIntegration rewards = null;
+            var last = ResultsRace.Of(RaceRig.Race.Next(() => rewards = RaceResultsTests.RewardsPanel(), null, true));
             Assert.Same(tournament.TournamentEventDefinitions[1], LevelManager.Instance.CurrentEvent);
             BackFlips(last.Player, 3);
             last.Finish(last.Player, 100);
@@ -291,6 +292,11 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(gems + tournament.HardCurrencyReward + prizeGems, profile.Resources.HardCurrency.Quantity);
             Assert.Equal(coins + tournament.CashReward + prizeCoins, profile.Resources.SoftCurrency.Quantity);
             Assert.Equal("200 + 300", last.Hud.TournamentResults[0].TotalScore);
+
+            // The rewards panel shows the won tournament as a win, not also as a loss.
+            rewards.BringIn();
+            Assert.True(rewards.mainFSM.FsmVariables.GetFsmBool("isWin").Value);
+            Assert.False(rewards.mainFSM.FsmVariables.GetFsmBool("isLose").Value);
         }
     }
 }
