@@ -107,7 +107,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
         private void OnTriggerEnter(Collider collider)
         {
-            if (!collider.isTrigger)
+            if (!collider.isTrigger && (this.myCollider == null || this.myCollider.enabled))
             {
                 GameObject gameObject = collider is WheelCollider ? collider.attachedRigidbody.gameObject : collider.gameObject;
                 // Only layers 9, 14 and 17 can collect the coin. A wheel collider is resolved to
