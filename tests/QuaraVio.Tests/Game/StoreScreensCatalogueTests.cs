@@ -56,6 +56,8 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(400f, racer.Price.CurrencyUnits);
             Assert.Equal("20 % off", racer.DealText);
             Assert.Equal("cap", ((SingleStoreItem)catalogue.RetrieveItem("Cap", StoreCategory.CharacterGearHead)).ContainedItem.Id);
+            // Each gear slot lists its own items: the helmets are the cap alone.
+            Assert.Equal(new[] { "Cap" }, catalogue.RetrieveStoreItems(StoreCategory.CharacterGearHead).Select(item => item.Key));
             Assert.NotNull(profiles.GetVehicleById(((SingleStoreItem)bikes[0]).ContainedItem.Id));
 
             StoreManagerBase store = Quavarel.Resolve<StoreManagerBase>();
