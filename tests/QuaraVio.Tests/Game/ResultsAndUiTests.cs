@@ -203,6 +203,10 @@ namespace QuaraVio.Tests.Game
             race.Finish(race.Player, 100);
             EngineLoop.Step();
             race.Hud.UpdateRaceResults();
+            // The rival never left the start line of the two-lap race: it is timed at the player's pace for the whole race.
+            IList<RaceResultItem> results = race.Hud.RaceResults;
+            double player = (results[0].TotalTime - DateTime.MinValue).TotalSeconds;
+            Assert.Equal(2 * player, (results[1].TotalTime - DateTime.MinValue).TotalSeconds, 2);
 
             LevelManager.Instance.LoadMap();
             EngineLoop.Run(40);
