@@ -117,6 +117,12 @@ namespace QuaraVio.Tests.Game
             EngineLoop.Run(20);
             Assert.Equal(2, Entry(player).RacePosition);
             Assert.Equal(1, Entry(rival).RacePosition);
+            // Short of the finish line the lap counts up to its end: the bike nearer the line leads.
+            MoveTo(rival, 8f);
+            MoveTo(player, 5f);
+            EngineLoop.Run(20);
+            Assert.Equal(2, Entry(player).RacePosition);
+            Assert.Equal(1, Entry(rival).RacePosition);
 
             // The finish line is armed five seconds after the start; crossing it and running on
             // starts the next lap.
