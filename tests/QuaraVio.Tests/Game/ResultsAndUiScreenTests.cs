@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using QuaraVio.Core;
 using QuaraVio.Core.Binding;
+using QuaraVio.Core.Effects;
 using QuaraVio.Core.Map;
 using QuaraVio.Core.Map.Events;
 using QuaraVio.NitroChimpWT;
@@ -276,6 +277,22 @@ namespace QuaraVio.Tests.Game
         }
 
         [Fact]
+        public void AnEnduroCrossEventRowShowsTheRaceRuleFromTheHudSheet()
+        {
+            ResultsAndUiScene.Start();
+            var enduro = new RaceEvent { EventType = TrackEventType.EnduroCross };
+            UnityEngine.UI.Text rule = null;
+            Prefab("EventRow", row =>
+            {
+                row.AddComponent<ListItemUI>().Data = enduro;
+                rule = Label<UnityEngine.UI.Text>(row.transform, "Rule", out _, "", 0f, row.AddComponent<TrackEventTypeToRuleStringValueConverter>());
+            });
+            EngineLoop.Step();
+
+            Assert.Equal(Quavarel.Language.Get("RULE_RACE", "HUD"), rule.text);
+        }
+
+        [Fact]
         public void AViewBindsItsLabelsToItsPropertiesAndHiddenOnesOnlyWhenAskedTo()
         {
             ResultsAndUiScene.Start(() => PlacedPrefab("StaticPrefabs/ConfirmDialog_v2_PREF", go =>
@@ -296,6 +313,76 @@ namespace QuaraVio.Tests.Game
             Assert.Equal("Quit", title.text);
             Assert.Equal(string.Empty, message.text);
             Assert.Equal("Yes", ok.text);
+        }
+
+        class Shelf
+        {
+            public List<string> Rows { get; set; }
+        }
+
+        [Fact]
+        public void AListBindingBuildsARowPerItemAndTakesInputAgainOnceTheyAreBuilt()
+        {
+            ResultsAndUiScene.Start();
+            var rowTemplate = new GameObject("RowTemplate");
+            rowTemplate.AddComponent<RectTransform>();
+            ItemListUI list = null;
+            BoxCollider listCollider = null;
+            Prefab("Shelf", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<ListItemUI>().Data = new Shelf { Rows = new List<string> { "Rocket", "Shield" } };
+                list = go.AddComponent<ItemListUI>();
+                listCollider = go.AddComponent<BoxCollider>();
+                var binding = go.AddComponent<ViewModelItemSourceBinding_UnityUI>();
+                Set(binding, "propertyPath", "Rows");
+                Set(binding, "displayList", list);
+                Set(binding, "defaultItemTemplatePrefab", rowTemplate);
+                Set(binding, "listCollider", listCollider);
+            });
+            EngineLoop.Step();
+
+            Assert.Equal(2, list.Count);
+            Assert.True(listCollider.enabled);
+        }
+
+        public class PausePanel : MonoBehaviour
+        {
+            public int Closed;
+
+            public void Close()
+            {
+                Closed++;
+            }
+        }
+
+        [Fact]
+        public void AButtonWithAnEffectRunsItsMethodOnceAfterItsDelayWhenPressedAgainWithinIt()
+        {
+            ResultsAndUiScene.Start();
+            PausePanel panel = null;
+            Prefab("PausePanel", go =>
+            {
+                panel = go.AddComponent<PausePanel>();
+                var close = go.AddComponent<ViewModelUIButtonExecute>();
+                Set(close, "scriptWithMethodToInvoke", panel);
+                Set(close, "methodToInvoke", "Close");
+                Set(close, "visualeffect", go.AddComponent<VisualEffectBase>());
+                Set(close, "invokeDelay", 0.5f);
+                Set(go.AddComponent<BackKeyBinding>(), "buttonExecuteBinding", close);
+            });
+            EngineLoop.Step();
+
+            // The back key presses the button three times within its delay.
+            for (int press = 0; press < 3; press++)
+            {
+                Input.SetKey(KeyCode.Escape, false);
+                Input.SetKey(KeyCode.Escape, true);
+                EngineLoop.Run(2);
+            }
+            EngineLoop.Run(60);
+
+            Assert.Equal(1, panel.Closed);
         }
     }
 

@@ -136,7 +136,7 @@ namespace QuaraVio.Tests.Game
         }
 
         /// <summary>The track scene's rewards panel: its state machines and its cup messages.</summary>
-        static RaceRewardsIntegration RewardsPanel()
+        internal static RaceRewardsIntegration RewardsPanel()
         {
             return ResultsAndUiScene.Prefab("RaceRewards", go =>
             {
@@ -203,6 +203,10 @@ namespace QuaraVio.Tests.Game
             race.Finish(race.Player, 100);
             EngineLoop.Step();
             race.Hud.UpdateRaceResults();
+            // The rival never left the start line of the two-lap race: it is timed at the player's pace for the whole race.
+            IList<RaceResultItem> results = race.Hud.RaceResults;
+            double player = (results[0].TotalTime - DateTime.MinValue).TotalSeconds;
+            Assert.Equal(2 * player, (results[1].TotalTime - DateTime.MinValue).TotalSeconds, 2);
 
             LevelManager.Instance.LoadMap();
             EngineLoop.Run(40);
@@ -271,7 +275,8 @@ namespace QuaraVio.Tests.Game
             // The results panel loads the next stage behind the load screen.
             first.Hud.LoadNextTournamentEvent();
             LoadScreenController.Instance.SendLoadScreenFadeInCompleteEvent();
-            var last = ResultsRace.Of(RaceRig.Race.Next(null, null, true));
+            RaceRewardsIntegration rewards = null;
+            var last = ResultsRace.Of(RaceRig.Race.Next(() => rewards = RaceResultsTests.RewardsPanel(), null, true));
             Assert.Same(tournament.TournamentEventDefinitions[1], LevelManager.Instance.CurrentEvent);
             BackFlips(last.Player, 3);
             last.Finish(last.Player, 100);
@@ -291,6 +296,11 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(gems + tournament.HardCurrencyReward + prizeGems, profile.Resources.HardCurrency.Quantity);
             Assert.Equal(coins + tournament.CashReward + prizeCoins, profile.Resources.SoftCurrency.Quantity);
             Assert.Equal("200 + 300", last.Hud.TournamentResults[0].TotalScore);
+
+            // The rewards panel shows the won tournament as a win, not also as a loss.
+            rewards.BringIn();
+            Assert.True(rewards.mainFSM.FsmVariables.GetFsmBool("isWin").Value);
+            Assert.False(rewards.mainFSM.FsmVariables.GetFsmBool("isLose").Value);
         }
     }
 }
@@ -359,6 +369,41 @@ namespace QuaraVio.Tests.Game
             race.Finish(race.Player, 10);
             EngineLoop.Broadcast("OnApplicationFocus", false);
             Assert.False(PauseGame.IsGamePaused);
+        }
+
+        [Fact]
+        public void ThePlayersCrashHidesTheHudAndItsRespawnBringsItBack()
+        {
+            UIPanel trackHud = null, boostBar = null;
+            // The track scene's race HUD, with its track panel and its boost bar panel.
+            var race = ResultsRace.Load(start: false, trackScene: () => ResultsAndUiScene.Prefab("RaceHud", go =>
+            {
+                var view = go.AddComponent<GameHudView>();
+                view.viewModel = UnityEngine.Object.FindObjectOfType<GameHudViewModel>();
+                trackHud = ResultsAndUiScene.Prefab("TrackHud", panel => panel.AddComponent<UIPanel>(), go.transform).GetComponent<UIPanel>();
+                boostBar = ResultsAndUiScene.Prefab("BoostBar", panel => panel.AddComponent<UIPanel>(), go.transform).GetComponent<UIPanel>();
+                ResultsAndUiScene.Set(view, "trackHudPanel", trackHud);
+                ResultsAndUiScene.Set(view, "boostBarPanel", boostBar);
+            }));
+            race.Race.Go();
+            // The bike prefab's crash trigger, and a wall beside the track.
+            var triggerObject = new GameObject("CrashTrigger");
+            triggerObject.transform.SetParent(race.Player.transform);
+            triggerObject.AddComponent<BoxCollider>().isTrigger = true;
+            var crashTrigger = triggerObject.AddComponent<CrashTrigger>();
+            var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+            EngineLoop.Step();
+            Assert.True(trackHud.gameObject.activeSelf);
+
+            crashTrigger.SendMessage("OnTriggerEnter", wall);
+
+            Assert.False(trackHud.gameObject.activeSelf);
+            Assert.False(boostBar.gameObject.activeSelf);
+
+            EngineLoop.Run(105);
+
+            Assert.True(trackHud.gameObject.activeSelf);
+            Assert.True(boostBar.gameObject.activeSelf);
         }
     }
 }

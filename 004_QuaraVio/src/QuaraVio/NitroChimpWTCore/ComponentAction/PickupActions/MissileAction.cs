@@ -119,12 +119,13 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
             {
                 for (int missileIndex = 0; missileIndex < missiles.Count; missileIndex++)
                 {
-                    if (missiles[missileIndex] != null && !missiles[missileIndex].Emiting)
+                    if (missiles[missileIndex] != null && !missiles[missileIndex].Emiting && missilesPrealocatedObject != null && missilesPrealocatedObject[missileIndex] != null)
                     {
                         missiles[missileIndex].StopEffect(true);
 
 
                         missilesPrealocatedObject[missileIndex].RecycleObject();
+                        missilesPrealocatedObject[missileIndex] = null;
                     }
                 }
             }
@@ -181,7 +182,10 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
                 {
                     for (int i = 0; i < missilesPrealocatedObject.Length; i++)
                     {
-                        missilesPrealocatedObject[i].RecycleObject();
+                        if (missilesPrealocatedObject[i] != null)
+                        {
+                            missilesPrealocatedObject[i].RecycleObject();
+                        }
                     }
 
                     missilesPrealocatedObject = null;
@@ -282,6 +286,19 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
         {
             if (missileTransform != null && PickupItemFactory != null)
             {
+                if (missilesPrealocatedObject != null && missiles != null)
+                {
+                    for (int missileIndex = 0; missileIndex < missiles.Count; missileIndex++)
+                    {
+                        if (missiles[missileIndex] != null && !missiles[missileIndex].Emiting && missilesPrealocatedObject[missileIndex] != null)
+                        {
+                            missiles[missileIndex].StopEffect(true);
+                            missilesPrealocatedObject[missileIndex].RecycleObject();
+                            missilesPrealocatedObject[missileIndex] = null;
+                        }
+                    }
+                }
+
                 missilesPrealocatedObject = new PreAllocatedObject[ActivationRemainingCount];
                 if (missiles == null)
                 {
