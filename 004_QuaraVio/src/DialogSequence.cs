@@ -197,8 +197,8 @@ public class DialogSequence : BaseBehaviour
 		get
 		{
 			bool result = false;
-			float num = (float)Screen.width / (float)Screen.height;
-			if (num < 1.5f)
+			float aspectRatio = (float)Screen.width / (float)Screen.height;
+			if (aspectRatio < 1.5f)
 			{
 				result = true;
 			}
@@ -273,80 +273,80 @@ public class DialogSequence : BaseBehaviour
 		{
 			if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "line")
 			{
-				string text = xmlReader.GetAttribute("character");
-				string attribute = xmlReader.GetAttribute("characterID");
-				string attribute2 = xmlReader.GetAttribute("characterCategory");
-				string text2 = xmlReader.GetAttribute("line");
-				string attribute3 = xmlReader.GetAttribute("lineID");
-				string attribute4 = xmlReader.GetAttribute("lineCategory");
-				string attribute5 = xmlReader.GetAttribute("animation");
-				string attribute6 = xmlReader.GetAttribute("SFX");
-				string attribute7 = xmlReader.GetAttribute("cameraPos");
-				string attribute8 = xmlReader.GetAttribute("cameraRot");
-				string attribute9 = xmlReader.GetAttribute("side");
-				string attribute10 = xmlReader.GetAttribute("event");
-				string attribute11 = xmlReader.GetAttribute("eventParams");
+				string characterName = xmlReader.GetAttribute("character");
+				string characterId = xmlReader.GetAttribute("characterID");
+				string characterCategory = xmlReader.GetAttribute("characterCategory");
+				string lineText = xmlReader.GetAttribute("line");
+				string lineId = xmlReader.GetAttribute("lineID");
+				string lineCategory = xmlReader.GetAttribute("lineCategory");
+				string animationName = xmlReader.GetAttribute("animation");
+				string sfxName = xmlReader.GetAttribute("SFX");
+				string cameraPosition = xmlReader.GetAttribute("cameraPos");
+				string cameraRotation = xmlReader.GetAttribute("cameraRot");
+				string side = xmlReader.GetAttribute("side");
+				string eventName = xmlReader.GetAttribute("event");
+				string eventParams = xmlReader.GetAttribute("eventParams");
 				// An ID attribute takes precedence over literal text. Lookup uses the line's own
 				// category, then the default category, then no category.
-				if (!string.IsNullOrEmpty(attribute))
+				if (!string.IsNullOrEmpty(characterId))
 				{
-					if (!string.IsNullOrEmpty(attribute2))
+					if (!string.IsNullOrEmpty(characterCategory))
 					{
-						text = Language.Get(attribute, attribute2);
+						characterName = Language.Get(characterId, characterCategory);
 					}
 					else if (!string.IsNullOrEmpty(defaultNameCategory))
 					{
-						text = Language.Get(attribute, defaultNameCategory);
+						characterName = Language.Get(characterId, defaultNameCategory);
 					}
 					else
 					{
-						text = Language.Get(attribute);
+						characterName = Language.Get(characterId);
 					}
 				}
-				if (!string.IsNullOrEmpty(attribute3))
+				if (!string.IsNullOrEmpty(lineId))
 				{
-					if (!string.IsNullOrEmpty(attribute4))
+					if (!string.IsNullOrEmpty(lineCategory))
 					{
-						text2 = Language.Get(attribute3, attribute4);
+						lineText = Language.Get(lineId, lineCategory);
 					}
 					else if (!string.IsNullOrEmpty(defaultLineCategory))
 					{
-						text2 = Language.Get(attribute3, defaultLineCategory);
+						lineText = Language.Get(lineId, defaultLineCategory);
 					}
 					else
 					{
-						text2 = Language.Get(attribute3);
+						lineText = Language.Get(lineId);
 					}
 				}
 				DialogLine dialogLine;
 				// When an ID is given, the actor is matched by the ID rather than by the localized
 				// name, so actor names in the inspector must equal the IDs.
-				if (!string.IsNullOrEmpty(attribute))
+				if (!string.IsNullOrEmpty(characterId))
 				{
-					dialogLine = new DialogLine(GetIndexOfActor(attribute), text2);
+					dialogLine = new DialogLine(GetIndexOfActor(characterId), lineText);
 				}
 				else
 				{
-					dialogLine = new DialogLine(GetIndexOfActor(text), text2);
+					dialogLine = new DialogLine(GetIndexOfActor(characterName), lineText);
 				}
-				dialogLine.actorName = text;
-				dialogLine.animationName = attribute5;
-				dialogLine.SFXName = attribute6;
-				dialogLine.eventToFire = attribute10;
-				dialogLine.eventParams = attribute11;
-				if (!string.IsNullOrEmpty(attribute7))
+				dialogLine.actorName = characterName;
+				dialogLine.animationName = animationName;
+				dialogLine.SFXName = sfxName;
+				dialogLine.eventToFire = eventName;
+				dialogLine.eventParams = eventParams;
+				if (!string.IsNullOrEmpty(cameraPosition))
 				{
 					dialogLine.setCameraPosition = true;
-					dialogLine.localCameraPosition = StringToVector3(attribute7);
+					dialogLine.localCameraPosition = StringToVector3(cameraPosition);
 				}
-				if (!string.IsNullOrEmpty(attribute8))
+				if (!string.IsNullOrEmpty(cameraRotation))
 				{
 					dialogLine.setCameraRotation = true;
-					dialogLine.localCameraRotation = StringToVector3(attribute8);
+					dialogLine.localCameraRotation = StringToVector3(cameraRotation);
 				}
-				if (!string.IsNullOrEmpty(attribute9))
+				if (!string.IsNullOrEmpty(side))
 				{
-					dialogLine.characterSide = StringToCharacterSide(attribute9);
+					dialogLine.characterSide = StringToCharacterSide(side);
 				}
 				dialogLines.Add(dialogLine);
 			}
@@ -381,8 +381,8 @@ public class DialogSequence : BaseBehaviour
 	/// </summary>
 	private Vector3 StringToVector3(string vectorString)
 	{
-		string[] array = vectorString.Split(',');
-		return new Vector3((float)Convert.ToDecimal(array[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(array[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(array[2], CultureInfo.InvariantCulture));
+		string[] parts = vectorString.Split(',');
+		return new Vector3((float)Convert.ToDecimal(parts[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(parts[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(parts[2], CultureInfo.InvariantCulture));
 	}
 
 	/// <summary>
@@ -399,12 +399,12 @@ public class DialogSequence : BaseBehaviour
 
 	public string GetParsedDialog()
 	{
-		string text = string.Empty;
+		string parsedDialog = string.Empty;
 		for (int i = 0; i < DialogLines.Count; i++)
 		{
-			text = text + DialogLines[i].actorName + ":" + DialogLines[i].line + "\n";
+			parsedDialog = parsedDialog + DialogLines[i].actorName + ":" + DialogLines[i].line + "\n";
 		}
-		return text;
+		return parsedDialog;
 	}
 
 	/// <summary>
@@ -425,8 +425,8 @@ public class DialogSequence : BaseBehaviour
 		instancedCharacters = new DialogCharacter[actors.Length];
 		// All characters and cameras live under this object, placed away from the scene at (0,
 		// -999, 999) local to this object.
-		GameObject gameObject = new GameObject("DialogResources");
-		dialogResourcesParent = gameObject.GetComponent<Transform>();
+		GameObject dialogResources = new GameObject("DialogResources");
+		dialogResourcesParent = dialogResources.GetComponent<Transform>();
 		dialogResourcesParent.parent = MyTransform;
 		dialogResourcesParent.localPosition = dialogResourcesPosition;
 		dialogResourcesParent.localRotation = Quaternion.identity;
@@ -456,47 +456,47 @@ public class DialogSequence : BaseBehaviour
 					// LoadComplete then stays false and CharacterDialogLoaded is never published.
 					if (!(characterPrefab == null))
 					{
-						Character component = ((GameObject)characterPrefab).GetComponent<Character>();
-						if (component != null)
+						Character character = ((GameObject)characterPrefab).GetComponent<Character>();
+						if (character != null)
 						{
-							int num = (int)data;
-							instancedCharacters[num] = new DialogCharacter();
-							instancedCharacters[num].character = component;
-							instancedCharacters[num].customAnimationController = actors[num].cinemaActorAsset.customAnimationController;
-							Animator component2 = component.GetComponent<Animator>();
-							if (instancedCharacters[num].customAnimationController != null)
+							int actorIndex = (int)data;
+							instancedCharacters[actorIndex] = new DialogCharacter();
+							instancedCharacters[actorIndex].character = character;
+							instancedCharacters[actorIndex].customAnimationController = actors[actorIndex].cinemaActorAsset.customAnimationController;
+							Animator animator = character.GetComponent<Animator>();
+							if (instancedCharacters[actorIndex].customAnimationController != null)
 							{
-								component2.runtimeAnimatorController = instancedCharacters[num].customAnimationController;
+								animator.runtimeAnimatorController = instancedCharacters[actorIndex].customAnimationController;
 							}
 							else if (defaultAnimationController != null)
 							{
-								component2.runtimeAnimatorController = defaultAnimationController;
+								animator.runtimeAnimatorController = defaultAnimationController;
 							}
-							component.gameObject.AddComponent<DialogSystemCharacterAnimator>();
+							character.gameObject.AddComponent<DialogSystemCharacterAnimator>();
 							// Characters start hidden; UpdateDialog shows only the one who is
 							// speaking.
-							component.MyGameObject.SetActive(false);
-							GameObject gameObject2 = new GameObject(actors[num].name + "_DialogCamera");
-							Transform component3 = gameObject2.GetComponent<Transform>();
+							character.MyGameObject.SetActive(false);
+							GameObject cameraObject = new GameObject(actors[actorIndex].name + "_DialogCamera");
+							Transform cameraTransform = cameraObject.GetComponent<Transform>();
 							// The camera is placed beside the character under the same parent, so
 							// its local pose is in the same space as the character.
-							component3.parent = component.MyTransform.parent;
-							component3.localPosition = actors[num].cinemaActorAsset.dialogCameraPosition;
-							component3.localEulerAngles = actors[num].cinemaActorAsset.dialogCameraRotation;
-							Camera camera = gameObject2.AddComponent<Camera>();
+							cameraTransform.parent = character.MyTransform.parent;
+							cameraTransform.localPosition = actors[actorIndex].cinemaActorAsset.dialogCameraPosition;
+							cameraTransform.localEulerAngles = actors[actorIndex].cinemaActorAsset.dialogCameraRotation;
+							Camera camera = cameraObject.AddComponent<Camera>();
 							camera.clearFlags = CameraClearFlags.SolidColor;
 							// A clear colour with zero alpha leaves the texture transparent around
 							// the character.
 							camera.backgroundColor = new Color(0f, 0f, 0f, 0f);
 							camera.fieldOfView = CameraFieldOfView;
-							instancedCharacters[num].characterCamera = camera;
-							instancedCharacters[num].CameraTransform = component3;
+							instancedCharacters[actorIndex].characterCamera = camera;
+							instancedCharacters[actorIndex].CameraTransform = cameraTransform;
 							// Each character gets its own 16-bit depth texture. With fullscreen
 							// set it matches the screen, for example 1920 by 1080.
 							RenderTexture renderTexture = new RenderTexture(renderTextureWidth, renderTextureHeight, 16);
 							renderTexture.antiAliasing = 2;
 							camera.targetTexture = renderTexture;
-							instancedCharacters[num].rendertexture = renderTexture;
+							instancedCharacters[actorIndex].rendertexture = renderTexture;
 							loadedActors++;
 							// The event is published once, when the last of actors.Length
 							// callbacks has finished.
@@ -518,44 +518,44 @@ public class DialogSequence : BaseBehaviour
 				{
 					// On this path the prefab is instantiated here and put under the dialog parent
 					// at its origin; on the bundle path the manager is handed the parent.
-					GameObject gameObject3 = UnityEngine.Object.Instantiate((GameObject)characterPrefab);
-					Transform component4 = gameObject3.GetComponent<Transform>();
-					Character component5 = gameObject3.GetComponent<Character>();
-					if (component5 != null)
+					GameObject characterObject = UnityEngine.Object.Instantiate((GameObject)characterPrefab);
+					Transform characterTransform = characterObject.GetComponent<Transform>();
+					Character character = characterObject.GetComponent<Character>();
+					if (character != null)
 					{
-						component4.parent = dialogResourcesParent;
-						component4.localPosition = Vector3.zero;
-						component4.localRotation = Quaternion.identity;
-						int num2 = (int)data;
-						instancedCharacters[num2] = new DialogCharacter();
-						instancedCharacters[num2].character = component5;
-						instancedCharacters[num2].customAnimationController = actors[num2].cinemaActorAsset.customAnimationController;
-						Animator component6 = component5.GetComponent<Animator>();
-						if (instancedCharacters[num2].customAnimationController != null)
+						characterTransform.parent = dialogResourcesParent;
+						characterTransform.localPosition = Vector3.zero;
+						characterTransform.localRotation = Quaternion.identity;
+						int actorIndex = (int)data;
+						instancedCharacters[actorIndex] = new DialogCharacter();
+						instancedCharacters[actorIndex].character = character;
+						instancedCharacters[actorIndex].customAnimationController = actors[actorIndex].cinemaActorAsset.customAnimationController;
+						Animator animator = character.GetComponent<Animator>();
+						if (instancedCharacters[actorIndex].customAnimationController != null)
 						{
-							component6.runtimeAnimatorController = instancedCharacters[num2].customAnimationController;
+							animator.runtimeAnimatorController = instancedCharacters[actorIndex].customAnimationController;
 						}
 						else if (defaultAnimationController != null)
 						{
-							component6.runtimeAnimatorController = defaultAnimationController;
+							animator.runtimeAnimatorController = defaultAnimationController;
 						}
-						component5.gameObject.AddComponent<DialogSystemCharacterAnimator>();
-						component5.MyGameObject.SetActive(false);
-						GameObject gameObject4 = new GameObject(actors[num2].name + "_DialogCamera");
-						Transform component7 = gameObject4.GetComponent<Transform>();
-						component7.parent = component5.MyTransform.parent;
-						component7.localPosition = actors[num2].cinemaActorAsset.dialogCameraPosition;
-						component7.localEulerAngles = actors[num2].cinemaActorAsset.dialogCameraRotation;
-						Camera camera2 = gameObject4.AddComponent<Camera>();
-						camera2.clearFlags = CameraClearFlags.SolidColor;
-						camera2.backgroundColor = new Color(0f, 0f, 0f, 0f);
-						camera2.fieldOfView = CameraFieldOfView;
-						instancedCharacters[num2].characterCamera = camera2;
-						instancedCharacters[num2].CameraTransform = component7;
-						RenderTexture renderTexture2 = new RenderTexture(renderTextureWidth, renderTextureHeight, 16);
-						renderTexture2.antiAliasing = 2;
-						camera2.targetTexture = renderTexture2;
-						instancedCharacters[num2].rendertexture = renderTexture2;
+						character.gameObject.AddComponent<DialogSystemCharacterAnimator>();
+						character.MyGameObject.SetActive(false);
+						GameObject cameraObject = new GameObject(actors[actorIndex].name + "_DialogCamera");
+						Transform cameraTransform = cameraObject.GetComponent<Transform>();
+						cameraTransform.parent = character.MyTransform.parent;
+						cameraTransform.localPosition = actors[actorIndex].cinemaActorAsset.dialogCameraPosition;
+						cameraTransform.localEulerAngles = actors[actorIndex].cinemaActorAsset.dialogCameraRotation;
+						Camera camera = cameraObject.AddComponent<Camera>();
+						camera.clearFlags = CameraClearFlags.SolidColor;
+						camera.backgroundColor = new Color(0f, 0f, 0f, 0f);
+						camera.fieldOfView = CameraFieldOfView;
+						instancedCharacters[actorIndex].characterCamera = camera;
+						instancedCharacters[actorIndex].CameraTransform = cameraTransform;
+						RenderTexture renderTexture = new RenderTexture(renderTextureWidth, renderTextureHeight, 16);
+						renderTexture.antiAliasing = 2;
+						camera.targetTexture = renderTexture;
+						instancedCharacters[actorIndex].rendertexture = renderTexture;
 						loadedActors++;
 						if (LoadComplete)
 						{
