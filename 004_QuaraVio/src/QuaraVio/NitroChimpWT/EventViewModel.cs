@@ -510,8 +510,8 @@ namespace QuaraVio.NitroChimpWT
                     }
                     else
                     {
-                        RaceEventProfile eventProfileById = ProfileManager.GetEventProfileById(RaceEvent.UnlockedByEventID, false);
-                        if (eventProfileById != null && eventProfileById.PlayerEventResult != null && eventProfileById.PlayerEventResult.EventPosition == 1)
+                        RaceEventProfile unlockingEventProfile = ProfileManager.GetEventProfileById(RaceEvent.UnlockedByEventID, false);
+                        if (unlockingEventProfile != null && unlockingEventProfile.PlayerEventResult != null && unlockingEventProfile.PlayerEventResult.EventPosition == 1)
                         {
                             result = true;
                         }
@@ -572,8 +572,8 @@ namespace QuaraVio.NitroChimpWT
         {
             get
             {
-                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfileById = ProfileManager.GetEventProfileById(RaceEvent.ProfileId, RaceEvent is TournamentEvent);
-                return eventProfileById.HasBronceMedal;
+                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfile = ProfileManager.GetEventProfileById(RaceEvent.ProfileId, RaceEvent is TournamentEvent);
+                return eventProfile.HasBronceMedal;
             }
         }
 
@@ -581,8 +581,8 @@ namespace QuaraVio.NitroChimpWT
         {
             get
             {
-                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfileById = ProfileManager.GetEventProfileById(RaceEvent.ProfileId, RaceEvent is TournamentEvent);
-                return eventProfileById.HasSilverMedal;
+                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfile = ProfileManager.GetEventProfileById(RaceEvent.ProfileId, RaceEvent is TournamentEvent);
+                return eventProfile.HasSilverMedal;
             }
         }
 
@@ -590,8 +590,8 @@ namespace QuaraVio.NitroChimpWT
         {
             get
             {
-                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfileById = ProfileManager.GetEventProfileById(RaceEvent.ProfileId, RaceEvent is TournamentEvent);
-                return eventProfileById.HasGoldMedal;
+                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfile = ProfileManager.GetEventProfileById(RaceEvent.ProfileId, RaceEvent is TournamentEvent);
+                return eventProfile.HasGoldMedal;
             }
         }
 
@@ -648,24 +648,24 @@ namespace QuaraVio.NitroChimpWT
             bool result = false;
             if (raceEvent != null)
             {
-                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfileById = ProfileManager.GetEventProfileById(raceEvent.ProfileId, false);
+                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfile = ProfileManager.GetEventProfileById(raceEvent.ProfileId, false);
                 if (raceEvent is TournamentEvent || raceEvent.EventType == TrackEventType.StyleCup)
                 {
                     // A missing BestScore is replaced on the stored profile itself, with 0 points
                     // for StyleCup and DateTime.MinValue otherwise. Reading a medal therefore also
                     // writes into the profile.
-                    if (eventProfileById.BestScore == null)
+                    if (eventProfile.BestScore == null)
                     {
                         if (raceEvent.EventType == TrackEventType.StyleCup)
                         {
-                            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile = eventProfileById;
+                            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile = eventProfile;
                             QuaraVio.NitroChimpWTCore.Model.EventPointsScore bestScore = new QuaraVio.NitroChimpWTCore.Model.EventPointsScore();
                             bestScore.PointsScore = 0f;
                             raceEventProfile.BestScore = bestScore;
                         }
                         else
                         {
-                            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile2 = eventProfileById;
+                            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile2 = eventProfile;
                             QuaraVio.NitroChimpWTCore.Model.EventTimeScore bestScore2 = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore();
                             bestScore2.ScoreTime = DateTime.MinValue;
                             raceEventProfile2.BestScore = bestScore2;
@@ -674,18 +674,18 @@ namespace QuaraVio.NitroChimpWT
                     // Gold is reached only through silver, and silver only through bronze, which
                     // is a first-place finish. A score above the gold cap with no win still gives
                     // no gold.
-                    result = (this.CheckSilverMedal(raceEvent) && GetPointScore(eventProfileById.BestScore) >= raceEvent.RewardCaps[2].ScoreCap);
+                    result = (this.CheckSilverMedal(raceEvent) && GetPointScore(eventProfile.BestScore) >= raceEvent.RewardCaps[2].ScoreCap);
                 }
                 else
                 {
-                    int num = DateTime.Compare(GetTimeScore(eventProfileById.BestScore), raceEvent.RewardCaps[2].TimeCap);
+                    int timeVsCap = DateTime.Compare(GetTimeScore(eventProfile.BestScore), raceEvent.RewardCaps[2].TimeCap);
                     // The comparison flips for TimeAttack, where a best time later than the cap
                     // passes. Every other timed type must be at or under the cap. RewardCaps[2] is
                     // the gold cap here and [1] the silver one.
-                    bool flag = raceEvent.EventType == TrackEventType.TimeAttack ? num > 0 : num <= 0;
+                    bool meetsTimeCap = raceEvent.EventType == TrackEventType.TimeAttack ? timeVsCap > 0 : timeVsCap <= 0;
                     // DateTime.MinValue marks a missing or unset time score, so it never earns a
                     // medal even though it compares as earlier than any cap.
-                    if (flag && GetTimeScore(eventProfileById.BestScore) != DateTime.MinValue && this.CheckSilverMedal(raceEvent))
+                    if (meetsTimeCap && GetTimeScore(eventProfile.BestScore) != DateTime.MinValue && this.CheckSilverMedal(raceEvent))
                     {
                         result = true;
                     }
@@ -699,33 +699,33 @@ namespace QuaraVio.NitroChimpWT
             bool result = false;
             if (raceEvent != null)
             {
-                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfileById = ProfileManager.GetEventProfileById(raceEvent.ProfileId, false);
+                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfile = ProfileManager.GetEventProfileById(raceEvent.ProfileId, false);
                 if (raceEvent is TournamentEvent || raceEvent.EventType == TrackEventType.StyleCup)
                 {
-                    if (eventProfileById.BestScore == null)
+                    if (eventProfile.BestScore == null)
                     {
                         if (raceEvent.EventType == TrackEventType.StyleCup)
                         {
-                            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile = eventProfileById;
+                            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile = eventProfile;
                             QuaraVio.NitroChimpWTCore.Model.EventPointsScore bestScore = new QuaraVio.NitroChimpWTCore.Model.EventPointsScore();
                             bestScore.PointsScore = 0f;
                             raceEventProfile.BestScore = bestScore;
                         }
                         else
                         {
-                            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile2 = eventProfileById;
+                            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile2 = eventProfile;
                             QuaraVio.NitroChimpWTCore.Model.EventTimeScore bestScore2 = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore();
                             bestScore2.ScoreTime = DateTime.MinValue;
                             raceEventProfile2.BestScore = bestScore2;
                         }
                     }
-                    result = (this.CheckBronceMedal(raceEvent) && GetPointScore(eventProfileById.BestScore) >= raceEvent.RewardCaps[1].ScoreCap);
+                    result = (this.CheckBronceMedal(raceEvent) && GetPointScore(eventProfile.BestScore) >= raceEvent.RewardCaps[1].ScoreCap);
                 }
                 else
                 {
-                    int num = DateTime.Compare(GetTimeScore(eventProfileById.BestScore), raceEvent.RewardCaps[1].TimeCap);
-                    bool flag = raceEvent.EventType == TrackEventType.TimeAttack ? num > 0 : num <= 0;
-                    if (flag && GetTimeScore(eventProfileById.BestScore) != DateTime.MinValue && this.CheckBronceMedal(raceEvent))
+                    int timeVsCap = DateTime.Compare(GetTimeScore(eventProfile.BestScore), raceEvent.RewardCaps[1].TimeCap);
+                    bool meetsTimeCap = raceEvent.EventType == TrackEventType.TimeAttack ? timeVsCap > 0 : timeVsCap <= 0;
+                    if (meetsTimeCap && GetTimeScore(eventProfile.BestScore) != DateTime.MinValue && this.CheckBronceMedal(raceEvent))
                     {
                         result = true;
                     }
@@ -736,12 +736,12 @@ namespace QuaraVio.NitroChimpWT
 
         public bool CheckBronceMedal(RaceEvent raceEvent)
         {
-            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfileById = ProfileManager.GetEventProfileById(raceEvent.ProfileId, raceEvent is TournamentEvent);
+            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfile = ProfileManager.GetEventProfileById(raceEvent.ProfileId, raceEvent is TournamentEvent);
             bool result = false;
             // Bronze reads PlayerEventResult without a null check, so a profile lacking a result
             // throws here. The tournament flag in the lookup differs from the one CheckSilverMedal
             // and CheckGoldMedal pass, which is always false.
-            if (eventProfileById.PlayerEventResult.EventPosition == 1)
+            if (eventProfile.PlayerEventResult.EventPosition == 1)
             {
                 result = true;
             }
@@ -750,7 +750,7 @@ namespace QuaraVio.NitroChimpWT
 
         private int GetCompleteCups()
         {
-            int num = 0;
+            int cups = 0;
             if (base.gameObject.activeInHierarchy)
             {
                 // Three cups per event at most. For example, 2 events with bronze+silver and
@@ -760,20 +760,20 @@ namespace QuaraVio.NitroChimpWT
                 {
                     if (this.CheckBronceMedal(PointEvents[i]))
                     {
-                        num++;
+                        cups++;
                         if (this.CheckSilverMedal(PointEvents[i]))
                         {
-                            num++;
+                            cups++;
                             if (this.CheckGoldMedal(PointEvents[i]))
                             {
-                                num++;
+                                cups++;
                             }
                         }
                     }
                 }
-                CurrentEventWonCups = num;
+                CurrentEventWonCups = cups;
             }
-            return num;
+            return cups;
         }
 
         public bool IsTournament
@@ -831,9 +831,9 @@ namespace QuaraVio.NitroChimpWT
                 // The reference test runs before assignment, so label, notification and button
                 // refresh happen only on a real change. Setting the same event only refreshes
                 // leaderboards on first display.
-                bool flag = !object.ReferenceEquals(raceEvent, value);
+                bool changed = !object.ReferenceEquals(raceEvent, value);
                 raceEvent = value;
-                if (flag)
+                if (changed)
                 {
                     if (eventTypeLabel != null && raceEvent != null)
                     {
@@ -865,20 +865,20 @@ namespace QuaraVio.NitroChimpWT
         {
             get
             {
-                float num = RaceEvent.HardCurrencyReward;
-                bool flag = true;
+                float reward = RaceEvent.HardCurrencyReward;
+                bool noReward = true;
                 if (ProfileManager != null && !this.IsTournament)
                 {
                     ProfileManager.LoadCurrentEventProfile(RaceEvent.ProfileId, false);
                     // The reward shows only for a non-tournament event not yet won. Tournaments,
                     // and a missing ProfileManager, always show 0.
-                    flag = (ProfileManager.CurrentRaceEventProfile.PlayerEventResult.EventPosition == 1);
+                    noReward = (ProfileManager.CurrentRaceEventProfile.PlayerEventResult.EventPosition == 1);
                 }
-                if (flag)
+                if (noReward)
                 {
-                    num = 0f;
+                    reward = 0f;
                 }
-                return num;
+                return reward;
             }
         }
 
@@ -1240,15 +1240,15 @@ namespace QuaraVio.NitroChimpWT
             if (ProfileManager != null)
             {
                 QuaraVio.NitroChimpWTCore.Model.RaceEvent raceEvent2 = raceEvent;
-                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfileById = ProfileManager.GetEventProfileById(raceEvent2.ProfileId, false);
+                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfile = ProfileManager.GetEventProfileById(raceEvent2.ProfileId, false);
                 // The result is forced to first place before the score, because bronze, and
                 // through it every higher cup, keys off EventPosition == 1.
-                eventProfileById.PlayerEventResult.EventPosition = 1;
+                eventProfile.PlayerEventResult.EventPosition = 1;
                 if (raceEvent2 is TournamentEvent || raceEvent2.EventType == TrackEventType.StyleCup)
                 {
                     if (raceEvent2.EventType == TrackEventType.StyleCup)
                     {
-                        QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile = eventProfileById;
+                        QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile = eventProfile;
                         QuaraVio.NitroChimpWTCore.Model.EventPointsScore bestScore = new QuaraVio.NitroChimpWTCore.Model.EventPointsScore();
                         // The StyleCup score is set one point above the gold cap so that the >=
                         // test in CheckGoldMedal passes. For example, a cap of 500 gives a score
@@ -1258,7 +1258,7 @@ namespace QuaraVio.NitroChimpWT
                     }
                     else
                     {
-                        QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile2 = eventProfileById;
+                        QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile2 = eventProfile;
                         QuaraVio.NitroChimpWTCore.Model.EventTimeScore bestScore2 = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore();
                         // For a tournament the time score is set, but the medal checks read
                         // points, which come out as 0. The gold and silver checks then depend on
@@ -1269,7 +1269,7 @@ namespace QuaraVio.NitroChimpWT
                 }
                 else
                 {
-                    QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile3 = eventProfileById;
+                    QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile3 = eventProfile;
                     QuaraVio.NitroChimpWTCore.Model.EventTimeScore bestScore3 = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore();
                     // Setting the time exactly equal to the gold cap passes the <= test of the
                     // non-TimeAttack types. For TimeAttack, equality fails the > test.
@@ -1279,19 +1279,19 @@ namespace QuaraVio.NitroChimpWT
                 // Each medal adds one cup only when it was missing, so finishing an event again
                 // never counts cups twice. Experience is granted together with the first gold
                 // only.
-                if (!eventProfileById.HasBronceMedal)
+                if (!eventProfile.HasBronceMedal)
                 {
-                    eventProfileById.HasBronceMedal = true;
+                    eventProfile.HasBronceMedal = true;
                     ProfileManager.CurrentPlayerProfile.Resources.EventsCups.Quantity += 1f;
                 }
-                if (!eventProfileById.HasSilverMedal)
+                if (!eventProfile.HasSilverMedal)
                 {
-                    eventProfileById.HasSilverMedal = true;
+                    eventProfile.HasSilverMedal = true;
                     ProfileManager.CurrentPlayerProfile.Resources.EventsCups.Quantity += 1f;
                 }
-                if (!eventProfileById.HasGoldMedal)
+                if (!eventProfile.HasGoldMedal)
                 {
-                    eventProfileById.HasGoldMedal = true;
+                    eventProfile.HasGoldMedal = true;
                     ProfileManager.CurrentPlayerProfile.Resources.EventsCups.Quantity += 1f;
                     ProfileManager.CurrentPlayerProfile.Resources.Experience.Quantity += raceEvent2.ExperienceReward;
                     ProfileExperiencieManager.ReloadProfileExperienceTable(ProfileManager.CurrentPlayerProfile.Resources.Experience.Quantity, true);
@@ -1340,13 +1340,13 @@ namespace QuaraVio.NitroChimpWT
             // level and cup requirements are then ignored.
             if (eventToValidate.UnlockedByRaceEvent != null)
             {
-                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfileById = ProfileManager.GetEventProfileById(eventToValidate.UnlockedByRaceEvent.Definition.ProfileId, false);
-                if (eventProfileById != null)
+                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile unlockingEventProfile = ProfileManager.GetEventProfileById(eventToValidate.UnlockedByRaceEvent.Definition.ProfileId, false);
+                if (unlockingEventProfile != null)
                 {
-                    if (eventProfileById.PlayerEventResult != null)
+                    if (unlockingEventProfile.PlayerEventResult != null)
                     {
-                        QuaraVio.Core.Quavarel.Log(" Unlocked by event " + eventToValidate.UnlockedByRaceEvent.Definition.Name + " raceEventProfile.PlayerEventResult.EventPosition = " + eventProfileById.PlayerEventResult.EventPosition);
-                        if (eventProfileById.PlayerEventResult.EventPosition == 1)
+                        QuaraVio.Core.Quavarel.Log(" Unlocked by event " + eventToValidate.UnlockedByRaceEvent.Definition.Name + " raceEventProfile.PlayerEventResult.EventPosition = " + unlockingEventProfile.PlayerEventResult.EventPosition);
+                        if (unlockingEventProfile.PlayerEventResult.EventPosition == 1)
                         {
                             QuaraVio.Core.Quavarel.Log(" Adding " + eventToValidate.Definition.Name + " to event list");
                             result = true;
@@ -1758,27 +1758,27 @@ namespace QuaraVio.NitroChimpWT
         {
             get
             {
-                int num = 0;
+                int cups = 0;
                 if (MapPointTouch.RaceEventList != null)
                 {
                     for (int i = 0; i < MapPointTouch.RaceEventList.Count; i++)
                     {
                         if (this.CheckBronceMedal(MapPointTouch.RaceEventList[i].Definition))
                         {
-                            num++;
+                            cups++;
                             if (this.CheckSilverMedal(MapPointTouch.RaceEventList[i].Definition))
                             {
-                                num++;
+                                cups++;
                                 if (this.CheckGoldMedal(MapPointTouch.RaceEventList[i].Definition))
                                 {
-                                    num++;
+                                    cups++;
                                 }
                             }
                         }
                     }
                 }
                 OnPropertyChanged("RaceEvent");
-                return num;
+                return cups;
             }
         }
 
@@ -1803,7 +1803,7 @@ namespace QuaraVio.NitroChimpWT
                 // Events beyond the slot count are not shown.
                 if (j < eventSelection.Length)
                 {
-                    bool flag = false;
+                    bool eventIsListed = false;
                     TrackEventType eventType = MapPointTouch.RaceEventList[j].Definition.EventType;
                     for (int k = 0; k < PointEvents.Count; k++)
                     {
@@ -1811,11 +1811,11 @@ namespace QuaraVio.NitroChimpWT
                         // Elimination, StyleCup, HeadToHead, SpeedCup, TimeAttack.
                         if (MapPointTouch.RaceEventList[j].Definition == PointEvents[k])
                         {
-                            flag = true;
+                            eventIsListed = true;
                             break;
                         }
                     }
-                    if (flag)
+                    if (eventIsListed)
                     {
                         if (eventSelection[j].button)
                         {
@@ -1969,36 +1969,36 @@ namespace QuaraVio.NitroChimpWT
             CharacterBaseDefinition playerSelectedCharacter = this.PlayerSelectedCharacter;
             if (playerSelectedVehicle != null)
             {
-                int num = 0;
-                int num2 = 0;
-                int num3 = 0;
-                int num4 = 0;
+                int speedLevel = 0;
+                int accelerationLevel = 0;
+                int handlingLevel = 0;
+                int turboLevel = 0;
                 if (playerSelectedVehicle.VehicleParameters != null)
                 {
-                    num = ((playerSelectedVehicle.SpeedParameter.ParameterLevel <= 0) ? playerSelectedVehicle.SpeedParameter.InitialLevel : playerSelectedVehicle.SpeedParameter.ParameterLevel);
-                    num2 = ((playerSelectedVehicle.AccelerationParameter.ParameterLevel <= 0) ? playerSelectedVehicle.AccelerationParameter.InitialLevel : playerSelectedVehicle.AccelerationParameter.ParameterLevel);
-                    num3 = ((playerSelectedVehicle.HandlingParameter.ParameterLevel <= 0) ? playerSelectedVehicle.HandlingParameter.InitialLevel : playerSelectedVehicle.HandlingParameter.ParameterLevel);
-                    num4 = ((playerSelectedVehicle.TurboParameter.ParameterLevel <= 0) ? playerSelectedVehicle.TurboParameter.InitialLevel : playerSelectedVehicle.TurboParameter.ParameterLevel);
+                    speedLevel = ((playerSelectedVehicle.SpeedParameter.ParameterLevel <= 0) ? playerSelectedVehicle.SpeedParameter.InitialLevel : playerSelectedVehicle.SpeedParameter.ParameterLevel);
+                    accelerationLevel = ((playerSelectedVehicle.AccelerationParameter.ParameterLevel <= 0) ? playerSelectedVehicle.AccelerationParameter.InitialLevel : playerSelectedVehicle.AccelerationParameter.ParameterLevel);
+                    handlingLevel = ((playerSelectedVehicle.HandlingParameter.ParameterLevel <= 0) ? playerSelectedVehicle.HandlingParameter.InitialLevel : playerSelectedVehicle.HandlingParameter.ParameterLevel);
+                    turboLevel = ((playerSelectedVehicle.TurboParameter.ParameterLevel <= 0) ? playerSelectedVehicle.TurboParameter.InitialLevel : playerSelectedVehicle.TurboParameter.ParameterLevel);
                 }
                 items.Clear();
             }
             if (playerSelectedCharacter != null)
             {
-                bool flag = false;
-                bool flag2 = false;
-                bool flag3 = false;
-                string newValue = "gameplay_start_suit";
-                string newValue2 = "gameplay_start_helmet";
-                string newValue3 = "gameplay_start_accsessory";
-                string newValue4 = "ItemID";
-                string text = "None";
+                bool hasHelmet = false;
+                bool hasAccessory = false;
+                bool hasSuit = false;
+                string suitEventName = "gameplay_start_suit";
+                string helmetEventName = "gameplay_start_helmet";
+                string accessoryEventName = "gameplay_start_accsessory";
+                string itemIdParamName = "ItemID";
+                string noItemId = "None";
                 items.Clear();
                 for (int i = 0; i < playerSelectedCharacter.Accesories.Length; i++)
                 {
                     CharacterPart characterPart = playerSelectedCharacter.Accesories[i];
                     if (characterPart != null)
                     {
-                        string text2 = string.Empty;
+                        string partEventName = string.Empty;
                         string partReferencePointName = characterPart.PartReferencePointName;
                         if (partReferencePointName != null)
                         {
@@ -2008,33 +2008,33 @@ namespace QuaraVio.NitroChimpWT
                                 {
                                     if (partReferencePointName == "NeckPosition")
                                     {
-                                        flag2 = true;
-                                        text2 = newValue3;
+                                        hasAccessory = true;
+                                        partEventName = accessoryEventName;
                                     }
                                 }
                                 else
                                 {
-                                    flag = true;
-                                    text2 = newValue2;
+                                    hasHelmet = true;
+                                    partEventName = helmetEventName;
                                 }
                             }
                             else
                             {
-                                flag3 = true;
-                                text2 = newValue;
+                                hasSuit = true;
+                                partEventName = suitEventName;
                             }
                         }
                         items.Clear();
                     }
                 }
-                items.Add(new TraceContextParameter(newValue4, text));
-                if (!flag3)
+                items.Add(new TraceContextParameter(itemIdParamName, noItemId));
+                if (!hasSuit)
                 {
                 }
-                if (!flag)
+                if (!hasHelmet)
                 {
                 }
-                if (!flag2)
+                if (!hasAccessory)
                 {
                 }
                 items.Clear();
