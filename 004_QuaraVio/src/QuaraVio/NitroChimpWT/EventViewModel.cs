@@ -551,17 +551,11 @@ namespace QuaraVio.NitroChimpWT
                 {
                     if (RaceEvent.EventType == TrackEventType.StyleCup)
                     {
-                        QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile = RaceEventProfile;
-                        QuaraVio.NitroChimpWTCore.Model.EventPointsScore bestScore = new QuaraVio.NitroChimpWTCore.Model.EventPointsScore();
-                        bestScore.PointsScore = 0f;
-                        raceEventProfile.BestScore = bestScore;
+                        RaceEventProfile.BestScore = new QuaraVio.NitroChimpWTCore.Model.EventPointsScore { PointsScore = 0f };
                     }
                     else
                     {
-                        QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile2 = RaceEventProfile;
-                        QuaraVio.NitroChimpWTCore.Model.EventTimeScore bestScore2 = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore();
-                        bestScore2.ScoreTime = DateTime.MinValue;
-                        raceEventProfile2.BestScore = bestScore2;
+                        RaceEventProfile.BestScore = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore { ScoreTime = DateTime.MinValue };
                     }
                 }
                 return RaceEventProfile.BestScore.Score;
@@ -658,17 +652,11 @@ namespace QuaraVio.NitroChimpWT
                     {
                         if (raceEvent.EventType == TrackEventType.StyleCup)
                         {
-                            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile = eventProfile;
-                            QuaraVio.NitroChimpWTCore.Model.EventPointsScore bestScore = new QuaraVio.NitroChimpWTCore.Model.EventPointsScore();
-                            bestScore.PointsScore = 0f;
-                            raceEventProfile.BestScore = bestScore;
+                            eventProfile.BestScore = new QuaraVio.NitroChimpWTCore.Model.EventPointsScore { PointsScore = 0f };
                         }
                         else
                         {
-                            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile2 = eventProfile;
-                            QuaraVio.NitroChimpWTCore.Model.EventTimeScore bestScore2 = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore();
-                            bestScore2.ScoreTime = DateTime.MinValue;
-                            raceEventProfile2.BestScore = bestScore2;
+                            eventProfile.BestScore = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore { ScoreTime = DateTime.MinValue };
                         }
                     }
                     // Gold is reached only through silver, and silver only through bronze, which
@@ -706,17 +694,11 @@ namespace QuaraVio.NitroChimpWT
                     {
                         if (raceEvent.EventType == TrackEventType.StyleCup)
                         {
-                            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile = eventProfile;
-                            QuaraVio.NitroChimpWTCore.Model.EventPointsScore bestScore = new QuaraVio.NitroChimpWTCore.Model.EventPointsScore();
-                            bestScore.PointsScore = 0f;
-                            raceEventProfile.BestScore = bestScore;
+                            eventProfile.BestScore = new QuaraVio.NitroChimpWTCore.Model.EventPointsScore { PointsScore = 0f };
                         }
                         else
                         {
-                            QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile2 = eventProfile;
-                            QuaraVio.NitroChimpWTCore.Model.EventTimeScore bestScore2 = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore();
-                            bestScore2.ScoreTime = DateTime.MinValue;
-                            raceEventProfile2.BestScore = bestScore2;
+                            eventProfile.BestScore = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore { ScoreTime = DateTime.MinValue };
                         }
                     }
                     result = (this.CheckBronceMedal(raceEvent) && GetPointScore(eventProfile.BestScore) >= raceEvent.RewardCaps[1].ScoreCap);
@@ -1239,42 +1221,32 @@ namespace QuaraVio.NitroChimpWT
         {
             if (ProfileManager != null)
             {
-                QuaraVio.NitroChimpWTCore.Model.RaceEvent raceEvent2 = raceEvent;
-                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfile = ProfileManager.GetEventProfileById(raceEvent2.ProfileId, false);
+                QuaraVio.NitroChimpWTCore.Model.RaceEventProfile eventProfile = ProfileManager.GetEventProfileById(raceEvent.ProfileId, false);
                 // The result is forced to first place before the score, because bronze, and
                 // through it every higher cup, keys off EventPosition == 1.
                 eventProfile.PlayerEventResult.EventPosition = 1;
-                if (raceEvent2 is TournamentEvent || raceEvent2.EventType == TrackEventType.StyleCup)
+                if (raceEvent is TournamentEvent || raceEvent.EventType == TrackEventType.StyleCup)
                 {
-                    if (raceEvent2.EventType == TrackEventType.StyleCup)
+                    if (raceEvent.EventType == TrackEventType.StyleCup)
                     {
-                        QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile = eventProfile;
-                        QuaraVio.NitroChimpWTCore.Model.EventPointsScore bestScore = new QuaraVio.NitroChimpWTCore.Model.EventPointsScore();
                         // The StyleCup score is set one point above the gold cap so that the >=
                         // test in CheckGoldMedal passes. For example, a cap of 500 gives a score
                         // of 501.
-                        bestScore.PointsScore = raceEvent2.RewardCaps[2].ScoreCap + 1f;
-                        raceEventProfile.BestScore = bestScore;
+                        eventProfile.BestScore = new QuaraVio.NitroChimpWTCore.Model.EventPointsScore { PointsScore = raceEvent.RewardCaps[2].ScoreCap + 1f };
                     }
                     else
                     {
-                        QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile2 = eventProfile;
-                        QuaraVio.NitroChimpWTCore.Model.EventTimeScore bestScore2 = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore();
                         // For a tournament the time score is set, but the medal checks read
                         // points, which come out as 0. The gold and silver checks then depend on
                         // the caps being 0 or less.
-                        bestScore2.ScoreTime = raceEvent2.RewardCaps[2].TimeCap;
-                        raceEventProfile2.BestScore = bestScore2;
+                        eventProfile.BestScore = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore { ScoreTime = raceEvent.RewardCaps[2].TimeCap };
                     }
                 }
                 else
                 {
-                    QuaraVio.NitroChimpWTCore.Model.RaceEventProfile raceEventProfile3 = eventProfile;
-                    QuaraVio.NitroChimpWTCore.Model.EventTimeScore bestScore3 = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore();
                     // Setting the time exactly equal to the gold cap passes the <= test of the
                     // non-TimeAttack types. For TimeAttack, equality fails the > test.
-                    bestScore3.ScoreTime = raceEvent2.RewardCaps[2].TimeCap;
-                    raceEventProfile3.BestScore = bestScore3;
+                    eventProfile.BestScore = new QuaraVio.NitroChimpWTCore.Model.EventTimeScore { ScoreTime = raceEvent.RewardCaps[2].TimeCap };
                 }
                 // Each medal adds one cup only when it was missing, so finishing an event again
                 // never counts cups twice. Experience is granted together with the first gold
@@ -1293,24 +1265,24 @@ namespace QuaraVio.NitroChimpWT
                 {
                     eventProfile.HasGoldMedal = true;
                     ProfileManager.CurrentPlayerProfile.Resources.EventsCups.Quantity += 1f;
-                    ProfileManager.CurrentPlayerProfile.Resources.Experience.Quantity += raceEvent2.ExperienceReward;
+                    ProfileManager.CurrentPlayerProfile.Resources.Experience.Quantity += raceEvent.ExperienceReward;
                     ProfileExperiencieManager.ReloadProfileExperienceTable(ProfileManager.CurrentPlayerProfile.Resources.Experience.Quantity, true);
                 }
-                if (raceEvent2.UnlockSomeAdjacentPoint)
+                if (raceEvent.UnlockSomeAdjacentPoint)
                 {
-                    if (raceEvent2.UnlockLeftPoint)
+                    if (raceEvent.UnlockLeftPoint)
                     {
                         LevelInfo.UnlockLeftPointOnComplete = true;
                     }
-                    if (raceEvent2.UnlockRightPoint)
+                    if (raceEvent.UnlockRightPoint)
                     {
                         LevelInfo.UnlockRightPointOnComplete = true;
                     }
-                    if (raceEvent2.UnlockUpPoint)
+                    if (raceEvent.UnlockUpPoint)
                     {
                         LevelInfo.UnlockUpPointOnComplete = true;
                     }
-                    if (raceEvent2.UnlockDownPoint)
+                    if (raceEvent.UnlockDownPoint)
                     {
                         LevelInfo.UnlockDownPointOnComplete = true;
                     }
@@ -1318,7 +1290,7 @@ namespace QuaraVio.NitroChimpWT
                 // Finishing runs MapController.Success only when the event unlocks a neighbour,
                 // checked by both UnlockSomeAdjacentPoint and UnlockAnyAdjacentPoint. An event
                 // with neither flag grants cups but moves nothing on the map.
-                if (MapController != null && (raceEvent2.UnlockSomeAdjacentPoint || raceEvent.UnlockAnyAdjacentPoint))
+                if (MapController != null && (raceEvent.UnlockSomeAdjacentPoint || raceEvent.UnlockAnyAdjacentPoint))
                 {
                     MapController.Success();
                 }
