@@ -127,7 +127,7 @@ namespace QuaraVio.NitroChimpWT
         private ValueConverterBase valueConverter;
 
         private int previousIndexBinding = -1;
-        private static EZAnimation.Interpolator amq = null;
+        private static EZAnimation.Interpolator linearInterpolator = null;
 
         public bool IsLoading
         {
@@ -464,16 +464,16 @@ namespace QuaraVio.NitroChimpWT
 
                                 Vector3 targetPosition = visualEffect[i].transform.localPosition + visualEffect[i].IntroPositionOffset;
 
-                                if (amq == null)
+                                if (linearInterpolator == null)
                                 {
-                                    amq = new EZAnimation.Interpolator(EZAnimation.linear);
+                                    linearInterpolator = new EZAnimation.Interpolator(EZAnimation.linear);
                                 }
 
                                 EZAnimation.ANIM_MODE targetMode = EZAnimation.ANIM_MODE.To;
                                 // With zero duration and zero delay this jumps the object straight
                                 // to the offset start position. The offset is then cleared so a
                                 // later rebind does not apply it again.
-                                AnimatePosition.Do(transformToMove, targetMode, targetPosition, amq, 0f, 0f, null, null);
+                                AnimatePosition.Do(transformToMove, targetMode, targetPosition, linearInterpolator, 0f, 0f, null, null);
                                 visualEffect[i].IntroPositionOffset = Vector3.zero;
                                 visualEffect[i].PlayIntro(itemDelay);
                                 // Intro delays accumulate across items. With introDelay 0.2 and

@@ -101,7 +101,7 @@ namespace QuaraVio.NitroChimpWT
 
         private bool startedBinding = false;
 
-        private static EZAnimation.Interpolator amr;
+        private static EZAnimation.Interpolator linearInterpolator;
 
         private int previousIndexBinding = -1;
 
@@ -411,12 +411,12 @@ namespace QuaraVio.NitroChimpWT
                                     // twice.
                                     Vector3 targetPosition = visualFxs[i].transform.localPosition + visualFxs[i].IntroPositionOffset;
 
-                                    if (amr == null)
+                                    if (linearInterpolator == null)
                                     {
-                                        amr = new EZAnimation.Interpolator(EZAnimation.linear);
+                                        linearInterpolator = new EZAnimation.Interpolator(EZAnimation.linear);
                                     }
 
-                                    AnimatePosition.Do(elementGo, (EZAnimation.ANIM_MODE)transitionPower, targetPosition, amr, 0f, 0f, null, null);
+                                    AnimatePosition.Do(elementGo, (EZAnimation.ANIM_MODE)transitionPower, targetPosition, linearInterpolator, 0f, 0f, null, null);
                                     visualFxs[i].IntroPositionOffset = Vector3.zero;
                                     visualFxs[i].PlayIntro(itemDelay);
                                     // Each intro starts later than the one before; with introDelay
