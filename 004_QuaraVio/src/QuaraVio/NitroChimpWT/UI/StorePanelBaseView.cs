@@ -99,11 +99,11 @@ namespace QuaraVio.NitroChimpWT.UI
 		{
 			// True only for an argument that asks to hide details, which means this panel should
 			// be showing; a null argument gives false.
-			bool flag = (displayArguments != null ? !displayArguments.ShowDetail : false);
+			bool shouldShow = (displayArguments != null ? !displayArguments.ShowDetail : false);
 			// Acts only when the wanted visibility differs from the current one, so repeated
 			// events do not restart the slide. A null argument reaches the ShowDetail read below
 			// when the panel is active.
-			if (flag != base.MyGameObject.activeInHierarchy)
+			if (shouldShow != base.MyGameObject.activeInHierarchy)
 			{
 				if (displayArguments.ShowDetail)
 				{
@@ -156,20 +156,20 @@ namespace QuaraVio.NitroChimpWT.UI
 		/// <summary>
 		/// Interpolators are created once on first use and shared by every panel.
 		/// </summary>
-		private static EZAnimation.Interpolator LeftMove;
+		private static EZAnimation.Interpolator hideInterpolator;
 
-		private static EZAnimation.Interpolator RightMove;
+		private static EZAnimation.Interpolator showInterpolator;
 		private void TransitionHide()
 		{
 			// Slides 50 units to the right over 0.3 s, then hides the object.
-			AnimatePosition.Do(base.gameObject, EZAnimation.ANIM_MODE.By, new Vector3(0f, 0f, 0f), new Vector3(50f, 0f, 0f), LeftMove ?? (LeftMove = new EZAnimation.Interpolator(EZAnimation.linear)), 0.3f, 0f, null, HideComplete);
+			AnimatePosition.Do(base.gameObject, EZAnimation.ANIM_MODE.By, new Vector3(0f, 0f, 0f), new Vector3(50f, 0f, 0f), hideInterpolator ?? (hideInterpolator = new EZAnimation.Interpolator(EZAnimation.linear)), 0.3f, 0f, null, HideComplete);
 		}
 
 		private void TransitionShow()
 		{
 			// Slides back 50 units after a 0.1 s delay; the object is activated right after, so
 			// the animation runs on a visible panel.
-			AnimatePosition.Do(base.gameObject, EZAnimation.ANIM_MODE.By, new Vector3(50f, 0f, 0f), new Vector3(0f, 0f, 0f), RightMove ?? (RightMove = new EZAnimation.Interpolator(EZAnimation.linear)), 0.3f, 0.1f, null, null);
+			AnimatePosition.Do(base.gameObject, EZAnimation.ANIM_MODE.By, new Vector3(50f, 0f, 0f), new Vector3(0f, 0f, 0f), showInterpolator ?? (showInterpolator = new EZAnimation.Interpolator(EZAnimation.linear)), 0.3f, 0.1f, null, null);
 			if (!base.gameObject.activeInHierarchy)
 			{
 				base.gameObject.SetActive(true);
