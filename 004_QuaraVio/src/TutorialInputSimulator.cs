@@ -431,7 +431,7 @@ public class TutorialInputSimulator : MonoBehaviour
                 // This is the share of the press delta along x, from 0 to 1. Values of 0.6 or more
                 // mean the drag is too sideways to count as a lane change. A zero press delta
                 // divides by zero and makes this NaN, so nothing is reported.
-                float swipedSidewaysDistance = Mathf.Abs(t.InitialPressDelta.x / t.InitialPressDelta.magnitude);
+                float normalizedSwipeX = Mathf.Abs(t.InitialPressDelta.x / t.InitialPressDelta.magnitude);
 
                 switch (t.Value.phase)
                 {
@@ -450,7 +450,7 @@ public class TutorialInputSimulator : MonoBehaviour
 
                         if (Mathf.Abs(dist) > changeLaneDeadZone)
                         {
-                            if ((t.Value.position.y < t.InitialPressPosition.y) && swipedSidewaysDistance < 0.6f)
+                            if ((t.Value.position.y < t.InitialPressPosition.y) && normalizedSwipeX < 0.6f)
                             {
                                 if (onInputComplete != null)
                                 {
@@ -461,7 +461,7 @@ public class TutorialInputSimulator : MonoBehaviour
                             }
                             else
                             {
-                                if ((t.Value.position.y > t.InitialPressPosition.y) && swipedSidewaysDistance < 0.6f)
+                                if ((t.Value.position.y > t.InitialPressPosition.y) && normalizedSwipeX < 0.6f)
                                 {
                                     if (onInputComplete != null)
                                     {
@@ -535,7 +535,7 @@ public class TutorialInputSimulator : MonoBehaviour
 
             // This is the share of the press delta along y; 0.6 or more rejects the drag as too
             // vertical.
-            float swipedSidewaysDistance = Mathf.Abs(t.InitialPressDelta.y / t.InitialPressDelta.magnitude);
+            float normalizedSwipeY = Mathf.Abs(t.InitialPressDelta.y / t.InitialPressDelta.magnitude);
 
             switch (t.Value.phase)
             {
@@ -552,7 +552,7 @@ public class TutorialInputSimulator : MonoBehaviour
 
                     if (Mathf.Abs(dist) > changeLaneDeadZone)
                     {
-                        if ((t.Value.position.x < t.InitialPressPosition.x) && swipedSidewaysDistance < 0.6f)
+                        if ((t.Value.position.x < t.InitialPressPosition.x) && normalizedSwipeY < 0.6f)
                         {
                             if (onInputComplete != null)
                             {
@@ -563,7 +563,7 @@ public class TutorialInputSimulator : MonoBehaviour
                         }
                         else
                         {
-                            if ((t.Value.position.x > t.InitialPressPosition.x) && swipedSidewaysDistance < 0.6f)
+                            if ((t.Value.position.x > t.InitialPressPosition.x) && normalizedSwipeY < 0.6f)
                             {
                                 if (onInputComplete != null)
                                 {
