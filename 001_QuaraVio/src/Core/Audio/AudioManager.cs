@@ -324,11 +324,11 @@ namespace QuaraVio.Core.Audio
         public void MasterVolumeSFX(MasterVolumeSFXArgument argument)
         {
             // True when this object sits on the ignored layer.
-            bool currLayerName = (myGameObject.layer == ignoredLayerIndex);
+            bool onIgnoredLayer = (myGameObject.layer == ignoredLayerIndex);
 
             // Volume is applied when the caller skips layer checks or the object is on the ignored
             // layer. Example: clip 0.5, argument 0.8, master 0.5 gives 0.2.
-            if (argument.IgnoreLayerEvaluation || (!argument.IgnoreLayerEvaluation && currLayerName != false))
+            if (argument.IgnoreLayerEvaluation || (!argument.IgnoreLayerEvaluation && onIgnoredLayer != false))
             {
                 for (int i = 0; i < audioSource.Length; i++)
                 {
