@@ -100,7 +100,7 @@ public class EventSelectIntegration : MonoBehaviour
     const string hasBronzeTrophyVariableName = "hasBronzeTrophy";
     const string hasLeaderboardVariableName = "hasLeaderboard";
 
-    int selectedEventList = 0;
+    int selectedEventListIndex = 0;
     int selectedEventUI = 0;
     public Texture zoneEventTexture;
     int currentSelectedEventIndex;
@@ -977,19 +977,19 @@ public class EventSelectIntegration : MonoBehaviour
 
     public void SelectEvent(int index)
     {
-        selectedEventList = index;
+        selectedEventListIndex = index;
         selectedEventUI = index;
 
         // When the map point has a single event, it is shown in slot 2 of the UI (the same slot
         // SetEvents activates), while the data still comes from index 0 of the event list;
-        // selectedEventUI indexes eventFSM and selectedEventList indexes the view model's events.
+        // selectedEventUI indexes eventFSM and selectedEventListIndex indexes the view model's events.
         if (MapPointTouch.RaceEventList.Count == 1)
         { //we always select the first event, with the reference to the second one
-            selectedEventList = 0;
+            selectedEventListIndex = 0;
             selectedEventUI = 2;
         }
 
-        currentSelectedEventIndex = selectedEventList;
+        currentSelectedEventIndex = selectedEventListIndex;
 
         FsmBool eventEnabledVariable = eventFSM[selectedEventUI].FsmVariables.GetFsmBool("eventEnabled");
 
@@ -999,11 +999,11 @@ public class EventSelectIntegration : MonoBehaviour
         {
             selectedRaceEventVariable.Value = selectedEventUI;
             selectedEventControllerFSM.SendEvent("Refresh");
-            eventSelectViewModel.SelectEvent(selectedEventList);
+            eventSelectViewModel.SelectEvent(selectedEventListIndex);
         }
         else
         {
-            eventSelectViewModel.touchedRaceEvent = eventSelectViewModel.GetRaceEvent(selectedEventList);
+            eventSelectViewModel.touchedRaceEvent = eventSelectViewModel.GetRaceEvent(selectedEventListIndex);
             EventBlockedPanelIntegration.Instance.ShowBlockeLevelPanel();
         }
 
