@@ -1440,7 +1440,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
                 //If the player is getting skipped by the character, raise his stats
                 var playerOvertake = Mathf.Abs(DistanceToPlayer);
                 float beingOvertakenModifier = 0;
-                float rapperMultiplier = 2;
+                float rubberBandingBackModifier = 2;
                 float beingOvertakenHardModifier = 2;
 
                 // These are per-difficulty rubber banding values. Front applies the first value
@@ -1451,25 +1451,25 @@ namespace QuaraVio.NitroChimpWTCore.Model
                 {
                     case AIType.SuperEasy:
                         beingOvertakenModifier = -15f;
-                        rapperMultiplier = 4;
+                        rubberBandingBackModifier = 4;
                         beingOvertakenHardModifier = 3f;
                         break;
 
                     case AIType.Easy:
                         beingOvertakenModifier = -10f;
-                        rapperMultiplier = 4;
+                        rubberBandingBackModifier = 4;
                         beingOvertakenHardModifier = 3f;
                         break;
 
                     case AIType.Medium:
                         beingOvertakenModifier = -5f;
-                        rapperMultiplier = 5;
+                        rubberBandingBackModifier = 5;
                         beingOvertakenHardModifier = 5f;
                         break;
 
                     case AIType.Rival:
                         beingOvertakenModifier = 0f;
-                        rapperMultiplier = 10;
+                        rubberBandingBackModifier = 10;
                         beingOvertakenHardModifier = 15f;
                         break;
                 }
@@ -1483,7 +1483,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
                 }
                 else if (RubberBandingBack)
                 {
-                    laDx += rapperMultiplier;
+                    laDx += rubberBandingBackModifier;
                     finalTorqueMult = 2;
 
                     if (playerOvertake > 60)
