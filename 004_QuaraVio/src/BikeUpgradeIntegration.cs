@@ -262,12 +262,12 @@ public class BikeUpgradeIntegration : MonoBehaviour
 	{
 		get
 		{
-			VehicleParameterType durr = VehicleParameterType.None;
+			VehicleParameterType selectedParameter = VehicleParameterType.None;
 			if (StoreViewModel != null)
 			{
-				durr = StoreViewModel.SelectedParameterToUpgrade;
+				selectedParameter = StoreViewModel.SelectedParameterToUpgrade;
 			}
-			return durr;
+			return selectedParameter;
 		}
 	}
 
