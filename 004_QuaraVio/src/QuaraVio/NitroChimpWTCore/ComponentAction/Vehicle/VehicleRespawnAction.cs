@@ -98,7 +98,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
         {
             Vector3 respawnPosition = respawnTransform.position;
 
-            RaycastHit ppp;
+            RaycastHit downwardHit;
             var respawnvector = respawnTransform.position + (Vector3.up * 30);
             List<Collider> hazardList = new List<Collider>();
 
@@ -130,32 +130,32 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
 
             // Rays start 30 units above the target so the ground is found even when the target
             // point sits slightly below the surface.
-            if (Physics.Raycast(respawnvector, GroundRaycastDirection, out ppp, 1000, TrackLayerCollider))
+            if (Physics.Raycast(respawnvector, GroundRaycastDirection, out downwardHit, 1000, TrackLayerCollider))
             {
                 if (Application.isEditor)
                 {
-                    Debug.DrawLine(ppp.point, ppp.point + Vector3.forward * 4f, Color.cyan, 5);
-                    Debug.DrawLine(ppp.point, ppp.point + Vector3.down * 4f, Color.cyan, 5);
+                    Debug.DrawLine(downwardHit.point, downwardHit.point + Vector3.forward * 4f, Color.cyan, 5);
+                    Debug.DrawLine(downwardHit.point, downwardHit.point + Vector3.down * 4f, Color.cyan, 5);
                 }
 
                 // Hazards and ramps within 4 units of the ground hit become candidates; a hit on
                 // the shared track-and-ramp layer can appear in both lists.
-                var hazards = Physics.OverlapSphere(ppp.point, 4f, HazardsRampsLayerCollider);
+                var hazards = Physics.OverlapSphere(downwardHit.point, 4f, HazardsRampsLayerCollider);
                 if (hazards != null)
                 {
                     hazardList.AddRange(hazards);
                 }
             }
 
-            if (Physics.Raycast(respawnvector, GroundRaycastDirection, out ppp, 1000, HazardsLayerCollider))
+            if (Physics.Raycast(respawnvector, GroundRaycastDirection, out downwardHit, 1000, HazardsLayerCollider))
             {
                 if (Application.isEditor)
                 {
-                    Debug.DrawLine(ppp.point, ppp.point + Vector3.forward * 4f, Color.blue, 5);
-                    Debug.DrawLine(ppp.point, ppp.point + Vector3.down * 4f, Color.blue, 5);
+                    Debug.DrawLine(downwardHit.point, downwardHit.point + Vector3.forward * 4f, Color.blue, 5);
+                    Debug.DrawLine(downwardHit.point, downwardHit.point + Vector3.down * 4f, Color.blue, 5);
                 }
-                if (ppp.collider != null)
-                    hazardList.Add(ppp.collider);
+                if (downwardHit.collider != null)
+                    hazardList.Add(downwardHit.collider);
             }
 
             if (hazardList != null && hazardList.Count > 0)
@@ -244,17 +244,17 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
             if (Application.isEditor)
                 Debug.DrawRay(respawnvector, GroundRaycastDirection.normalized * 60, Color.magenta, 10);
 
-            RaycastHit ppp;
-            if (Physics.Raycast(respawnvector, GroundRaycastDirection, out ppp, 1000, TrackLayerCollider))
+            RaycastHit groundHit;
+            if (Physics.Raycast(respawnvector, GroundRaycastDirection, out groundHit, 1000, TrackLayerCollider))
             {
                 // Lifts the vehicle 1.75 units above the hit point so the wheels do not start
                 // inside the track collider.
-                response = ppp.point + (Vector3.up * respawnDistanceToFloorFactor);
+                response = groundHit.point + (Vector3.up * respawnDistanceToFloorFactor);
 
                 if (Application.isEditor)
                 {
                     Debug.DrawLine(respawnvector, response, Color.blue, 5);
-                    Debug.DrawRay(ppp.point, Vector3.up, Color.red, 5);
+                    Debug.DrawRay(groundHit.point, Vector3.up, Color.red, 5);
                 }
             }
             else
