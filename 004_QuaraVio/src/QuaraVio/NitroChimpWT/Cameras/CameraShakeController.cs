@@ -84,11 +84,11 @@ namespace QuaraVio.NitroChimpWT.Cameras
                 {
                     // Negative effect times are made positive so the scheduled stop delay is never
                     // negative.
-                    var b = Math.Abs(arguments.EffectTime);
-                    shakeAnimation = ShakeRotation.Do(MyGameObject, arguments.EffectMagnitude, shakeOscilations, -b);
+                    var shakeTime = Math.Abs(arguments.EffectTime);
+                    shakeAnimation = ShakeRotation.Do(MyGameObject, arguments.EffectMagnitude, shakeOscilations, -shakeTime);
                     // A second shake before the first ends replaces both references, so the
                     // earlier scheduled stop also ends the newer shake early.
-                    stopShakeTimeEvent = Quavarel.Timer.ScheduleTimeEvent(StopShake, b);
+                    stopShakeTimeEvent = Quavarel.Timer.ScheduleTimeEvent(StopShake, shakeTime);
                 }
             }
         }
