@@ -58,15 +58,15 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 					Quavarel.Timer.ScheduleTimeEvent(delegate
 					{
 						// Success means a response object arrived and carries no error.
-						bool flag = response != null && string.IsNullOrEmpty(response.Error);
-						if (!flag)
+						bool succeeded = response != null && string.IsNullOrEmpty(response.Error);
+						if (!succeeded)
 						{
 							Quavarel.LogError("The data was not updated.");
 						}
 						Debug.Log("--> InsertTournament");
 						if (actionResult != null)
 						{
-							actionResult(flag);
+							actionResult(succeeded);
 						}
 					}, 0f);
 				});
@@ -135,15 +135,15 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 				{
 					Quavarel.Timer.ScheduleTimeEvent(delegate
 					{
-						bool flag = response != null && string.IsNullOrEmpty(response.Error);
-						if (!flag)
+						bool succeeded = response != null && string.IsNullOrEmpty(response.Error);
+						if (!succeeded)
 						{
 							Quavarel.LogError("The data was not updated.");
 						}
 						Debug.Log("--> InsertTournament");
 						if (actionResult != null)
 						{
-							actionResult(flag);
+							actionResult(succeeded);
 						}
 					}, 0f);
 				});
