@@ -192,7 +192,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
         public override bool LoadElements()
         {
             // Arms the bat at load time so the first firing can hit.
-            CanHit();
+            AllowHit();
 
             bool isReady = EntityTarget.VehicleConfig != null && EntityTarget.VehicleConfig.VehiclePickupEffects != null;
             if (isReady)
@@ -263,7 +263,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
 
         /// <summary>
         /// A hit needs the bat to be active and canHit set. After a hit, canHit returns only 0.7 +
-        /// 0.5 = 1.2 s later, through ResetAnimation and then CanHit.
+        /// 0.5 = 1.2 s later, through ResetAnimation and then AllowHit.
         /// </summary>
         private void BatHit()
         {
@@ -305,10 +305,10 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
 
             EntityTarget.CharacterTarget = null;
 
-            EntityCache.Invoke(CanHit, 0.5f);
+            EntityCache.Invoke(AllowHit, 0.5f);
         }
 
-        private void CanHit()
+        private void AllowHit()
         {
             canHit = true;
         }
