@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityASSERT=UnityEngine.Assertions.Assert;
 using QuaraVio.NitroChimpWT.UI;
 using QuaraVio.NitroChimpWT;
 

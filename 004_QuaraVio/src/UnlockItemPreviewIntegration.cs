@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityASSERT=UnityEngine.Assertions.Assert;
 using QuaraVio.NitroChimpWT.UI;
 using QuaraVio.Core;
 
