@@ -4,7 +4,6 @@ using QuaraVio.NitroChimpWT;
 using QuaraVio.NitroChimpWTCore.Events;
 using JetBrains.Annotations;
 using UnityEngine;
-using Debug = System.Diagnostics.Debug;
 
 public class TotalConsumableUsageMission : Mission 
 {

@@ -5,7 +5,6 @@ using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWTCore.Events;
 using JetBrains.Annotations;
 using UnityEngine;
-using Debug = System.Diagnostics.Debug;
 
 public class TotalItemsPurchasedMission : Mission 
 {
