@@ -24,7 +24,7 @@ public class GroundBoostTest : MonoBehaviour
         if(useFixedForce)
         {
             // Publishes a ground boost event that carries the inspector force.
-            var groundBoost = C2gs.EventAggregator.GetEvent<CrossGroundBoostEvent>(); ;
+            var groundBoost = C2gs.EventAggregator.GetEvent<CrossGroundBoostEvent>();
             var boostArg = new CrossGroundBoostArgument();
 
             boostArg.Force = boostForce;

@@ -132,7 +132,7 @@ public class ParticleModifier : MonoBehaviour
   {
     if (modifierTransform != null && enabled)
     {
-      Gizmos.color = gizmoColor; ;
+      Gizmos.color = gizmoColor;
       Gizmos.DrawWireSphere(modifierTransform.position, radius);
     }
   }

@@ -326,7 +326,7 @@ public class RaceRewardsIntegration : MonoBehaviour {
         {
             return Quavarel.Language.Get("BRONCE_CUP_REQUIREMENT_SCORE","HUD");
         }
-        return Quavarel.Language.Get("BRONCE_CUP_REQUIREMENT_TIMED", "HUD"); ;
+        return Quavarel.Language.Get("BRONCE_CUP_REQUIREMENT_TIMED", "HUD");
     }
 
     private float GetFirstTrophyRequirementsScore(RaceEvent raceEvent)

@@ -74,7 +74,7 @@ public class ShieldEnhancementController : MonoBehaviour, IRaceEnhancement
     private void ScaleInComplete()
     {
         GameCameraShakeArguments args = new GameCameraShakeArguments();
-        args.EffectMagnitude = GameCameraShakeEvent.HARD_MAGNITUDE; ;
+        args.EffectMagnitude = GameCameraShakeEvent.HARD_MAGNITUDE;
         args.EffectTime = 0.3f;
         Quavarel.EventAggregator.GetEvent<GameCameraShakeEvent>().Publish(args);
         audioManager.Play(0);

@@ -97,7 +97,7 @@ public class SpeedEnhancementController : MonoBehaviour, IRaceEnhancement
     private void ScaleInComplete()
     {
         GameCameraShakeArguments args = new GameCameraShakeArguments();
-        args.EffectMagnitude = GameCameraShakeEvent.HARD_MAGNITUDE; ;
+        args.EffectMagnitude = GameCameraShakeEvent.HARD_MAGNITUDE;
         args.EffectTime = 0.3f;
         Quavarel.EventAggregator.GetEvent<GameCameraShakeEvent>().Publish(args);
         audioManager.Play(0);

@@ -556,7 +556,7 @@ namespace QuaraVio.Core.Effects
 		{
 			// Editor reset fills both phases with every child animation and particle system,
 			// including inactive ones, so the same components start out in intro and effect lists.
-			Animations = GetComponentsInChildren<Animation>(true);;
+			Animations = GetComponentsInChildren<Animation>(true);
 			ParticleSystems = GetComponentsInChildren<ParticleSystem>(true);
 
 			IntroAnimations = GetComponentsInChildren<Animation>(true);

@@ -265,7 +265,7 @@ namespace QuaraVio.NitroChimpWTCore
                                     EndgameTournamentEvent tournamentEvent = new EndgameTournamentEvent();
                                     tournamentEvent = listofTournament[i];
                                     listofTournament.Remove(listofTournament[i]);
-                                    listofTournament.Insert(0, tournamentEvent); ;
+                                    listofTournament.Insert(0, tournamentEvent);
                                     break;
 
                                 }

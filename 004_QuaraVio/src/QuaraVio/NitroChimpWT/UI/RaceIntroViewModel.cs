@@ -210,7 +210,7 @@ namespace QuaraVio.NitroChimpWT.UI
                 bool isTournament = false;
                 if (LevelManager != null && LevelManager.LevelLoaderCache.CurrentTournamentEvent != null )
                 {
-                    isTournament = true;;
+                    isTournament = true;
                 }
 
                 return isTournament;
