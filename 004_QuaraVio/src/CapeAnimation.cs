@@ -29,7 +29,7 @@ public class CapeAnimation : MonoBehaviour
 		
 		while (temp != null)
 		{
-			moto = (Motorcycle)temp.GetComponent<Motorcycle>();
+			moto = temp.GetComponent<Motorcycle>();
 			if (moto != null)
 				break;
 			else

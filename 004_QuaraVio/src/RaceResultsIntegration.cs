@@ -127,7 +127,7 @@ public class RaceResultsIntegration : MonoBehaviour {
                     string score = !string.IsNullOrEmpty(GameHudViewModel.TournamentResults[index].TotalScore) ? GameHudViewModel.TournamentResults[index].TotalScore : "Error";
                     // Cylinders is shown with a "cc" suffix, e.g. 250 becomes "250cc".
                     string cylinders = string.Format("{0}{1}", (GameHudViewModel.TournamentResults[index].Cylinders).ToString(), "cc");
-                    string position = ((int) GameHudViewModel.TournamentResults[index].RacePosition).ToString();
+                    string position = GameHudViewModel.TournamentResults[index].RacePosition.ToString();
                     bool isPlayerVehicle = GameHudViewModel.TournamentResults[index].IsPlayerVehicle;
                     // Tournament rows are always shown as scored, whatever IsScoreBasedEvent says.
                     bool isScoredEvent = true;

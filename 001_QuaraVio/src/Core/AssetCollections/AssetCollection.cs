@@ -44,7 +44,7 @@ namespace QuaraVio.Core.AssetCollections
 		{
 			// Requires T to have a public parameterless constructor, otherwise creation throws at
 			// run time.
-			T assetObject = (T)Activator.CreateInstance<T> ();
+			T assetObject = Activator.CreateInstance<T> ();
 			this.definition.Add(assetObject);
             return assetObject;
 		}
@@ -77,7 +77,7 @@ namespace QuaraVio.Core.AssetCollections
 
 		public virtual IAssetCollectionItem InsertItem (int insertAfterIndex)
 		{
-			T assetObject = (T)Activator.CreateInstance<T> ();
+			T assetObject = Activator.CreateInstance<T> ();
 			// Despite the parameter name, the new item lands at that index, before the item
 			// currently there.
 			this.definition.Insert(insertAfterIndex, assetObject);

@@ -87,7 +87,7 @@ public class TournamentInfoViewModel : BaseBehaviour
 							if (info != null && info.Count > 0) {
 								// Only the first returned record is used; an empty or null result
 								// leaves the current ServerInfo and the input fields unchanged.
-								ServerInfo = (TournamentInfoItem)info [0];
+								ServerInfo = info [0];
 
 								QuaraVio.Core.Quavarel.Log (string.Format ("--> Info - TournamentIdDaily: {0}, TournamentIdPro: {1}, DateDaily: {2}, DateProStart: {3}, DateProEnd: {4}",
 									ServerInfo.TournamentIdDaily,

@@ -229,7 +229,7 @@ namespace QuaraVio.NitroChimpWT
 					info => {
 						if (!IsDisposed) {
 							if (info != null && info.Count>0) {
-								TournServer = (TournamentServerItem)info [0];
+								TournServer = info [0];
 
 								QuaraVio.Core.Quavarel.Log (string.Format ("--> Info - , DateRewardTournament: {0}, DateRewardTournamentPro: {1}",
 									TournServer.DateRewardTournament.ToString (),									
@@ -251,7 +251,7 @@ namespace QuaraVio.NitroChimpWT
 					info => {
 						if (!IsDisposed) {
 							if (info != null && info.Count > 0) {
-								TournInfo = (TournamentInfoItem)info [0];
+								TournInfo = info [0];
 								QuaraVio.Core.Quavarel.Log (string.Format ("--> Server - DateServer: {0}, TournamentIdDaily: {1}, TournamentIdPro: {2}, DateDaily: {3}, DateProStart: {4}, DateProEnd: {5}",
 									TournInfo.DateServer.ToString (),
 									TournInfo.TournamentIdDaily,

@@ -136,9 +136,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
                             string pictureName = "NitroDefault";
 
-                            // Definitions that are not CharacterBaseDefinition keep the
-                            // "NitroDefault" portrait yet are still keyed by their Id.
-                            QuaraVio.NitroChimpWTCore.Model.CharacterBaseDefinition characterDefinition = LevelLoaderCache.CurrentTournamentEvent.EventCharacters[i].Definition as QuaraVio.NitroChimpWTCore.Model.CharacterBaseDefinition;
+                            QuaraVio.NitroChimpWTCore.Model.CharacterBaseDefinition characterDefinition = LevelLoaderCache.CurrentTournamentEvent.EventCharacters[i].Definition;
                             if (characterDefinition != null)
                             {
                                 pictureName = SocialPictureInfo.GetPictureName(characterDefinition.CharacterType);

@@ -790,7 +790,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         {
             string platformString = string.Empty;
             AndroidUtils.DeviceType curDev = AndroidUtils.RunningDevice;
-            platformString = ((DDNAPlatform)((curDev == AndroidUtils.DeviceType.TABLET) ? DDNAPlatform.ANDROID_TABLET : DDNAPlatform.ANDROID_MOBILE)).ToString();
+            platformString = ((curDev == AndroidUtils.DeviceType.TABLET) ? DDNAPlatform.ANDROID_TABLET : DDNAPlatform.ANDROID_MOBILE).ToString();
             
             return platformString;
         }

@@ -85,21 +85,21 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 }
 
                 Social.GetPictureFriendAsync(
-                    LevelLoaderCache.ComputerCharacterFacebookId[(int)Index], (socialPicture) =>
+                    LevelLoaderCache.ComputerCharacterFacebookId[Index], (socialPicture) =>
                    {
                        // The callbacks may return after this object is destroyed, so IsDisposed is
                        // checked first.
                        if (!IsDisposed && socialPicture != null)
                            SetTexture(socialPicture);
                    });
-                Social.GetFriendNameAsync(LevelLoaderCache.ComputerCharacterFacebookId[(int)Index], (socialName) =>
+                Social.GetFriendNameAsync(LevelLoaderCache.ComputerCharacterFacebookId[Index], (socialName) =>
                 {
                     if (!IsDisposed && socialName != null)
                     {
                         // Friend names only replace the racer name outside the editor.
                         if (!Application.isEditor)
                         {
-                            LevelLoaderCache.ComputerCharacters[(int)Index].Name = socialName;
+                            LevelLoaderCache.ComputerCharacters[Index].Name = socialName;
                         }
 
                     }
@@ -154,9 +154,9 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         {
             // Falls back to the cached picture only when no texture was set; the index is not
             // range-checked here.
-            if ((pictureRend.material.mainTexture == null) && (LevelLoaderCache.ComputerCharacterPicture != null) && (LevelLoaderCache.ComputerCharacterPicture[(int)Index] != null))
+            if ((pictureRend.material.mainTexture == null) && (LevelLoaderCache.ComputerCharacterPicture != null) && (LevelLoaderCache.ComputerCharacterPicture[Index] != null))
             {
-                SetTexture(LevelLoaderCache.ComputerCharacterPicture[(int)Index]);
+                SetTexture(LevelLoaderCache.ComputerCharacterPicture[Index]);
             }
 
             if (pictureRend.material.mainTexture != null)
