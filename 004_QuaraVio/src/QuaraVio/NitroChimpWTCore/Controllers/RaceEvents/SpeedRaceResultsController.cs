@@ -140,7 +140,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers.RaceEvents
                             }
                             else
                             {
-                                C2gs.Log(string.Format("Run time {0}, best time {1}", (object)bestTimeResult.Score, (object)(eventProfile.PlayerEventResult.EventScore.Score)));
+                                C2gs.Log(string.Format("Run time {0}, best time {1}", bestTimeResult.Score, eventProfile.PlayerEventResult.EventScore.Score));
                             }
 
                             // A missing stored score always counts as beaten.

@@ -151,7 +151,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers.RaceEvents
                             }
                             else
                             {
-                                C2gs.Log(string.Format("Run score {0}, best score {1}", (object)bestScoreResult.Score, (object)(eventProfile.PlayerEventResult.EventScore.Score)));
+                                C2gs.Log(string.Format("Run score {0}, best score {1}", bestScoreResult.Score, eventProfile.PlayerEventResult.EventScore.Score));
                             }
                             // A missing stored score always counts as beaten.
                             if (eventProfile.PlayerEventResult.EventScore == null || bestScoreResult.IsBetterThan(eventProfile.PlayerEventResult.EventScore))
