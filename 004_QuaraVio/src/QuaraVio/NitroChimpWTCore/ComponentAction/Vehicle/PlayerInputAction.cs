@@ -143,7 +143,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
         {
             var crashDetail = new CrashDetail { CrashResponsible = CrashResponsible.Track, VehicleID = EntityTarget.GetInstanceID() };
             Quavarel.EventAggregator.GetEvent<VehicleCrashedEvent>().Publish(crashDetail);
-            ((IActionObjectWithProcessor)EntityTarget).ActionProcessor.ActionObjectEventAggregator.GetEvent<VehicleCrashedEvent>().Publish(crashDetail);
+            EntityTarget.ActionProcessor.ActionObjectEventAggregator.GetEvent<VehicleCrashedEvent>().Publish(crashDetail);
         }
 
         /// <summary>
@@ -277,12 +277,12 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
 
                     var actionId = PickupEffectType.SuperChilli;
                     var subActionFiredArgument = new QuaraVio.Core.SubActions.SubActionFiredArgument { SubActionTime = 3, SubActionId = (int)actionId, AutoActivate = true };
-                    ((QuaraVio.Core.EventAggregator.CompositeUnityBaseEvent<QuaraVio.Core.SubActions.SubActionFiredArgument>)((IActionObjectWithProcessor)EntityTarget).ActionProcessor.ActionObjectEventAggregator.GetEvent<QuaraVio.Core.SubActions.SubActionFiredEvent>()).Publish(subActionFiredArgument);
+                    EntityTarget.ActionProcessor.ActionObjectEventAggregator.GetEvent<QuaraVio.Core.SubActions.SubActionFiredEvent>().Publish(subActionFiredArgument);
                 }
                 // Holding G fires the start power-up on every fixed step the key is down.
                 if (Input.GetKey(KeyCode.G))
                 {
-                    ((IActionObjectWithProcessor)EntityTarget).ActionProcessor.ActionObjectEventAggregator.GetEvent<StartPowerupActivatedEvent>().Publish();
+                    EntityTarget.ActionProcessor.ActionObjectEventAggregator.GetEvent<StartPowerupActivatedEvent>().Publish();
                 }
             }
         }
@@ -339,7 +339,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
         /// </summary>
         private void ResetAction()
         {
-            ((IActionObjectMovement)EntityTarget).CurrentSpeed = 0;
+            EntityTarget.CurrentSpeed = 0;
             if (WheelieActionComponent != null)
             {
                 WheelieActionComponent.DoWheelie = false;
