@@ -674,7 +674,7 @@ public class GlobalPlayerStats : MonoBehaviour {
 	/// </summary>
 	void OnRaceStart ()
 	{
-		var playerActionObjectEventAggregator = ((IActionObjectWithProcessor)TrackControllerInstance.PlayerVehicle).ActionProcessor.ActionObjectEventAggregator;
+		var playerActionObjectEventAggregator = TrackControllerInstance.PlayerVehicle.ActionProcessor.ActionObjectEventAggregator;
 		playerActionObjectEventAggregator.GetEvent<VehicleRestoreCrashEvent> ().Subscribe (OnPlayerRespawned);
 
 		playerActionObjectEventAggregator.GetEvent<StartPowerupActivatedEvent> ().Subscribe (OnConsumableUsed);
@@ -685,7 +685,7 @@ public class GlobalPlayerStats : MonoBehaviour {
 
 	void OnRaceEnd ()
 	{
-		var playerActionObjectEventAggregator = ((IActionObjectWithProcessor)TrackControllerInstance.PlayerVehicle).ActionProcessor.ActionObjectEventAggregator;
+		var playerActionObjectEventAggregator = TrackControllerInstance.PlayerVehicle.ActionProcessor.ActionObjectEventAggregator;
 		playerActionObjectEventAggregator.GetEvent<VehicleRestoreCrashEvent> ().Unsubscribe (OnPlayerRespawned);
 		
 		playerActionObjectEventAggregator.GetEvent<StartPowerupActivatedEvent> ().Unsubscribe (OnConsumableUsed);

@@ -87,7 +87,7 @@ public class TestCharacterLoader : MonoBehaviour
             // Every vehicle is spawned with the first character, so characters must be non-empty.
             LevelManager.InstanceBasicVehicleFromPrefabPathAsync(vehicleDefinition, characters[0].Definition, (characterPrefab) =>
             {
-                IBasicTransformEntity entity = (IBasicTransformEntity)characterPrefab;
+                IBasicTransformEntity entity = characterPrefab;
 
                 if (entity.MyTransform != null)
                 {

@@ -50,8 +50,8 @@ public class TrackLaneSwitcher : MonoBehaviour {
     }
 
 	/// <summary>
-	/// Throws unless TrackController resolves, the vehicle implements IActionObjectWithProcessor
-	/// and ActualTargetLaneIndex is a valid index into the vehicle's lanes.
+	/// Throws unless TrackController resolves and ActualTargetLaneIndex is a valid index into the
+	/// vehicle's lanes.
 	/// </summary>
 	public void SwitchLane(IVehicleActionObject vehicle, TrackLaneChangeRule rule)
 	{
@@ -59,7 +59,7 @@ public class TrackLaneSwitcher : MonoBehaviour {
 
         Quavarel.Log("Switching to lane index = " + rule.ActualTargetLaneIndex);
 
-	    LaneMainSwitchEvent laneMainSwitchEvent = ((IActionObjectWithProcessor)vehicle).ActionProcessor.ActionObjectEventAggregator.GetEvent<LaneMainSwitchEvent>();
+	    LaneMainSwitchEvent laneMainSwitchEvent = vehicle.ActionProcessor.ActionObjectEventAggregator.GetEvent<LaneMainSwitchEvent>();
 		LaneMainSwitchEventArguments laneMainSwitchEventArgs = new LaneMainSwitchEventArguments();
 		laneMainSwitchEventArgs.TargetTrackLane = trackLanes[rule.ActualTargetLaneIndex];
 		laneMainSwitchEvent.Publish(laneMainSwitchEventArgs);

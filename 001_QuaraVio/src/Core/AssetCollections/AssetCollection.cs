@@ -66,7 +66,7 @@ namespace QuaraVio.Core.AssetCollections
 
 		public IAssetCollectionItem GetItemAtIndex (int index)
 		{
-			return this.definition[index] as IAssetCollectionItem;
+			return this.definition[index];
 		}
 
 		public int GetItemIndex (IAssetCollectionItem item)

@@ -163,8 +163,8 @@ namespace QuaraVio.NitroChimpWT
 				return TrackController != null &&
 					  TrackController.PlayerVehicle != null &&
 					  TrackController.PlayerVehicle.IsRacing &&
-					  ((IActionObjectWithRaceStartPowerupManager)TrackController.PlayerVehicle).RaceStartPowerupSubActionManager != null &&
-					  ((IActionObjectWithRaceStartPowerupManager)TrackController.PlayerVehicle).RaceStartPowerupSubActionManager.IsQueueWithActions;
+					  TrackController.PlayerVehicle.RaceStartPowerupSubActionManager != null &&
+					  TrackController.PlayerVehicle.RaceStartPowerupSubActionManager.IsQueueWithActions;
 
 			}
 		}
@@ -187,7 +187,7 @@ namespace QuaraVio.NitroChimpWT
 			{
 				return CanPressConsumablePowerupButton == false ?
 						   0 :
-						   ((IActionObjectWithRaceStartPowerupManager)TrackController.PlayerVehicle).RaceStartPowerupSubActionManager.CurrentSubActionActiveRemainingCount;
+						   TrackController.PlayerVehicle.RaceStartPowerupSubActionManager.CurrentSubActionActiveRemainingCount;
 			}
 		}
 

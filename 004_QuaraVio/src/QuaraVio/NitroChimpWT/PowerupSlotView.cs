@@ -29,9 +29,8 @@ namespace QuaraVio.NitroChimpWT
 		{
 			get
 			{
-				// PlayerVehicle must implement IActionObjectWithSubActionManager, because the
-				// direct cast throws otherwise. This is false while the reel is spinning.
-				return !isPlaying && viewModel != null && viewModel.TrackController != null && viewModel.TrackController.PlayerVehicle != null && ((Core.SubActions.IActionObjectWithSubActionManager)viewModel.TrackController.PlayerVehicle).SubActionManager != null && ((Core.SubActions.IActionObjectWithSubActionManager)viewModel.TrackController.PlayerVehicle).SubActionManager.IsQueueWithActions;
+				// This is false while the reel is spinning.
+				return !isPlaying && viewModel != null && viewModel.TrackController != null && viewModel.TrackController.PlayerVehicle != null && viewModel.TrackController.PlayerVehicle.SubActionManager != null && viewModel.TrackController.PlayerVehicle.SubActionManager.IsQueueWithActions;
 			}
 		}
 
@@ -50,9 +49,9 @@ namespace QuaraVio.NitroChimpWT
 				bool selectedEffect = false;
 				
 				// This is false whenever any link in the chain is null.
-				if (viewModel != null && viewModel.TrackController != null && viewModel.TrackController.PlayerVehicle != null && ((Core.SubActions.IActionObjectWithSubActionManager)viewModel.TrackController.PlayerVehicle).SubActionManager != null)
+				if (viewModel != null && viewModel.TrackController != null && viewModel.TrackController.PlayerVehicle != null && viewModel.TrackController.PlayerVehicle.SubActionManager != null)
 				{
-					selectedEffect = ((Core.SubActions.IActionObjectWithSubActionManager)viewModel.TrackController.PlayerVehicle).SubActionManager.SelectedEffect;
+					selectedEffect = viewModel.TrackController.PlayerVehicle.SubActionManager.SelectedEffect;
 				}
 
 				return selectedEffect;

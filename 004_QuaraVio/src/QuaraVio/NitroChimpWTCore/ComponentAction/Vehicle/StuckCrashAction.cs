@@ -86,7 +86,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
             {
                 // Absolute speed, so slow reversing also counts as stuck. Kinematic bodies are
                 // excluded since their speed is set rather than simulated.
-                if (Mathf.Abs(((IActionObjectMovement)EntityTarget).CurrentSpeed) < MIN_SPEED && !EntityTarget.MyRigidbody.isKinematic)
+                if (Mathf.Abs(EntityTarget.CurrentSpeed) < MIN_SPEED && !EntityTarget.MyRigidbody.isKinematic)
                 {
                     // Only the first slow sample sets the start time; later samples must not move
                     // it forward.

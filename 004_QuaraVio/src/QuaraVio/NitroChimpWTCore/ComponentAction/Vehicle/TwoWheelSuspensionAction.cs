@@ -24,7 +24,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
         public override void ExecuteFrameUpdate()
         {
             // At or below the threshold, including reversing, meshes keep their last position.
-            if (((IActionObjectMovement)EntityTarget).CurrentSpeed > MIN_SPEED_SUSPENSION)
+            if (EntityTarget.CurrentSpeed > MIN_SPEED_SUSPENSION)
             {
                 UpdateWheelCollider(FrontWheelCollider, true);
                 UpdateWheelCollider(BackWheelCollider, true);
