@@ -29,10 +29,7 @@ public class AssetBundleIndexEntry
 	{
 		get
 		{
-			var platform = "Default";
-			platform = "Android";
-				
-			return platform;
+			return "Android";
 		}
 	}
 

@@ -12,10 +12,8 @@ public class DeviceInfo
     {
         get
         {
-            string deviceId = string.Empty;
             // A unique id for this device, so devices of the same model return different values.
-            deviceId = SystemInfo.deviceUniqueIdentifier;
-            return deviceId;
+            return SystemInfo.deviceUniqueIdentifier;
         }
     }
 }

@@ -276,11 +276,7 @@ public class GameSetup: SetupBaseBehaviour
 
     private Type SelectLevelLoaderType()
     {
-        Type result = null;
-
-        result = typeof(AsyncLevelLoader);
-
-        return result;
+        return typeof(AsyncLevelLoader);
     }
 
     IEnumerator SetQualitySettings()

@@ -495,12 +495,8 @@ public class PlayerProfileIntegration : MonoBehaviour
 
 	private float GetLevelPercentFromExpBar(float barValue)
 	{
-		float val = 0f;
-		
 		// Inverse of GetExperienceMeterValue; divides by zero if min and max are equal.
-		val = (barValue - minProgressBar) / (ExpBarRange);
-
-		return val;
+		return (barValue - minProgressBar) / (ExpBarRange);
 	}
 
 	public void InteractableButtons(bool val)

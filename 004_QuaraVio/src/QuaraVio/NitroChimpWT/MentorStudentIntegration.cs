@@ -455,12 +455,9 @@ namespace QuaraVio.NitroChimpWT
 
         public bool UpdateUserIsSuscribed()
         {
-            bool suscribed = false;
             // Any status other than 0 counts as subscribed. Status 1 asks for a mentor, and status
             // 2 offers to teach a student.
-            suscribed = ViewModel.MyInfo.Status != 0;
-
-            return suscribed;
+            return ViewModel.MyInfo.Status != 0;
         }
 
         public bool UpdateMentorLevelStat()

@@ -345,10 +345,8 @@ namespace QuaraVio.NitroChimpWT
 		/// </summary>
 		public float Counter (DateTime dtEnd)
 		{
-			float seconds = 0;
 			//different of seconds
-			seconds = (float)(dtEnd.AddSeconds (-1) - TournInfo.DateServer).TotalSeconds - (Time.realtimeSinceStartup - myInfoSinceStartup);
-			return seconds;
+			return (float)(dtEnd.AddSeconds (-1) - TournInfo.DateServer).TotalSeconds - (Time.realtimeSinceStartup - myInfoSinceStartup);
 		}
 
 		/// <summary>

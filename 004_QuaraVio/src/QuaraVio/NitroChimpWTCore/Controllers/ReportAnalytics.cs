@@ -788,11 +788,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         /// </summary>
         public static string GetDDNAPlatformName()
         {
-            string platformString = string.Empty;
             AndroidUtils.DeviceType curDev = AndroidUtils.RunningDevice;
-            platformString = ((curDev == AndroidUtils.DeviceType.TABLET) ? DDNAPlatform.ANDROID_TABLET : DDNAPlatform.ANDROID_MOBILE).ToString();
-            
-            return platformString;
+            return ((curDev == AndroidUtils.DeviceType.TABLET) ? DDNAPlatform.ANDROID_TABLET : DDNAPlatform.ANDROID_MOBILE).ToString();
         }
     }
 }

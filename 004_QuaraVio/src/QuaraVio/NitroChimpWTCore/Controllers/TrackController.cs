@@ -477,10 +477,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 		/// <param name="id">Identifier.</param>
 		public TrackVehicle GetTrackVehicle(int id)
 		{
-			TrackVehicle trackVehicle = null;
 			// Throws for unknown IDs, as with GetVehicleByID.
-			trackVehicle = vehicleIdTrack[id];
-			return trackVehicle;
+			return vehicleIdTrack[id];
 		}
 
 		/// <summary>

@@ -205,12 +205,8 @@ namespace QuaraVio.NitroChimpWTCore.Model
 		{
 			get
 			{
-				float parameterValue = 0;
-
 				// Level 1 yields FirstParameterValue and level MaxLevel yields LastParameterValue.
-				parameterValue = Mathf.Lerp(FirstParameterValue, LastParameterValue, NormalizedCurrentLevel);
-
-				return parameterValue;
+				return Mathf.Lerp(FirstParameterValue, LastParameterValue, NormalizedCurrentLevel);
 			}
 		}
 
@@ -226,11 +222,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
 		{
 			get
             {
-				float curveGrowthFactor = 0f;
-
-				curveGrowthFactor = NormalizedCurrentLevel;
-
-                return curveGrowthFactor;
+				return NormalizedCurrentLevel;
 			}
 		}
 

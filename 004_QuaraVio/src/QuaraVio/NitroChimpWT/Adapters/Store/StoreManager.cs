@@ -83,9 +83,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Store
         {
             get
             {
-                bool retVal = false;
-                retVal = true;
-                return retVal;
+                return true;
             }
         }
 

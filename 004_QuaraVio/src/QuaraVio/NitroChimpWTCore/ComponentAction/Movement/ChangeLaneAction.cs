@@ -50,9 +50,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Movement
         {
             get
             {
-                var laneSpeed = 0.0f;
-                laneSpeed = this.EntityTarget.TurnSpeed*this.Sensitivity;
-                return laneSpeed;
+                return this.EntityTarget.TurnSpeed*this.Sensitivity;
             }
         }
 

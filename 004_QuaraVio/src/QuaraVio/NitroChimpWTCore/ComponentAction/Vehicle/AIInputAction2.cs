@@ -425,16 +425,12 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
 
         protected Vector3 GetRelativeColliderBoundsCenter(Bounds bounds)
         {
-            Vector3 point = Vector3.zero;
-            point = EntityTarget.MyTransform.InverseTransformPoint(bounds.center);
-            return point;
+            return EntityTarget.MyTransform.InverseTransformPoint(bounds.center);
         }
 
         protected Vector3 GetRelativeColliderBoundsExtent(Bounds bounds)
         {
-            Vector3 point = Vector3.zero;
-            point = EntityTarget.MyTransform.InverseTransformVector(bounds.extents);
-            return point;
+            return EntityTarget.MyTransform.InverseTransformVector(bounds.extents);
         }
 
         #endregion
