@@ -44,7 +44,6 @@ public class CompleteTournamentPersistentMission : Mission
         // Progress holds the raw cup count, not a fraction.
         Progress = PlayerStats.GetRaceEventEarnedCups(eventToComplete.Definition);
 
-        bool complete = Progress >= 1f;
-        return complete;
+        return Progress >= 1f;
     }
 }

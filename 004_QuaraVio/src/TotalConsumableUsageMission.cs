@@ -29,8 +29,7 @@ public class TotalConsumableUsageMission : Mission
     {
         // Counts all consumable uses, of every kind, since the stats began.
         Progress = PlayerStats.ConsumableUsageCount;
-        var result = Progress >= amount;
-        return result;
+        return Progress >= amount;
     }
     #endregion Evaluation
 }

@@ -32,8 +32,7 @@ public class TotalCupsEarnedMission : Mission {
         // Trophies are counted only for the configured zone; amount is the threshold for that
         // zone.
         Progress = PlayerStats.GetEarnedTrophyCount(zone);
-        var result = Progress >= amount;
-        return result;
+        return Progress >= amount;
     }
     #endregion Evaluation
 }

@@ -42,8 +42,7 @@ public class TotalCurrencyEarnedMission : Mission
         }
 
         // For example, amount 500 with 499 coins earned fails, and 500 passes.
-        var result = Progress >= amount;
-        return result;
+        return Progress >= amount;
 
     }
     #endregion Evaluation

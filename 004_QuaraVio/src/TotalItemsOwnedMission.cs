@@ -32,8 +32,7 @@ public class TotalItemsOwnedMission : Mission
     {
         // Owned items are counted per store category, so items in other categories do not count.
         Progress = PlayerStats.GetOwnedItemsCount(storeCategory);
-        var result = Progress >= amount;
-        return result;
+        return Progress >= amount;
     }
     #endregion Evaluation
 }

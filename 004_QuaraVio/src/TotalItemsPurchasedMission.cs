@@ -32,8 +32,7 @@ public class TotalItemsPurchasedMission : Mission
     {
         // Counts purchases, not current ownership, within storeCategory.
         Progress = PlayerStats.GetPurchasedItemsCount(storeCategory);
-        var result = Progress >= amount;
-        return result;
+        return Progress >= amount;
     }
     #endregion Evaluation
 }

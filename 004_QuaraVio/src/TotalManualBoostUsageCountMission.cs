@@ -29,8 +29,7 @@ public class TotalManualBoostUsageCountMission : Mission {
     {
         // Counts manual boost uses only; start boosts are tracked separately.
         Progress = PlayerStats.ManualBoostUsageCount;
-        var result = Progress >= amount;
-        return result;
+        return Progress >= amount;
     }
     #endregion Evaluation
 }

@@ -34,8 +34,7 @@ public class TotalPickupUsageMission : Mission
         // Counts every use of pickupType, whether or not it succeeded; the successful-use mission
         // counts only those.
         Progress = PlayerStats.GetPickupUsageByType(pickupType);
-        var result = Progress >= amount;
-        return result;
+        return Progress >= amount;
     }
     #endregion Evaluation
 }

@@ -29,8 +29,7 @@ public class TotalPlayerRespawnsMission : Mission
     {
         // Lifetime respawn count; reaching amount or more completes the mission.
         Progress = PlayerStats.PlayerRespawnCount;
-        var result = Progress >= amount;
-        return result;
+        return Progress >= amount;
     }
     #endregion Evaluation
 }

@@ -29,8 +29,7 @@ public class TotalStartBoostSuccessMission : Mission {
     {
         // Counts only successful start boosts; failed attempts are not counted.
         Progress = PlayerStats.StartBoostSuccessCount;
-        var result = Progress >= amount;
-        return result;
+        return Progress >= amount;
     }
     #endregion Evaluation
 }

@@ -32,8 +32,7 @@ public class TotalSuccesfulPickupUsageMission : Mission {
     {
         // Counts only successful uses of pickupType, unlike TotalPickupUsageMission.
         Progress = PlayerStats.GetPickupSuccesfulUsageByType(pickupType);
-        var result = Progress >= amount;
-        return result;
+        return Progress >= amount;
     }
     #endregion Evaluation
 }

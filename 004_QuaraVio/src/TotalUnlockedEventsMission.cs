@@ -31,8 +31,7 @@ public class TotalUnlockedEventsMission : Mission
         Progress = PlayerStats.GetUnlockedEventsCount(zone);
         // Completes once the unlocked count reaches amount, even if more events were unlocked
         // before evaluation.
-        var result = Progress >= amount;
-        return result;
+        return Progress >= amount;
     }
     #endregion Evaluation
 }

@@ -31,8 +31,7 @@ public class TotalWonEvents : Mission
     {
         // Counts completed events of eventType only.
         Progress = PlayerStats.GetCompletedEventsByType(eventType);
-        var result = Progress >= amount;
-        return result;
+        return Progress >= amount;
     }
     #endregion Evaluation
 }
