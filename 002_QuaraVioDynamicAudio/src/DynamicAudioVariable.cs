@@ -90,8 +90,7 @@ namespace QuaraVio.DynamicAudio
             {
                 // Not clamped. For example, min 1000, max 7000 and Value 4000 give 0.5, while
                 // Value 8000 gives about 1.17. Equal bounds divide by zero.
-                float value = ( Value - minValue ) / ValueRange;
-                return value;
+                return ( Value - minValue ) / ValueRange;
             }
         }
 

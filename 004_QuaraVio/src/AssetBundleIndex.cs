@@ -40,8 +40,7 @@ public class AssetBundleIndex : ScriptableObject {
 
 	public AssetBundleIndexEntry FindAssetBundleByName(string name)
 	{
-		var entry = indexedAssets.FirstOrDefault(x => x.name == name);
-		return entry;
+		return indexedAssets.FirstOrDefault(x => x.name == name);
 	}
 
 	/// <summary>

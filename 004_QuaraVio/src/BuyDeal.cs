@@ -148,8 +148,7 @@ public class BuyDeal : BaseStoreManagementComponent
 	StoreCategory GetStoreCategory()
 	{
 		// storeCategory is a raw int from the caller and is cast without a range check.
-		StoreCategory category = (StoreCategory)storeCategory;
-		return category;
+		return (StoreCategory)storeCategory;
 	}
 	
 	#region UNITY_CALLBACKS

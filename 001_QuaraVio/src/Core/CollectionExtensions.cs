@@ -23,9 +23,7 @@ namespace QuaraVio.Core
     {
       // Takes the first point whose Id compares equal under culture-sensitive, case-sensitive
       // rules; null when none matches.
-      var transform = referencePoints.Where(refPoint => string.Compare(refPoint.Id, id) == 0).Select(refPoint => refPoint.PointTransform).FirstOrDefault();
-
-      return transform;
+      return referencePoints.Where(refPoint => string.Compare(refPoint.Id, id) == 0).Select(refPoint => refPoint.PointTransform).FirstOrDefault();
     }
   }
 }

@@ -50,8 +50,7 @@ namespace QuaraVio.DynamicAudio.ModulationEffects
             // noramlize end bound
             end.x = 1;
 
-            AnimationCurve calculatedCurve = AnimationCurve.Linear( start.x , start.y , end.x , end.y );
-            return calculatedCurve;
+            return AnimationCurve.Linear( start.x , start.y , end.x , end.y );
         }
         #endregion
 

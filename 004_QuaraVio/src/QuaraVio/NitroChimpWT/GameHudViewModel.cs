@@ -407,8 +407,7 @@ namespace QuaraVio.NitroChimpWT
 		{
 			get
 			{
-				int raceNumber = 0;
-				return raceNumber;
+				return 0;
 			}
 		}
 

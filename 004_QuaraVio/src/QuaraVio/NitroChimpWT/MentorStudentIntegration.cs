@@ -103,8 +103,7 @@ namespace QuaraVio.NitroChimpWT
         {
             get 
             {
-                bool isMentorLevel = CurrentPlayerLevel >= 5;
-                return isMentorLevel;
+                return CurrentPlayerLevel >= 5;
             }
         }
 
@@ -683,8 +682,7 @@ namespace QuaraVio.NitroChimpWT
             // "25:00:00".
             float remainingTimeSeconds = Mathf.Max(ViewModel.CounterGift(), 0);
             TimeSpan time = TimeSpan.FromSeconds(remainingTimeSeconds);
-            string timeString = string.Format("{0:00}:{1:00}:{2:00}", (int)time.TotalHours, time.Minutes, time.Seconds);
-            return timeString;
+            return string.Format("{0:00}:{1:00}:{2:00}", (int)time.TotalHours, time.Minutes, time.Seconds);
         }
 
         public string UpdateExperienceMultiplier()

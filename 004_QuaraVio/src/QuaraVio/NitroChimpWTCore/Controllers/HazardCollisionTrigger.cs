@@ -514,8 +514,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
         protected virtual HazardType CalculateHazardType()
         {
-            var ret = HazardType.Deadly;
-            return ret;
+            return HazardType.Deadly;
         }
     }
 }

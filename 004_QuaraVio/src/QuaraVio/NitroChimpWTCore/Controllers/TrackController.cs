@@ -491,8 +491,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 			// Unlike UpdateLapPosition, this adds the full LapCount (starting at 1) times the
 			// track length, so the result is one track length larger than RunningDistance for the
 			// same vehicle; only compare it with other coefficients.
-			float coefficient = trackVehicle.LapCount * this.TrackLength + trackVehicle.RunningDistance;
-			return coefficient;
+			return trackVehicle.LapCount * this.TrackLength + trackVehicle.RunningDistance;
 		}
 
 		/// <summary>

@@ -89,8 +89,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 		{
 			int version = 0;
 			uint crc = 0;
-			string path = this.GetBundleUrl(entry, out version, out crc);
-			return path;
+			return this.GetBundleUrl(entry, out version, out crc);
 		}
 
 		/// <summary>

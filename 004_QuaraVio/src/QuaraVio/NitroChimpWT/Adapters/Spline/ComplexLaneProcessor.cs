@@ -33,9 +33,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Spline
 
 		public override WayPoint GetClosestWayPoint(MonoBehaviour spline, Vector3 position)
 		{
-			WayPoint result = base.GetClosestWayPoint (spline, position);
-
-			return result;
+			return base.GetClosestWayPoint (spline, position);
 		}
 					
 		public override float MapPointToLaneDistance(MonoBehaviour spline, Vector3 position)

@@ -41,8 +41,7 @@ namespace QuaraVio.NitroChimpWT.Tests.ServerTime
             {
                 // Local time only; the server value is available only through
                 // GetCurrentServerTimeAsync.
-                var currentTime = DateTime.Now;
-                return currentTime;
+                return DateTime.Now;
             }
         }
 

@@ -165,8 +165,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
             get
             {
                 Vector3 forward = this.EntityTarget.MyTransform.forward;
-                Vector3 position = this.EntityTarget.MyTransform.position + forward * SPHERE_FORWARE_DIRECTION;
-                return position;
+                return this.EntityTarget.MyTransform.position + forward * SPHERE_FORWARE_DIRECTION;
             }
         }
 

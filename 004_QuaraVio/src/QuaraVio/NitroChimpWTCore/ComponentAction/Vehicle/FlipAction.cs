@@ -84,9 +84,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
             get
             {
                 float maxSpeed = MAX_FLIP_SPEED;
-                float difficultyTorque = TORQUE_FLIP * ((0.25f * maxSpeed) + 1);
-
-                return difficultyTorque;
+                return TORQUE_FLIP * ((0.25f * maxSpeed) + 1);
             }
         }
         #endregion
