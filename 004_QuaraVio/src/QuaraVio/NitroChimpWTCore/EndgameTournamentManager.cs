@@ -262,8 +262,7 @@ namespace QuaraVio.NitroChimpWTCore
 
                                 if (listofTournament[i].ProfileId == ProfileManager.CurrentPlayerProfile.TournamentItems.items[j].id && ProfileManager.CurrentPlayerProfile.TournamentItems.items[j].badge)
                                 {
-                                    EndgameTournamentEvent tournamentEvent = new EndgameTournamentEvent();
-                                    tournamentEvent = listofTournament[i];
+                                    EndgameTournamentEvent tournamentEvent = listofTournament[i];
                                     listofTournament.Remove(listofTournament[i]);
                                     listofTournament.Insert(0, tournamentEvent);
                                     break;
@@ -285,8 +284,7 @@ namespace QuaraVio.NitroChimpWTCore
 
                             if (ProfileManager.CurrentPlayerProfile.Tournament.tournamentId == listofTournament[i].ProfileId)
                             {
-                                EndgameTournamentEvent tournamentEvent = new EndgameTournamentEvent();
-                                tournamentEvent = listofTournament[i];
+                                EndgameTournamentEvent tournamentEvent = listofTournament[i];
                                 listofTournament.Remove(listofTournament[i]);
                                 listofTournament.Insert(0, tournamentEvent);
                             }
