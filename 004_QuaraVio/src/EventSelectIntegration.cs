@@ -408,8 +408,7 @@ public class EventSelectIntegration : MonoBehaviour
             isTournamentVar.Value);
 
         bool firstPlace = false;
-        int eventPosition = 0;
-        eventPosition = eventSelectViewModel.ProfileManager.CurrentRaceEventProfile.PlayerEventResult.EventPosition;
+        int eventPosition = eventSelectViewModel.ProfileManager.CurrentRaceEventProfile.PlayerEventResult.EventPosition;
 
         firstPlace = eventPosition == 1;
 

@@ -63,9 +63,8 @@ public class Mission : BaseBehaviour {
     {
         get
         {
-            var id = string.Empty;
             // The Android id wins when set; otherwise the shared id is used.
-            id = androidId;
+            var id = androidId;
             if (string.IsNullOrEmpty(id)) {
                 id = this.id;
             }

@@ -166,8 +166,7 @@ namespace QuaraVio.Core
 		/// This variant skips the empty-path check and the logging.
 		/// </summary>
 		public static void LoadLocalCollectionFromResourcePathAsync(this string resourcePath, Action<Object> actionResult) {
-			Object resultObject = null;
-			resultObject = Resources.Load(resourcePath);
+			Object resultObject = Resources.Load(resourcePath);
 			
 			if (actionResult != null)
 				actionResult(resultObject);

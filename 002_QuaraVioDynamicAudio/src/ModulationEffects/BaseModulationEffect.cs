@@ -149,19 +149,17 @@ namespace QuaraVio.DynamicAudio.ModulationEffects
             if ( Sample )
             {
                 float range = Sample.stopValue - Sample.startValue;
-                float tangent = 0;
 
                 // If the sample's start equals its stop, this is infinity or NaN.
-                tangent = ( value - Sample.startValue ) / range;
+                float tangent = ( value - Sample.startValue ) / range;
 
                 result = tangent;
             }
             else if ( Layer )
             {
                 float range = Variable.ValueRange;
-                float tangent = 0;
 
-                tangent = ( value - Variable.minValue ) / range;
+                float tangent = ( value - Variable.minValue ) / range;
 
                 result = tangent;
             }

@@ -892,8 +892,7 @@ namespace QuaraVio.NitroChimpWT
 		{
 			get
 			{
-				float baseReward = 0;
-				baseReward = LevelManager.TournamentResultsController.FinalCashAdd;
+				float baseReward = LevelManager.TournamentResultsController.FinalCashAdd;
 
 				//apply event multiplier
 				if (SROptions.Current != null)

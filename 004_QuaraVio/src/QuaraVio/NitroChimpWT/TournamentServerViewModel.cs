@@ -315,8 +315,7 @@ namespace QuaraVio.NitroChimpWT
 			bool result = false;
 			DateTime serverDate = TournServer.DateRewardTournament;
 			if (serverDate.Date != TournInfo.DateServer.Date) {
-				float seconds = 0;
-				seconds = Counter (TournInfo.DateServer.AddDays (1).Date);
+				float seconds = Counter (TournInfo.DateServer.AddDays (1).Date);
 				if (seconds > 0) {
 					result = true;
 				}
@@ -326,8 +325,7 @@ namespace QuaraVio.NitroChimpWT
 
 		public void CounterDaily ()
 		{
-			float seconds = 0;
-			seconds = Counter (TournInfo.DateServer.AddDays (1).Date);
+			float seconds = Counter (TournInfo.DateServer.AddDays (1).Date);
 
 			TimeSpan interval = SecondsToTimeSpan (seconds);
 			DailyHours = interval.Hours.ToString ();
@@ -360,10 +358,9 @@ namespace QuaraVio.NitroChimpWT
 
 		public void CounterPro ()
 		{
-			float seconds = 0;
 			// Counts down to midnight after the pro end date, matching the one-second-before rule
 			// in Counter.
-			seconds = Counter (TournInfo.DateProEnd.AddDays (1).Date);
+			float seconds = Counter (TournInfo.DateProEnd.AddDays (1).Date);
 
 			TimeSpan interval = SecondsToTimeSpan (seconds);
 			// Days are kept separately here because the pro countdown can run past 24 hours; the

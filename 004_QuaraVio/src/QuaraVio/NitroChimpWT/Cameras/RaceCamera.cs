@@ -592,8 +592,7 @@ namespace QuaraVio.NitroChimpWT.Cameras
                         // low and high offsets meet halfway.
                         var blendAmount = TargetBike.CurrentSpeed / TargetBike.MaxSpeed;
                         t = Mathf.SmoothDamp(t, blendAmount, ref smoothVelocity, smoothTime);
-                        var targetOffset = Vector3.zero;
-                        targetOffset = Vector3.Lerp(LowSpeedOffset, HiSpeedOffset, t);
+                        var targetOffset = Vector3.Lerp(LowSpeedOffset, HiSpeedOffset, t);
                         float targetMaxFoV = MaxFoV;
                         
                         if (ChangeFoV)

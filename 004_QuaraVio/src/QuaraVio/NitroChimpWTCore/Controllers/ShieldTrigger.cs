@@ -393,8 +393,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
             {
                 for (int i = 0; i < racers.Length; i++)
                 {
-                    IVehicleActionObject vehicleActionObject = null;
-                    vehicleActionObject = racers[i].GetComponent(typeof(IVehicleActionObject)) as IVehicleActionObject;
+                    IVehicleActionObject vehicleActionObject = racers[i].GetComponent(typeof(IVehicleActionObject)) as IVehicleActionObject;
 
                     if (vehicleActionObject != null)
                     {

@@ -31,10 +31,8 @@ public class ForceUpdateView : MonoBehaviour {
     
     IEnumerator Start()
     {
-        string urlPlatform = string.Empty;
-
         // The iPhone URL is used on iOS; the Android URL on every other platform.
-        urlPlatform = Application.platform == RuntimePlatform.IPhonePlayer ? urlIPhone : urlAndroid;
+        string urlPlatform = Application.platform == RuntimePlatform.IPhonePlayer ? urlIPhone : urlAndroid;
 
         WWW version = new WWW(urlPlatform);
 

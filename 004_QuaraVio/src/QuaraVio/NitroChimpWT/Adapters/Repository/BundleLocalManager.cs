@@ -86,8 +86,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 
             string path = assetBundleToUpdate.GetLocalBundleUrl(); 
 
-			AssetBundle bundle = null;
-            bundle = AssetBundle.LoadFromFile(path);
+            AssetBundle bundle = AssetBundle.LoadFromFile(path);
             
             AssetBundleIndex assetBundleIndex = null;
 			if (bundle != null)

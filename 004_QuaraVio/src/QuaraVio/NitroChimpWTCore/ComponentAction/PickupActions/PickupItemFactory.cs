@@ -19,11 +19,9 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
 
         public PreAllocatedObject CreateItem(PickupEffectType pickupType, Transform parent)
         {
-            PreAllocatedObject prealocatedObject = null;
-
             // The pool key is the enum member's name, so pool entries must be named exactly like
             // the PickupEffectType values.
-            prealocatedObject = pickupPool.GetPreallocatedObject(pickupType.ToString());
+            PreAllocatedObject prealocatedObject = pickupPool.GetPreallocatedObject(pickupType.ToString());
 
             if(prealocatedObject != null)
             {

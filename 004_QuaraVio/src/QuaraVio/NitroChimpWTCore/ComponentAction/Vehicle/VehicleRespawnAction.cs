@@ -110,16 +110,14 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
             {
                 for (int j = 0; j < closerHazards.Length; j++)
                 {
-                    HazardCollisionTrigger hangar = null;
-                    hangar = closerHazards[j].gameObject.GetComponent<HazardCollisionTrigger>();
+                    HazardCollisionTrigger hangar = closerHazards[j].gameObject.GetComponent<HazardCollisionTrigger>();
                     if (hangar != null && hangar.respawnPositionTrans != null)
                     {
                         respawnPosition = hangar.RespawnPosition;
                         return respawnPosition;
                     }
 
-                    HittablePartsController partController = null;
-                    partController = closerHazards[j].gameObject.GetComponent<HittablePartsController>();
+                    HittablePartsController partController = closerHazards[j].gameObject.GetComponent<HittablePartsController>();
                     if (partController != null && partController.respawnPositionTrans)
                     {
                         respawnPosition = partController.RespawnPosition;

@@ -466,8 +466,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
                     UpdateSteerDirtEffects(rotationDif);
 
 
-					var smoothRot = Quaternion.identity;
-					smoothRot = finalRot;
+					var smoothRot = finalRot;
 
                     //Update the rotation
                     EntityTarget.MyTransform.rotation = smoothRot;
