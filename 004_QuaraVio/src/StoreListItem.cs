@@ -405,8 +405,7 @@ public class StoreListItem : ListItemUI
 				// parent handles them.
 				SendMessageUpwards("SetItemLvlUnlockCriteria", 0, SendMessageOptions.RequireReceiver);
 				SendMessageUpwards("SetItemZoneUnlockCriteria", 0, SendMessageOptions.RequireReceiver);
-				// A required level of 999 marks items locked by zone instead of by level.
-				SendMessageUpwards("SetIsLvlLocked", (Item.RequiredLevel == 999));
+				SendMessageUpwards("SetIsLvlLocked", (Item.RequiredLevel == StoreManager.LOCKED_LEVEL_BY_ZONE));
 				
 				SendMessageUpwards("ItemNotLocked");
 			}
@@ -423,7 +422,7 @@ public class StoreListItem : ListItemUI
 				{
 					SendMessageUpwards("SetItemLvlUnlockCriteria", Item.RequiredLevel);
 					SendMessageUpwards("SetItemZoneUnlockCriteria", Item.RequiredZone);
-					SendMessageUpwards("SetIsLvlLocked", (Item.RequiredLevel == 999));
+					SendMessageUpwards("SetIsLvlLocked", (Item.RequiredLevel == StoreManager.LOCKED_LEVEL_BY_ZONE));
 					ViewModelStore.ComparedStoreItem = null;		
 					
 					SendMessageUpwards("ItemLocked");
@@ -432,7 +431,7 @@ public class StoreListItem : ListItemUI
 				{
 					SendMessageUpwards("SetItemLvlUnlockCriteria", 0, SendMessageOptions.RequireReceiver);
 					SendMessageUpwards("SetItemZoneUnlockCriteria", 0, SendMessageOptions.RequireReceiver);			
-					SendMessageUpwards("SetIsLvlLocked", (Item.RequiredLevel == 999));
+					SendMessageUpwards("SetIsLvlLocked", (Item.RequiredLevel == StoreManager.LOCKED_LEVEL_BY_ZONE));
 					
 					SendMessageUpwards("ItemNotLocked");
 				}
@@ -472,7 +471,7 @@ public class StoreListItem : ListItemUI
 		
 		string unlockTitle = Quavarel.Language.Get("ITEM_LOCKED_TITLE", "MessageDialogs");
 		string unlockMessage = string.Empty;
-        if (Item.RequiredLevel == 999)
+        if (Item.RequiredLevel == StoreManager.LOCKED_LEVEL_BY_ZONE)
         {
             unlockMessage = Quavarel.Language.Get("ITEM_LOCKED_BY_ZONE_PRE", "MessageDialogs") + " " + Item.RequiredZone + " " + Quavarel.Language.Get("ITEM_LOCKED_BY_ZONE_POS", "MessageDialogs");
         }
