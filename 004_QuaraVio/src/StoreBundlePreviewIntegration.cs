@@ -368,7 +368,7 @@ public class StoreBundlePreviewIntegration : PreviewPanelIntegrationBase
 			this.StoreViewModel.onIAPStorePurchaseComplete += IAPPurchaseCompleted;
 			this.StoreViewModel.BuyStoreItem(SelectedItem);
 			// Category 11 with price type 0 is what triggers the IAP request message.
-			if(SelectedItem.ItemCategory == 11 && SelectedItem.Price.Type == 0){
+			if(SelectedItem.ItemCategory == ItemCategories.InAppPurchase && SelectedItem.Price.Type == PriceTypes.Currency){
 				Debug.Log("IAPPurchaseRequestStarted");
 				SendMessageUpwards("IAPPurchaseRequestStarted", SendMessageOptions.DontRequireReceiver);
 			}

@@ -326,9 +326,9 @@ public class StoreListItem : ListItemUI
 
             // Category 11 marks IAP entries; price type 0 means store payment rather than in-game
             // currency.
-            if(Item.ItemCategory == 11)
+            if(Item.ItemCategory == ItemCategories.InAppPurchase)
             {
-                if (Item.Price.Type == 0) //this is an IAP purchase
+                if (Item.Price.Type == PriceTypes.Currency) //this is an IAP purchase
                 {
                     Debug.Log("IAPPurchaseRequestStarted");
                     base.SendMessageUpwards("IAPPurchaseRequestStarted", SendMessageOptions.DontRequireReceiver);
@@ -356,11 +356,11 @@ public class StoreListItem : ListItemUI
 	public void CompareItem()
 	{
         // IAP entries buy straight away instead of comparing.
-        if (Item.ItemCategory == 11) // The IAP items
+        if (Item.ItemCategory == ItemCategories.InAppPurchase)
         {
             PurchaseItem();
         }
-        else if (Item.ItemCategory == 12) // the consumable items
+        else if (Item.ItemCategory == ItemCategories.Bundle) // the consumable items
         {
             if (UserEngagementEventsManager.Instance != null)
             {
@@ -445,7 +445,7 @@ public class StoreListItem : ListItemUI
     {
         if (itemFSM != null)
         {
-            if (Item.ItemCategory == 11)
+            if (Item.ItemCategory == ItemCategories.InAppPurchase)
             {
                 itemFSM.SendEvent("PurchaseItemPressed");
             }
@@ -522,7 +522,7 @@ public class StoreListItem : ListItemUI
 
 
             // Consumables can be bought repeatedly, so they never show as owned.
-            if (Item.ItemCategory == 12) //consumables are all unpurchased
+            if (Item.ItemCategory == ItemCategories.Bundle) //consumables are all unpurchased
             {
                 ownedVariable.Value = false;
             }
@@ -540,7 +540,7 @@ public class StoreListItem : ListItemUI
 			    if (siToVerify.ContainedItem != null)
 			    {
 			        equipedVariable.Value = InventoryBag.IsItemEquipped(siToVerify.ContainedItem);
-			        if (siToVerify.ItemCategory == 1)
+			        if (siToVerify.ItemCategory == ItemCategories.MotorcycleBase)
 			        {
 			            // Category 1 is cast directly to MotorcyleBaseDefinition; any other
 			            // contained type throws here.
@@ -597,7 +597,7 @@ public class StoreListItem : ListItemUI
     {
         if (Item != null)
         {
-            if (Item.ItemCategory == 12)
+            if (Item.ItemCategory == ItemCategories.Bundle)
             {
                 SingleStoreItem siToVerify = Item as SingleStoreItem;
                 if (siToVerify != null)
@@ -769,7 +769,7 @@ public class StoreListItem : ListItemUI
 
 			// Items paid in in-game currency show their unit price; store-paid ones are priced
 			// through the view model using the IAP id.
-			if(item.Price.Type != 0)
+			if(item.Price.Type != PriceTypes.Currency)
 			{
 				priceString = item.Price.CurrencyUnits.ToString();
 			}

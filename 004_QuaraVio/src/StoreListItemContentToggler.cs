@@ -50,7 +50,7 @@ public class StoreListItemContentToggler : MonoBehaviour
                             {
                                 // Categories 1, 8, 10 and 9 map to bike, helmet, suit and
                                 // accessory; others show no icon.
-                                case 1:
+                                case ItemCategories.MotorcycleBase:
                                     ToggleIconGO(bikeIconGO, true);
                                     break;
                                 case 8:
