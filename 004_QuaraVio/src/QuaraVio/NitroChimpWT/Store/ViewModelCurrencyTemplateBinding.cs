@@ -15,12 +15,6 @@ namespace QuaraVio.NitroChimpWT.Store
     [AddComponentMenu("NitroChimpWT/UI/ViewModel currency binding selector")]
     public class ViewModelCurrencyTemplateBinding : ViewModelPropertyTemplateBinding
     {
-        /// <summary>
-        /// Item category value that is treated as an in-app purchase and checked before the level
-        /// requirement.
-        /// </summary>
-        private const int InAppPurchaseCategory = 11;
-
         [SerializeField]
         private GameObject softCurrencyTemplate;
 
@@ -70,7 +64,7 @@ namespace QuaraVio.NitroChimpWT.Store
             var storeItem = item as StoreItem;
             if (storeItem != null && !storeItem.IsItemPurchased)
             {
-                if (storeItem.ItemCategory == InAppPurchaseCategory)
+                if (storeItem.ItemCategory == ItemCategories.InAppPurchase)
                 {
                     result = inAppPurchaseTemplate;
                 }
