@@ -761,11 +761,11 @@ namespace QuaraVio.NitroChimpWTCore
                             EventParameterCap = new TrackParametersCap
                             {
                                 CcCap = deserializableTournament.RequiredCategory,
-                                BoostspeedIncreaseCap = 999f,
-                                GripCap = 999f,
-                                HandlingCap = 999f,
-                                SpeedCap = 999f,
-                                SpeedModifierCap = 999f
+                                BoostspeedIncreaseCap = TrackParametersCap.NO_CAP,
+                                GripCap = TrackParametersCap.NO_CAP,
+                                HandlingCap = TrackParametersCap.NO_CAP,
+                                SpeedCap = TrackParametersCap.NO_CAP,
+                                SpeedModifierCap = TrackParametersCap.NO_CAP
                             },
                             OverrideRewards = deserializableTournament.OverrideRewards,
                             BaseExperienceMultiplier = deserializableTournament.BaseExperienceMultiplier,
