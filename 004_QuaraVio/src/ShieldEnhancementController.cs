@@ -75,7 +75,7 @@ public class ShieldEnhancementController : MonoBehaviour, IRaceEnhancement
     {
         GameCameraShakeArguments args = new GameCameraShakeArguments();
         args.EffectMagnitude = GameCameraShakeEvent.HARD_MAGNITUDE;
-        args.EffectTime = 0.3f;
+        args.EffectTime = GameCameraShakeEvent.HARD_SHAKE_TIME;
         Quavarel.EventAggregator.GetEvent<GameCameraShakeEvent>().Publish(args);
         audioManager.Play(0);
     }

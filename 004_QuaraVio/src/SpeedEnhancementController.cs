@@ -98,7 +98,7 @@ public class SpeedEnhancementController : MonoBehaviour, IRaceEnhancement
     {
         GameCameraShakeArguments args = new GameCameraShakeArguments();
         args.EffectMagnitude = GameCameraShakeEvent.HARD_MAGNITUDE;
-        args.EffectTime = 0.3f;
+        args.EffectTime = GameCameraShakeEvent.HARD_SHAKE_TIME;
         Quavarel.EventAggregator.GetEvent<GameCameraShakeEvent>().Publish(args);
         audioManager.Play(0);
 

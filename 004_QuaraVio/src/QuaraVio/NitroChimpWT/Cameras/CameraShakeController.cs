@@ -127,7 +127,7 @@ namespace QuaraVio.NitroChimpWT.Cameras
             // Data is left null, so this test shake passes the player filter without a loaded
             // vehicle.
             var data = new GameCameraShakeArguments();
-            data.EffectTime = 0.2f;
+            data.EffectTime = GameCameraShakeEvent.SOFT_SHAKE_TIME;
             data.EffectMagnitude = GameCameraShakeEvent.SOFT_MAGNITUDE;
             CameraShakeEvent(data);
         }
@@ -136,7 +136,7 @@ namespace QuaraVio.NitroChimpWT.Cameras
         private void TestHardShake() 
         {
             var data = new GameCameraShakeArguments();
-            data.EffectTime = 0.3f;
+            data.EffectTime = GameCameraShakeEvent.HARD_SHAKE_TIME;
             data.EffectMagnitude = GameCameraShakeEvent.HARD_MAGNITUDE;
             CameraShakeEvent(data);
         }

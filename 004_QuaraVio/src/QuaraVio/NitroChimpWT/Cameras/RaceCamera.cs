@@ -75,7 +75,7 @@ namespace QuaraVio.NitroChimpWT.Cameras
         private NitroChimpWTCore.Events.GameCameraShakeArguments gameCameraShakeArguments = new NitroChimpWTCore.Events.GameCameraShakeArguments()
                                                             {
                                                                 EffectMagnitude = GameCameraShakeEvent.SOFT_MAGNITUDE,
-                                                                EffectTime = 0.2f
+                                                                EffectTime = GameCameraShakeEvent.SOFT_SHAKE_TIME
                                                             };
 
         private static RaceCamera instance;

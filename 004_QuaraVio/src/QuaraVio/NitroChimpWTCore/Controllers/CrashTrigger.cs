@@ -290,12 +290,12 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 // One shared static arguments object is changed and published twice, so a listener
                 // that keeps the reference afterwards sees the second vehicle's id.
                 gameCameraShakeArguments.EffectMagnitude = GameCameraShakeEvent.SOFT_MAGNITUDE;
-                gameCameraShakeArguments.EffectTime = 0.2f;
+                gameCameraShakeArguments.EffectTime = GameCameraShakeEvent.SOFT_SHAKE_TIME;
                 gameCameraShakeArguments.VehicleId = impactedVehicle.GetInstanceID();
                 Quavarel.EventAggregator.GetEvent<GameCameraShakeEvent>().Publish(gameCameraShakeArguments);
 
                 gameCameraShakeArguments.EffectMagnitude = GameCameraShakeEvent.SOFT_MAGNITUDE;      // Mini shake for other vehicles
-                gameCameraShakeArguments.EffectTime = 0.2f;
+                gameCameraShakeArguments.EffectTime = GameCameraShakeEvent.SOFT_SHAKE_TIME;
                 gameCameraShakeArguments.VehicleId = idVehicleActivatedEffect;
                 Quavarel.EventAggregator.GetEvent<GameCameraShakeEvent>().Publish(gameCameraShakeArguments);
             }

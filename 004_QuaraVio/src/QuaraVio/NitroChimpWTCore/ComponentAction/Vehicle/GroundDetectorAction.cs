@@ -442,7 +442,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
                             // A hard shake lasts 0.3 s and a soft one 0.2 s. Both values are
                             // written into the shared arguments before each publish.
                             gameCameraShakeArguments.EffectMagnitude = GameCameraShakeEvent.HARD_MAGNITUDE;
-                            gameCameraShakeArguments.EffectTime = 0.3f;
+                            gameCameraShakeArguments.EffectTime = GameCameraShakeEvent.HARD_SHAKE_TIME;
 
                             if (cameraShakeEvent != null)
                             {
@@ -455,7 +455,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
                         if (EntityTarget.IsPlayer)
                         {
                             gameCameraShakeArguments.EffectMagnitude = GameCameraShakeEvent.SOFT_MAGNITUDE;
-                            gameCameraShakeArguments.EffectTime = 0.2f;
+                            gameCameraShakeArguments.EffectTime = GameCameraShakeEvent.SOFT_SHAKE_TIME;
 
                             if (cameraShakeEvent != null)
                             {
