@@ -450,7 +450,7 @@ public class TutorialInputSimulator : MonoBehaviour
 
                         if (Mathf.Abs(dist) > changeLaneDeadZone)
                         {
-                            if ((t.Value.position.y < t.InitialPressPosition.y) && normalizedSwipeX < 0.6f)
+                            if ((t.Value.position.y < t.InitialPressPosition.y) && normalizedSwipeX < SWIPE_X_DEADZONE)
                             {
                                 if (onInputComplete != null)
                                 {
@@ -461,7 +461,7 @@ public class TutorialInputSimulator : MonoBehaviour
                             }
                             else
                             {
-                                if ((t.Value.position.y > t.InitialPressPosition.y) && normalizedSwipeX < 0.6f)
+                                if ((t.Value.position.y > t.InitialPressPosition.y) && normalizedSwipeX < SWIPE_X_DEADZONE)
                                 {
                                     if (onInputComplete != null)
                                     {
@@ -552,7 +552,7 @@ public class TutorialInputSimulator : MonoBehaviour
 
                     if (Mathf.Abs(dist) > changeLaneDeadZone)
                     {
-                        if ((t.Value.position.x < t.InitialPressPosition.x) && normalizedSwipeY < 0.6f)
+                        if ((t.Value.position.x < t.InitialPressPosition.x) && normalizedSwipeY < SWIPE_Y_DEADZONE)
                         {
                             if (onInputComplete != null)
                             {
@@ -563,7 +563,7 @@ public class TutorialInputSimulator : MonoBehaviour
                         }
                         else
                         {
-                            if ((t.Value.position.x > t.InitialPressPosition.x) && normalizedSwipeY < 0.6f)
+                            if ((t.Value.position.x > t.InitialPressPosition.x) && normalizedSwipeY < SWIPE_Y_DEADZONE)
                             {
                                 if (onInputComplete != null)
                                 {
