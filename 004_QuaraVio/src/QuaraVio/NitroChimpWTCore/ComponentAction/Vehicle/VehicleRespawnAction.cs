@@ -138,7 +138,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
 
                 // Hazards and ramps within 4 units of the ground hit become candidates; a hit on
                 // the shared track-and-ramp layer can appear in both lists.
-                var hazards = Physics.OverlapSphere(downwardHit.point, 4f, HazardsRampsLayerCollider);
+                var hazards = Physics.OverlapSphere(downwardHit.point, RESPAWN_RADIUS, HazardsRampsLayerCollider);
                 if (hazards != null)
                 {
                     hazardList.AddRange(hazards);
