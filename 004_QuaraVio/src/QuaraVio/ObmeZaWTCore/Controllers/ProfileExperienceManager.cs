@@ -347,7 +347,7 @@ namespace QuaraVio.ObmeZaWTCore.Controllers
             {
                 // Experience gets a fixed high cap before the table caps are applied, so the clamp
                 // below does not cut experience at a small default.
-                this.ProfileManager.CurrentPlayerProfile.Resources.Experience.MaxQuantity = 99999;
+                this.ProfileManager.CurrentPlayerProfile.Resources.Experience.MaxQuantity = PlayerResources.DEFAULT_MAX_EXPERIENCE;
             }
             
             if (CurrentExperienceRow != null) // recalculate resource caps
