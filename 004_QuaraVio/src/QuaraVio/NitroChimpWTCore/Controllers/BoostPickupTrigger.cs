@@ -123,7 +123,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 
 				// Only objects on layers 9, 14 or 17 collect the pickup. For wheel colliders the
 				// vehicle is found through the attached rigidbody.
-				if(triggerObject.layer == 9 || triggerObject.layer == 14 || triggerObject.layer == 17)
+				if(triggerObject.layer == Layers.Vehicle || triggerObject.layer == 14 || triggerObject.layer == Layers.RemoteVehicle)
 				{
 					triggerObject.SendMessage("BoostItemPickedUp", this);
 					DestroyObject();

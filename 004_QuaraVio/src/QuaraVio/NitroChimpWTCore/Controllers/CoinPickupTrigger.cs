@@ -112,7 +112,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 GameObject gameObject = collider is WheelCollider ? collider.attachedRigidbody.gameObject : collider.gameObject;
                 // Only layers 9, 14 and 17 can collect the coin. A wheel collider is resolved to
                 // the object of its rigidbody.
-                if (gameObject.layer == 9 || gameObject.layer == 14 || gameObject.layer == 17)
+                if (gameObject.layer == Layers.Vehicle || gameObject.layer == 14 || gameObject.layer == Layers.RemoteVehicle)
                 {
                     // SendMessage requires a receiver here, so a collector without
                     // CoinItemPickedUp produces an error.

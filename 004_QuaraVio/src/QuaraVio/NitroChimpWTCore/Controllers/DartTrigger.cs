@@ -92,7 +92,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 }
 
                 // Layer 17 bodies are skipped, so the dart never hits them.
-                if (objectTrigger.layer != 17)
+                if (objectTrigger.layer != Layers.RemoteVehicle)
     			{
                     IVehicleActionObject vehicle = objectTrigger.GetComponent(typeof(IVehicleActionObject)) as IVehicleActionObject;
 

@@ -106,7 +106,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 // Only colliders on layers 9, 17 and 14 are reported. Unlike DartTrigger, wheel
                 // colliders are not mapped to their rigidbody, so only colliders on the object
                 // that holds the vehicle component publish.
-                if(vehicle.layer == 9 || vehicle.layer == 17 || vehicle.layer == 14)
+                if(vehicle.layer == Layers.Vehicle || vehicle.layer == Layers.RemoteVehicle || vehicle.layer == 14)
                 {
                     IVehicleActionObject objectComponent = vehicle.GetComponent(typeof(IVehicleActionObject)) as IVehicleActionObject;
                     

@@ -60,9 +60,9 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 {
                     otherGameObject = collider.gameObject;
                 }
-                if (otherGameObject.layer == 9   ||
+                if (otherGameObject.layer == Layers.Vehicle ||
                     otherGameObject.layer == 14 ||
-                    otherGameObject.layer == 17)
+                    otherGameObject.layer == Layers.RemoteVehicle)
                 {                    
                     // The lookup uses the collider's own object, not otherGameObject, so wheel
                     // hits only count if that object carries the interface.
@@ -108,7 +108,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 return;
             }
             GameObject otherGameObject = collider is WheelCollider ? collider.attachedRigidbody.gameObject : collider.gameObject;
-            if (otherGameObject.layer != 9 && otherGameObject.layer != 14 && otherGameObject.layer != 17)
+            if (otherGameObject.layer != Layers.Vehicle && otherGameObject.layer != 14 && otherGameObject.layer != Layers.RemoteVehicle)
             {
                 return;
             }

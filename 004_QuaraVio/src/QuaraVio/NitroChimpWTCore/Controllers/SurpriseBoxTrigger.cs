@@ -222,9 +222,9 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 				}
 
 
-				if (o.layer == 9 ||
+				if (o.layer == Layers.Vehicle ||
 				    o.layer == 14 ||
-				    o.layer == 17)
+				    o.layer == Layers.RemoteVehicle)
 				{
 					// SendMessage needs a SurpriseBoxPickedUp method on the receiving object. A
 					// missing receiver only logs an error, and the box is still destroyed.
