@@ -160,7 +160,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 }
                 if (hazardColliderGameObjectCache != null)
                 {
-                    hazardColliderGameObjectCache.layer = 18;
+                    hazardColliderGameObjectCache.layer = (int)LayerUsage.DestroyedNoPassThrough;
                 }
                 // Direction from the given point to the hazard. SendCrashMessage passes the
                 // vehicle velocity here rather than a position.
@@ -367,7 +367,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
             {
                 for (int i = 0; i < hazardParts.Length; i++)
                 {
-                    hazardParts[i].MyGameObject.layer = 18;
+                    hazardParts[i].MyGameObject.layer = (int)LayerUsage.DestroyedNoPassThrough;
                     if (hazardParts[i].HasCollider)
                     {
                         hazardParts[i].MyCollider.enabled = false;
