@@ -251,7 +251,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 		{
 			// Only objects on layer 9 can be crashed, and the caller is named only when a player
 			// is involved on either side.
-			if (vehicle != null && targetGameobject.layer == 9)
+			if (vehicle != null && targetGameobject.layer == Layers.Vehicle)
 			{
 				// Credit for the crash goes to the bomb owner only when the owner or the victim is
 				// a player.
@@ -366,7 +366,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 					triggerCollider.attachedRigidbody.gameObject :
 					triggerCollider.gameObject;
 
-				if (triggerGameObject.layer == 9)
+				if (triggerGameObject.layer == Layers.Vehicle)
 				{
 					var obj = triggerGameObject.GetComponent(typeof(IVehicleActionObject)) as IVehicleActionObject;
 					int triggerInstanceId = obj != null ? obj.GetInstanceID() : -1;
@@ -389,7 +389,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 						}
 					}
 				}
-				else if (triggerGameObject.layer == 13)
+				else if (triggerGameObject.layer == Layers.Hazard)
 				{
 					var obj = triggerGameObject.GetComponent(typeof(HazardCollisionTrigger)) as HazardCollisionTrigger;
 
@@ -462,7 +462,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 							continue;
 						}
 					}
-					else if (targetObject.layer == 9)
+					else if (targetObject.layer == Layers.Vehicle)
 					{
 						var vehicleObj = targetObject.GetComponent(typeof(IVehicleActionObject)) as IVehicleActionObject;
 
@@ -603,7 +603,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
 				ignitionTransform = ignitionParticles.GetComponent<Transform>();
 			}
 
-			gameObject.layer = 20;
+			gameObject.layer = Layers.Projectile;
 		}
 
 		private void ApplyExtraBoostCooldown()

@@ -29,7 +29,7 @@ public class HittablePartsController : MonoBehaviour {
 	private Vector3 positionOriginal;
 	private Quaternion rotationOriginal;
 	private BoxCollider boxCollider;
-	LayerMask hitLayer = (1 << 9) | (1 << 14);
+	LayerMask hitLayer = (1 << Layers.Vehicle) | (1 << 14);
 
 
 	public Vector3 RespawnPosition {

@@ -210,7 +210,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         {
             // Layer 9 holds vehicles and layer 14 holds shields; only colliders on these two
             // layers are gathered.
-            var crashMask = ((1 << 9) | (1 << 14));
+            var crashMask = ((1 << Layers.Vehicle) | (1 << 14));
             // A new array each time means no entries are left over from the last blast, so the
             // first null marks the end of the hits. More than 30 overlaps are dropped.
             crashCollider = new Collider[30];
@@ -231,7 +231,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                     }
 
                     crashedGameobject = crashCollider[i].gameObject;
-                    if (crashedGameobject.layer == 9)
+                    if (crashedGameobject.layer == Layers.Vehicle)
                     {
                         var targetActionObject =
                             crashedGameobject.GetComponent(typeof (IVehicleActionObject)) as IVehicleActionObject;
@@ -437,7 +437,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         {
             if (vehicle != null)
             {
-                if (targetGameobject.layer == 9)
+                if (targetGameobject.layer == Layers.Vehicle)
                 {
                     if (missileOwner != null && (missileOwner.IsPlayer || vehicle.IsPlayer))
                     {
@@ -507,7 +507,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 if (PickupType == PickupEffectType.Missiles)
                 {
                     RaycastHit hit;
-                    int raycastMask = (1 << 9);
+                    int raycastMask = (1 << Layers.Vehicle);
 
                     // Missiles-type pickups lock onto the first vehicle within a 2-unit-radius
                     // sweep up to 200 units ahead; UpdateWaypoint then keeps facing it.
@@ -698,7 +698,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 var crashedGameobject = triggerCollider.gameObject;
                 switch (crashedGameobject.layer)
                 {
-                    case 9: //Vehicle
+                    case Layers.Vehicle:
                         var vehicle = crashedGameobject.GetComponent(typeof (IVehicleActionObject)) as IVehicleActionObject;
 
                         if (vehicle != null)
@@ -725,7 +725,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                             }
                         }
                         break;
-                    case 13:
+                    case Layers.Hazard:
                         var hazard = crashedGameobject.GetComponent(typeof (HazardCollisionTrigger)) as HazardCollisionTrigger;
 
                         if (hazard != null)
@@ -739,7 +739,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                             }
                         }
                         break;
-                    case 20:
+                    case Layers.Projectile:
                         var pickup = crashedGameobject.GetComponent(typeof (BasePickupTrigger)) as BasePickupTrigger;
                         if (pickup != null)
                         {
@@ -770,7 +770,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
             {
                 ignitionTransform = ignitionParticles.GetComponent<Transform>();
             }
-            gameObject.layer = 20;
+            gameObject.layer = Layers.Projectile;
         }
 
         private void SetMissileFlying()

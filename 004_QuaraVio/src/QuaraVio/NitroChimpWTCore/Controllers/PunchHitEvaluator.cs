@@ -29,7 +29,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         /// <summary>
         /// Layers 9, 13, 14 and 20 are the kart, oil, shield and pickup layers handled in PunchHit.
         /// </summary>
-        private LayerMask punchHitLayer = (1 << 9) | (1 << 13) | (1 << 14) | (1 << 20);
+        private LayerMask punchHitLayer = (1 << Layers.Vehicle) | (1 << Layers.Hazard) | (1 << 14) | (1 << Layers.Projectile);
         
 		private TrackController trackController;
 
@@ -75,7 +75,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 for (int i = 0; i < sphereColliders.Length; i++)
                 {
                     colliderParentGameObject = sphereColliders[i].gameObject;
-                    if (colliderParentGameObject.layer == 9) //We want kart bodies only
+                    if (colliderParentGameObject.layer == Layers.Vehicle) //We want kart bodies only
                     {
                         IVehicleActionObject vehicleActionObject = colliderParentGameObject.GetComponent(typeof(IVehicleActionObject)) as IVehicleActionObject;
                         // Excludes the kart that fired the punch; with no punch trigger assigned
@@ -86,7 +86,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                             vehicles.Add(vehicleActionObject);
                         }
                     }
-                    else if (colliderParentGameObject.layer == 13) //Oil collider
+                    else if (colliderParentGameObject.layer == Layers.Hazard) //Oil collider
                     {
                         HazardCollisionTrigger hCollider = colliderParentGameObject.GetComponent(typeof(HazardCollisionTrigger)) as HazardCollisionTrigger;
                         if (hCollider != null)
@@ -113,7 +113,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                             }
                         }
                     }
-                    else if(colliderParentGameObject.layer == 20)
+                    else if(colliderParentGameObject.layer == Layers.Projectile)
                     {
                         BasePickupTrigger pickupTrigger = colliderParentGameObject.GetComponent(typeof(BasePickupTrigger)) as BasePickupTrigger;                       
                         if(pickupTrigger != null)

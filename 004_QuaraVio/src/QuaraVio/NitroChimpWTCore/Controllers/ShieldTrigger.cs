@@ -50,7 +50,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         /// <summary>
         /// Layer mask for layer 9, the same layer OnTriggerEnter and PushVehicle treat as vehicles.
         /// </summary>
-        private static readonly LayerMask vehicleCollided = (1 << 9);
+        private static readonly LayerMask vehicleCollided = (1 << Layers.Vehicle);
 
         /// <summary>
         /// The shield counts as active exactly while its collider is enabled; StopEffect disables
@@ -258,7 +258,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
             if (triggerCollider.isTrigger)
             {
                 IVehicleActionObject vehicleActionObject = otherGameObject.GetComponent(typeof(IVehicleActionObject)) as IVehicleActionObject;
-                if (otherGameObject.layer == 9)
+                if (otherGameObject.layer == Layers.Vehicle)
                 {
                     if (vehicleActionObject != null)
                     {
@@ -267,7 +267,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                 }
                 else
                 {
-                    if (otherGameObject.layer == 13)
+                    if (otherGameObject.layer == Layers.Hazard)
                     {
                         HazardCollisionTrigger hazardCollisionTrigger = otherGameObject.GetComponent(typeof(HazardCollisionTrigger)) as HazardCollisionTrigger;
                         // Mud hazards pass through the shield without breaking it.
@@ -277,7 +277,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
                         }
 
                     }
-                    else if (otherGameObject.layer == 20)
+                    else if (otherGameObject.layer == Layers.Projectile)
                     {
                         BasePickupTrigger pickup = otherGameObject.GetComponent(typeof(BasePickupTrigger)) as BasePickupTrigger;
 
@@ -303,7 +303,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
             }
             else
             {
-                if (otherGameObject.layer == 20)
+                if (otherGameObject.layer == Layers.Projectile)
                 {
                     IVehicleActionObject vehicleActionObject = otherGameObject.GetComponent(typeof(IVehicleActionObject)) as IVehicleActionObject;
                     BasePickupTrigger pickup = otherGameObject.GetComponent(typeof(BasePickupTrigger)) as BasePickupTrigger;
@@ -331,7 +331,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
         protected virtual void PushVehicle(GameObject targetGameobject, IVehicleActionObject vehicle)
         {
             // The owner and racers that are not currently racing are never pushed.
-            if (vehicle != null && vehicle != this.Owner && vehicle.IsRacing && targetGameobject.layer == 9)
+            if (vehicle != null && vehicle != this.Owner && vehicle.IsRacing && targetGameobject.layer == Layers.Vehicle)
             {
                 // A hard-falling racer still gets bumped but also costs the shield a life.
                 if (vehicle.IsFallingHard)
