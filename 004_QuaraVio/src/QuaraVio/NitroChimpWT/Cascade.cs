@@ -1,6 +1,7 @@
 using UnityEngine;
 using QuaraVio.Core.Audio;
 using QuaraVio.NitroChimpWTCore.Interfaces;
+using QuaraVio.NitroChimpWTCore.Controllers;
 
 namespace QuaraVio.NitroChimpWT
 {
@@ -12,7 +13,7 @@ namespace QuaraVio.NitroChimpWT
         void OnTriggerEnter(Collider collider)
         {
             // Only colliders on layer 9 that carry an IVehicleActionObject trigger a splash.
-            if (collider.gameObject.layer == 9)
+            if (collider.gameObject.layer == Layers.Vehicle)
             {
                 IVehicleActionObject vehicle = collider.gameObject.GetComponent(typeof(IVehicleActionObject)) as IVehicleActionObject;
                 if (vehicle != null)

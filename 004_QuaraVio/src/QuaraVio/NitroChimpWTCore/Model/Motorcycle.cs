@@ -3044,7 +3044,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
         {
             // This is the editor Reset callback. Layer 9 is the layer OnTriggerEnter requires on
             // both vehicles.
-            MyGameObject.layer = 9;
+            MyGameObject.layer = Layers.Vehicle;
         }
 
         /// <summary>
@@ -3105,7 +3105,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
         {
             GameObject myGameObject = null;
 
-            if (IsRacing && MyGameObject.layer == 9 && triggerCollider.gameObject.layer == 9)
+            if (IsRacing && MyGameObject.layer == Layers.Vehicle && triggerCollider.gameObject.layer == Layers.Vehicle)
             {
                 // A wheel collider resolves to the bike that owns it through its attached
                 // rigidbody.

@@ -24,7 +24,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
         /// Physics layer of pickable racers; the sphere overlap in FireMissiles looks only at this
         /// layer.
         /// </summary>
-        private const int RacerPickableLayer = 9;
+        private const int RacerPickableLayer = Layers.Vehicle;
 
         private static readonly LayerMask MissileTargetsLayerCollider = 1 << RacerPickableLayer;
         private IPickupItemFactory pickupItemFactory;

@@ -56,7 +56,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
         /// The mask layers 16, 13 and 9 must match the layer cases in DetectEnviroment. A layer
         /// added to one but not the other is either never queried or always ignored.
         /// </summary>
-        private static readonly LayerMask enviromentCollided = 1 << 16 | 1 << 13 | 1 << 9;
+        private static readonly LayerMask enviromentCollided = 1 << 16 | 1 << Layers.Hazard | 1 << Layers.Vehicle;
 
         public DetectEnviromentAction()
         {
@@ -268,7 +268,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
                     {
                         switch (objects[i].gameObject.layer)
                         {
-                            case 13:
+                            case Layers.Hazard:
                                 hazard = objects[i].gameObject.GetComponent<HazardCollisionTrigger>();
                                 if (hazard != null && !hazard.IgnoreHazardDetection)
                                 {
@@ -283,7 +283,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
                                 }
 
                                 break;
-                            case 9:
+                            case Layers.Vehicle:
                                 racer = objects[i].GetComponent(typeof(IVehicleActionObject)) as IVehicleActionObject;
                                 if (racer != null && !racer.IsInvulnerable)
                                 {

@@ -19,8 +19,8 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle
         /// Track mask covers layers 8 and 15; layer 15 is also in the hazard-and-ramp mask.
         /// </summary>
         private static readonly LayerMask TrackLayerCollider = (1 << 8) | (1 << 15);
-        private static readonly LayerMask HazardsRampsLayerCollider = (1 << 13) | (1 << 15), 
-            HazardsLayerCollider = 1 << 13;
+        private static readonly LayerMask HazardsRampsLayerCollider = (1 << Layers.Hazard) | (1 << 15), 
+            HazardsLayerCollider = 1 << Layers.Hazard;
         private static float respawnDistanceToFloorFactor = 1.75f;
 
         private static UnityEngine.WheelCollider backWheelCollider;
