@@ -385,11 +385,11 @@ namespace QuaraVio.NitroChimpWT.Adapters.Input
 					case TouchPhase.Moved:
 						if (Mathf.Abs(normalizedXDeltaPos) > changeLaneDeadZone)
 						{
-							if (t.Value.position.x < t.InitialPressPosition.x && normalizedSwipeY < SWIPE_X_DEADZONE)
+							if (t.Value.position.x < t.InitialPressPosition.x && normalizedSwipeY < SWIPE_Y_DEADZONE)
 							{
 								TouchInput.ChangeLanesUpStep();
 							}
-							else if (t.Value.position.x > t.InitialPressPosition.x && normalizedSwipeY < SWIPE_X_DEADZONE)
+							else if (t.Value.position.x > t.InitialPressPosition.x && normalizedSwipeY < SWIPE_Y_DEADZONE)
 							{
 								TouchInput.ChangeLanesDownStep();
 							}
