@@ -90,11 +90,23 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
             PlaceBomb();
         }
 
+        public void DisableSubAction(bool clearRemainingCount)
+        {
+            RecycleUnplacedBombs();
+
+            IsActive = false;
+
+            if (clearRemainingCount)
+            {
+                ActivationRemainingCount = 0;
+            }
+        }
+
         /// <summary>
         /// Only bombs that are not emitting are stopped and recycled, so bombs already dropped are
         /// left to finish on their own.
         /// </summary>
-        public void DisableSubAction(bool clearRemainingCount)
+        private void RecycleUnplacedBombs()
         {
             if (bombs != null)
             {
@@ -109,13 +121,6 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
 						bombsPrealocatedObject[bombIndex] = null;
                     }
                 }
-            }
-
-            IsActive = false;
-
-            if (clearRemainingCount)
-            {
-                ActivationRemainingCount = 0;
             }
         }
 
@@ -221,18 +226,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
 
             if (bombTransform != null && PickupItemFactory != null)
             {
-                if (bombsPrealocatedObject != null)
-                {
-                    for (int bombIndex = 0; bombIndex < bombs.Count; bombIndex++)
-                    {
-                        if (bombs[bombIndex] != null && !bombs[bombIndex].Emiting && bombsPrealocatedObject[bombIndex] != null)
-                        {
-                            bombs[bombIndex].StopEffect(true);
-                            bombsPrealocatedObject[bombIndex].RecycleObject();
-                            bombsPrealocatedObject[bombIndex] = null;
-                        }
-                    }
-                }
+                RecycleUnplacedBombs();
 
                 // The array is sized by the remaining count at load time, so a drop that happens
                 // before the delayed load changes how many bombs get created.

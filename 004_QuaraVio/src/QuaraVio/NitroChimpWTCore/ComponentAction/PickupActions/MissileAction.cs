@@ -115,6 +115,18 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
 
         public void DisableSubAction(bool clearRemainingCount)
         {
+            RecycleUnfiredMissiles();
+
+            IsActive = false;
+
+            if (clearRemainingCount)
+            {
+                ActivationRemainingCount = 0;
+            }
+        }
+
+        private void RecycleUnfiredMissiles()
+        {
             if (missiles != null)
             {
                 for (int missileIndex = 0; missileIndex < missiles.Count; missileIndex++)
@@ -128,13 +140,6 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
                         missilesPrealocatedObject[missileIndex] = null;
                     }
                 }
-            }
-
-            IsActive = false;
-
-            if (clearRemainingCount)
-            {
-                ActivationRemainingCount = 0;
             }
         }
 
@@ -286,18 +291,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
         {
             if (missileTransform != null && PickupItemFactory != null)
             {
-                if (missilesPrealocatedObject != null && missiles != null)
-                {
-                    for (int missileIndex = 0; missileIndex < missiles.Count; missileIndex++)
-                    {
-                        if (missiles[missileIndex] != null && !missiles[missileIndex].Emiting && missilesPrealocatedObject[missileIndex] != null)
-                        {
-                            missiles[missileIndex].StopEffect(true);
-                            missilesPrealocatedObject[missileIndex].RecycleObject();
-                            missilesPrealocatedObject[missileIndex] = null;
-                        }
-                    }
-                }
+                RecycleUnfiredMissiles();
 
                 missilesPrealocatedObject = new PreAllocatedObject[ActivationRemainingCount];
                 if (missiles == null)

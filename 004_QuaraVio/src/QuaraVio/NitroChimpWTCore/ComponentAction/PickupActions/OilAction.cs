@@ -85,6 +85,18 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
 
         public void DisableSubAction(bool clearRemainingCount)
         {
+            RecycleUnplacedOils();
+
+            IsActive = false;
+
+            if (clearRemainingCount)
+            {
+                ActivationRemainingCount = 0;
+            }
+        }
+
+        private void RecycleUnplacedOils()
+        {
             if (oils != null)
             {
                 for (int oilIndex = 0; oilIndex < oils.Count; oilIndex++)
@@ -98,13 +110,6 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
                         oilPrealocatedObject[oilIndex] = null;
                     }
                 }
-            }
-
-            IsActive = false;
-
-            if (clearRemainingCount)
-            {
-                ActivationRemainingCount = 0;
             }
         }
 
@@ -193,18 +198,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.PickupActions
             // parent.
             if (PickupItemFactory != null)
             {
-                if (oilPrealocatedObject != null)
-                {
-                    for (int oilIndex = 0; oilIndex < oils.Count; oilIndex++)
-                    {
-                        if (oils[oilIndex] != null && !oils[oilIndex].Emiting && oilPrealocatedObject[oilIndex] != null)
-                        {
-                            oils[oilIndex].StopEffect(true);
-                            oilPrealocatedObject[oilIndex].RecycleObject();
-                            oilPrealocatedObject[oilIndex] = null;
-                        }
-                    }
-                }
+                RecycleUnplacedOils();
 
                 oilPrealocatedObject = new PreAllocatedObject[ActivationRemainingCount];
                 oils.Clear();
