@@ -5,6 +5,7 @@ using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.GameInput;
 using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.Tests.Core;
 using UnityEngine;
 using Xunit;
 
@@ -125,6 +126,28 @@ namespace QuaraVio.Tests.Game
             TouchInput.ChangeLanesDown();
             Assert.True(backWheel.motorTorque > 0f);
             Assert.Equal(LaneSwitch.LaneDown, lanes.LaneSwitch);
+        }
+    }
+
+    /// <summary>G12: a bike whose parameters hold a single gear rides as well.</summary>
+    public class RaceSingleGearTests
+    {
+        [Fact]
+        public void ABikeWithOneGearRunsItsOtherActions()
+        {
+            RaceRig.Start();
+            foreach (string frame in new[] { "RustyBike_PREF", "DesertRacer_PREF", "DuneRunner_PREF" })
+            {
+                var gear = new VehicleGear { MinSpeed = 0f, MaxSpeed = 90f, Torque = 300f, UpShiftRPM = 0.9f, DownShiftRPM = 0.3f, RpmTime = 1f };
+                Inspector.Set(Resources.Load<GameObject>("Vehicles/" + frame).GetComponent<Motorcycle>(), "bikeParams", new BikeParams { Gears = new[] { gear } });
+            }
+            var race = RaceRig.Race.Next(null, RaceRig.MapEvent(), false);
+            race.Go();
+
+            TouchInput.DoWheelie();
+            EngineLoop.Run(20);
+            Assert.True(race.Player.Acceleration > 0f);
+            Assert.True(race.Player.IsDoingWheelie);
         }
     }
 }

@@ -175,6 +175,8 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Movement
 
                 EntityTarget.CurrentGear = vehicleEngine.Gearbox.CurrentGear;
                 EntityTarget.CurrentRPM = vehicleEngine.CurrentRPM;
+
+                ApplyAccelerationStat();
             }
             else if (this.gears.Length > 0)
             {
@@ -201,8 +203,6 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Movement
 
                 this.EntityTarget.Acceleration = this.gears[this.CurrentGear].Torque;
             }
-
-            ApplyAccelerationStat();
         }
 
         /// <summary>
