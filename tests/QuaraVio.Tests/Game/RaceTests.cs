@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using QuaraVio.Core;
 using QuaraVio.Core.Audio;
 using QuaraVio.NitroChimpWTCore.Controllers;
+using QuaraVio.NitroChimpWTCore.Controllers.Props;
 using QuaraVio.NitroChimpWTCore.Events;
 using QuaraVio.NitroChimpWTCore.Model;
 using QuaraVio.Tests.Core;
@@ -18,6 +19,7 @@ namespace QuaraVio.Tests.Game
         readonly Motorcycle player;
         readonly Motorcycle rival;
         FinishLineTrigger finishLine;
+        Transform barrier;
         AudioManager countdownSounds;
         readonly List<string> raceEvents = new List<string>();
         readonly List<RaceFinishedEventArguments> finishes = new List<RaceFinishedEventArguments>();
@@ -29,6 +31,10 @@ namespace QuaraVio.Tests.Game
             {
                 finishLine = FinishLine();
                 countdownSounds = Countdown();
+                // The start barrier, a plain arm turned a little on its hinge.
+                barrier = new GameObject("StartBarrier").transform;
+                barrier.localRotation = Quaternion.Euler(10f, 0f, 0f);
+                barrier.gameObject.AddComponent<StartBarrierController>();
                 var events = Quavarel.EventAggregator;
                 events.GetEvent<RaceLoadedEvent>().Subscribe(() => raceEvents.Add("loaded"), true);
                 events.GetEvent<RaceStartCountdownEvent>().Subscribe(() => raceEvents.Add("countdown"), true);
@@ -179,9 +185,11 @@ namespace QuaraVio.Tests.Game
             EngineLoop.Run(20);
             raceEvents.Clear();
 
+            Assert.Equal(90f, barrier.localEulerAngles.x, 3);
             LevelManager.Instance.Restart();
             EngineLoop.Step();
 
+            Assert.Equal(10f, barrier.localEulerAngles.x, 3);
             Assert.False(player.IsRacing);
             Assert.Equal(10f, player.transform.position.z, 3);
             Assert.Equal(0f, Entry(player).RunningDistance);

@@ -51,8 +51,7 @@ namespace QuaraVio.NitroChimpWTCore.Controllers.Props
 			if (barrierTransform == null) {
 				barrierTransform = GetComponent<Transform> ();
 			}
-			// Captured once so that a restart can put a hinged barrier back exactly where it
-			// stood.
+			// Captured once so that a restart can put the barrier back exactly where it stood.
 			startingRotation = barrierTransform.localRotation;
 
 			Quavarel.EventAggregator.GetEvent<RaceStartEvent> ().Subscribe (OpenBarrier);
@@ -100,9 +99,8 @@ namespace QuaraVio.NitroChimpWTCore.Controllers.Props
 			} else if (startAnimation != null) {
 				startAnimation.Stop ();
 			} else {
-				// Without a joint or animation the closed pose is a fixed 45 degree tilt, not the
-				// rotation captured in Start.
-				barrierTransform.localRotation = Quaternion.Euler (new Vector3 (45, 0, 0));
+				// Without a joint or animation the barrier turns back to the rotation captured in Start.
+				barrierTransform.localRotation = startingRotation;
 			}
 
 			if (startParticle != null && startParticle.isPlaying) {
