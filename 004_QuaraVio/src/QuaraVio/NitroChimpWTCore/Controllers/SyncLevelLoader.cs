@@ -306,10 +306,6 @@ namespace QuaraVio.NitroChimpWTCore.Controllers
     {
       Quavarel.Trace.CloseAnalyticSession();
 
-      // The second LoadLevelAsync call replaces this Operation reference, so only that second load
-      // is awaited.
-      Operation = Application.LoadLevelAsync(MapSceneName);
-
       Operation = Application.LoadLevelAsync(sceneName);
 
       // Collects, unloads unused assets, waits for finalizers, then collects again, so objects
