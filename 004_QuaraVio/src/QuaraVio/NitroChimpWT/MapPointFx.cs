@@ -424,7 +424,9 @@ namespace QuaraVio.NitroChimpWT
 
         private void OnMapPointSuccess(MapPoint point)
             {
-            if (point.state != MapPointState.None)
+            // The event is broadcast to every point. Only the one whose touch point succeeded
+            // reacts.
+            if (point == OwnerMapPoint && point.state != MapPointState.None)
                 {
                 var nitroPoint = (NitroMapPoint)point;
                 bool doAnimation = nitroPoint.alwaysPlayUnlockAnimationOnSuccess;
@@ -467,8 +469,7 @@ namespace QuaraVio.NitroChimpWT
                     StartCoroutine(RefreshPoint());
                     Quavarel.EventAggregator.GetEvent<PathAnimationStartEvent>().Publish();
                     // Path states are read now and passed in, so the coroutine works on the states
-                    // from before its two-frame wait, even if they change in between. This acts on
-                    // this component's own point, not on the point carried by the event.
+                    // from before its two-frame wait, even if they change in between.
                     StartCoroutine(StartPathUnlockFxValidation(OwnerMapPoint, OwnerMapPoint.right.state, OwnerMapPoint.left.state, OwnerMapPoint.up.state, OwnerMapPoint.down.state));
                     }
                 }
