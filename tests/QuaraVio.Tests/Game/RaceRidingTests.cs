@@ -53,6 +53,9 @@ namespace QuaraVio.Tests.Game
             TouchInput.ChangeLanesNone();
             EngineLoop.Run(2);
             Assert.Same(race.Track.TrackConfig.Lanes[0], bike.CurrentLane);
+            // On the first of the track's two lanes, another lies down and none up.
+            var lanes = RaceRig.Action<ChangeLaneSplineAction>(bike);
+            Assert.True(lanes.CanSwitchDown && !lanes.CanSwitchUp);
             Assert.Equal(RaceRig.SubLaneSeparation, bike.CurrentLaneOffset.x);
             Assert.Equal(1, bike.LaneChangeDirection);
             Assert.Equal(RaceRig.SubLaneSeparation, bike.LastCheckPoint.Point.x, 2);

@@ -144,6 +144,7 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Movement
                 if (!this.onBumpCooldown)
                 {
                     this.UpdateLane();
+                    this.UpdateCanChangeVariables();
                     this.SwitchLane();
                 }
 
