@@ -50,6 +50,9 @@ namespace QuaraVio.Tests.Core
             Quavarel.EventAggregator.GetEvent<MasterVolumeBGMEvent>().Publish(0.2f);
             Assert.Equal(0.6f * 1f * 0.5f, Source(sfx).volume, 4);
             Assert.Equal(0.5f * 0.2f, Source(music).volume, 4);
+            // With the layer check, as the race end sends it, a manager on no ignored layer follows too.
+            Quavarel.EventAggregator.GetEvent<MasterVolumeSFXEvent>().Publish(new MasterVolumeSFXArgument { SFXVolume = 0.4f });
+            Assert.Equal(0.6f * 0.4f * 0.5f, Source(sfx).volume, 4);
 
             Quavarel.EventAggregator.GetEvent<MasterMuteSFXEvent>().Publish(true);
             Assert.True(Source(sfx).mute);

@@ -326,9 +326,9 @@ namespace QuaraVio.Core.Audio
             // True when this object sits on the ignored layer.
             bool onIgnoredLayer = (myGameObject.layer == ignoredLayerIndex);
 
-            // Volume is applied when the caller skips layer checks or the object is on the ignored
-            // layer. Example: clip 0.5, argument 0.8, master 0.5 gives 0.2.
-            if (argument.IgnoreLayerEvaluation || (!argument.IgnoreLayerEvaluation && onIgnoredLayer != false))
+            // Volume is applied when the caller skips layer checks or the object is not on the
+            // ignored layer. Example: clip 0.5, argument 0.8, master 0.5 gives 0.2.
+            if (argument.IgnoreLayerEvaluation || (!argument.IgnoreLayerEvaluation && onIgnoredLayer == false))
             {
                 for (int i = 0; i < audioSource.Length; i++)
                 {
