@@ -79,6 +79,11 @@ public class ChangePositionOnOrientationChange : MonoBehaviour
               
             Quavarel.Log("-->> portrait");
 
+            // Anchors and pivot come first, so the offsets and position below count from them.
+            rectTransform.anchorMin = portraitData.anchorsMin;
+            rectTransform.anchorMax = portraitData.anchorsMax;
+            rectTransform.pivot = portraitData.pivot;
+
             if (portraitData.localPosition == true)
             {
 
@@ -107,12 +112,6 @@ public class ChangePositionOnOrientationChange : MonoBehaviour
                 rectTransform.position = portraitData.position;
             }
               
-            // Anchors and pivot are set after position and offsets. Unity keeps anchoredPosition
-            // and sizeDelta when these change, so the values set above count from the anchors that
-            // were in place before this call.
-            rectTransform.anchorMin = portraitData.anchorsMin;
-            rectTransform.anchorMax = portraitData.anchorsMax;
-            rectTransform.pivot = portraitData.pivot;
             rectTransform.rotation = portraitData.rotation;
             rectTransform.localScale = portraitData.scale;
 
@@ -141,6 +140,10 @@ public class ChangePositionOnOrientationChange : MonoBehaviour
         if (rectTransform != null)
         {
 
+            rectTransform.anchorMin = landsScapeData.anchorsMin;
+            rectTransform.anchorMax = landsScapeData.anchorsMax;
+            rectTransform.pivot = landsScapeData.pivot;
+
             if (landsScapeData.localPosition == true)
             {
 
@@ -164,9 +167,6 @@ public class ChangePositionOnOrientationChange : MonoBehaviour
                 rectTransform.position = landsScapeData.position;
             }
 
-            rectTransform.anchorMin = landsScapeData.anchorsMin;
-            rectTransform.anchorMax = landsScapeData.anchorsMax;
-            rectTransform.pivot = landsScapeData.pivot;
             rectTransform.rotation = landsScapeData.rotation;
             rectTransform.localScale = landsScapeData.scale;
 
@@ -202,6 +202,10 @@ public class ChangePositionOnOrientationChange : MonoBehaviour
 
                 Quavarel.Log("-->> portrait");
 
+                rectTransform.anchorMin = portraitData.anchorsMin;
+                rectTransform.anchorMax = portraitData.anchorsMax;
+                rectTransform.pivot = portraitData.pivot;
+
                 if (portraitData.localPosition == true)
                 {
 
@@ -230,9 +234,6 @@ public class ChangePositionOnOrientationChange : MonoBehaviour
                     rectTransform.position = portraitData.position;
                 }
               
-                rectTransform.anchorMin = portraitData.anchorsMin;
-                rectTransform.anchorMax = portraitData.anchorsMax;
-                rectTransform.pivot = portraitData.pivot;
                 rectTransform.rotation = portraitData.rotation;
                 rectTransform.localScale = portraitData.scale;
 
@@ -253,6 +254,10 @@ public class ChangePositionOnOrientationChange : MonoBehaviour
 
             if (rectTransform != null)
             {
+
+                rectTransform.anchorMin = landsScapeData.anchorsMin;
+                rectTransform.anchorMax = landsScapeData.anchorsMax;
+                rectTransform.pivot = landsScapeData.pivot;
 
                 if (landsScapeData.localPosition == true)
                 {
@@ -276,9 +281,6 @@ public class ChangePositionOnOrientationChange : MonoBehaviour
                     rectTransform.position = landsScapeData.position;
                 }
 
-                rectTransform.anchorMin = landsScapeData.anchorsMin;
-                rectTransform.anchorMax = landsScapeData.anchorsMax;
-                rectTransform.pivot = landsScapeData.pivot;
                 rectTransform.rotation = landsScapeData.rotation;
                 rectTransform.localScale = landsScapeData.scale;
 

@@ -117,7 +117,11 @@ namespace QuaraVio.Tests.Game
                 ui.dialogText = Part<TMPro.TextMeshProUGUI>(ui.uiCanvas.transform, "Text");
                 ui.leftSidePortrait = Part<UnityEngine.UI.RawImage>(ui.uiCanvas.transform, "LeftPortrait");
                 ui.rightSidePortrait = Part<UnityEngine.UI.RawImage>(ui.uiCanvas.transform, "RightPortrait");
-                ui.leftSidePortrait.gameObject.AddComponent<ChangePositionOnOrientationChange>();
+                // The left portrait's landscape layout sets its offsets from a corner pivot.
+                ui.leftSidePortrait.gameObject.AddComponent<RectTransform>();
+                var layout = ui.leftSidePortrait.gameObject.AddComponent<ChangePositionOnOrientationChange>();
+                layout.useOffsets = true;
+                layout.landsScapeData = new ChangePositionOnOrientationChange.LandsScapeData { localPosition = true, anchorsMin = Vector2.zero, anchorsMax = Vector2.one, pivot = Vector2.zero, offsetMin = new Vector2(10f, -20f), offsetMax = new Vector2(-10f, -20f), rotation = Quaternion.identity, scale = Vector3.one };
                 ui.rightSidePortrait.gameObject.AddComponent<ChangePositionOnOrientationChange>();
                 ui.leftSideSpeechIndicator = Part<RectTransform>(ui.uiCanvas.transform, "LeftBubble").gameObject;
                 ui.rightSideSpeechIndicator = Part<RectTransform>(ui.uiCanvas.transform, "RightBubble").gameObject;
@@ -156,6 +160,11 @@ namespace QuaraVio.Tests.Game
             Assert.Same(system.InstancedCharacters[0].rendertexture, left.texture);
             Assert.True(system.InstancedCharacters[0].character.gameObject.activeSelf);
             Assert.False(system.InstancedCharacters[1].character.gameObject.activeSelf);
+            // Shown, the left portrait takes its landscape layout.
+            EngineLoop.Step();
+            var leftRect = left.GetComponent<RectTransform>();
+            Assert.Equal(new Vector2(10f, 20f), leftRect.offsetMin);
+            Assert.Equal(new Vector2(-10f, -20f), leftRect.offsetMax);
 
             system.AdvanceDialog();
 
