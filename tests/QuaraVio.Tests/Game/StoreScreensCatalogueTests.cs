@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using QuaraVio.Core;
+using QuaraVio.NitroChimpWT.Adapters.Repository;
 using QuaraVio.NitroChimpWT.Adapters.Store;
 using QuaraVio.NitroChimpWT.UI.Store.ViewModels;
 using QuaraVio.NitroChimpWTCore.Controllers;
@@ -82,6 +83,22 @@ namespace QuaraVio.Tests.Game
             StoreItem[] dealt = { viewModel.VehicleCollection["Desert Racer"], viewModel.CharacterCollection["Rosa"], viewModel.HelmetCollection["Cap"] };
             Assert.Equal(new[] { 400f, 10f, 127f }, dealt.Select(item => item.Price.CurrencyUnits));
             Assert.Equal(new[] { "20 % off", "50 % off", "15 % off" }, dealt.Select(item => item.DealText));
+        }
+
+        [Fact]
+        public void AListingWhoseStoreBundleIsNotAtHandEndsEmptyInsteadOfWaiting()
+        {
+            // The loading scene's bundle manager, on a device offline before its first bundle index download.
+            new GameObject("Bundles").AddComponent<BundleDownloadManager>();
+            var viewModel = new GameObject("StoreViewModel").AddComponent<StoreViewModel>();
+            int loaded = 0;
+            viewModel.onItemListLoadComplete += () => loaded++;
+
+            viewModel.LoadStoreItemsFilteredByCategory(StoreCategory.PowerUps);
+            EngineLoop.Run(10);
+
+            Assert.Equal(1, loaded);
+            Assert.Empty(viewModel.StoreItems);
         }
 
         [Fact]

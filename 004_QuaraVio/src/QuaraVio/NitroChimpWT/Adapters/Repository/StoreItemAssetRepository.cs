@@ -143,14 +143,19 @@ namespace QuaraVio.NitroChimpWT.Adapters.Repository
 					AssetBundleManager.InstanceIndexedAssetAsync(STORE_BUNDLE_KEY, RepositoryPartitionName,
 						(instanceResult) =>
 						{
-							// The callback runs only when a collection is found; a missing
-							// partition only logs a warning and the caller is not called back.
+							// A result without the partition's collection logs a warning and calls
+							// back with the previous ResultCache, which may be null, as the local
+							// resource path does.
 							if (instanceResult != null)
 							{
 								StoreItemAssetCollection packsAssetCollection = instanceResult.Instance as StoreItemAssetCollection;
 								if (packsAssetCollection == null)
 								{
 									Quavarel.LogWarning(string.Format("In the repository the partition '{0}' was not found", RepositoryPartitionName));
+									if (actionResult != null)
+									{
+										actionResult(ResultCache);
+									}
 								}
 								else
 								{
