@@ -97,10 +97,14 @@ public class ConsumableStoreIntegration : MonoBehaviour
 	public void UpdateChilliQuantity()
 	{
 		// The catalog lookup is cached after the first success; a failed lookup is retried next
-		// time, but the null pack then throws on ContainedItems.
+		// time, and until then the badge is left as it is.
 		if(chilliPackItem == null)
 		{
 			chilliPackItem = RetrieveItemFromCatalog(CHILLI_PACK_NAME);
+			if(chilliPackItem == null)
+			{
+				return;
+			}
 		}
 		
 		chilliInventoryItem.UpdateBadge( RetrieveItemQuantity(chilliPackItem.ContainedItems[0]) );

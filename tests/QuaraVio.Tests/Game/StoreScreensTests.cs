@@ -114,6 +114,22 @@ namespace QuaraVio.Tests.Game
         }
 
         [Fact]
+        public void TheChiliBadgeWaitsForTheCatalogueToHoldTheChiliPackAndThenCountsItsPurchase()
+        {
+            var (chilies, row) = ChiliStore();
+            var store = chilies.GetComponentInParent<ConsumableStoreIntegration>();
+
+            // The in-race store opens while the view model holds no chili pack yet.
+            store.UpdateChilliQuantity();
+
+            viewModel.LoadStoreItemsFilteredByCategory(StoreCategory.PowerUps);
+            row.SetItem(0);
+            row.CompareItem();
+            EngineLoop.Run(5);
+            Assert.Equal("3", chilies.badgeLabel.text);
+        }
+
+        [Fact]
         public void AGemsPackRowOfTheIAPStoreIsPaidThroughGooglePlayAndAnUnpaidOneIsReportedFailed()
         {
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
