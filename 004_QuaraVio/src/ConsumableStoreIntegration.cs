@@ -116,6 +116,10 @@ public class ConsumableStoreIntegration : MonoBehaviour
 		if(superChilliPackItem == null)
 		{
 			superChilliPackItem = RetrieveItemFromCatalog(SUPER_CHILLI_PACK_NAME);
+			if(superChilliPackItem == null)
+			{
+				return;
+			}
 		}
 		
 		superChilliInventoryItem.UpdateBadge( RetrieveItemQuantity(superChilliPackItem.ContainedItems[0]) );

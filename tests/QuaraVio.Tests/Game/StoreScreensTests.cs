@@ -120,7 +120,7 @@ namespace QuaraVio.Tests.Game
             var store = chilies.GetComponentInParent<ConsumableStoreIntegration>();
 
             // The in-race store opens while the view model holds no chili pack yet.
-            store.UpdateChilliQuantity();
+            store.UpdateStoreItems();
 
             viewModel.LoadStoreItemsFilteredByCategory(StoreCategory.PowerUps);
             row.SetItem(0);
