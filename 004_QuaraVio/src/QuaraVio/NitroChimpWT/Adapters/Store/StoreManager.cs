@@ -809,14 +809,14 @@ namespace QuaraVio.NitroChimpWT.Adapters.Store
                                 UpdateIAPStoreItems(storeItems, virtualStoreItems, containedVirtualStoreItem, isConnected, actionResult);
                             }
                         }
-                    }
-                    else
-                    {
-                        Quavarel.LogWarning("Orion: Virtual store is null. Can't retrieve item data.");
-
-                        if (actionResult != null)
+                        else
                         {
-                            actionResult(storeItems);
+                            Quavarel.LogWarning("Orion: Virtual store is null. Can't retrieve item data.");
+
+                            if (actionResult != null)
+                            {
+                                actionResult(storeItems);
+                            }
                         }
                     }
                 });
