@@ -2189,10 +2189,10 @@ namespace QuaraVio.NitroChimpWT.Adapters.Store
 
                                                 i2 = DeserializedIAPData.ItemList.Length;
                                             }
-
-                                            //Discount on the amount of resource to add
-                                            ApplyDiscountForIAP(currentItem, containedVirtualStoreItem);
                                         }
+
+                                        //Discount on the amount of resource to add
+                                        ApplyDiscountForIAP(currentItem, containedVirtualStoreItem);
                                     }
 
                                     containedVirtualStoreItem.SetLocalizedPrice(itemData.LocalCurrencyCode, itemData.Price);
