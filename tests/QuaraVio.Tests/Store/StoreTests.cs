@@ -105,6 +105,17 @@ namespace QuaraVio.Tests.Store
         }
 
         [Fact]
+        public void ABoughtBikeIsFoundInTheBagAndOneNotBoughtIsNot()
+        {
+            Buy(Item("bike", StoreCategory.Vehicle, CurrencyType.SoftCurrency, 50, new MotorcyleBaseDefinition { Id = "bike" }));
+            var storeManager = (StoreManager)store;
+
+            Assert.True(bought);
+            Assert.True(storeManager.ItemExistsInBag("bike"));
+            Assert.False(storeManager.ItemExistsInBag("racer"));
+        }
+
+        [Fact]
         public void CuttingTheDeliveryTimeChargesGemsAndDeliversAtOnce()
         {
             var exhaust = Item("exhaust", StoreCategory.VehicleExhaust, CurrencyType.SoftCurrency, 20, new VehiclePart { Id = "exhaust" }, TimeSpan.FromMinutes(30));

@@ -1783,7 +1783,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Store
 
             if (InventoryBag != null && !String.IsNullOrEmpty(itemId))
             {
-                itemExits = (InventoryBag.FindItem(itemId) == null);
+                itemExits = (InventoryBag.FindItem(itemId) != null);
             }
 
             return itemExits;
