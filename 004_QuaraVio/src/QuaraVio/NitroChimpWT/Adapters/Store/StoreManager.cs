@@ -285,7 +285,7 @@ namespace QuaraVio.NitroChimpWT.Adapters.Store
         /// <returns></returns>
         protected bool IsOfflineLoading()
         {
-            // Any exception, such as no network, gives false. It returns true only when the
+            // Any exception, such as no network, gives true. It returns false only when the
             // response has headers.
             try
             {
@@ -293,13 +293,13 @@ namespace QuaraVio.NitroChimpWT.Adapters.Store
                 {
                     using (webClient.OpenRead("http://connectivity.example/files/internet_connection.txt"))
                     {
-                        return webClient.ResponseHeaders != null && webClient.ResponseHeaders.Count > 0;
+                        return webClient.ResponseHeaders == null || webClient.ResponseHeaders.Count == 0;
                     }
                 }
             }
             catch
             {
-                return false;
+                return true;
             }
         }
 
