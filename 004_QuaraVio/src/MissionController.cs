@@ -23,6 +23,7 @@ public class MissionController : BaseBehaviour
     private const string MISSION_SLOT_COUNT = "MISSION_SLOT_COUNT";
     private const string MISSION_SLOT = "MISSION_SLOT_";
     private const string ACHIEVEMENT_PERCENTAGE = "c2.AchievementsPercentage";
+    private const string ACHIEVEMENT_COMPLETE = "c2.AchievementComplete.";
 
     public Achievement[] achievements;
     private Achievement[] achievementsArray;
@@ -539,18 +540,11 @@ public class MissionController : BaseBehaviour
         // progress.
         if (progressPercentagePrevious < progressPercentageTemp)
         {
-            if (progressPercentageDict.ContainsKey(missionID))
+            // Fires once per mission on reaching 1; the key keeps a value that still waits to be
+            // reported from firing it again.
+            if (progressPercentageTemp >= 1 && PlayerPrefs.GetInt(ACHIEVEMENT_COMPLETE + missionID, 0) == 0)
             {
-                progressPercentageDict[missionID] = progressPercentageTemp;
-            } else {
-                progressPercentageDict.Add(missionID,progressPercentageTemp);
-            }
-            string temp = JSON.Instance.ToJSON(progressPercentageDict);
-            PlayerPrefs.SetString(ACHIEVEMENT_PERCENTAGE, temp);
-
-            // Fires once per mission on reaching 1, because later ticks see no increase.
-            if (progressPercentageTemp >= 1)
-            {
+                PlayerPrefs.SetInt(ACHIEVEMENT_COMPLETE + missionID, 1);
                 if (OnAchievementMissionComplete != null)
                     OnAchievementMissionComplete(missionToUpdate);
             }
@@ -567,11 +561,20 @@ public class MissionController : BaseBehaviour
                 {
                     this.LeaderboardsManager.ReportAcheivementProgress(missionID, progress*100);
                 }
+
+                if (progressPercentageDict.ContainsKey(missionID))
+                {
+                    progressPercentageDict[missionID] = progressPercentageTemp;
+                } else {
+                    progressPercentageDict.Add(missionID,progressPercentageTemp);
+                }
+                string temp = JSON.Instance.ToJSON(progressPercentageDict);
+                PlayerPrefs.SetString(ACHIEVEMENT_PERCENTAGE, temp);
             }
             else
             {
-                // Progress is already saved above, so this delta is never reported later; the next
-                // report starts from the new value.
+                // The value is not stored as reported, so a later tick reports this delta once the
+                // player is signed in.
                 C2gs.LogError("Can't report achievement");
             }
         }

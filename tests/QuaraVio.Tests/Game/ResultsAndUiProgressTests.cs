@@ -97,6 +97,48 @@ namespace QuaraVio.Tests.Game
             Assert.Equal("120/300", rowFsm.FsmVariables.GetFsmString("ProgressString").Value);
             Assert.Equal(new[] { 1 }, Profiles.CurrentPlayerProfile.Achievements.rewardClaimed);
         }
+
+        [Fact]
+        public void ProgressMadeWhileNotSignedInToTheGameServicesIsReportedOnceThePlayerSignsIn()
+        {
+            PlayGameServices.ResetForTests();
+            ResultsAndUiScene.Start(() =>
+            {
+                var assets = new GameObject("Assets");
+                assets.SetActive(false);
+                Mission Step(int coins)
+                {
+                    var go = new GameObject("EarnCoins" + coins);
+                    go.transform.parent = assets.transform;
+                    var mission = go.AddComponent<TotalCurrencyEarnedMission>();
+                    mission.type = CurrencyType.SoftCurrency;
+                    mission.amount = coins;
+                    mission.reward = go.AddComponent<MissionReward>();
+                    return mission;
+                }
+                var collectorAsset = new GameObject("Collector");
+                collectorAsset.transform.parent = assets.transform;
+                var collector = collectorAsset.AddComponent<Achievement>();
+                collector.id = "collector";
+                collector.missions = new[] { Step(100), Step(300) };
+                PlacedPrefab("StaticPrefabs/MissionController_v1", go => go.AddComponent<MissionController>().achievements = new[] { collector });
+            });
+            // The scene's game services object signs in to Google Play Game Services; nobody is signed in.
+            Prefab("GameServices", go => go.AddComponent<InitGameServices>());
+            var completed = new List<string>();
+            MissionController.OnAchievementMissionComplete = mission => completed.Add(mission.ID);
+            EngineLoop.Step();
+
+            Quavarel.EventAggregator.GetEvent<CurrencyAwardedEvent>().Publish(new CurrencyAwardedArguments { Amount = 120, Type = CurrencyType.SoftCurrency });
+            EngineLoop.Run(160);
+            Assert.Empty(PlayGameServices.AchievementIncrements);
+            PlayGameServices.SignInForTests("Ana");
+            EngineLoop.Run(60);
+
+            Assert.Equal(new[] { new KeyValuePair<string, int>("collector_0", 100), new KeyValuePair<string, int>("collector_1", 40) }, PlayGameServices.AchievementIncrements);
+            Assert.Equal(new[] { "collector_0" }, completed);
+            PlayGameServices.ResetForTests();
+        }
     }
 
     /// <summary>G26: the story dialogs.</summary>
