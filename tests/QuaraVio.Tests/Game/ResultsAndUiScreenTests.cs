@@ -171,6 +171,41 @@ namespace QuaraVio.Tests.Game
         }
 
         [Fact]
+        public void ANameEnteredOfflineIsSentToTheServerWhenThePromptIsNextClosedOnline()
+        {
+            Bitrave.Azure.LocalGameServer.DataFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "QuaraVio.Server." + Guid.NewGuid().ToString("N"));
+            Profiles.CurrentPlayerProfile.Name = "Racer";
+            UsernameViewModel model = null;
+            UsernameView view = null;
+            Prefab("MapHUD", go => go.AddComponent<MapViewModel>());
+            Prefab("UsernamePanel", go =>
+            {
+                model = go.AddComponent<UsernameViewModel>();
+                model.usernamePro = go.AddComponent<TMPro.TextMeshProUGUI>();
+                view = go.AddComponent<UsernameView>();
+                Set(view, "panel", go.AddComponent<UIPanel>());
+                view.userNamePanelIntegration = go.AddComponent<UserNamePanelIntegration>();
+            });
+            EngineLoop.Step();
+
+            view.ShowPanel();
+            view.Keyboard();
+            TouchScreenKeyboard.lastOpened.text = "Valentino";
+            TouchScreenKeyboard.lastOpened.done = true;
+            EngineLoop.Step();
+            view.HidePanel();
+            EngineLoop.Run(3);
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            view.ShowPanel();
+            view.HidePanel();
+            EngineLoop.Run(3);
+            Application.internetReachability = NetworkReachability.NotReachable;
+
+            var rows = Bitrave.Azure.LocalGameServer.ReadTable("PlayerProfileTable");
+            Assert.Equal(new[] { "Valentino" }, rows.ConvertAll(row => (string)row["Name"]));
+        }
+
+        [Fact]
         public void TheAgeGateKeepsTheAgeAndOpensTheGameOnlyForPlayersOverTwelve()
         {
             CoppaView gate = null;

@@ -97,15 +97,15 @@ namespace QuaraVio.NitroChimpWT.UI
             {
                 this.UsernameViewModel.Unpause();
             }
-            // The name is saved only on the first hide, with a network connection and a map view
-            // model present.
+            // The name is saved only once, on the first hide with a network connection and a map
+            // view model present.
             if (PlayerPrefs.GetInt("ShowUsername", 0) == 0 && Application.internetReachability != NetworkReachability.NotReachable && MapViewmodel != null)
             {
                 MapViewmodel.SaveName();
+                // Set only when the save was made, so a prompt closed offline is saved by a later
+                // hide.
+                PlayerPrefs.SetInt("ShowUsername", 1);
             }
-            // Set even when the save was skipped, so a prompt closed offline is never saved by a
-            // later hide.
-            PlayerPrefs.SetInt("ShowUsername", 1);
 
             userNamePanelIntegration.Dismiss();
         }
