@@ -209,6 +209,26 @@ namespace QuaraVio.Tests.Game
             results.Sort(StringComparer.Ordinal);
             Assert.Equal(new[] { "Ana fb-100 1:23.45", "cup-1", "fb-200 status 2", "gift True", "offline False", "rivals 0", "saved True", "tournament True" }, results);
         }
+
+        [Fact]
+        public void AGiftSentToTheStudentIsDatedAtTheServersTimeWhenItIsSent()
+        {
+            var serverDate = new DateTime(2024, 5, 1, 12, 0, 0);
+            Quavarel.Resolve<IMentorStudent>().SendGiftAsync(new ServerMentorStudentItem { PartitionKey = "fb-200", RowKey = "fb-100", Status = 1, DateServerTicks = serverDate.Ticks }, sent => { });
+            QuaraVio.NitroChimpWT.MentorStudentViewModel mentoring = null;
+            Prefab("MentorStudent", go => mentoring = go.AddComponent<QuaraVio.NitroChimpWT.MentorStudentViewModel>());
+            EngineLoop.Run(100);
+            mentoring.GetMyInfo();
+            EngineLoop.Run(3);
+            // Five seconds after the player's data came from the server, a gift is sent.
+            EngineLoop.Run(250);
+            var sent = new List<string>();
+            mentoring.SendGift(1, () => sent.Add("sent"));
+            EngineLoop.Run(3);
+
+            Assert.Equal(new[] { "sent" }, sent);
+            Assert.InRange((mentoring.MyInfo.DateGift - serverDate).TotalSeconds, 4.9, 5.2);
+        }
     }
 
     /// <summary>G30: push and local notifications.</summary>

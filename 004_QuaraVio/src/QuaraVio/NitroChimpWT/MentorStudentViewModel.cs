@@ -542,9 +542,9 @@ namespace QuaraVio.NitroChimpWT
 						{
 							Quavarel.Log( "--> Send Gift" );
 
-							// 10,000,000 ticks make one second. The float is truncated to whole
-							// seconds before it is scaled, so 12.7 s becomes 120,000,000 ticks.
-							long timeSinceStartup = 10000000L * ( long ) this.myInfoSinceStartup;
+							// 10,000,000 ticks make one second. The seconds since MyInfo was
+							// loaded, added to the server date it carried, give the server's now.
+							long timeSinceStartup = ( long ) ( ( Time.realtimeSinceStartup - this.myInfoSinceStartup ) * 10000000 );
 
 							// The gift date and server date are set to the same instant, and the
 							// timer is reset. The gift timer then restarts from 60 s.
