@@ -229,6 +229,22 @@ namespace QuaraVio.Tests.Game
             Assert.Equal(new[] { "sent" }, sent);
             Assert.InRange((mentoring.MyInfo.DateGift - serverDate).TotalSeconds, 4.9, 5.2);
         }
+
+        [Fact]
+        public void TheMentorListIsShownWhenAListedPlayerHasNoPicture()
+        {
+            // A student asking for a mentor; Facebook answers no picture for that player.
+            Quavarel.Resolve<IMentorStudent>().SendGiftAsync(new ServerMentorStudentItem { PartitionKey = "0", RowKey = "fb-300", Status = 1 }, sent => { });
+            QuaraVio.NitroChimpWT.MentorStudentViewModel mentoring = null;
+            Prefab("MentorStudent", go => mentoring = go.AddComponent<QuaraVio.NitroChimpWT.MentorStudentViewModel>());
+            EngineLoop.Run(3);
+            var shown = new List<string>();
+
+            mentoring.ShowMenStuList(1, () => shown.Add(string.Join(",", new List<QuaraVio.NitroChimpWT.MentorStudentListItem>(mentoring.ListResults).ConvertAll(item => item.FacebookId))));
+            EngineLoop.Run(5);
+
+            Assert.Equal(new[] { "fb-300" }, shown);
+        }
     }
 
     /// <summary>G30: push and local notifications.</summary>

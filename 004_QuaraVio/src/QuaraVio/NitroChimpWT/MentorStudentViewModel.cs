@@ -948,11 +948,14 @@ namespace QuaraVio.NitroChimpWT
 			{
 				this.Social.GetPictureFriendAsync( id, delegate( Texture socialPicture )
 				{
-					// A null picture or a disposed view skips actionResult. The countdown in
-					// ListMenStuBuild then never reaches zero.
-					if ( !this.IsDisposed && socialPicture != null )
+					// A disposed view skips actionResult. A friend with no picture keeps the
+					// empty snapshot but still counts down in ListMenStuBuild.
+					if ( !this.IsDisposed )
 					{
-						this.ListResults[index].SocialSnapShot = socialPicture;
+						if ( socialPicture != null )
+						{
+							this.ListResults[index].SocialSnapShot = socialPicture;
+						}
 
 						if ( actionResult != null )
 						{
