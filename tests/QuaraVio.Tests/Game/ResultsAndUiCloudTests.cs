@@ -245,6 +245,21 @@ namespace QuaraVio.Tests.Game
 
             Assert.Equal(new[] { "fb-300" }, shown);
         }
+
+        [Fact]
+        public void TheMentorListIsRefreshedEmptyWhenThePlayerIsNotSignedInToFacebook()
+        {
+            QuaraVio.NitroChimpWT.MentorStudentViewModel mentoring = null;
+            Prefab("MentorStudent", go => mentoring = go.AddComponent<QuaraVio.NitroChimpWT.MentorStudentViewModel>());
+            EngineLoop.Run(3);
+            FB.LogOut();
+            var shown = new List<int>();
+
+            mentoring.ShowMenStuList(1, () => shown.Add(mentoring.ListResults.Count));
+            EngineLoop.Run(3);
+
+            Assert.Equal(new[] { 0 }, shown);
+        }
     }
 
     /// <summary>G30: push and local notifications.</summary>

@@ -834,8 +834,8 @@ namespace QuaraVio.NitroChimpWT
 				// here we should still trigger something to refresh UI, even if not logged in
 				this.listFriendsId = new List<string>();
 				// When the user isn't logged in, an empty id list still goes to the server query
-				// so the UI gets its callback. actionResult is not passed here, though.
-				this.ListMenStuBuild( this.listFriendsId, status );
+				// so the UI gets its callback.
+				this.ListMenStuBuild( this.listFriendsId, status, actionResult );
 				Quavarel.LogWarning( "Omega: Error retrieving friends list" );
 			}
 		}
