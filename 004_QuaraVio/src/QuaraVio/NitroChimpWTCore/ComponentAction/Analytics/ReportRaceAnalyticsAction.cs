@@ -663,18 +663,18 @@ namespace QuaraVio.NitroChimpWTCore.ComponentAction.Analytics
 			{
 				this.ResetCounters();
 
-				// These global unsubscriptions only run when a vehicle aggregator was captured. If
-				// no race ever started, the RaceStart and RemoteReport handlers stay subscribed.
+				// The vehicle's handlers are only unsubscribed when a vehicle aggregator was
+				// captured; the global ones also when no race ever started.
 				if (this.VehicleEventAggregator != null)
 				{
 					this.VehicleEventAggregator.GetEvent<RaceFinishedEvent>().Unsubscribe(this.UpdateRaceFinishData);
 					this.VehicleEventAggregator.GetEvent<StartPowerupActivatedEvent>().Unsubscribe(this.OnConsumableActivated);
 					this.VehicleEventAggregator.GetEvent<ManualBoostUsedEvent>().Unsubscribe(this.OnManualBoostActivated);
 					this.VehicleEventAggregator.GetEvent<TrickCompletedEvent>().Unsubscribe(this.UpdateTrickCount);
-					Quavarel.EventAggregator.GetEvent<RemoteReportStartAnalyticsEvent>().Unsubscribe(this.ReportDDNAStartAnalytics);
-					Quavarel.EventAggregator.GetEvent<RaceRestartEvent>().Unsubscribe(this.ResetCounters);
-					Quavarel.EventAggregator.GetEvent<RaceStartEvent>().Unsubscribe(this.RegisterEvents);
 				}
+				Quavarel.EventAggregator.GetEvent<RemoteReportStartAnalyticsEvent>().Unsubscribe(this.ReportDDNAStartAnalytics);
+				Quavarel.EventAggregator.GetEvent<RaceRestartEvent>().Unsubscribe(this.ResetCounters);
+				Quavarel.EventAggregator.GetEvent<RaceStartEvent>().Unsubscribe(this.RegisterEvents);
 
 				// Clear references
 				this.VehicleEventAggregator = null;
