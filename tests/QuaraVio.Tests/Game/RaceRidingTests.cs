@@ -139,10 +139,9 @@ namespace QuaraVio.Tests.Game
         public void ABikeWithOneGearRunsItsOtherActions()
         {
             RaceRig.Start();
-            foreach (string frame in new[] { "RustyBike_PREF", "DesertRacer_PREF", "DuneRunner_PREF" })
+            foreach (string frame in RaceRig.BikeFrames)
             {
-                var gear = new VehicleGear { MinSpeed = 0f, MaxSpeed = 90f, Torque = 300f, UpShiftRPM = 0.9f, DownShiftRPM = 0.3f, RpmTime = 1f };
-                Inspector.Set(Resources.Load<GameObject>("Vehicles/" + frame).GetComponent<Motorcycle>(), "bikeParams", new BikeParams { Gears = new[] { gear } });
+                Inspector.Set(Resources.Load<GameObject>("Vehicles/" + frame).GetComponent<Motorcycle>(), "bikeParams", new BikeParams { Gears = new[] { RaceRig.Gear(0f, 90f, 300f) } });
             }
             var race = RaceRig.Race.Next(null, RaceRig.MapEvent(), false);
             race.Go();

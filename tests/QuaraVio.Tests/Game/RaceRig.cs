@@ -33,6 +33,8 @@ namespace QuaraVio.Tests.Game
         public const float SubLaneSeparation = 1.5f;
         /// <summary>The map point whose events the map scene holds.</summary>
         public const string MapPoint = "MapPoints/Point1_1";
+        /// <summary>The bike frames the shipped catalogue names, placed at their Resources paths.</summary>
+        public static readonly string[] BikeFrames = { "RustyBike_PREF", "DesertRacer_PREF", "DuneRunner_PREF" };
 
         /// <summary>What else the track scene holds beyond the track, its camera and the HUD; set per test.</summary>
         public static Action TrackScene;
@@ -93,7 +95,7 @@ namespace QuaraVio.Tests.Game
             Quavarel.UnregisterSingleton<MapLevelInfo>();
             typeof(MapController).GetField("mapLevel", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             GlobalBalanceDataManager.ClearData();
-            foreach (string frame in new[] { "RustyBike_PREF", "DesertRacer_PREF", "DuneRunner_PREF" })
+            foreach (string frame in BikeFrames)
             {
                 Place("Vehicles/" + frame, Bike(frame));
             }
@@ -203,7 +205,7 @@ namespace QuaraVio.Tests.Game
             return go.AddComponent<WheelCollider>();
         }
 
-        static VehicleGear Gear(float minSpeed, float maxSpeed, float torque)
+        public static VehicleGear Gear(float minSpeed, float maxSpeed, float torque)
         {
             return new VehicleGear { MinSpeed = minSpeed, MaxSpeed = maxSpeed, Torque = torque, UpShiftRPM = 0.9f, DownShiftRPM = 0.3f, RpmTime = 1f, ClutchDelay = 0.1f, DecelerationRPMDamp = 1f };
         }
