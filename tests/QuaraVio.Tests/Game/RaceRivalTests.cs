@@ -1,6 +1,8 @@
 using QuaraVio.NitroChimpWTCore.ComponentAction.Vehicle;
+using QuaraVio.NitroChimpWTCore.Controllers;
 using QuaraVio.NitroChimpWTCore.GameInput;
 using QuaraVio.NitroChimpWTCore.Model;
+using QuaraVio.Tests.Core;
 using UnityEngine;
 using Xunit;
 
@@ -62,6 +64,18 @@ namespace QuaraVio.Tests.Game
             Assert.Same(race.Player, RaceRig.Action<OvertakeAction>(rival).LinkedVehicle);
             Assert.True(rival.IsDrafting);
             Assert.Equal(maxSpeed + OvertakeAction.DRAFTING_SPEED_ADDITION, rival.MaxSpeed);
+        }
+
+        [Fact]
+        public void AnOvertakeEffectStartsHiddenWithItsFollowerOff()
+        {
+            var go = new GameObject("OvertakeEffect");
+            var follower = go.AddComponent<FollowVehicleTrackComponent>();
+            Inspector.Set(go.AddComponent<VehiclePartAccelerationOvertakeEffectCache>(), "vehicleFollower", follower);
+            EngineLoop.Step();
+
+            Assert.False(go.activeSelf);
+            Assert.False(follower.enabled);
         }
     }
 }

@@ -79,7 +79,7 @@ namespace QuaraVio.NitroChimpWTCore.Model
 		/// Starts hidden and with the follower off, so the effect appears only when PlayEffect is
 		/// called.
 		/// </summary>
-		private void Start()
+		protected override void Start()
 		{
 			MyGameObject.SetActive(false);
 
